@@ -1,0 +1,8 @@
+using System;
+
+namespace Tobii.GazeSelection.Common.DisplayAreaHandling
+{
+    public class DisplayAreaChangedEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Tobii.GazeSelection.Common.Win8
+{
+    public enum MonitorMode
+    {
+        Desktop,
+        Launcher,
+        MetroApp
+    }
+}

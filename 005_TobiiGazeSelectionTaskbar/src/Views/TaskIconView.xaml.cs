@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Tobii.GazeSelection.Taskbar.Views
+{
+    public partial class TaskIconView : UserControl
+    {
+        /// <summary>
+        /// Loads the XAML-defined content; the control has no logic of its own.
+        /// </summary>
+        public TaskIconView()
+        {
+            InitializeComponent();
+        }
+    }
+}

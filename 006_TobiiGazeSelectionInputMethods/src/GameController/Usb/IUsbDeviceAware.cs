@@ -1,0 +1,10 @@
+namespace Tobii.GazeSelection.InputMethods.GameController.Usb
+{
+    /// <summary>
+    /// Receives attach and detach changes for a USB device.
+    /// </summary>
+    public interface IUsbDeviceAware
+    {
+        void DeviceStatusChanged(UsbDeviceInfo deviceInfo, UsbDeviceStatus status);
+    }
+}

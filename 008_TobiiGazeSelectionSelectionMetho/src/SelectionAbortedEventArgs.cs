@@ -1,0 +1,11 @@
+using System;
+
+namespace Tobii.GazeSelection.SelectionMethods
+{
+    /// <summary>
+    /// Marker event data with no payload.
+    /// </summary>
+    public class SelectionAbortedEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using System.Globalization;
+using LanriNia.Communicator.Prediction.Utilities;
+
+namespace LanriNia.Communicator.Prediction.Models.SwiftKeyCommands
+{
+    internal class LoadPredictor : CommandBase
+    {
+        protected override void Execute(ISwiftKeyPredictionContext context, string path)
+        {
+            // The argument is a character-map file path; the map is added to the predictor's
+            // existing input mapping.
+            context.Session.Predictor.InputMapping.AddCharacterMapFromFile(path);
+            Logger.Log(string.Format(CultureInfo.InvariantCulture, "Successfully added Predictor InputMapping \"{0}\"", path));
+        }
+    }
+}
