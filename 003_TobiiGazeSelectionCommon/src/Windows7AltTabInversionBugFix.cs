@@ -3,7 +3,7 @@
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
-using TobiiDynavox.SharedComponents.Logging;
+using ZalreRia.SharedComponents.Logging;
 using IntPtr = System.IntPtr;
 
 #endregion

@@ -20,7 +20,7 @@ using Tobii.QuavaRia.Common.SingleInstanceApplication;
 using Tobii.QuavaRia.EyeControlOptions.Presentation;
 using Tobii.QuavaRia.EyeControlOptions.Utilities;
 using Tobii.QuavaRia.EyeControlOptions.Utilities.Logging;
-using TobiiPeltemex.SharedComponents.Localization;
+using ZalreRia.SharedComponents.Localization;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 using Settings = Tobii.QuavaRia.Client.Settings;

@@ -12,8 +12,8 @@ namespace Tobii.GazeSelection.Core
 
     using StateMachine;
 
-    using TobiiDynavox.SharedComponents.DisplayAreaHandling;
-    using TobiiDynavox.SharedComponents.Utilities;
+    using ZalreRia.SharedComponents.DisplayAreaHandling;
+    using ZalreRia.SharedComponents.Utilities;
 
     /// <summary>
     /// Provides access to tobii gaze selection subsystems and acts as an aggregation root for all necessary components

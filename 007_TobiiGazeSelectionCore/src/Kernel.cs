@@ -19,10 +19,10 @@ using Tobii.GazeSelection.Common.Selection;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.StateMachine;
 using Tobii.GazeSelection.Common.Triggers;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.Localization;
-using TobiiPeltemex.SharedComponents.Logging;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Localization;
+using ZalreRia.SharedComponents.Logging;
+using ZalreRia.SharedComponents.Utilities;
 
 #endregion
 

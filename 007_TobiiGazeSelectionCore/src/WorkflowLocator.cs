@@ -8,7 +8,7 @@ namespace Tobii.GazeSelection.Core
 
     using Common.Settings;
 
-    using TobiiDynavox.SharedComponents.Utilities;
+    using ZalreRia.SharedComponents.Utilities;
 
     using StateMachine;
 

@@ -4,7 +4,7 @@ using Tobii.GazeSelection.StateMachine;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.EyeTracking;
 using Tobii.GazeSelection.Common.Triggers;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.SelectionMethods
 {

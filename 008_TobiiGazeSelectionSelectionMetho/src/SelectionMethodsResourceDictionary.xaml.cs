@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using TobiiPeltemex.SharedComponents.Extensions;
+using ZalreRia.SharedComponents.Extensions;
 
 namespace Tobii.GazeSelection.SelectionMethods
 {

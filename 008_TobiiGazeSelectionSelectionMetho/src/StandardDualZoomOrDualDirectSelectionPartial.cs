@@ -8,7 +8,7 @@ using Tobii.GazeSelection.SelectionMethods.DirectSelection;
 using Tobii.GazeSelection.SelectionMethods.Zoom.Exports;
 using Tobii.GazeSelection.SelectionMethods.Zoom.Models;
 using Tobii.GazeSelection.StateMachine;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 using Nil = Tobii.GazeSelection.StateMachine.Nil;
 
 namespace Tobii.GazeSelection.SelectionMethods

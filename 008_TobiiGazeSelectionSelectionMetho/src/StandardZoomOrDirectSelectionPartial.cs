@@ -10,8 +10,8 @@ using Tobii.GazeSelection.SelectionMethods.DirectSelection;
 using Tobii.GazeSelection.SelectionMethods.Zoom.Exports;
 using Tobii.GazeSelection.SelectionMethods.Zoom.Models;
 using Tobii.GazeSelection.StateMachine;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.SelectionMethods
 {

@@ -1,6 +1,6 @@
 using Tobii.GazeSelection.Common.Win8;
-using TobiiPeltemex.SharedComponents.Color.Immersive;
-using TobiiPeltemex.SharedComponents.Logging;
+using ZalreRia.SharedComponents.Color.Immersive;
+using ZalreRia.SharedComponents.Logging;
 
 namespace Tobii.GazeSelection.Keyboard
 {

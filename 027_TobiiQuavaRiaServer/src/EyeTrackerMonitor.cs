@@ -4,7 +4,7 @@ using System.Management;
 using System.Threading;
 using Microsoft.Win32;
 using System.Net.NetworkInformation;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities;
 using Tobii.QuavaRia.Common;
 using Tobii.QuavaRia.Common.Platform;
 using Tobii.QuavaRia.PlatformServices.Power;

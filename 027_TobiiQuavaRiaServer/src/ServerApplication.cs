@@ -18,9 +18,9 @@ using Tobii.QuavaRia.Server.Relaunchers;
 using Tobii.QuavaRia.Server.Settings;
 using Tobii.QuavaRia.Utilities.Application;
 using Tobii.QuavaRia.Utilities.Settings;
-using TobiiPeltemex.ReLaunch;
-using TobiiPeltemex.SharedComponents.Logging;
-using TobiiPeltemex.SharedComponents.Utilities.MouseKeysWrappers;
+using ZalreRia.ReLaunch;
+using ZalreRia.SharedComponents.Logging;
+using ZalreRia.SharedComponents.Utilities.MouseKeysWrappers;
 
 namespace Tobii.QuavaRia.Server
 {

@@ -32,9 +32,9 @@ namespace Tobii.QuavaRia.Server
 	using Server.Licensing;
 	using Server.Platform;
 	using Tobii.EyeTracking.Presentation.Wpf;
-	using TobiiPeltemex.SharedComponents.Licensing;
-	using TobiiPeltemex.SharedComponents.Localization;
-	using TobiiPeltemex.SharedComponents.Utilities;
+	using ZalreRia.SharedComponents.Licensing;
+	using ZalreRia.SharedComponents.Localization;
+	using ZalreRia.SharedComponents.Utilities;
 	using WindowsControl;
 	using WindowsControl.GazeSelection;
 

@@ -9,7 +9,7 @@ using Tobii.QuavaRia.PlatformServices;
 using Tobii.QuavaRia.PlatformServices.PlatformInfo;
 using Tobii.QuavaRia.PlatformServices.Win32;
 using Tobii.QuavaRia.Utilities.Threading;
-using TobiiPeltemex.SharedComponents.Localization;
+using ZalreRia.SharedComponents.Localization;
 
 namespace Tobii.QuavaRia.Server
 {

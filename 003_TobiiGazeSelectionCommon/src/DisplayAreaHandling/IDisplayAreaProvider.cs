@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 // ReSharper disable once CheckNamespace
 namespace Tobii.GazeSelection.Common.DisplayAreaHandling

@@ -1,5 +1,5 @@
 using System;
-using TobiiPeltemex.SharedComponents.Feedback;
+using ZalreRia.SharedComponents.Feedback;
 using Tobii.GazeSelection.Common.EyeTracking;
 
 namespace Tobii.GazeSelection.Common.Feedback

@@ -6,7 +6,7 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
-using TobiiPeltemex.SharedComponents.Logging;
+using ZalreRia.SharedComponents.Logging;
 
 namespace Tobii.GazeSelection.Common.Keyboard
 {

@@ -1,8 +1,8 @@
 using System;
 using System.Windows.Input;
-using TobiiPeltemex.SharedComponents.Utilities;
-using TobiiPeltemex.SharedComponents.Utilities.Keyboard;
-using TobiiPeltemex.SharedComponents.Utilities.Mouse;
+using ZalreRia.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities.Keyboard;
+using ZalreRia.SharedComponents.Utilities.Mouse;
 
 namespace Tobii.GazeSelection.Common.LowLevelHooks
 {

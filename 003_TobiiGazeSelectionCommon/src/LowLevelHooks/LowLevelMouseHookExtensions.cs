@@ -1,4 +1,4 @@
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Common.LowLevelHooks
 {

@@ -1,4 +1,4 @@
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.Common.Mouse
 {

@@ -6,10 +6,10 @@ using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Tobii.GazeSelection.Common.Views;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.Extensions;
-using TobiiPeltemex.SharedComponents.Logging;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Extensions;
+using ZalreRia.SharedComponents.Logging;
+using ZalreRia.SharedComponents.Utilities;
 using Cursor = System.Windows.Forms.Cursor;
 
 namespace Tobii.GazeSelection.Common.Mouse

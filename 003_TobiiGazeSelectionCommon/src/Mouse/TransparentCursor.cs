@@ -1,7 +1,7 @@
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Common.Mouse
 {

@@ -1,6 +1,6 @@
 using System;
-using TobiiPeltemex.SharedComponents.Extensions;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Extensions;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Common.SecureDesktop
 {

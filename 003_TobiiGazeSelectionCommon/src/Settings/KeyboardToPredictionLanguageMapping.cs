@@ -6,8 +6,8 @@ using System.Text;
 using System.IO;
 using System.Xml;
 using System.Windows.Forms;
-using TobiiPeltemex.SharedComponents.Logging;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Logging;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Common.Settings
 {

@@ -3,7 +3,7 @@ using Tobii.GazeSelection.Common.DisplayAreaHandling;
 using Tobii.GazeSelection.Common.Selection;
 using Tobii.GazeSelection.StateMachine;
 using System.Windows;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Common.Triggers
 {

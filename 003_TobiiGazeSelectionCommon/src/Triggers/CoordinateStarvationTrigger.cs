@@ -3,7 +3,7 @@ using System.ComponentModel.Composition;
 using Tobii.GazeSelection.Common.LowLevelHooks;
 using Tobii.GazeSelection.Common.Selection;
 using Tobii.GazeSelection.Common.Settings;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities;
 using Tobii.GazeSelection.StateMachine;
 
 namespace Tobii.GazeSelection.Common.Triggers
@@ -136,7 +136,7 @@ namespace Tobii.GazeSelection.Common.Triggers
             _lastTimestamp = _datetimeProvider.CurrentTime;
         }
 
-        private void OnLowLevelMouseHookEvent(object sender, TobiiPeltemex.SharedComponents.Utilities.LowLevelMouseEventArgs lowLevelMouseEventArgs)
+        private void OnLowLevelMouseHookEvent(object sender, ZalreRia.SharedComponents.Utilities.LowLevelMouseEventArgs lowLevelMouseEventArgs)
         {
             // Injected (synthetic) mouse events are ignored, so only physical mouse use delays the
             // trigger.

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 using Tobii.GazeSelection.Common.LowLevelHooks;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities;
 using Tobii.GazeSelection.StateMachine;
 
 namespace Tobii.GazeSelection.Common.Triggers

@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities;
 using Tobii.GazeSelection.StateMachine;
 
 namespace Tobii.GazeSelection.Common.Triggers

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.Common.Win8
 {

@@ -1,5 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
-using TobiiDynavox.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.Common.Win8
 {

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Windows.Media;
-using TobiiDynavox.SharedComponents.Color;
-using TobiiDynavox.SharedComponents.Logging;
+using ZalreRia.SharedComponents.Color;
+using ZalreRia.SharedComponents.Logging;
 
 namespace Tobii.GazeSelection.Common.Win8
 {

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Forms;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.Common.Win8
 {
@@ -97,7 +97,7 @@ namespace Tobii.GazeSelection.Common.Win8
                             var screen = Screen.AllScreens.FirstOrDefault(s => s.DeviceName.Equals(displayAreaProvider.ScreenDeviceName));
                             if (screen == null)
                             {
-                                TobiiPeltemex.SharedComponents.Logging.Log.Error("Divider position calculation: can't find current screen.");
+                                ZalreRia.SharedComponents.Logging.Log.Error("Divider position calculation: can't find current screen.");
                                 screen = Screen.PrimaryScreen;
                             }
                             

@@ -7,7 +7,7 @@ namespace Tobii.QuavaRia.EyeControlOptions.PresentationLogic
 
     using Client;
 
-    using TobiiPeltemex.SharedComponents.Localization;
+    using ZalreRia.SharedComponents.Localization;
 
     using Utilities;
 

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.Settings;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Taskbar.Model
 {

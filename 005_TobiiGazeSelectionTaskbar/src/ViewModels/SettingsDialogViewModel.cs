@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Input;
 
-using TobiiPeltemex.SharedComponents.Localization;
+using ZalreRia.SharedComponents.Localization;
 
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;

@@ -2,8 +2,8 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
-using TobiiPeltemex.SharedComponents.Color.Immersive;
-using TobiiPeltemex.SharedComponents.Logging;
+using ZalreRia.SharedComponents.Color.Immersive;
+using ZalreRia.SharedComponents.Logging;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.Views;
 

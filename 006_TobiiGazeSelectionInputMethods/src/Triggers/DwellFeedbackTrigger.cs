@@ -10,16 +10,16 @@ using Tobii.GazeSelection.Common.LowLevelHooks;
 using Tobii.GazeSelection.Common.Selection;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.StateMachine;
-using TobiiPeltemex.EyeAssist.RegionInteraction.Models.Region;
-using TobiiPeltemex.EyeAssist.RegionInteraction.ViewModels.Feedback;
-using TobiiPeltemex.EyeAssist.RegionInteraction.Views.Feedback;
-using TobiiPeltemex.SharedComponents;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.Extensions;
-using TobiiPeltemex.SharedComponents.Feedback.Dwell;
-using TobiiPeltemex.SharedComponents.IO.EyeTracking.Filter;
-using TobiiPeltemex.SharedComponents.Utilities;
-using TobiiPeltemex.SharedComponents.Utilities.Mouse;
+using ZalreRia.EyeAssist.RegionInteraction.Models.Region;
+using ZalreRia.EyeAssist.RegionInteraction.ViewModels.Feedback;
+using ZalreRia.EyeAssist.RegionInteraction.Views.Feedback;
+using ZalreRia.SharedComponents;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Extensions;
+using ZalreRia.SharedComponents.Feedback.Dwell;
+using ZalreRia.SharedComponents.IO.EyeTracking.Filter;
+using ZalreRia.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities.Mouse;
 
 namespace Tobii.GazeSelection.InputMethods.Triggers
 {

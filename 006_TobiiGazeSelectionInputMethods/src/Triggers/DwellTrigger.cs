@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
-using TobiiPeltemex.SharedComponents.IO.EyeTracking.Filter;
+using ZalreRia.SharedComponents.IO.EyeTracking.Filter;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
 using Tobii.GazeSelection.Common.EyeTracking;

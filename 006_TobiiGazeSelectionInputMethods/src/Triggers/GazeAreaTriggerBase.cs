@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using Tobii.GazeSelection.Common.Selection;
 using Tobii.GazeSelection.StateMachine;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.InputMethods.Triggers
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows.Input;
 using Tobii.GazeSelection.Common.LowLevelHooks;
 using Tobii.GazeSelection.StateMachine;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.InputMethods.Triggers
 {

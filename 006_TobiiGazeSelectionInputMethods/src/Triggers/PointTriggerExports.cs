@@ -9,7 +9,7 @@ using Tobii.GazeSelection.Common.LowLevelHooks;
 using Tobii.GazeSelection.Common.Selection;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.StateMachine;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.InputMethods.Triggers
 {

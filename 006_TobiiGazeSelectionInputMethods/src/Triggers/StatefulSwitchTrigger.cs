@@ -7,7 +7,7 @@ using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.InputMethods.GameController.Switch;
 using Tobii.GazeSelection.StateMachine;
 using Tobii.GazeSelection.StateMachine.State;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities;
 using Tobii.GazeSelection.Common.Triggers;
 
 namespace Tobii.GazeSelection.InputMethods.Triggers

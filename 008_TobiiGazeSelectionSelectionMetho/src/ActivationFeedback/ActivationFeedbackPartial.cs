@@ -5,7 +5,7 @@ using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.Common.Triggers;
 using Tobii.GazeSelection.SelectionMethods.ClickMarker;
 using Tobii.GazeSelection.StateMachine;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.SelectionMethods.ActivationFeedback
 {

@@ -4,7 +4,7 @@ using Tobii.GazeSelection.Common.EyeTracking;
 using Tobii.GazeSelection.Common.Triggers;
 using Tobii.GazeSelection.SelectionMethods.ClickMarker;
 using Tobii.GazeSelection.StateMachine;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.SelectionMethods.ActivationFeedback
 {

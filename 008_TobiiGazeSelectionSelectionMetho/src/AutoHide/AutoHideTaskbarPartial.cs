@@ -3,7 +3,7 @@ using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.Common.Triggers;
 using Tobii.GazeSelection.StateMachine;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.SelectionMethods.AutoHide
 {

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.Settings;
-using TobiiDynavox.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 using Windows = System.Windows;
 
 namespace Tobii.GazeSelection.SelectionMethods.ClickMarker

@@ -1,5 +1,5 @@
 using Tobii.GazeSelection.Common;
-using TobiiDynavox.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.SelectionMethods.ClickMarker
 {

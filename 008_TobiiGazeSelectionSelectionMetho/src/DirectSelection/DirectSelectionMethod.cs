@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Tobii.GazeSelection.Common.Selection;
 using Tobii.GazeSelection.SelectionMethods.ClickMarker;
-using TobiiDynavox.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 using Windows = System.Windows;
 using Tobii.GazeSelection.Common.Settings;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TobiiDynavox.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
 using Tobii.GazeSelection.Common.Selection;

@@ -5,8 +5,8 @@ namespace Tobii.GazeSelection.SelectionMethods.Resources
 
     using Common.Win8;
 
-    using TobiiPeltemex.SharedComponents.Color.Immersive;
-    using TobiiPeltemex.SharedComponents.Logging;
+    using ZalreRia.SharedComponents.Color.Immersive;
+    using ZalreRia.SharedComponents.Logging;
 
     /// <summary>
     /// Interaction logic for Win8Brushes.xaml

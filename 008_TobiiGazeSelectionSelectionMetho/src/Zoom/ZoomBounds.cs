@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.Extensions;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Extensions;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.SelectionMethods.Zoom
 {

@@ -6,7 +6,7 @@ using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.SelectionMethods.Zoom.Models;
 using Tobii.GazeSelection.StateMachine;
 using Tobii.GazeSelection.Common.EyeTracking;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.SelectionMethods.Zoom
 {

@@ -1,6 +1,6 @@
 using Tobii.GazeSelection.SelectionMethods.Zoom.Models;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.SelectionMethods.Zoom
 {

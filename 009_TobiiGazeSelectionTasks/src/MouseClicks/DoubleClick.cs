@@ -1,6 +1,6 @@
 using System.Threading;
 using System.Windows.Input;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.Tasks.MouseClicks {
     public class DoubleClick : MousePointActionBase {

@@ -3,8 +3,8 @@ using System.Threading.Tasks;
 using Tobii.GazeSelection.Common.Tasks;
 using Tobii.GazeSelection.Common.Triggers;
 using Tobii.GazeSelection.StateMachine;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Tasks.MouseClicks {
     /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using Tobii.GazeSelection.Common.Selection;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.Tasks.MouseClicks {
     /// <summary>

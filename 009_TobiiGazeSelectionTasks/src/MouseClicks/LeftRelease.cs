@@ -1,6 +1,6 @@
 using System.Windows.Input;
 using System.Threading;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.Tasks.MouseClicks {
     public class LeftRelease : MousePointActionBase {

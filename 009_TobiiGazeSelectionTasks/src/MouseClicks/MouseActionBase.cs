@@ -2,8 +2,8 @@ using System;
 using Tobii.GazeSelection.Common.Mouse;
 using Tobii.GazeSelection.Common.Tasks;
 using Tobii.GazeSelection.Common.Settings;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Tasks.MouseClicks {
     /// <summary>

@@ -1,5 +1,5 @@
 using Tobii.GazeSelection.Common.Mouse;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.Tasks.MouseClicks {
     public class MoveCursor : MousePointActionBase {

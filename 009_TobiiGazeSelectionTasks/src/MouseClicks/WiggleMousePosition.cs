@@ -1,6 +1,6 @@
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.Mouse;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.Tasks.MouseClicks {
     /// <summary>

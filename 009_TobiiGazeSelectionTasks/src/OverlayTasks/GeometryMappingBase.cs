@@ -9,8 +9,8 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
     using Tobii.GazeSelection.Common.DisplayAreaHandling;
     using Tobii.GazeSelection.Common.Settings;
 
-    using TobiiDynavox.SharedComponents.DisplayAreaHandling;
-    using TobiiDynavox.SharedComponents.Utilities;
+    using ZalreRia.SharedComponents.DisplayAreaHandling;
+    using ZalreRia.SharedComponents.Utilities;
 
     /// <summary>
     /// Builds the overlay areas from the display geometry on first use, and rebuilds them whenever

@@ -7,9 +7,9 @@ using Tobii.GazeSelection.Common.DisplayAreaHandling;
 using Tobii.GazeSelection.Common.Selection;
 using Tobii.GazeSelection.Common.Triggers;
 using Tobii.GazeSelection.StateMachine;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.Logging;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Logging;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Tasks.OverlayTasks
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.Keyboard;
 using Tobii.GazeSelection.Tasks.PlatformServices;
-using TobiiPeltemex.SharedComponents.Extensions;
+using ZalreRia.SharedComponents.Extensions;
 
 namespace Tobii.GazeSelection.Tasks.OverlayTasks
 {

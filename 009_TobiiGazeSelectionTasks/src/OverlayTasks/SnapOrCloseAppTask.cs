@@ -12,10 +12,10 @@ using Tobii.GazeSelection.Common.Win8;
 using Tobii.GazeSelection.StateMachine;
 using Tobii.GazeSelection.Tasks.OverlayTasks.SnapOrCloseApp;
 using Tobii.GazeSelection.Tasks.PlatformServices;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.Extensions;
-using TobiiPeltemex.SharedComponents.Logging;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Extensions;
+using ZalreRia.SharedComponents.Logging;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Tasks.OverlayTasks
 {

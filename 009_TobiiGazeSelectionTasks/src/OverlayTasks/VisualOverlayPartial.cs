@@ -16,8 +16,8 @@ using Tobii.GazeSelection.StateMachine;
 using Tobii.GazeSelection.Tasks.OverlayTasks.ViewModel;
 using Tobii.GazeSelection.Tasks.OverlayTasks.Views;
 using Tobii.GazeSelection.Tasks.PlatformServices;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Tasks.OverlayTasks
 {

@@ -6,7 +6,7 @@ using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
 using Tobii.GazeSelection.Common.Keyboard;
 using Tobii.GazeSelection.Common.Selection;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.Keyboard;
 using Tobii.GazeSelection.Tasks.OverlayTasks.SnapOrCloseApp;

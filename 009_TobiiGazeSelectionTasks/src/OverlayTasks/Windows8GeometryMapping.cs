@@ -5,8 +5,8 @@ using Tobii.GazeSelection.Common.Keyboard;
 using Tobii.GazeSelection.Common.Selection;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.Tasks.OverlayTasks.SnapOrCloseApp;
-using TobiiPeltemex.SharedComponents.Extensions;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Extensions;
+using ZalreRia.SharedComponents.Utilities;
 using System.Linq;
 
 namespace Tobii.GazeSelection.Tasks.OverlayTasks

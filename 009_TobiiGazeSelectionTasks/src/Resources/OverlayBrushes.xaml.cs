@@ -6,8 +6,8 @@ namespace Tobii.GazeSelection.Tasks.Resources
 
     using Tobii.GazeSelection.Common.Win8;
 
-    using TobiiDynavox.SharedComponents.Extensions;
-    using TobiiDynavox.SharedComponents.Logging;
+    using ZalreRia.SharedComponents.Extensions;
+    using ZalreRia.SharedComponents.Logging;
 
     /// <summary>
     /// Interaction logic for OverlayBrushes.xaml

@@ -6,8 +6,8 @@ using Tobii.GazeSelection.Tasks.MouseClicks;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Tasks.Scroll
 {

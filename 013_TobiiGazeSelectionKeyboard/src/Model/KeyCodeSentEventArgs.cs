@@ -2,7 +2,7 @@ namespace Tobii.GazeSelection.Keyboard.Model
 {
     using System;
     using System.Windows.Input;
-    using TobiiPeltemex.SharedComponents.Utilities;
+    using ZalreRia.SharedComponents.Utilities;
 
     /// <summary>
     /// Carries one key and its message to whoever sends it on as input, with a flag saying whether

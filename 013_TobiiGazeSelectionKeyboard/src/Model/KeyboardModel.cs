@@ -12,11 +12,11 @@ using Tobii.GazeSelection.Common.LowLevelHooks;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.Keyboard.ViewModels;
 using Tobii.GazeSelection.WordPrediction;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.Extensions;
-using TobiiPeltemex.SharedComponents.Localization;
-using TobiiPeltemex.SharedComponents.Utilities;
-using TobiiPeltemex.SharedComponents.WordPrediction.Models.Prediction;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Extensions;
+using ZalreRia.SharedComponents.Localization;
+using ZalreRia.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.WordPrediction.Models.Prediction;
 
 namespace Tobii.GazeSelection.Keyboard.Model
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using TobiiPeltemex.SharedComponents.Logging;
+using ZalreRia.SharedComponents.Logging;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.Keyboard;
 using Tobii.GazeSelection.Common.Settings;

@@ -1,5 +1,5 @@
 using System.Windows.Input;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.Keyboard;
 using Tobii.GazeSelection.Common.Settings;

@@ -24,8 +24,8 @@ namespace Tobii.GazeSelection.Keyboard.ViewModels
     using Common.Settings;
     using GazeSelection = Common.Settings.GazeSelectionSettings;
 
-    using TobiiPeltemex.SharedComponents.Extensions;
-    using TobiiPeltemex.SharedComponents.Utilities;
+    using ZalreRia.SharedComponents.Extensions;
+    using ZalreRia.SharedComponents.Utilities;
 
     public class KeyboardViewModel : ViewModelBase, IDisposable, IKeyboardViewModel, IKeyboardNotifier
     {

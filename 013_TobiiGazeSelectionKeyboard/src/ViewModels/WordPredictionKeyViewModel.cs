@@ -6,7 +6,7 @@ namespace Tobii.GazeSelection.Keyboard.ViewModels
 
     using Common.Settings;
 
-    using TobiiPeltemex.SharedComponents.Extensions;
+    using ZalreRia.SharedComponents.Extensions;
     using Common;
     using Common.Keyboard;
 

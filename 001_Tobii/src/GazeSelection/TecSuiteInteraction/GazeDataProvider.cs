@@ -6,7 +6,7 @@ namespace Tobii.GazeSelection.TecSuiteInteraction
     using System.Windows.Threading;
     using Common.EyeTracking;
     using Common.LowLevelHooks;
-    using TobiiPeltemex.SharedComponents.Utilities;
+    using ZalreRia.SharedComponents.Utilities;
 
     /// <summary>
     /// Turns engine raw gaze samples into GazeDataChanged events on the dispatcher thread, blanking

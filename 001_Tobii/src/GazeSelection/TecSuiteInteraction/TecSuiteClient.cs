@@ -7,9 +7,9 @@ namespace Tobii.GazeSelection.TecSuiteInteraction
     using Common.EyeTracking;
     using Common.LowLevelHooks;
     using Common.SecureDesktop;
-    using TobiiPeltemex.SharedComponents.Logging;
-    using TobiiPeltemex.SharedComponents.Extensions;
-    using TobiiPeltemex.SharedComponents.Utilities;
+    using ZalreRia.SharedComponents.Logging;
+    using ZalreRia.SharedComponents.Extensions;
+    using ZalreRia.SharedComponents.Utilities;
     using Client = Tobii.QuavaRia.Client;
 
     /// <summary>

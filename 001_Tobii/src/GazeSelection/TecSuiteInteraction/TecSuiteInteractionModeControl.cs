@@ -3,7 +3,7 @@ namespace Tobii.GazeSelection.TecSuiteInteraction
     using System;
     using System.ServiceModel;
     using Tobii.QuavaRia.Client;
-    using TobiiPeltemex.SharedComponents.Logging;
+    using ZalreRia.SharedComponents.Logging;
 
     /// <summary>
     /// Blocks SDK interaction and later restores the mode that was active before the block.

@@ -3,7 +3,7 @@ using Tobii.GazeSelection.Common.Triggers;
 using Tobii.GazeSelection.StateMachine;
 using Tobii.GazeSelection.SelectionMethods.Zoom.Models;
 using Tobii.GazeSelection.Common.Selection;
-using TobiiDynavox.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.SelectionMethods.Zoom.Exports
 {

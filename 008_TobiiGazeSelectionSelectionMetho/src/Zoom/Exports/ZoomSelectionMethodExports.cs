@@ -15,7 +15,7 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Exports
     using Models;
     using StateMachine;
 
-    using TobiiPeltemex.SharedComponents.Utilities;
+    using ZalreRia.SharedComponents.Utilities;
 
     /// <summary>
     /// A MEF part that builds the zoom selection machinery from settings and exports the timing

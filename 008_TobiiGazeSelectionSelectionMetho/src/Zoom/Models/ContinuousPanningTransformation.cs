@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.Selection;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.SelectionMethods.Zoom.Models
 {

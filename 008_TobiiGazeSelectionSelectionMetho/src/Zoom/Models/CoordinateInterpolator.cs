@@ -4,7 +4,7 @@ using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.EyeTracking;
 using Tobii.GazeSelection.Common.Selection;
 using Tobii.GazeSelection.Common.Settings;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.SelectionMethods.Zoom.Models
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.SelectionMethods.Zoom.Models
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Linq.Expressions;
 using Tobii.GazeSelection.Common;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.SelectionMethods.Zoom.ViewModels
 {

@@ -8,7 +8,7 @@ using Tobii.GazeSelection.Common.DisplayAreaHandling;
 using Tobii.GazeSelection.Common.Mouse;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.SelectionMethods.Zoom.Models;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.SelectionMethods.Zoom.ViewModels
 {

@@ -5,7 +5,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.Common.Views;
-using TobiiPeltemex.SharedComponents.Window;
+using ZalreRia.SharedComponents.Window;
 
 namespace Tobii.GazeSelection.SelectionMethods.Zoom.Views
 {

@@ -1,6 +1,6 @@
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
 using System;
-using TobiiPeltemex.SharedComponents.Extensions;
+using ZalreRia.SharedComponents.Extensions;
 
 namespace Tobii.GazeSelection.Tasks.OverlayTasks.SnapOrCloseApp
 {

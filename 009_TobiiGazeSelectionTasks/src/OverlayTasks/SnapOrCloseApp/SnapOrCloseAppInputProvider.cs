@@ -1,7 +1,7 @@
 using System.ComponentModel.Composition;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
 using System;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Tasks.OverlayTasks.SnapOrCloseApp
 {

@@ -2,8 +2,8 @@ using Tobii.GazeSelection.Common.DisplayAreaHandling;
 using Tobii.GazeSelection.Tasks.MouseClicks;
 using Tobii.GazeSelection.Tasks.MouseClicks.UserInteractionTypes;
 using System.ComponentModel.Composition;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Tasks.OverlayTasks.SnapOrCloseApp
 {

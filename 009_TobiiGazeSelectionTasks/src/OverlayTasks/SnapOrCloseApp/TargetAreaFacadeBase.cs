@@ -1,7 +1,7 @@
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
 using System.Collections.Generic;
 using System.Windows;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 
 namespace Tobii.GazeSelection.Tasks.OverlayTasks.SnapOrCloseApp
 {

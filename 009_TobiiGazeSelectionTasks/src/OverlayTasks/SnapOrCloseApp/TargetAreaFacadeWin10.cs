@@ -23,7 +23,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks.SnapOrCloseApp
 
         private ITargetArea MaximizeArea { get; set; }
 
-        public override bool Initialize(TobiiDynavox.SharedComponents.DisplayAreaHandling.DiuPoint point)
+        public override bool Initialize(ZalreRia.SharedComponents.DisplayAreaHandling.DiuPoint point)
         {
             if (!base.Initialize(point))
             {
@@ -47,7 +47,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks.SnapOrCloseApp
             return true;
         }
 
-        public override bool Update(TobiiDynavox.SharedComponents.DisplayAreaHandling.DiuPoint point)
+        public override bool Update(ZalreRia.SharedComponents.DisplayAreaHandling.DiuPoint point)
         {
             var updated = base.Update(point);
 

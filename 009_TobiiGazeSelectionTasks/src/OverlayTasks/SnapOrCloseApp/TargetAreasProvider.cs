@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.Common.Win8;
-using TobiiPeltemex.SharedComponents.DisplayAreaHandling;
-using TobiiPeltemex.SharedComponents.Extensions;
-using TobiiPeltemex.SharedComponents.Logging;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Extensions;
+using ZalreRia.SharedComponents.Logging;
 
 namespace Tobii.GazeSelection.Tasks.OverlayTasks.SnapOrCloseApp
 {

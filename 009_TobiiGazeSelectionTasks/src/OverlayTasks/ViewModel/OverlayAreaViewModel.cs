@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Media;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
-using TobiiDynavox.SharedComponents.Logging;
+using ZalreRia.SharedComponents.Logging;
 using Visibility = System.Windows.Visibility;
 
 namespace Tobii.GazeSelection.Tasks.OverlayTasks.ViewModel

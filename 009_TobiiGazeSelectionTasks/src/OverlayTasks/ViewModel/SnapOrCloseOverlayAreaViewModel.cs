@@ -4,9 +4,9 @@ using System.Windows.Media;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
 using Tobii.GazeSelection.Common.Win8;
-using TobiiDynavox.SharedComponents.DisplayAreaHandling;
-using TobiiDynavox.SharedComponents.Extensions;
-using TobiiDynavox.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Extensions;
+using ZalreRia.SharedComponents.Utilities;
 using Visibility = System.Windows.Visibility;
 
 namespace Tobii.GazeSelection.Tasks.OverlayTasks.ViewModel

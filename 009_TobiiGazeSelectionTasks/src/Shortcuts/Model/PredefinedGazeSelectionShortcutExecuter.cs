@@ -1,10 +1,10 @@
 using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
-using TobiiPeltemex.EyeAssist.Client.Applet;
-using TobiiPeltemex.SharedComponents.IO.Keyboard;
-using TobiiPeltemex.SharedComponents.Shortcuts.Executers.Predefined;
-using TobiiPeltemex.SharedComponents.Shortcuts.Predefined;
+using ZalreRia.EyeAssist.Client.Applet;
+using ZalreRia.SharedComponents.IO.Keyboard;
+using ZalreRia.SharedComponents.Shortcuts.Executers.Predefined;
+using ZalreRia.SharedComponents.Shortcuts.Predefined;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.Keyboard;

@@ -1,5 +1,5 @@
 using System;
-using TobiiPeltemex.SharedComponents.Shortcuts;
+using ZalreRia.SharedComponents.Shortcuts;
 
 namespace Tobii.GazeSelection.Tasks.Shortcuts.Model
 {

@@ -4,9 +4,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using TobiiPeltemex.SharedComponents.Shortcuts;
-using TobiiPeltemex.SharedComponents.Shortcuts.Utilities.Extensions;
-using TobiiPeltemex.SharedComponents.Utilities;
+using ZalreRia.SharedComponents.Shortcuts;
+using ZalreRia.SharedComponents.Shortcuts.Utilities.Extensions;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Tasks.Shortcuts.View
 {

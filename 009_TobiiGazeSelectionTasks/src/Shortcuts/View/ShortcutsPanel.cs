@@ -9,9 +9,9 @@ using System.Windows.Threading;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
 using Tobii.GazeSelection.FrameworkAbstraction;
 using Tobii.GazeSelection.Tasks.Shortcuts.Model;
-using TobiiPeltemex.SharedComponents.Logging;
-using TobiiPeltemex.SharedComponents.Shortcuts;
-using TobiiPeltemex.SharedComponents.Shortcuts.Utilities.Extensions;
+using ZalreRia.SharedComponents.Logging;
+using ZalreRia.SharedComponents.Shortcuts;
+using ZalreRia.SharedComponents.Shortcuts.Utilities.Extensions;
 
 namespace Tobii.GazeSelection.Tasks.Shortcuts.View
 {

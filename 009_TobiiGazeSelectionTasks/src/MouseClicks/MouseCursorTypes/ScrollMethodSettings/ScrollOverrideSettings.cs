@@ -8,7 +8,7 @@ using Tobii.GazeSelection.Common.Win8;
 using Tobii.GazeSelection.Tasks.MouseClicks.MouseCursorTypes.Providers;
 using Tobii.GazeSelection.Tasks.MouseClicks.UserInteractionTypes;
 using Tobii.GazeSelection.Tasks.MouseClicks.UserInteractionTypes.Providers;
-using TobiiPeltemex.SharedComponents.Logging;
+using ZalreRia.SharedComponents.Logging;
 
 namespace Tobii.GazeSelection.Tasks.MouseClicks.MouseCursorTypes.ScrollMethodSettings
 {

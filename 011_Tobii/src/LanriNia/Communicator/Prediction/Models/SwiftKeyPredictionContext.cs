@@ -7,7 +7,7 @@ namespace LanriNia.Communicator.Prediction.Models
     using System.IO;
     using System.Linq;
 
-    using global::TobiiPeltemex.SharedComponents.Extensions;
+    using global::ZalreRia.SharedComponents.Extensions;
 
     using Prediction;
     using Punctuation;
