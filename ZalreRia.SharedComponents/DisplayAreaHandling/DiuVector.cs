@@ -1,0 +1,43 @@
+namespace ZalreRia.SharedComponents.DisplayAreaHandling
+{
+    /// <summary>
+    /// A displacement in display independent units, the difference of two DiuPoints.
+    /// </summary>
+    public struct DiuVector
+    {
+        public DiuVector(double x, double y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public double X { get; set; }
+
+        public double Y { get; set; }
+
+        public double Length
+        {
+            get { return System.Math.Sqrt(X * X + Y * Y); }
+        }
+
+        public static DiuVector operator *(double scalar, DiuVector vector)
+        {
+            return new DiuVector(scalar * vector.X, scalar * vector.Y);
+        }
+
+        public static DiuVector operator *(DiuVector vector, double scalar)
+        {
+            return scalar * vector;
+        }
+
+        public static DiuVector operator /(DiuVector vector, double scalar)
+        {
+            return new DiuVector(vector.X / scalar, vector.Y / scalar);
+        }
+
+        public static DiuVector operator +(DiuVector vector1, DiuVector vector2)
+        {
+            return new DiuVector(vector1.X + vector2.X, vector1.Y + vector2.Y);
+        }
+    }
+}
