@@ -1,0 +1,20 @@
+using System;
+using System.Windows;
+
+namespace Tobii.QuavaRia.Common.Data
+{
+    /// <summary>
+    /// One gaze sample: the gaze point on screen, the eyes' positions in the camera and their
+    /// distances, the tracked eye and the time (microseconds).
+    /// </summary>
+    public interface IGazeDataItem
+    {
+        UInt64 Timestamp { get; }
+        Point ScreenGazePoint { get; }
+        Point CameraLeftEye { get; }
+        Point CameraRightEye { get; }
+        double DistanceLeftEye { get; }
+        double DistanceRightEye { get; }
+        Eye TrackedEye { get; }
+    }
+}

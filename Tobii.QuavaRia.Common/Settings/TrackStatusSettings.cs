@@ -1,0 +1,14 @@
+using System.Windows;
+
+namespace Tobii.QuavaRia.Common.Settings
+{
+    /// <summary>
+    /// Where the track status window shows and whether it can be moved and sized by the user.
+    /// </summary>
+    public class TrackStatusSettings
+    {
+        public Rect TrackStatusArea { get; set; }
+        public bool UsePersistedSizeAndLocation { get; set; }
+        public bool IsInteractive { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+using Tobii.QuavaRia.Common.Settings;
+
+namespace Tobii.QuavaRia.Common
+{
+    /// <summary>
+    /// Windows Control settings of a user profile.
+    /// </summary>
+    public class WindowsControlSettings
+    {
+        public WindowsControlSettings()
+        {
+            MouseEmulationSettings = new MouseEmulationSettings();
+            WindowsControlMode = WindowsControlMode.MouseEmulation;
+        }
+
+        public bool AutoStart { get; set; }
+        public bool DisableScrolling { get; set; }
+        public WindowsControlMode WindowsControlMode { get; set; }
+        public MouseEmulationSettings MouseEmulationSettings { get; set; }
+    }
+}
