@@ -473,6 +473,11 @@ namespace Tobii.QuavaRia.Server
 					_windowsControlServer.Dispose();
 				}
 
+				if (_gazeSelectionServer != null)
+				{
+					_gazeSelectionServer.Dispose();
+				}
+
 				if (_serverFacade != null)
 				{
 					_serverFacade.Dispose();
