@@ -1,3 +1,6 @@
+using System.Windows;
+using ZalreRia.EyeAssist.RegionInteraction.Models.Region;
+
 namespace ZalreRia.SharedComponents.Feedback
 {
     /// <summary>
@@ -5,5 +8,20 @@ namespace ZalreRia.SharedComponents.Feedback
     /// </summary>
     public interface IFeedbackView
     {
+        /// <summary>
+        /// Starts the dwell animation over the area, lasting the dwell time of the properties.
+        /// </summary>
+        void StartAnimation(Rect area, RegionDwellProperties properties);
+
+        void StopAnimation();
+
+        void ShowAnimation();
+
+        void HideAnimation();
+
+        /// <summary>
+        /// Moves the animation so it is centred on the point, kept within its canvas.
+        /// </summary>
+        void CenterAroundWithinCanvas(Point point);
     }
 }
