@@ -16,6 +16,7 @@ namespace Tobii.QuavaRia.Common.Settings
             InteractionSettings = new InteractionSettings();
             TrackStatusSettings = new TrackStatusSettings();
             SystemUserPositionGuideSettings = new SystemUserPositionGuideSettings();
+            SystemMenuSettings = new SystemMenuSettings();
             WindowsControlSettings = new WindowsControlSettings();
         }
 
@@ -30,6 +31,7 @@ namespace Tobii.QuavaRia.Common.Settings
         public InteractionSettings InteractionSettings { get; set; }
         public TrackStatusSettings TrackStatusSettings { get; set; }
         public SystemUserPositionGuideSettings SystemUserPositionGuideSettings { get; set; }
+        public SystemMenuSettings SystemMenuSettings { get; set; }
         public WindowsControlSettings WindowsControlSettings { get; set; }
     }
 }
