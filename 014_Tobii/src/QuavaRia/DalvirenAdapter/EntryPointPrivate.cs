@@ -193,7 +193,7 @@ namespace Tobii.QuavaRia.DalvirenAdapter
         {
             LogEvent(e);
             // Reports 1 for any mode other than Automatic, matching GetPaused.
-            InvokeMessageCallbackFunction(Message.PausedStateChanged, (e.InteractionMode == InteractionMode.Automatic ? 0 : 1), 0);
+            InvokeMessageCallbackFunction(Message.PauseChanged, (e.InteractionMode == InteractionMode.Automatic ? 0 : 1), 0);
         }
 
         private static void OnTrackStatusVisibilityChanged(object sender, Tobii.QuavaRia.Client.VisibilityChangedEventArgs e)

@@ -11,7 +11,10 @@ namespace Tobii.QuavaRia.DalvirenAdapter
     {
         ApplicationProfile,
         UserProfile,
-        Global
+        Global,
+        // The names the entry points use for the client's own and the service-wide scope.
+        Client = ApplicationProfile,
+        Service = Global
     }
 
     /// <summary>

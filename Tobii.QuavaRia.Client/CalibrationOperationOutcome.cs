@@ -1,0 +1,17 @@
+namespace Tobii.QuavaRia.Client
+{
+    /// <summary>
+    /// Outcome of a calibration as reported to clients.
+    /// </summary>
+    public enum CalibrationOperationOutcome
+    {
+        Success = 0,
+        Ok = Success,
+        Poor,
+        Failure,
+        Aborted,
+        Stopped,
+        NotEnoughPoints,
+        NoStimuliSelected
+    }
+}

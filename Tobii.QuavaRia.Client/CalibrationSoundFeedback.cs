@@ -1,0 +1,11 @@
+namespace Tobii.QuavaRia.Client
+{
+    /// <summary>
+    /// Whether the calibration plays sounds.
+    /// </summary>
+    public enum CalibrationSoundFeedback
+    {
+        Off,
+        On
+    }
+}

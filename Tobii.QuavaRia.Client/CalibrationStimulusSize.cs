@@ -1,0 +1,12 @@
+namespace Tobii.QuavaRia.Client
+{
+    /// <summary>
+    /// Size of the calibration stimulus.
+    /// </summary>
+    public enum CalibrationStimulusSize
+    {
+        Small,
+        Medium,
+        Large
+    }
+}

@@ -1,0 +1,12 @@
+namespace Tobii.QuavaRia.Client
+{
+    /// <summary>
+    /// The connected eye tracker as the server describes it.
+    /// </summary>
+    public class DeviceInformation
+    {
+        public string SerialNumber { get; set; }
+        public string FirmwareVersion { get; set; }
+        public string ProductName { get; set; }
+    }
+}
