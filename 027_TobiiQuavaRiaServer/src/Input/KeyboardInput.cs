@@ -6,7 +6,7 @@ using Tobii.QuavaRia.PlatformServices.Input;
 namespace Tobii.QuavaRia.Server.Input
 {
     // Keyboard based input.
-    public sealed class KeyboardInput : InputMethod
+    public sealed class KeyboardInput : InputMethod, IKeyboardDevice
     {
         /// <summary>
         /// A separate copy of the manager, since the base class keeps its own private.
