@@ -1,3 +1,5 @@
+using System;
+
 namespace Tobii.QuavaRia.Common.Settings
 {
     /// <summary>
@@ -8,6 +10,11 @@ namespace Tobii.QuavaRia.Common.Settings
         public bool PubliclyVisible { get; set; }
         public bool SupportsWindowsControl { get; set; }
         public int GlobalLogLevel { get; set; }
+
+        /// <summary>
+        /// When the client last registered or changed its settings (UTC); not compared by Equals.
+        /// </summary>
+        public DateTime LastUsed { get; set; }
 
         public override bool Equals(object obj)
         {

@@ -380,13 +380,13 @@ namespace Tobii.QuavaRia.SettingsMigration
             switch (numberOfCalibrationPoints)
             {
                 case "Points_2":
-                    action.Invoke(CalibrationPattern.TwoPoints);
+                    action.Invoke(CalibrationPattern.TwoPoint);
                     break;
                 case "Points_5":
-                    action.Invoke(CalibrationPattern.FivePoints);
+                    action.Invoke(CalibrationPattern.FivePoint);
                     break;
                 case "Points_9":
-                    action.Invoke(CalibrationPattern.NinePoints);
+                    action.Invoke(CalibrationPattern.Nine);
                     break;
             }
         }
