@@ -5,7 +5,7 @@ using Tobii.QuavaRia.Common;
 using Tobii.QuavaRia.Common.Data;
 using Tobii.QuavaRia.Common.ServiceContracts;
 using Tobii.QuavaRia.Common.Settings;
-using Tobii.QuavaRia.Server.Common.OperatingSystem;
+using Tobii.QuavaRia.Server.Platform;
 using Tobii.QuavaRia.Server.EyeTracking;
 using Tobii.QuavaRia.Server.Interaction.Engines.EyeTracking;
 using Tobii.QuavaRia.Server.Interaction.Engines.EyeTracking.Filters;

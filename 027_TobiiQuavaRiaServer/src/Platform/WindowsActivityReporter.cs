@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using Tobii.QuavaRia.Common;
 
-namespace Tobii.QuavaRia.Server.Common.OperatingSystem
+namespace Tobii.QuavaRia.Server.Platform
 {
     /// <summary>
     /// Tells Windows that the user is active while the eye tracker sees the user, so the display
