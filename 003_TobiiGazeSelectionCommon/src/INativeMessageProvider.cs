@@ -1,6 +1,6 @@
 using System;
 
-namespace Tobii.GazeSelection.Common
+namespace ZalreRia.SharedComponents.Utilities
 {
     public interface INativeMessageProvider
     {

@@ -1,5 +1,6 @@
 using System;
 using Tobii.GazeSelection.Common.Selection;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
 using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Common.EyeTracking

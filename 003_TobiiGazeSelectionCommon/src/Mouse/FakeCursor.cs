@@ -42,9 +42,9 @@ namespace Tobii.GazeSelection.Common.Mouse
         public void ShowFakeCursor()
         {
             // This check releases the execution to the main Application thread, otherwise calls can lock up.
-            if (Application.Current != null && !Application.Current.Dispatcher.CheckAccess())
+            if (System.Windows.Application.Current != null && !System.Windows.Application.Current.Dispatcher.CheckAccess())
             {
-                Application.Current.Dispatcher.Invoke(ShowFakeCursor, DispatcherPriority.Send);
+                System.Windows.Application.Current.Dispatcher.Invoke(ShowFakeCursor, DispatcherPriority.Send);
                 return;
             }
 
@@ -128,9 +128,9 @@ namespace Tobii.GazeSelection.Common.Mouse
             {
                 return;
             }
-            if (Application.Current != null && !Application.Current.Dispatcher.CheckAccess())
+            if (System.Windows.Application.Current != null && !System.Windows.Application.Current.Dispatcher.CheckAccess())
             {
-                Application.Current.Dispatcher.Invoke(() => HideFakeCursor(restoreRealCursor), DispatcherPriority.Send);
+                System.Windows.Application.Current.Dispatcher.Invoke(() => HideFakeCursor(restoreRealCursor), DispatcherPriority.Send);
                 return;
             }
 

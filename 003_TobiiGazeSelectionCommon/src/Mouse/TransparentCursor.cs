@@ -35,7 +35,7 @@ namespace Tobii.GazeSelection.Common.Mouse
             {
                 return false;
             }
-            CursorUtilities.SetAllCursors(_transparentCursor);
+            CursorUtils.SetAllCursors(_transparentCursor);
             IsSet = true;
             return true;
         }
@@ -45,7 +45,7 @@ namespace Tobii.GazeSelection.Common.Mouse
         /// </summary>
         public void RestoreDefaultCursor()
         {
-            CursorUtilities.ResetAllDefaultCursors();
+            CursorUtils.ResetAllDefaultCursors();
             IsSet = false;
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using ZalreRia.SharedComponents.Color.Immersive;
 
 namespace Tobii.GazeSelection.Common.Win8
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Media;
 using ZalreRia.SharedComponents.Color;
@@ -10,6 +11,7 @@ namespace Tobii.GazeSelection.Common.Win8
     public class ImmersiveColorMapper
     {
         public const string GazeSelectionImmersiveColor = "ImmersiveStartSystemTilesBackground";
+        public const string AccentColorIdentifier = GazeSelectionImmersiveColor;
         /// <summary>
         /// Colours whose DeltaE from the default background falls below this are replaced by the
         /// default accent.
@@ -33,6 +35,11 @@ namespace Tobii.GazeSelection.Common.Win8
         }
 
         public event EventHandler<EventArgs> ColorSetChanged;
+
+        /// <summary>
+        /// Colours that a mapped colour must stand out from, besides the default background.
+        /// </summary>
+        public IList<Color> ContrastColors { get; } = new List<Color>();
 
         public Color GetColor(string name)
         {
@@ -69,7 +76,8 @@ namespace Tobii.GazeSelection.Common.Win8
 
                 // Patch the accent color to a calculaded default value if it's too close in
                 // color to the background color (because of bad color sets)...
-                if (color.DeltaE(_defaultBackgroundColor) < BackgroundToAccentColorMinimumDeltaE)
+                if (color.DeltaE(_defaultBackgroundColor) < BackgroundToAccentColorMinimumDeltaE
+                    || ContrastColors.Any(contrastColor => color.DeltaE(contrastColor) < BackgroundToAccentColorMinimumDeltaE))
                 {
                     color = _defaultAccentColor;
                 }

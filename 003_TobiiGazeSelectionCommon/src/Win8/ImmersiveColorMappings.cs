@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using ZalreRia.SharedComponents;
-using ZalreRia.SharedComponents.Color.Immersive;
 using ZalreRia.SharedComponents.Logging;
 
 namespace Tobii.GazeSelection.Common.Win8

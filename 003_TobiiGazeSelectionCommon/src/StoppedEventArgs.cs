@@ -1,0 +1,8 @@
+using System;
+
+namespace Tobii.GazeSelection.Common
+{
+    public class StoppedEventArgs : EventArgs
+    {
+    }
+}
