@@ -1,17 +1,21 @@
-using System.Windows.Controls;
+using System.Runtime.Serialization;
 
 namespace Tobii.QuavaRia.Common.Settings
 {
     /// <summary>
     /// The system control menu: the screen edge whose off-screen area opens it (null: no menu).
+    /// The edge is kept as a number (read and set as a WPF Dock through Data.SystemMenuSettingsDock),
+    /// so the settings can be serialized where WPF's framework types are not at hand.
     /// </summary>
+    [DataContract(Namespace = "")]
     public class SystemMenuSettings
     {
         public SystemMenuSettings()
         {
-            SystemControlWindowDockSide = Dock.Top;
+            DockSide = 1; // Dock.Top
         }
 
-        public Dock? SystemControlWindowDockSide { get; set; }
+        [DataMember(Name = "SystemControlWindowDockSide")]
+        internal int? DockSide { get; set; }
     }
 }
