@@ -25,7 +25,7 @@ namespace Tobii.EyeTracking.IO.Glue
         public ClockWrapper()
         {
             var error = IntPtr.Zero;
-            _clockPtr = CoreExternals.tobii_sdk_clock_get_default(out error);
+            _clockPtr = CoreExternals.tobii_sdk_clock_get_default(ref error);
             EyeTrackerException.ThrowOnError(error);
         }
 
@@ -46,7 +46,7 @@ namespace Tobii.EyeTracking.IO.Glue
             _resolutionFunction = GetExternalResolution;
 
             var error = IntPtr.Zero;
-            _clockPtr = CoreExternals.tobii_sdk_clock_create_user_defined(_timeFunction, _resolutionFunction, null, IntPtr.Zero, out error);
+            _clockPtr = CoreExternals.tobii_sdk_clock_create_user_defined(_timeFunction, _resolutionFunction, null, IntPtr.Zero, ref error);
             EyeTrackerException.ThrowOnError(error);
         }
 
@@ -73,7 +73,7 @@ namespace Tobii.EyeTracking.IO.Glue
             ThrowIfDisposed();
 
             var error = IntPtr.Zero;
-            var retVal = CoreExternals.tobii_sdk_clock_get_time(RawClockHandle, out error);
+            var retVal = CoreExternals.tobii_sdk_clock_get_time(RawClockHandle, ref error);
             EyeTrackerException.ThrowOnError(error);
             return retVal;
         }
@@ -83,7 +83,7 @@ namespace Tobii.EyeTracking.IO.Glue
             ThrowIfDisposed();
 
             var error = IntPtr.Zero;
-            var retVal = CoreExternals.tobii_sdk_clock_get_resolution(RawClockHandle, out error);
+            var retVal = CoreExternals.tobii_sdk_clock_get_resolution(RawClockHandle, ref error);
             EyeTrackerException.ThrowOnError(error);
             return retVal;
         }

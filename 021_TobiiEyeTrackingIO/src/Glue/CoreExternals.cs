@@ -421,7 +421,7 @@ namespace Tobii.EyeTracking.IO.Glue
         /// index should stay below the count from tobii_sdk_sync_state_get_number_of_points_in_use.
         /// </summary>
         [DllImport(_dllName, CharSet = _charSet, CallingConvention = _callingConvention)]
-        internal static extern void tobii_sdk_sync_state_get_point_in_use(HandleRef syncState, UInt32 index, ref Int64 localMidpoint, ref Int64 remote, ref Int64 roundtrip, ref IntPtr error);
+        internal static extern void tobii_sdk_sync_state_get_point_in_use(HandleRef syncState, UInt32 index, out Int64 localMidpoint, out Int64 remote, out Int64 roundtrip, ref IntPtr error);
 
         [DllImport(_dllName, CharSet = _charSet, CallingConvention = _callingConvention)]
         internal static extern Int64 tobii_sdk_sync_state_get_error_approximation(HandleRef syncState, ref IntPtr error);

@@ -35,7 +35,7 @@ namespace Tobii.EyeTracking.IO.Glue
             var error = IntPtr.Zero;
             // No user data is passed, because the trampoline is an instance method and already has
             // this wrapper.
-            _device_browser = CoreExternals.tobii_sdk_device_browser_create(mainLoop.RawMainLoop, _trampoline, IntPtr.Zero, out error);
+            _device_browser = CoreExternals.tobii_sdk_device_browser_create(mainLoop.RawMainLoop, _trampoline, IntPtr.Zero, ref error);
             EyeTrackerException.ThrowOnError(error);
         }
 
@@ -87,7 +87,7 @@ namespace Tobii.EyeTracking.IO.Glue
             // HandleRef keeps this browser reachable during the native call.
             var deviceBrowser = new HandleRef(this, _device_browser);
             var error = IntPtr.Zero;
-            var rawDeviceInfoList = CoreExternals.tobii_sdk_device_browser_get_device_list(deviceBrowser, out error);
+            var rawDeviceInfoList = CoreExternals.tobii_sdk_device_browser_get_device_list(deviceBrowser, ref error);
             EyeTrackerException.ThrowOnError(error);
 
             // The returned enumerator owns the native list and destroys it when disposed. foreach
@@ -160,7 +160,7 @@ namespace Tobii.EyeTracking.IO.Glue
         {
             var iteratorHandle = new HandleRef(this, _deviceInfoIterator);
             var error = IntPtr.Zero;
-            var result = CoreExternals.tobii_sdk_device_info_iterator_move_next(iteratorHandle, out error);
+            var result = CoreExternals.tobii_sdk_device_info_iterator_move_next(iteratorHandle, ref error);
             EyeTrackerException.ThrowOnError(error);
 
             // The native call returns 0 once the iterator has no further entries.
@@ -183,7 +183,7 @@ namespace Tobii.EyeTracking.IO.Glue
                 var iteratorHandle = new HandleRef(this, _deviceInfoIterator);
                 var error = IntPtr.Zero;
 
-                var rawKeyPtr = CoreExternals.tobii_sdk_device_info_iterator_get_key_name(iteratorHandle, out error);
+                var rawKeyPtr = CoreExternals.tobii_sdk_device_info_iterator_get_key_name(iteratorHandle, ref error);
                 EyeTrackerException.ThrowOnError(error);
 
                 // A null key gives an empty pair instead of throwing.
@@ -253,7 +253,7 @@ namespace Tobii.EyeTracking.IO.Glue
             var handle = new HandleRef(this, _device_info_list);
             var error = IntPtr.Zero;
             // The size is read from native code on every call, not cached.
-            var size = CoreExternals.tobii_sdk_device_info_list_get_size(handle, out error);
+            var size = CoreExternals.tobii_sdk_device_info_list_get_size(handle, ref error);
             EyeTrackerException.ThrowOnError(error);
 
             if (_current_index < size)
@@ -275,7 +275,7 @@ namespace Tobii.EyeTracking.IO.Glue
             {
                 var handle = new HandleRef(this, _device_info_list);
                 var error = IntPtr.Zero;
-                var rawDeviceInfo = CoreExternals.tobii_sdk_device_info_list_get_at_index(handle, _current_index, out error);
+                var rawDeviceInfo = CoreExternals.tobii_sdk_device_info_list_get_at_index(handle, _current_index, ref error);
                 EyeTrackerException.ThrowOnError(error);
 
                 if (rawDeviceInfo == IntPtr.Zero)
@@ -309,7 +309,7 @@ namespace Tobii.EyeTracking.IO.Glue
                 throw new ArgumentNullException("deviceInfo");
             }
             var error = IntPtr.Zero;
-            _device_info = CoreExternals.tobii_sdk_device_info_clone(deviceInfo, out error);
+            _device_info = CoreExternals.tobii_sdk_device_info_clone(deviceInfo, ref error);
             EyeTrackerException.ThrowOnError(error);
         }
         ~DeviceInfoWrapper()
@@ -329,7 +329,7 @@ namespace Tobii.EyeTracking.IO.Glue
                 ThrowIfDisposed();
 
                 var error = IntPtr.Zero;
-                var rawKey = CoreExternals.tobii_sdk_device_info_get(_device_info, key, out error);
+                var rawKey = CoreExternals.tobii_sdk_device_info_get(_device_info, key, ref error);
                 EyeTrackerException.ThrowOnError(error);
 
                 // A missing key throws KeyNotFoundException. DeviceInfoIteratorWrapper catches
@@ -353,7 +353,7 @@ namespace Tobii.EyeTracking.IO.Glue
 
                 var error = IntPtr.Zero;
 
-                var rawKey = CoreExternals.tobii_sdk_device_info_get_product_id(_device_info, out error);
+                var rawKey = CoreExternals.tobii_sdk_device_info_get_product_id(_device_info, ref error);
                 EyeTrackerException.ThrowOnError(error);
 
                 // Unlike the indexer, a missing product id returns an empty string instead of
@@ -377,7 +377,7 @@ namespace Tobii.EyeTracking.IO.Glue
 
                 var error = IntPtr.Zero;
                 // The new FactoryInfoWrapper owns the returned pointer and destroys it on Dispose.
-                var retVal = new FactoryInfoWrapper(CoreExternals.tobii_sdk_device_info_get_factory_info(_device_info, out error));
+                var retVal = new FactoryInfoWrapper(CoreExternals.tobii_sdk_device_info_get_factory_info(_device_info, ref error));
                 EyeTrackerException.ThrowOnError(error);
 
                 return retVal;
@@ -390,7 +390,7 @@ namespace Tobii.EyeTracking.IO.Glue
 
             var error = IntPtr.Zero;
 
-            var iterator = CoreExternals.tobii_sdk_device_info_get_iterator(_device_info, out error);
+            var iterator = CoreExternals.tobii_sdk_device_info_get_iterator(_device_info, ref error);
             EyeTrackerException.ThrowOnError(error);
 
             // With no native iterator the caller receives null, not an empty enumerator.

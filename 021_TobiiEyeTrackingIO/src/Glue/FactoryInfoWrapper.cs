@@ -32,7 +32,7 @@ namespace Tobii.EyeTracking.IO.Glue
             var error = IntPtr.Zero;
             // In an unchecked context a negative port wraps around when cast to UInt32. For
             // example, -1 becomes 4294967295.
-            var rawPtr = CoreExternals.tobii_sdk_factory_info_create_for_networked_eyetracker(ipAddressOrHostName, (UInt32)serverPort, (UInt32)synchronizationPort, out error);
+            var rawPtr = CoreExternals.tobii_sdk_factory_info_create_for_networked_eyetracker(ipAddressOrHostName, (UInt32)serverPort, (UInt32)synchronizationPort, ref error);
             EyeTrackerException.ThrowOnError(error);
             return new FactoryInfoWrapper(rawPtr);
         }
@@ -44,7 +44,7 @@ namespace Tobii.EyeTracking.IO.Glue
             var error = IntPtr.Zero;
             // The representation string is allocated by native code and freed after it is copied.
             // Because of ThrowIfDisposed, ToString throws once the object is disposed.
-            var o = CoreExternals.tobii_sdk_factory_info_get_representation(RawFactoryInfo, out error);
+            var o = CoreExternals.tobii_sdk_factory_info_get_representation(RawFactoryInfo, ref error);
             EyeTrackerException.ThrowOnError(error);
 
             string retVal = Marshal.PtrToStringAnsi(o);

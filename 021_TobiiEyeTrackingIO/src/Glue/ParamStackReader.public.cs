@@ -59,7 +59,7 @@ namespace Tobii.EyeTracking.IO.Glue
 					// the new index, so it is used as a position rather than an offset.
 					var obj = DataTreeReader.Read(_stack, _index, out advanceSize);
 					_index = advanceSize;
-					return (T)obj;
+					return (T)(object)obj;
 				}
 
 				// The increment happens before the cast, so an invalid cast would still advance

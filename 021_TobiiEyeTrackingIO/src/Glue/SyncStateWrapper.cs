@@ -25,7 +25,7 @@ namespace Tobii.EyeTracking.IO.Glue
             if (clone)
             {
                 var error = IntPtr.Zero;
-                _nativeSyncState = CoreExternals.tobii_sdk_sync_state_clone(syncState, out error);
+                _nativeSyncState = CoreExternals.tobii_sdk_sync_state_clone(syncState, ref error);
                 EyeTrackerException.ThrowOnError(error);
             }
             else
@@ -59,7 +59,7 @@ namespace Tobii.EyeTracking.IO.Glue
 
                 var error = IntPtr.Zero;
 
-                var retVal = CoreExternals.tobii_sdk_sync_state_get_number_of_points_in_use(InternalSyncState, out error);
+                var retVal = CoreExternals.tobii_sdk_sync_state_get_number_of_points_in_use(InternalSyncState, ref error);
                 EyeTrackerException.ThrowOnError(error);
 
                 return retVal;
@@ -74,7 +74,7 @@ namespace Tobii.EyeTracking.IO.Glue
 
                 var error = IntPtr.Zero;
 
-                CoreExternals.SyncStateFlag stateFlag = CoreExternals.tobii_sdk_sync_state_get_sync_state_flag(InternalSyncState, out error);
+                CoreExternals.SyncStateFlag stateFlag = CoreExternals.tobii_sdk_sync_state_get_sync_state_flag(InternalSyncState, ref error);
                 EyeTrackerException.ThrowOnError(error);
 
                 return ConvertToSyncStatus(stateFlag);
@@ -89,7 +89,7 @@ namespace Tobii.EyeTracking.IO.Glue
 
                 var error = IntPtr.Zero;
 
-                Int64 retVal = CoreExternals.tobii_sdk_sync_state_get_error_approximation(InternalSyncState, out error);
+                Int64 retVal = CoreExternals.tobii_sdk_sync_state_get_error_approximation(InternalSyncState, ref error);
                 EyeTrackerException.ThrowOnError(error);
 
                 return retVal;
@@ -124,7 +124,7 @@ namespace Tobii.EyeTracking.IO.Glue
             Int64 weight;
             var error = IntPtr.Zero;
 
-            CoreExternals.tobii_sdk_sync_state_get_point_in_use(InternalSyncState, index, out remoteTime, out localTime, out weight, out error);
+            CoreExternals.tobii_sdk_sync_state_get_point_in_use(InternalSyncState, index, out remoteTime, out localTime, out weight, ref error);
             EyeTrackerException.ThrowOnError(error);
 
             return new SyncPoint(remoteTime, localTime, weight);

@@ -17,7 +17,7 @@ namespace Tobii.EyeTracking.IO.Glue
             _package = CoreExternals.tobii_sdk_upgrade_package_parse(pinnedPackageData.AddrOfPinnedObject(),
                                                                      (uint)packageData.Length,
                                                                      1,
-                                                                     out error);
+                                                                     ref error);
             // GC.RemoveMemoryPressure in Dispose uses the same byte count, so _numberOfBytes must
             // not change after this point.
             GC.AddMemoryPressure(_numberOfBytes);

@@ -23,10 +23,10 @@ namespace Tobii.EyeTracking.IO.Xds
 		    // Each read moves past one stack entry; a prolog's Length tells how many following
 		    // child entries belong to it.
 		    object data = paramStack[currentIndex++];
-			var paramStackProlog = data as NodeProlog;
+			var paramStackProlog = data as NodeProlog?;
 			if (paramStackProlog != null)
 			{
-				var nodeProlog = paramStackProlog;
+				var nodeProlog = paramStackProlog.Value;
 				var node = new DataTreeNode((short) nodeProlog.Id,null);
 				parent.AddChild(node);
 				for (var childIx = 0; childIx < nodeProlog.Length; childIx++)
