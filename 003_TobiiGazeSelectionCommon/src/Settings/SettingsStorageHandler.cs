@@ -204,9 +204,9 @@ namespace Tobii.GazeSelection.Common.Settings
 
         private static void CreateDirectoryIfNotExisting(string settingsFileName)
         {
-            // Only a backslash counts as a separator; a name without one throws ArgumentException,
+            // Both directory separators count; a name without one throws ArgumentException,
             // which the caller's catch blocks do not handle.
-            int lastIndexOfBackslash = settingsFileName.LastIndexOf('\\');
+            int lastIndexOfBackslash = settingsFileName.LastIndexOfAny(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar });
             if (lastIndexOfBackslash < 0)
             {
                 throw new ArgumentException("A filename including path must be provided as argument.", "settingsFileName");
