@@ -9,6 +9,11 @@ namespace Tobii.GazeSelection.InputMethods.GameController
         
         ButtonUp,
 
-        Move
+        Move,
+
+        /// <summary>
+        /// A report that carries no press or release.
+        /// </summary>
+        None
     }
 }

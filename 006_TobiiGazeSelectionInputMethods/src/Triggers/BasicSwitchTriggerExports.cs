@@ -20,14 +20,14 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
             BasicSwitchTrigger = new SwitchTrigger(switchInput, activationFeedbackProvider);
             // Each of the two keys gets its own key trigger, and the composite combines them.
             BasicEyeMobilePlusAndISeriesSwitchTrigger = new CompositeTrigger(new LowLevelKeyboardKeyTrigger(lowLevelHooksWrapper, keyboardSwitchKeyOne, false, activationFeedbackProvider), new LowLevelKeyboardKeyTrigger(lowLevelHooksWrapper, keyboardSwitchKeyTwo, false, activationFeedbackProvider));
-            // Release triggers pass KeyMessage.KEY_UP, so they react to the key being let go
+            // Release triggers pass KeyMessage.KeyUp, so they react to the key being let go
             // rather than pressed.
-            BasicKeyReleaseTrigger = new LowLevelKeyboardKeyTrigger(lowLevelHooksWrapper, keyboardSwitchKey, true, KeyMessage.KEY_UP, activationFeedbackProvider);
+            BasicKeyReleaseTrigger = new LowLevelKeyboardKeyTrigger(lowLevelHooksWrapper, keyboardSwitchKey, true, KeyMessage.KeyUp, activationFeedbackProvider);
             // The switch press and release triggers share one SwitchInput instance, so both
             // observe the same physical switch.
             BasicSwitchReleaseTrigger = new SwitchReleaseTrigger(switchInput, activationFeedbackProvider);
             // Mirrors the two-key composite above, but each inner trigger listens for KEY_UP.
-            BasicEyeMobilePlusAndISeriesSwitchReleaseTrigger = new CompositeTrigger(new LowLevelKeyboardKeyTrigger(lowLevelHooksWrapper, keyboardSwitchKeyOne, false, KeyMessage.KEY_UP, activationFeedbackProvider), new LowLevelKeyboardKeyTrigger(lowLevelHooksWrapper, keyboardSwitchKeyTwo, false, KeyMessage.KEY_UP, activationFeedbackProvider));
+            BasicEyeMobilePlusAndISeriesSwitchReleaseTrigger = new CompositeTrigger(new LowLevelKeyboardKeyTrigger(lowLevelHooksWrapper, keyboardSwitchKeyOne, false, KeyMessage.KeyUp, activationFeedbackProvider), new LowLevelKeyboardKeyTrigger(lowLevelHooksWrapper, keyboardSwitchKeyTwo, false, KeyMessage.KeyUp, activationFeedbackProvider));
         }
         
         [Export(typeof(ITrigger))]

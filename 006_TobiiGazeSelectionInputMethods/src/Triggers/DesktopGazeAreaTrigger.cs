@@ -104,14 +104,14 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
             // twice the taskbar width.
             var width = IsTaskbarWidthBufferArea ? TaskbarWidth : BufferAreaWidth;
             var totalDesktopArea = new Rect(_displayAreaProvider.DiuSize);
-            // Any dock side other than LeftSide is handled as the right side.
-            var taskbarDockX = TaskbarDockSide == TaskbarDockSide.LeftSide
+            // Any dock side other than Left is handled as the right side.
+            var taskbarDockX = TaskbarDockSide == TaskbarDockSide.Left
                                    ? totalDesktopArea.Left
                                    : totalDesktopArea.Left + totalDesktopArea.Width - TaskbarWidth;
             var taskbarDockArea = new Rect(new Point(taskbarDockX, totalDesktopArea.Top), new Size(TaskbarWidth, totalDesktopArea.Height));
             // The buffer strip always sits on the desktop side of the taskbar: to its right when
             // docked left, to its left otherwise.
-            var bufferDockX = TaskbarDockSide == TaskbarDockSide.LeftSide
+            var bufferDockX = TaskbarDockSide == TaskbarDockSide.Left
                                    ? taskbarDockX + TaskbarWidth
                                    : taskbarDockX - width;
             var bufferDockArea = new Rect(new Point(bufferDockX, totalDesktopArea.Top), new Size(width, totalDesktopArea.Height));

@@ -24,7 +24,7 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
         }
 
         public LowLevelKeyboardKeyTrigger(ILowLevelHooksWrapper lowLevelHooksWrapper, Key key, bool swallowKey, IActivationFeedbackProvider activationFeedbackProvider)
-            : this(lowLevelHooksWrapper, key, swallowKey, KeyMessage.Down, activationFeedbackProvider)
+            : this(lowLevelHooksWrapper, key, swallowKey, KeyMessage.KeyDown, activationFeedbackProvider)
         {
         }
 

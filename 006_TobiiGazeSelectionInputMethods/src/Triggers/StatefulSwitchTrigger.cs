@@ -6,7 +6,6 @@ using Tobii.GazeSelection.Common.LowLevelHooks;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.InputMethods.GameController.Switch;
 using Tobii.GazeSelection.StateMachine;
-using Tobii.GazeSelection.StateMachine.State;
 using ZalreRia.SharedComponents.Utilities;
 using Tobii.GazeSelection.Common.Triggers;
 

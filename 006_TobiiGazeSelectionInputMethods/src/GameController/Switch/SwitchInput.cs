@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Threading;
+using Tobii.GazeSelection.InputMethods.GameController.Usb;
 using Tobii.GazeSelection.InputMethods.Triggers;
-using ZalreRia.SharedComponents.Application;
 using ZalreRia.SharedComponents.IO.Usb;
 using ZalreRia.SharedComponents.Logging;
 using EventHandler = System.EventHandler;
@@ -116,23 +116,23 @@ namespace Tobii.GazeSelection.InputMethods.GameController.Switch
         private void InitDetectionOfNewUsbDevices()
         {
             // xbox device
-            _usbDeviceMonitor.AddKnownDevice(KnownUsbDevices.JoyCableA6700);
+            _usbDeviceMonitor.AddMonitoringOfDevice(KnownUsbDevices.JoyCableA6700);
 
             // snap device
-            _usbDeviceMonitor.AddKnownDevice(KnownUsbDevices.JoyCable2);
+            _usbDeviceMonitor.AddMonitoringOfDevice(KnownUsbDevices.JoyCable2);
 
             // cx controller, i-series active with buttons cable
-            _usbDeviceMonitor.AddKnownDevice(KnownUsbDevices.CXControllerRev1);
+            _usbDeviceMonitor.AddMonitoringOfDevice(KnownUsbDevices.CXControllerRev1);
             
             // cx controller, i-series active with buttons cable
-            _usbDeviceMonitor.AddKnownDevice(KnownUsbDevices.CXControllerRev2);
+            _usbDeviceMonitor.AddMonitoringOfDevice(KnownUsbDevices.CXControllerRev2);
 
             // PC Eye Plus Switch, Switch supported by the PC Eye Plus that sends as regular hid device and uses the
             // SwitchInput class to handle inputs
-            _usbDeviceMonitor.AddKnownDevice(KnownUsbDevices.PCEyePlusSwitch);
+            _usbDeviceMonitor.AddMonitoringOfDevice(KnownUsbDevices.PCEyePlusSwitch);
 
             // EyeMobile+ switch
-            _usbDeviceMonitor.AddKnownDevice(KnownUsbDevices.EyeMobilePlusSwitch);
+            _usbDeviceMonitor.AddMonitoringOfDevice(KnownUsbDevices.EyeMobilePlusSwitch);
             
             // Enable generic hid monitoring
             _usbDeviceMonitor.MonitorHid = true;
