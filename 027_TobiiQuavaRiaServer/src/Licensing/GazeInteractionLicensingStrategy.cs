@@ -16,7 +16,7 @@ namespace Tobii.QuavaRia.Server.Licensing
         private readonly ILicensingManager _licensingManager;
         private readonly IEyeTrackerManager _eyeTrackerManager;
         private readonly Dispatcher _dispatcher;
-        private LicensingWindow _licensingWindow;
+        private bool _isWindowShown;
         private string _reason;
 
         public GazeInteractionLicensingStrategy(ILicensingManager licensingManager, IEyeTrackerManager eyeTrackerManager)
@@ -69,18 +69,9 @@ namespace Tobii.QuavaRia.Server.Licensing
         /// </summary>
         public void ShowLicensingWindow(bool showActivationKey)
         {
-            Invoke(() =>
-                {
-                    if (_licensingWindow == null)
-                    {
-                        _licensingWindow = new LicensingWindow(Activate);
-                        _licensingWindow.Closed += (sender, args) => _licensingWindow = null;
-                    }
-
-                    _licensingWindow.Update(_reason, showActivationKey);
-                    _licensingWindow.Show();
-                    _licensingWindow.Activate();
-                });
+            _isWindowShown = true;
+            string reason = _reason;
+            Invoke(() => LicensingWindow.ShowWindow(reason, showActivationKey, Activate));
         }
 
         /// <summary>
@@ -88,15 +79,10 @@ namespace Tobii.QuavaRia.Server.Licensing
         /// </summary>
         public void BringWindowToTop()
         {
-            Invoke(() =>
-                {
-                    if (_licensingWindow != null)
-                    {
-                        _licensingWindow.Topmost = true;
-                        _licensingWindow.Activate();
-                        _licensingWindow.Topmost = false;
-                    }
-                });
+            if (_isWindowShown)
+            {
+                Invoke(() => LicensingWindow.BringWindowToTop());
+            }
         }
 
         /// <summary>
@@ -104,14 +90,11 @@ namespace Tobii.QuavaRia.Server.Licensing
         /// </summary>
         public void ClearLicensingWindow()
         {
-            Invoke(() =>
-                {
-                    if (_licensingWindow != null)
-                    {
-                        _licensingWindow.Close();
-                        _licensingWindow = null;
-                    }
-                });
+            if (_isWindowShown)
+            {
+                _isWindowShown = false;
+                Invoke(() => LicensingWindow.CloseWindow());
+            }
         }
 
         public void Dispose()
