@@ -1,11 +1,11 @@
 namespace Tobii.GazeSelection.Common
 {
     /// <summary>
-    /// Where the on-screen keyboard is docked; NotVisible means it takes no screen edge.
+    /// Where the on-screen keyboard is docked; None means it takes no screen edge.
     /// </summary>
     public enum KeyboardDockSide
     {
-        NotVisible,
+        None,
         Top,
         Bottom
     }

@@ -136,10 +136,10 @@ namespace Tobii.GazeSelection.Core
             }
 
             // Populate common triggers/timers.
-            _triggerFactories[TriggerType.CoordinateStarvationTimer] = _coordinateStarvationTriggerFactory;
+            _triggerFactories[TriggerType.CoordinateStarvationTrigger] = _coordinateStarvationTriggerFactory;
             // Registered for both methods, so a plain switch press is located even when fixation
             // is the activation method.
-            _triggerFactories[TriggerType.BasicSwitchTrigger] = _basicSwitchTriggerFactory;
+            _triggerFactories[TriggerType.SwitchTrigger] = _basicSwitchTriggerFactory;
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace Tobii.GazeSelection.Core
             _triggerFactories[TriggerType.BasicSwitchReleaseTrigger] = null;
 
             // Other handy triggers
-            _triggerFactories[TriggerType.PhysicalMouseActivityTrigger] = _physicalMouseClickTriggerFactory;
+            _triggerFactories[TriggerType.PhysicalMouseClickTrigger] = _physicalMouseClickTriggerFactory;
             _triggerFactories[TriggerType.PhysicalKeyboardActivityTrigger] = _physicalKeyboardActivityTriggerFactory;
             // The continuous feedback type uses the activation-feedback export, while the plain
             // feedback type uses the cursor-feedback export; these are not swapped.
@@ -179,8 +179,8 @@ namespace Tobii.GazeSelection.Core
 
             // Desktop gazearea tracker triggers
             _triggerFactories[TriggerType.DesktopGazeAreaTrigger] = _desktopGazeAreaTriggerFactory;
-            _triggerFactories[TriggerType.DesktopGazeAreaTriggerFixedOffset] = _desktopGazeAreaWithFixedOffsetTriggerFactory;
-            _triggerFactories[TriggerType.DesktopGazeAreaTriggerTaskbarWidthOffset] = _desktopGazeAreaWithTaskbarWidthOffsetTriggerFactory;
+            _triggerFactories[TriggerType.DesktopGazeAreaWithFixedOffsetTrigger] = _desktopGazeAreaWithFixedOffsetTriggerFactory;
+            _triggerFactories[TriggerType.DesktopGazeAreaWithTaskbarWidthOffsetTrigger] = _desktopGazeAreaWithTaskbarWidthOffsetTriggerFactory;
             // Gaze outside the desktop maps to the application shutdown export in both modes.
             _triggerFactories[TriggerType.GazeOutsideDesktopTrigger] = _applicationShutdownTriggerFactory;
         }
@@ -211,7 +211,7 @@ namespace Tobii.GazeSelection.Core
             _triggerFactories[TriggerType.BasicSwitchReleaseTrigger] = _basicSwitchReleaseTriggerFactory;
 
             // Other handy triggers
-            _triggerFactories[TriggerType.PhysicalMouseActivityTrigger] = _physicalMouseClickTriggerFactory;
+            _triggerFactories[TriggerType.PhysicalMouseClickTrigger] = _physicalMouseClickTriggerFactory;
             _triggerFactories[TriggerType.PhysicalKeyboardActivityTrigger] = _physicalKeyboardActivityTriggerFactory;
             // Unlike fixation mode, continuous feedback here is driven by a point switch with
             // cursor feedback.
@@ -220,8 +220,8 @@ namespace Tobii.GazeSelection.Core
 
             // Desktop gazearea tracker triggers
             _triggerFactories[TriggerType.DesktopGazeAreaTrigger] = _desktopGazeAreaTriggerFactory;
-            _triggerFactories[TriggerType.DesktopGazeAreaTriggerFixedOffset] = _desktopGazeAreaWithFixedOffsetTriggerFactory;
-            _triggerFactories[TriggerType.DesktopGazeAreaTriggerTaskbarWidthOffset] = _desktopGazeAreaWithTaskbarWidthOffsetTriggerFactory;
+            _triggerFactories[TriggerType.DesktopGazeAreaWithFixedOffsetTrigger] = _desktopGazeAreaWithFixedOffsetTriggerFactory;
+            _triggerFactories[TriggerType.DesktopGazeAreaWithTaskbarWidthOffsetTrigger] = _desktopGazeAreaWithTaskbarWidthOffsetTriggerFactory;
             _triggerFactories[TriggerType.GazeOutsideDesktopTrigger] = _applicationShutdownTriggerFactory;
         }
     }

@@ -409,7 +409,7 @@ namespace Tobii.GazeSelection.Common.Settings
         public static readonly Setting<bool> WordPredictionUseAutocorrect = new Setting<bool>(true);
 
         [HiddenSetting]
-        public static readonly Setting<KeyboardDockSide> KeyboardDockside = new Setting<KeyboardDockSide>(KeyboardDockSide.NotVisible);
+        public static readonly Setting<KeyboardDockSide> KeyboardDockside = new Setting<KeyboardDockSide>(KeyboardDockSide.None);
 
         /// <summary>
         /// True if the keyboard should close when clicking enter if the current text field supports

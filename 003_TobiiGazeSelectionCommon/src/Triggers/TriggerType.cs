@@ -24,6 +24,17 @@ namespace Tobii.GazeSelection.Common.Triggers
         DesktopGazeAreaTrigger,
         DesktopGazeAreaWithFixedOffsetTrigger,
         DesktopGazeAreaWithTaskbarWidthOffsetTrigger,
-        ApplicationShutdownTrigger
+        ApplicationShutdownTrigger,
+        BeginTrigger,
+        BeginTimer,
+        EndTrigger,
+        EndTimer,
+        TimerEndDwellTrigger,
+        CloseDownTrigger,
+        CloseDownDwellTrigger,
+        SwitchTimeoutTimerTrigger,
+        BasicSwitchReleaseTrigger,
+        ContinousActivationFeedbackTrigger,
+        GazeOutsideDesktopTrigger
     }
 }
