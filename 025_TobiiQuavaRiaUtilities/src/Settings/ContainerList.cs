@@ -3,6 +3,7 @@ namespace Tobii.QuavaRia.Utilities.Settings
     using System;
     using System.Collections.Generic;
     using System.Runtime.Serialization;
+    using System.Xml;
     using Tobii.QuavaRia.Utilities.Serialization;
 
     /// <summary>
@@ -20,7 +21,7 @@ namespace Tobii.QuavaRia.Utilities.Settings
         public object Find(Type type)
         {
             Container container = base.Find(item => item.TypeName == type.FullName);
-            return container == null ? null : SerializationHelper.FromXml(type, container.Data);
+            return container == null || container.Data == null ? null : SerializationHelper.FromXml(type, container.Data.OuterXml);
         }
 
         /// <summary>
@@ -37,7 +38,7 @@ namespace Tobii.QuavaRia.Utilities.Settings
             var container = new Container
             {
                 TypeName = value.GetType().FullName,
-                Data = SerializationHelper.ToXml(value)
+                Data = ToElement(SerializationHelper.ToXml(value))
             };
 
             int index = FindIndex(item => item.TypeName == container.TypeName);
@@ -51,6 +52,13 @@ namespace Tobii.QuavaRia.Utilities.Settings
             }
         }
 
+        private static XmlElement ToElement(string xml)
+        {
+            var document = new XmlDocument();
+            document.LoadXml(xml);
+            return document.DocumentElement;
+        }
+
         /// <summary>
         ///     One stored object: its type's full name and its XML.
         /// </summary>
@@ -61,7 +69,7 @@ namespace Tobii.QuavaRia.Utilities.Settings
             public string TypeName { get; set; }
 
             [DataMember(Order = 1)]
-            public string Data { get; set; }
+            public XmlElement Data { get; set; }
         }
     }
 }
