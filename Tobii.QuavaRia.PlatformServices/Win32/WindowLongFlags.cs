@@ -1,0 +1,11 @@
+namespace Tobii.QuavaRia.PlatformServices.Win32
+{
+    /// <summary>
+    /// Indexes of GetWindowLong and SetWindowLong.
+    /// </summary>
+    public enum WindowLongFlags
+    {
+        GWL_EXSTYLE = -20,
+        GWL_STYLE = -16
+    }
+}
