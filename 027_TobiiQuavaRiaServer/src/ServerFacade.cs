@@ -18,7 +18,6 @@ using System;
 using System.Windows.Threading;
 using CoordinateEventArgs = Tobii.QuavaRia.Common.Data.CoordinateEventArgs;
 using Tobii.QuavaRia.PlatformServices.Input;
-using Tobii.QuavaRia.Server.Support;
 
 namespace Tobii.QuavaRia.Server
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using Tobii.QuavaRia.Common;
 using Tobii.QuavaRia.Common.Data;
-using Tobii.QuavaRia.Logging;
 using Tobii.QuavaRia.Server.Settings;
 
 namespace Tobii.QuavaRia.Server.EyeTracking

@@ -5,7 +5,6 @@ using Tobii.EyeTracking.Common;
 using Tobii.QuavaRia.Common;
 using Tobii.QuavaRia.Common.Data;
 using Tobii.EyeTracking.Utilities;
-using Tobii.QuavaRia.Logging;
 using Tobii.QuavaRia.Server.EyeTracking.CalibrationEvaluation;
 using Eye = Tobii.QuavaRia.Common.Data.Eye;
 

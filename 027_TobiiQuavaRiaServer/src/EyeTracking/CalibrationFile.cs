@@ -5,7 +5,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Security;
 using System.Windows;
 using Tobii.QuavaRia.Common.Settings;
-using Tobii.QuavaRia.Exceptions;
 
 namespace Tobii.QuavaRia.Server.EyeTracking
 {

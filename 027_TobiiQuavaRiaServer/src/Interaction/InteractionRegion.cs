@@ -1,5 +1,4 @@
 using Tobii.QuavaRia.Common.Data;
-using Tobii.QuavaRia.PlatformServices.Input.DataProcessing.Filters;
 using Tobii.QuavaRia.WindowsControl;
 using Tobii.QuavaRia.Utilities;
 
