@@ -171,7 +171,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
             {
                 // Events are raised on the calling thread; handlers are attached right after
                 // BeginUpgrade returns.
-                _progressReporter = UpgradeManager.BeginUpgrade(firmwareFilePath, eyeTrackerInfo, EventThreadingOptions.Calling);
+                _progressReporter = UpgradeManager.BeginUpgrade(firmwareFilePath, eyeTrackerInfo, EventThreadingOptions.CallingThread);
                 _progressReporter.UpgradeCompleted += UpgradeCompletedHandler;
                 _progressReporter.UpgradeProgress += UpgradeProgressHandler;
             }

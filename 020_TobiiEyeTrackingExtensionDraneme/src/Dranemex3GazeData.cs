@@ -3,6 +3,8 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
     using Tobii.EyeTracking.Common;
     using Tobii.EyeTracking.IO;
     using Tobii.EyeTracking.Utilities;
+    using Point2D = Tobii.EyeTracking.Utilities.Point2D;
+    using Point3D = Tobii.EyeTracking.Utilities.Point3D;
 
     /// <summary>
     /// An immutable snapshot of one gaze sample, copied field by field from the SDK item when it is

@@ -68,9 +68,9 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
                 IEyeTrackerFactoryInfo factoryInfo = EyeTrackerFactory.CreateFactoryInfoByIpAddressOrHostname(address.ToString(), hostName.Port, 0);
 
                 // Create proxy object and connect proxy events
-                // Currently dispatcher is always used
+                // Currently the background dispatcher is always used
                 // There is no official DRANEMEX2 support for changing dispatcher model
-                _proxy = factoryInfo.CreateEyeTracker(EventThreadingOptions.Dispatcher);
+                _proxy = factoryInfo.CreateEyeTracker(EventThreadingOptions.BackgroundThread);
                 _proxy.GazeDataReceived += OnGazeData;
                 _proxy.ConnectionError += OnConnectionError;
             }
@@ -168,8 +168,8 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
                 try
                 {
                     return _proxy.RealTimeGazeData
-                               ? DranemexGazeDataDeliveryMode.Realtime
-                               : DranemexGazeDataDeliveryMode.Buffered;
+                               ? DranemexGazeDataDeliveryMode.RealTime
+                               : DranemexGazeDataDeliveryMode.Post;
                 }
                 catch (EyeTrackerException e)
                 {
@@ -181,7 +181,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
                 ThrowIfNotConnected();
                 try
                 {
-                    _proxy.RealTimeGazeData = value == DranemexGazeDataDeliveryMode.Realtime;
+                    _proxy.RealTimeGazeData = value == DranemexGazeDataDeliveryMode.RealTime;
                 }
                 catch (EyeTrackerException e)
                 {
@@ -200,7 +200,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
                 ThrowIfNotConnected();
                 try
                 {
-                    EyeTrackerUnitInfo unitInfo = _proxy.GetUnitInfo();
+                    UnitInfo unitInfo = _proxy.GetUnitInfo();
                     return unitInfo.SerialNumber;
                 }
                 catch (EyeTrackerException e)
@@ -221,7 +221,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
 
                 try
                 {
-                    EyeTrackerUnitInfo unitInfo = _proxy.GetUnitInfo();
+                    UnitInfo unitInfo = _proxy.GetUnitInfo();
                     return unitInfo.Model;
                 }
                 catch (EyeTrackerException e)
@@ -242,7 +242,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
 
                 try
                 {
-                    EyeTrackerUnitInfo unitInfo = _proxy.GetUnitInfo();
+                    UnitInfo unitInfo = _proxy.GetUnitInfo();
                     return unitInfo.FirmwareVersion;
                 }
                 catch (EyeTrackerException e)
@@ -534,7 +534,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
                 DranemexException ex = new DranemexException("Internal error, see InnerException for details", e);
                 if(e.ErrorCode == (int)Dranemex3Error.ProtocolOperationFailed)
                 {
-                    ex.Error = DranemexErrorDescriptor.UnableToCompute;
+                    ex.Error = DranemexErrorDescriptor.CalibrationInsufficientData;
                 }
                 throw ex;
             }
@@ -688,7 +688,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
         /// </summary>
         private void OnConnectionError(object sender, ConnectionErrorEventArgs e)
         {
-            DranemexErrorDescriptor error = DranemexErrorDescriptor.Generic;
+            DranemexErrorDescriptor error = DranemexErrorDescriptor.ConnectionLost;
             EventHelper.Fire(this.Error, this, new DranemexErrorEventArgs(error, new EyeTrackerException(e.ErrorCode)));
         }
         #endregion
