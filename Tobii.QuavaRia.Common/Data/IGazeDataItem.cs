@@ -5,7 +5,7 @@ namespace Tobii.QuavaRia.Common.Data
 {
     /// <summary>
     /// One gaze sample: the gaze point on screen, the eyes' positions in the camera and their
-    /// distances, the tracked eye and the time (microseconds).
+    /// distances, the tracked eye, each eye's validity and the time (microseconds).
     /// </summary>
     public interface IGazeDataItem
     {
@@ -16,5 +16,7 @@ namespace Tobii.QuavaRia.Common.Data
         double DistanceLeftEye { get; }
         double DistanceRightEye { get; }
         Eye TrackedEye { get; }
+        EyeValidity ValidityLeftEye { get; }
+        EyeValidity ValidityRightEye { get; }
     }
 }

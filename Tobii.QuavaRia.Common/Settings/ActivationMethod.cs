@@ -8,8 +8,14 @@ namespace Tobii.QuavaRia.Common.Settings
     [DataContract]
     public enum ActivationMethod
     {
-        [EnumMember] Dwell,
-        [EnumMember] Switch,
-        [EnumMember] Blink
+        [EnumMember] Dwell = 0,
+        [EnumMember] Switch = 1,
+        [EnumMember] Blink = 2,
+
+        /// <summary>A switch or other external button (the same as Switch).</summary>
+        ExternalButton = Switch,
+
+        /// <summary>A blink of the eyes (the same as Blink).</summary>
+        EyeBlink = Blink
     }
 }
