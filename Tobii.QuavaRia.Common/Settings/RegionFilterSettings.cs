@@ -2,17 +2,17 @@ namespace Tobii.QuavaRia.Common.Settings
 {
     /// <summary>
     /// Tuning of the region stabilizer: how slow region selection follows the gaze at low and
-    /// high gaze noise, measured over a time window.
+    /// high gaze noise, measured over a time window. The defaults are the stabilizer's own.
     /// </summary>
     public class RegionFilterSettings
     {
         public RegionFilterSettings()
         {
-            TimeWindowInMilliseconds = 500;
-            LowNoiseSlowness = 1;
-            HighNoiseSlowness = 3;
-            LowNoiseThresholdInMillimeters = 5;
-            HighNoiseThresholdInMillimeters = 15;
+            TimeWindowInMilliseconds = 245;
+            LowNoiseSlowness = 30;
+            HighNoiseSlowness = 70;
+            LowNoiseThresholdInMillimeters = 15.7;
+            HighNoiseThresholdInMillimeters = 31.4;
         }
 
         public double TimeWindowInMilliseconds { get; set; }
