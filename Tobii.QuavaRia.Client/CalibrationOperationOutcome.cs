@@ -9,9 +9,13 @@ namespace Tobii.QuavaRia.Client
         Ok = Success,
         Poor,
         Failure,
+        OtherError = Failure,
         Aborted,
         Stopped,
         NotEnoughPoints,
-        NoStimuliSelected
+        NotEnoughData = NotEnoughPoints,
+        NoStimuliSelected,
+        StimuliMissing = NoStimuliSelected,
+        PointRemovalFailed
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using System.Windows.Media;
 
 namespace Tobii.QuavaRia.Client
 {
@@ -14,10 +13,39 @@ namespace Tobii.QuavaRia.Client
         public string SecondaryImageStimulusPath { get; set; }
         public string PrimaryVideoStimulusPath { get; set; }
         public string SecondaryVideoStimulusPath { get; set; }
+
+        /// <summary>
+        /// The primary stimulus path of the current stimulus type: the video's for Video, the
+        /// image's otherwise. Set StimulusType first.
+        /// </summary>
+        public string PrimaryStimulusPath
+        {
+            get { return StimulusType == CalibrationStimulusType.Video ? PrimaryVideoStimulusPath : PrimaryImageStimulusPath; }
+            set
+            {
+                if (StimulusType == CalibrationStimulusType.Video)
+                    PrimaryVideoStimulusPath = value;
+                else
+                    PrimaryImageStimulusPath = value;
+            }
+        }
+
+        /// <summary>
+        /// The secondary stimulus path of the current stimulus type, as PrimaryStimulusPath.
+        /// </summary>
+        public string SecondaryStimulusPath
+        {
+            get { return StimulusType == CalibrationStimulusType.Video ? SecondaryVideoStimulusPath : SecondaryImageStimulusPath; }
+            set
+            {
+                if (StimulusType == CalibrationStimulusType.Video)
+                    SecondaryVideoStimulusPath = value;
+                else
+                    SecondaryImageStimulusPath = value;
+            }
+        }
         public CalibrationStimulusSize StimulusSize { get; set; }
         public CalibrationStimulusSpeed StimulusSpeed { get; set; }
-        public Color StimulusColor { get; set; }
-        public Color BackgroundColor { get; set; }
         public bool UseManualStepping { get; set; }
         public CalibrationSoundFeedback SoundFeedback { get; set; }
         public bool AnimateStimuli { get; set; }
@@ -28,5 +56,11 @@ namespace Tobii.QuavaRia.Client
         public CalibrationPattern Pattern { get; set; }
         public bool ShowResultDialog { get; set; }
         public bool ShowErrorDialog { get; set; }
+
+        /// <summary>
+        /// The colours as 0xAARRGGBB, read through StimulusColor and BackgroundColor.
+        /// </summary>
+        internal uint StimulusColorArgb { get; set; } = 0xFFFFFFFF;
+        internal uint BackgroundColorArgb { get; set; } = 0xFF000000;
     }
 }

@@ -1,5 +1,3 @@
-using System.Windows.Media;
-
 namespace Tobii.QuavaRia.Client
 {
     /// <summary>
@@ -9,8 +7,12 @@ namespace Tobii.QuavaRia.Client
     {
         public DwellFeedbackType? DwellFeedbackType { get; set; }
         public StaticFeedbackType? StaticFeedbackType { get; set; }
-        public Color? FeedbackColor { get; set; }
         public double? FeedbackSize { get; set; }
         public bool? ShowActivationBox { get; set; }
+
+        /// <summary>
+        /// The feedback colour as 0xAARRGGBB, read through FeedbackColor.
+        /// </summary>
+        internal uint? FeedbackColorArgb { get; set; }
     }
 }

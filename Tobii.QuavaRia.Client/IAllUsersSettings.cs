@@ -18,7 +18,7 @@ namespace Tobii.QuavaRia.Client
         /// <summary>
         /// Adds a profile as a copy of basedOnProfile (null: of the defaults).
         /// </summary>
-        UserProfile AddProfile(string name, string basedOnProfile);
+        void AddProfile(string name, string basedOnProfile);
 
         void RemoveProfile(string name);
         UserProfile GetProfile(string name);

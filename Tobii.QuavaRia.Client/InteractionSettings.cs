@@ -30,7 +30,7 @@ namespace Tobii.QuavaRia.Client
                     {
                         DwellFeedbackType = Client.DwellFeedbackType.Shrinking,
                         StaticFeedbackType = Client.StaticFeedbackType.Highlight,
-                        FeedbackColor = System.Windows.Media.Color.FromArgb(0xFF, 0x00, 0x7A, 0xCC),
+                        FeedbackColorArgb = 0xFF007ACC,
                         FeedbackSize = 40,
                         ShowActivationBox = true
                     },
@@ -56,7 +56,7 @@ namespace Tobii.QuavaRia.Client
                 var mine = FeedbackSettings ?? (FeedbackSettings = new FeedbackSettings());
                 mine.DwellFeedbackType = other.FeedbackSettings.DwellFeedbackType ?? mine.DwellFeedbackType;
                 mine.StaticFeedbackType = other.FeedbackSettings.StaticFeedbackType ?? mine.StaticFeedbackType;
-                mine.FeedbackColor = other.FeedbackSettings.FeedbackColor ?? mine.FeedbackColor;
+                mine.FeedbackColorArgb = other.FeedbackSettings.FeedbackColorArgb ?? mine.FeedbackColorArgb;
                 mine.FeedbackSize = other.FeedbackSettings.FeedbackSize ?? mine.FeedbackSize;
                 mine.ShowActivationBox = other.FeedbackSettings.ShowActivationBox ?? mine.ShowActivationBox;
             }

@@ -185,9 +185,9 @@ namespace Tobii.QuavaRia.Client
                 get { return TecClient.Call(s => s.UserProfileNames).ToList(); }
             }
 
-            public UserProfile AddProfile(string name, string basedOnProfile)
+            public void AddProfile(string name, string basedOnProfile)
             {
-                return DataMapper.Map<UserProfile>(TecClient.Call(s => s.AddUserProfile(name, basedOnProfile)));
+                TecClient.Call(s => s.AddUserProfile(name, basedOnProfile));
             }
 
             public void RemoveProfile(string name)

@@ -1,5 +1,3 @@
-using System.Windows.Controls;
-
 namespace Tobii.QuavaRia.Client
 {
     /// <summary>
@@ -7,6 +5,10 @@ namespace Tobii.QuavaRia.Client
     /// </summary>
     public class SystemMenuSettings
     {
-        public Dock? SystemControlWindowDockSide { get; set; }
+        /// <summary>
+        /// The dock side as its number (null: not docked), read through SystemControlWindowDockSide.
+        /// </summary>
+        internal int? DockSide { get; set; }
+        public int SystemControlWindowPopupDelayMs { get; set; }
     }
 }

@@ -285,17 +285,21 @@ namespace Tobii.QuavaRia.Client
             }
         }
 
+        /// <summary>
+        /// Registers and subscribes over the service, or over a new channel through the
+        /// configured endpoint when none is given. Anything but a fault the server sends on
+        /// purpose means the server could not be reached.
+        /// </summary>
         private static void Connect(IEyeControlService service)
         {
-            if (service == null)
-            {
-                _factory = CreateChannelFactory();
-                service = _factory.CreateChannel();
-                var channel = (ICommunicationObject)service;
-                channel.Faulted += OnChannelFaulted;
-            }
             try
             {
+                if (service == null)
+                {
+                    _factory = CreateChannelFactory();
+                    service = _factory.CreateChannel();
+                    ((ICommunicationObject)service).Faulted += OnChannelFaulted;
+                }
                 service.Register(Process.GetCurrentProcess().Id, ClientName, _authorizationCode);
                 foreach (var eventId in StateEvents.Concat(_extraSubscriptions))
                 {
@@ -307,10 +311,10 @@ namespace Tobii.QuavaRia.Client
                 Abandon(service);
                 throw;
             }
-            catch (Exception ex) when (ex is CommunicationException || ex is TimeoutException)
+            catch (Exception ex)
             {
                 Abandon(service);
-                throw new QuavaRiaException("The server could not be reached.", ex);
+                throw ex as QuavaRiaException ?? new QuavaRiaException("The server could not be reached.", ex);
             }
             _service = service;
             IsServerRunning = true;
@@ -350,15 +354,18 @@ namespace Tobii.QuavaRia.Client
         {
             lock (_lock)
             {
-                if (!IsServerRunning || !IsInitialized || _factory == null)
+                if (!IsServerRunning || !IsInitialized)
                 {
                     return;
                 }
                 IsServerRunning = false;
-                CloseChannel();
-                if (_reconnect)
+                if (_factory != null)
                 {
-                    _reconnectTimer = new Timer(TryReconnect, null, 2000, 2000);
+                    CloseChannel();
+                    if (_reconnect)
+                    {
+                        _reconnectTimer = new Timer(TryReconnect, null, 2000, 2000);
+                    }
                 }
             }
             Raise(CommunicationFaulted, new CommunicationFaultedEventArgs(ex));

@@ -7,10 +7,10 @@ using System.Reflection;
 namespace Tobii.QuavaRia.Client.Services
 {
     /// <summary>
-    /// Copies the server's data objects into the client's types and back by member name: enums
-    /// by name (else by value), nullable and plain values into each other, lists and dictionaries
-    /// item by item, and classes member by member. A member without a counterpart keeps its
-    /// default.
+    /// Copies the server's data objects into the client's types and back by member name (public
+    /// and internal properties): enums by name (else by value), nullable and plain values into
+    /// each other, lists and dictionaries item by item, and classes member by member. A member
+    /// without a counterpart keeps its default.
     /// </summary>
     internal static class DataMapper
     {
@@ -60,16 +60,27 @@ namespace Tobii.QuavaRia.Client.Services
                 return result;
             }
             var instance = Activator.CreateInstance(underlying, true);
-            foreach (var property in underlying.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.CanWrite && p.GetIndexParameters().Length == 0))
+            foreach (var property in underlying.GetProperties(Members).Where(p => IsVisible(p.GetSetMethod(true)) && p.GetIndexParameters().Length == 0))
             {
-                var from = sourceType.GetProperty(property.Name, BindingFlags.Public | BindingFlags.Instance);
-                if (from == null || !from.CanRead || from.GetIndexParameters().Length > 0)
+                var from = sourceType.GetProperty(property.Name, Members);
+                if (from == null || !IsVisible(from.GetGetMethod(true)) || from.GetIndexParameters().Length > 0)
                 {
                     continue;
                 }
                 property.SetValue(instance, Map(from.GetValue(source, null), property.PropertyType), null);
             }
             return instance;
+        }
+
+        /// <summary>
+        /// Public and internal instance members: both sides keep values that need WPF types
+        /// (colours, dock sides) in internal members of the same name.
+        /// </summary>
+        private const BindingFlags Members = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+
+        private static bool IsVisible(MethodInfo accessor)
+        {
+            return accessor != null && (accessor.IsPublic || accessor.IsAssembly);
         }
 
         /// <summary>
