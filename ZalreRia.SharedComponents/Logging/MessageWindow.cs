@@ -12,7 +12,7 @@ namespace ZalreRia.SharedComponents.Logging
     {
         public MessageWindow()
         {
-            CreateHandle(new CreateParams());
+            CreateHandle(new CreateParams { Caption = string.Empty });
         }
 
         public event EventHandler<NativeMessageEventArgs> MessageReceived;
