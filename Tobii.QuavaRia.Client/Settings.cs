@@ -200,9 +200,14 @@ namespace Tobii.QuavaRia.Client
                 return DataMapper.Map<UserProfile>(TecClient.Call(s => s.GetUserProfile(name)));
             }
 
+            /// <summary>
+            /// The server's profile with the client's values written over it, so what the
+            /// client does not know of stays as it is.
+            /// </summary>
             public void UpdateProfile(string name, UserProfile profile)
             {
-                var settings = DataMapper.Map<Common.Settings.UserProfile>(profile);
+                var settings = TecClient.Call(s => s.GetUserProfile(name));
+                DataMapper.MapOnto(profile, settings);
                 TecClient.Call(s => s.UpdateUserProfile(name, settings));
             }
 
@@ -213,7 +218,8 @@ namespace Tobii.QuavaRia.Client
 
             public void UpdateClientInteractionSettings(string userProfileName, string clientName, InteractionSettings settings)
             {
-                var mapped = DataMapper.Map<Common.Settings.InteractionSettings>(settings);
+                var mapped = TecClient.Call(s => s.GetClientInteractionSettings(userProfileName, clientName)) ?? new Common.Settings.InteractionSettings();
+                DataMapper.MapOnto(settings, mapped);
                 TecClient.Call(s => s.UpdateClientInteractionSettings(userProfileName, clientName, mapped));
             }
         }
@@ -227,7 +233,8 @@ namespace Tobii.QuavaRia.Client
 
             public void UpdateSettings(ClientSettings settings)
             {
-                var mapped = DataMapper.Map<Common.Settings.ClientSettings>(settings);
+                var mapped = TecClient.Call(s => s.GetClientSettings(TecClient.ClientName));
+                DataMapper.MapOnto(settings, mapped);
                 TecClient.Call(s => s.UpdateClientSettings(TecClient.ClientName, mapped));
             }
         }
@@ -272,7 +279,8 @@ namespace Tobii.QuavaRia.Client
 
             public void UpdateServerSettings(Client.ServerSettings settings)
             {
-                var mapped = DataMapper.Map<Common.Settings.ServerSettings>(settings);
+                var mapped = TecClient.Call(s => s.GetServerSettings());
+                DataMapper.MapOnto(settings, mapped);
                 TecClient.Call(s => s.UpdateServerSettings(mapped));
             }
         }

@@ -187,8 +187,8 @@ namespace Tobii.QuavaRia.Client
 
         /// <summary>
         /// Runs a call on the server. Fails with InvalidOperationException before Init, and with
-        /// QuavaRiaException when the server cannot be reached; a fault the server sends on
-        /// purpose passes through as it is.
+        /// QuavaRiaException when the server refuses the call (its fault is the inner exception)
+        /// or cannot be reached.
         /// </summary>
         internal static T Call<T>(Func<IEyeControlService, T> call)
         {
@@ -205,9 +205,9 @@ namespace Tobii.QuavaRia.Client
             {
                 return call(service);
             }
-            catch (FaultException)
+            catch (FaultException ex)
             {
-                throw;
+                throw new QuavaRiaException(ex.Message, ex);
             }
             catch (Exception ex) when (ex is CommunicationException || ex is TimeoutException || ex is ObjectDisposedException)
             {
@@ -287,8 +287,8 @@ namespace Tobii.QuavaRia.Client
 
         /// <summary>
         /// Registers and subscribes over the service, or over a new channel through the
-        /// configured endpoint when none is given. Anything but a fault the server sends on
-        /// purpose means the server could not be reached.
+        /// configured endpoint when none is given. A fault (such as a refused authorization
+        /// code) or an unreachable server fails with QuavaRiaException.
         /// </summary>
         private static void Connect(IEyeControlService service)
         {
@@ -306,10 +306,10 @@ namespace Tobii.QuavaRia.Client
                     service.Subscribe(eventId);
                 }
             }
-            catch (FaultException)
+            catch (FaultException ex)
             {
                 Abandon(service);
-                throw;
+                throw new QuavaRiaException(ex.Message, ex);
             }
             catch (Exception ex)
             {

@@ -24,6 +24,7 @@ using ZalreRia.SharedComponents.Localization;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 using Settings = Tobii.QuavaRia.Client.Settings;
+using WindowsControlSettings = Tobii.QuavaRia.Client.WindowsControlSettings;
 
 namespace Tobii.QuavaRia.EyeControlOptions
 {

@@ -18,10 +18,10 @@ namespace Tobii.QuavaRia.EyeControlOptions
         {        
             // Needs a window that already has its handle; -16 selects the window style.
             IntPtr hwnd = new WindowInteropHelper(window).Handle;
-            var currentValue = NativeMethods.GetWindowLong(hwnd, -16);
+            var currentValue = Win32.Native.GetWindowLong(hwnd, -16);
             // Clears bit 0x80000 (-524289 is its complement), so the title bar loses its close
             // button.
-            NativeMethods.SetWindowLong(hwnd, -16, currentValue & -524289);
+            Win32.Native.SetWindowLong(hwnd, -16, currentValue & -524289);
         }
     }
 }

@@ -59,17 +59,35 @@ namespace Tobii.QuavaRia.Client.Services
                 }
                 return result;
             }
-            var instance = Activator.CreateInstance(underlying, true);
-            foreach (var property in underlying.GetProperties(Members).Where(p => IsVisible(p.GetSetMethod(true)) && p.GetIndexParameters().Length == 0))
+            return MapOnto(source, Activator.CreateInstance(underlying, true));
+        }
+
+        /// <summary>
+        /// Copies the source's members onto an existing object (nested objects too), so members
+        /// the source does not have keep their values.
+        /// </summary>
+        public static object MapOnto(object source, object target)
+        {
+            var sourceType = source.GetType();
+            foreach (var property in target.GetType().GetProperties(Members).Where(p => IsVisible(p.GetSetMethod(true)) && p.GetIndexParameters().Length == 0))
             {
                 var from = sourceType.GetProperty(property.Name, Members);
                 if (from == null || !IsVisible(from.GetGetMethod(true)) || from.GetIndexParameters().Length > 0)
                 {
                     continue;
                 }
-                property.SetValue(instance, Map(from.GetValue(source, null), property.PropertyType), null);
+                var value = from.GetValue(source, null);
+                var current = property.GetGetMethod(true) != null ? property.GetValue(target, null) : null;
+                if (value != null && current != null && IsMemberwise(property.PropertyType) && IsMemberwise(value.GetType()))
+                {
+                    MapOnto(value, current);
+                }
+                else
+                {
+                    property.SetValue(target, Map(value, property.PropertyType), null);
+                }
             }
-            return instance;
+            return target;
         }
 
         /// <summary>
@@ -118,6 +136,11 @@ namespace Tobii.QuavaRia.Client.Services
             new[] { "UnknownEye", "Unknown" }, new[] { "Unknown", "UnknownEye" }, new[] { "None", "UnknownEye" },
             new[] { "Finished", "Success" }
         };
+
+        private static bool IsMemberwise(Type type)
+        {
+            return type.IsClass && type != typeof(string) && !typeof(IEnumerable).IsAssignableFrom(type);
+        }
 
         private static Type ConcreteType(Type type)
         {

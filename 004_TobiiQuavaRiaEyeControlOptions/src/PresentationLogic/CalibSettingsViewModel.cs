@@ -14,7 +14,7 @@ namespace Tobii.QuavaRia.EyeControlOptions.PresentationLogic
     using Tobii.QuavaRia.EyeControlOptions.Presentation.Panels;
     using Tobii.QuavaRia.EyeControlOptions.Utilities;
     using Point = System.Windows.Point;
-    using Resources = Tobii.QuavaRia.EyeControlOptions.Properties.Resources;
+    using TrackedEye = Tobii.QuavaRia.Client.TrackedEye;
 
     /// <summary>Handles the view model for the Calibration settings view. </summary>
     public partial class CalibSettingsViewModel : ViewModelBase, IDisposable

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Tobii.QuavaRia.Client;
-using Tobii.QuavaRia.EyeControlOptions.ModelLogic;
 using Tobii.QuavaRia.Common;
 using System.Windows.Threading;
 using System.IO;
