@@ -1,4 +1,5 @@
 using System;
+using Tobii.QuavaRia.Common;
 
 namespace Tobii.QuavaRia.Common.Data
 {

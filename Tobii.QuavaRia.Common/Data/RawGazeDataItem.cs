@@ -1,4 +1,5 @@
 using System;
+using Tobii.QuavaRia.Common;
 using System.Runtime.Serialization;
 using System.Windows;
 

@@ -1,7 +1,8 @@
 using System;
 using System.Windows;
+using Tobii.QuavaRia.Common.Data;
 
-namespace Tobii.QuavaRia.Common.Data
+namespace Tobii.QuavaRia.Common
 {
     /// <summary>
     /// One gaze sample: the gaze point on screen, the eyes' positions in the camera and their
