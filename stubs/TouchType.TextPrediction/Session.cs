@@ -114,8 +114,20 @@ namespace TouchType.TextPrediction
             _models.TrimExcess();
         }
 
+        /// <summary>
+        /// Learned models are written to their files before the session closes.
+        /// </summary>
         public void Dispose()
         {
+            try
+            {
+                Trainer.Write();
+            }
+            catch (Exception e)
+            {
+                SwiftKeySDK.Write(LogLevel.ERROR, "Could not write the learned models: " + e.Message);
+            }
+
             _models.Clear();
         }
     }

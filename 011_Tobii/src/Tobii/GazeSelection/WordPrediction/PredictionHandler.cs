@@ -30,7 +30,7 @@ namespace Tobii.GazeSelection.WordPrediction
         private ILanguagePackHandler _languagePackHandler;
         private string _recentTextToGeneratePredictions = string.Empty;
         
-        protected internal PredictionHandler()
+        protected internal PredictionHandler() : this(null, new DirectoryWrapper())
         {
         }
 

@@ -9,17 +9,18 @@ namespace LanriNia.Communicator.Prediction.Models
 
     using global::ZalreRia.SharedComponents.Extensions;
 
-    using Prediction;
-    using Punctuation;
+    using global::Tobii.GazeSelection.WordPrediction.Models;
+    using global::Tobii.GazeSelection.WordPrediction.Models.Punctuation;
+    using global::ZalreRia.SharedComponents.WordPrediction.Models.Prediction;
 
     using SwiftKeyCommands;
-    using SwiftKeyWrappers;
+    using global::Tobii.GazeSelection.WordPrediction.Models.SwiftKeyWrappers;
 
     using global::Tobii.GazeSelection.Common;
     using global::Tobii.GazeSelection.Common.Settings;
 
     using global::LanriNia.Communicator.Utilities.Files;
-    using LanriNia.Communicator.Prediction.Utilities;
+    using global::ZalreRia.SharedComponents.WordPrediction.Utilities;
 
     using TouchType.TextPrediction;
 

@@ -1,5 +1,8 @@
 using System;
 using System.ComponentModel;
+using Tobii.GazeSelection.WordPrediction.Models;
+using ZalreRia.SharedComponents.WordPrediction;
+using ZalreRia.SharedComponents.WordPrediction.Models.Prediction;
 
 namespace LanriNia.Communicator.Prediction.Models.Prediction {
     internal class SwiftKeyPrediction : IPrediction {

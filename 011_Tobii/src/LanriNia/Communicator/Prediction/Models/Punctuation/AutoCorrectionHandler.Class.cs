@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
-using LanriNia.Communicator.Prediction.Models.Punctuation.Actions;
+using Tobii.GazeSelection.WordPrediction.Models;
+using Tobii.GazeSelection.WordPrediction.Models.Punctuation;
+using ZalreRia.SharedComponents.WordPrediction;
 
 namespace LanriNia.Communicator.Prediction.Models.Punctuation {
     internal class AutoCorrectionHandler : IAutoCorrectionHandler {

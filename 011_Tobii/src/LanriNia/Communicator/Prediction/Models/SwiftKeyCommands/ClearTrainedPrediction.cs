@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using LanriNia.Communicator.Prediction.Utilities;
+using Tobii.GazeSelection.WordPrediction.Models;
+using ZalreRia.SharedComponents.WordPrediction.Utilities;
 using LanriNia.Communicator.Utilities.Files;
 
 namespace LanriNia.Communicator.Prediction.Models.SwiftKeyCommands

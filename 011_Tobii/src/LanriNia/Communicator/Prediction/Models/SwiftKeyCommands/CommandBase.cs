@@ -3,7 +3,8 @@ namespace LanriNia.Communicator.Prediction.Models.SwiftKeyCommands
     using System;
     using System.Globalization;
 
-    using LanriNia.Communicator.Prediction.Utilities;
+    using Tobii.GazeSelection.WordPrediction.Models;
+    using ZalreRia.SharedComponents.WordPrediction.Utilities;
 
     internal abstract class CommandBase : IDisposable
     {

@@ -1,7 +1,8 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using TouchType.TextPrediction;
-using LanriNia.Communicator.Prediction.Utilities;
+using Tobii.GazeSelection.WordPrediction.Models;
+using ZalreRia.SharedComponents.WordPrediction.Utilities;
 
 namespace LanriNia.Communicator.Prediction.Models.SwiftKeyCommands
 {

@@ -1,5 +1,6 @@
 using System.Globalization;
-using LanriNia.Communicator.Prediction.Utilities;
+using Tobii.GazeSelection.WordPrediction.Models;
+using ZalreRia.SharedComponents.WordPrediction.Utilities;
 
 namespace LanriNia.Communicator.Prediction.Models.SwiftKeyCommands
 {

@@ -3,8 +3,9 @@ using System.Globalization;
 using System.Linq;
 using TouchType.TextPrediction;
 using LanriNia.Communicator.Prediction.Models.SwiftKeyWrappers;
-using LanriNia.Communicator.Prediction.Utilities;
-using SwiftKeyPrediction = LanriNia.Communicator.Prediction.Models.Prediction.IPredictionItem;
+using Tobii.GazeSelection.WordPrediction.Models;
+using ZalreRia.SharedComponents.WordPrediction.Utilities;
+using SwiftKeyPrediction = ZalreRia.SharedComponents.WordPrediction.Models.Prediction.IPredictionItem;
 
 namespace LanriNia.Communicator.Prediction.Models.SwiftKeyCommands
 {
@@ -53,7 +54,7 @@ namespace LanriNia.Communicator.Prediction.Models.SwiftKeyCommands
 
         protected override void Execute(ISwiftKeyPredictionContext context, string arguments)
         {
-            arguments = Utilities.Utilities.NormalizeInput(arguments);
+            arguments = global::ZalreRia.SharedComponents.WordPrediction.Utilities.Utilities.NormalizeInput(arguments);
             // A single word with no space is lowercased at its first letter so the engine does not
             // treat a typed capital as part of the word.
             if (ShouldPredictAsLowerCaseLetter(arguments))

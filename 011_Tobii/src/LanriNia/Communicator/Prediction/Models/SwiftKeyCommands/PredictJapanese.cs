@@ -2,8 +2,9 @@ using System;
 using System.Linq;
 using TouchType.TextPrediction;
 using LanriNia.Communicator.Prediction.Models.SwiftKeyWrappers;
-using LanriNia.Communicator.Prediction.Utilities;
-using SwiftKeyPrediction = LanriNia.Communicator.Prediction.Models.Prediction.IPredictionItem;
+using Tobii.GazeSelection.WordPrediction.Models;
+using ZalreRia.SharedComponents.WordPrediction.Utilities;
+using SwiftKeyPrediction = ZalreRia.SharedComponents.WordPrediction.Models.Prediction.IPredictionItem;
 
 namespace LanriNia.Communicator.Prediction.Models.SwiftKeyCommands
 {
@@ -57,7 +58,7 @@ namespace LanriNia.Communicator.Prediction.Models.SwiftKeyCommands
 
         protected override void Execute(ISwiftKeyPredictionContext context, string arguments)
         {
-            arguments = Utilities.Utilities.NormalizeInput(arguments);
+            arguments = global::ZalreRia.SharedComponents.WordPrediction.Utilities.Utilities.NormalizeInput(arguments);
             var currentWord = string.Empty;
             var context_ = string.Empty;
             if (!string.IsNullOrEmpty(arguments))

@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
 using TouchType.TextPrediction;
-using LanriNia.Communicator.Prediction.Models.Punctuation;
-using LanriNia.Communicator.Prediction.Utilities;
+using Tobii.GazeSelection.WordPrediction.Models;
+using Tobii.GazeSelection.WordPrediction.Models.Punctuation;
 using PunctuatorAction = TouchType.TextPrediction.Punctuator.Action;
 
 namespace LanriNia.Communicator.Prediction.Models.SwiftKeyCommands

@@ -1,4 +1,4 @@
-using LanriNia.Communicator.Prediction.Models.Prediction;
+using ZalreRia.SharedComponents.WordPrediction.Models.Prediction;
 
 namespace LanriNia.Communicator.Prediction.Models.SwiftKeyWrappers
 {

@@ -24,7 +24,7 @@ namespace Tobii.GazeSelection.WordPrediction.Models.SwiftKeyWrappers
         /// <summary>
         /// Copies the values out of the SDK prediction at construction.
         /// </summary>
-        public SwiftKeyPredictionItem(Prediction prediction)
+        public SwiftKeyPredictionItem(TouchType.TextPrediction.Prediction prediction)
         {
             FullPrediction = prediction.FullPrediction;
             Probability = prediction.Probability;

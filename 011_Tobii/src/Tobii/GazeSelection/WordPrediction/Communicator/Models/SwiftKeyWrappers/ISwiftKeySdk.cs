@@ -1,0 +1,20 @@
+using LanriNia.Communicator.Prediction.Models.SwiftKeyWrappers;
+using TouchType.TextPrediction;
+
+namespace Tobii.GazeSelection.WordPrediction.Communicator.Models.SwiftKeyWrappers
+{
+    /// <summary>
+    /// The older copy's SDK entry point: creates licensed sessions in its own session wrapper and
+    /// forwards SDK log events.
+    /// </summary>
+    public interface ISwiftKeySdk
+    {
+        event LogHandler OnLogEvent;
+
+        string SourceVersion { get; }
+
+        string Version { get; }
+
+        ISwiftKeySession CreateSession(string license);
+    }
+}
