@@ -5,6 +5,8 @@ namespace Tobii.QuavaRia.PlatformServices.Win32
     /// </summary>
     public enum WindowsMessage
     {
-        WM_CLOSE = 0x0010
+        WM_CLOSE = 0x0010,
+        WM_POWERBROADCAST = 0x0218,
+        WM_DEVICECHANGE = 0x0219
     }
 }

@@ -1,0 +1,10 @@
+// Stands in for Managed DirectX DirectInput's DeviceDataFormat (the predefined data formats).
+namespace Microsoft.DirectX.DirectInput
+{
+    public enum DeviceDataFormat
+    {
+        Keyboard = 0,
+        Mouse = 1,
+        Joystick = 2
+    }
+}

@@ -1,0 +1,26 @@
+// Stands in for Managed DirectX DirectInput's DeviceList, the non-generic collection Manager.GetDevices returns.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Microsoft.DirectX.DirectInput
+{
+    public class DeviceList : IEnumerable
+    {
+        private readonly List<DeviceInstance> _devices;
+
+        internal DeviceList(IEnumerable<DeviceInstance> devices)
+        {
+            _devices = new List<DeviceInstance>(devices);
+        }
+
+        public int Count
+        {
+            get { return _devices.Count; }
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return _devices.GetEnumerator();
+        }
+    }
+}
