@@ -10,11 +10,19 @@ using System.Runtime.CompilerServices;
 using System.Runtime.ConstrainedExecution;
 
 /// <summary>
-/// Each field holds a reflection handle to one device entry point and is null until assigned
-/// elsewhere.
+/// Each field holds a reflection handle to one device entry point: the DALVIREN adapter's public
+/// EntryPoint method of the same name.
 /// </summary>
 class EntryPointMethods
 {
+  static EntryPointMethods()
+  {
+    foreach (var field in typeof(EntryPointMethods).GetFields(BindingFlags.Public | BindingFlags.Static))
+    {
+      field.SetValue(null, typeof(Tobii.QuavaRia.DalvirenAdapter.EntryPoint).GetMethod(field.Name, BindingFlags.Public | BindingFlags.Static));
+    }
+  }
+
   public static System.Reflection.MethodInfo Initialize;
   public static System.Reflection.MethodInfo Terminate;
   public static System.Reflection.MethodInfo SetControls;
