@@ -39,7 +39,7 @@ namespace Tobii.QuavaRia.Server.Input
             InputDevice input = null;
             switch (deviceInfo.DeviceType)
             {
-                case InputDeviceType.KeyboardDevice:
+                case InputDeviceType.Keyboard:
                     KeyboardDevice keyboard = new KeyboardDevice(deviceInfo);
 
                     // On Android F13 and F14 carry switch states, so they are kept out of keyboard
@@ -52,10 +52,10 @@ namespace Tobii.QuavaRia.Server.Input
 
                     input = keyboard;
                     break;
-                case InputDeviceType.MouseDevice:
+                case InputDeviceType.Mouse:
                     input = new MouseDevice(deviceInfo);
                     break;
-                case InputDeviceType.GameControllerDevice:
+                case InputDeviceType.Switch:
                     // The switch emulator arrives as a game controller and is picked out by this
                     // exact device name.
                     if (deviceInfo.DeviceName == "KeyboardSwitchEmulator")

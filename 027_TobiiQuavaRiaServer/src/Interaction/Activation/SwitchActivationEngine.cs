@@ -69,8 +69,8 @@ namespace Tobii.QuavaRia.Server.Interaction.Activation
             }
             else
             {
-                _inputAggregator.Switch.FilterOptions = (settings.ClickPressDurationMs > 0 ? InputDeviceFilterOptions.ClickPressDuration : 0) |
-                                                        (settings.ClickRepeatDurationMs > 0 ? InputDeviceFilterOptions.ClickRepeatDuration : 0);
+                _inputAggregator.Switch.FilterOptions = (settings.ClickPressDurationMs > 0 ? InputDeviceFilterOptions.FilterOnDuration : 0) |
+                                                        (settings.ClickRepeatDurationMs > 0 ? InputDeviceFilterOptions.FilterRepeatClicks : 0);
                 _inputAggregator.Switch.ClickPressDurationMs = settings.ClickPressDurationMs.Value;
                 _inputAggregator.Switch.ClickRepeatDurationMs = settings.ClickRepeatDurationMs.Value;
             }
