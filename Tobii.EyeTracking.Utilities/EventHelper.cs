@@ -10,7 +10,7 @@ namespace Tobii.EyeTracking.Utilities
         /// <summary>
         /// Raises the event if anyone is subscribed to it.
         /// </summary>
-        public static void Fire<T>(EventHandler<T> handler, object sender, T e) where T : EventArgs {
+        public static void Fire<T>(this EventHandler<T> handler, object sender, T e) where T : EventArgs {
             if (handler != null) {
                 handler(sender, e);
             }

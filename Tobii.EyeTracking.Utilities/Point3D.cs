@@ -11,11 +11,11 @@ namespace Tobii.EyeTracking.Utilities
             Z = z;
         }
 
-        public double X { get; set; }
+        public double X { get; private set; }
 
-        public double Y { get; set; }
+        public double Y { get; private set; }
 
-        public double Z { get; set; }
+        public double Z { get; private set; }
 
         public override string ToString() {
             return string.Format("Point3D [X={0} , Y={1} , Z={2} ]", X, Y, Z);
