@@ -17,6 +17,7 @@ using Tobii.QuavaRia.Server.Presentation;
 using System;
 using System.Windows.Threading;
 using CoordinateEventArgs = Tobii.QuavaRia.Common.Data.CoordinateEventArgs;
+using InteractionRegion = Tobii.QuavaRia.Server.Interaction.InteractionRegion;
 using Tobii.QuavaRia.PlatformServices.Input;
 
 namespace Tobii.QuavaRia.Server

@@ -7,7 +7,6 @@ namespace Tobii.QuavaRia.Server
 	using System.ServiceModel;
 	using System.Threading;
 	using System.Windows;
-	using Client;
 	using Client.Interaction.Wpf;
 	using Client.Services;
 	using Common;
@@ -283,7 +282,7 @@ namespace Tobii.QuavaRia.Server
 			_settingsProvider.Update(InternalClientName, ourClientSettings);
 			var interactionManager = new ClientInteractionManager(_tecServerContext.MainDispatcher, _errorReportingService);
 			var eyeControlServiceBridge = new EyeControlServiceBridge(_tecServerContext, _interactionManager, interactionManager, _eyeTrackerManager, _keyboardManager, _errorReportingService, _licensingStrategy);
-			TecClient.Init(InternalClientName, String.Empty, eyeControlServiceBridge, false, interactionManager, _errorReportingService);
+			Client.TecClient.Init(InternalClientName, String.Empty, eyeControlServiceBridge, false, interactionManager, _errorReportingService);
 
 			var viewModel = new SystemControlWindowViewModel(_interactionManager, _userProfileManager, _platform);
 			_systemControlWindow = new SystemControlWindow(viewModel);

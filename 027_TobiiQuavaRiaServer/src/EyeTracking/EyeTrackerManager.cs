@@ -18,7 +18,6 @@ using Tobii.EyeTracking.Common;
 using Tobii.EyeTracking.Presentation.Wpf;
 using Tobii.EyeTracking.Presentation.Wpf.Controls;
 using Tobii.EyeTracking.Utilities;
-using Tobii.QuavaRia.Client;
 using Tobii.QuavaRia.Common;
 using Tobii.QuavaRia.Common.Analytics;
 using Tobii.QuavaRia.Common.Data;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Tobii.QuavaRia.Client;
 using Tobii.QuavaRia.Common;
 using Tobii.QuavaRia.Common.Data;
 using Tobii.QuavaRia.Common.Logging;

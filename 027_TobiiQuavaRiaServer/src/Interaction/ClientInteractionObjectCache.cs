@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows;
-using Tobii.QuavaRia.Client;
 using Tobii.QuavaRia.Common;
 using Tobii.QuavaRia.Common.Data;
 

@@ -8,6 +8,7 @@ using Tobii.EyeTracking;
 using Tobii.EyeTracking.Utilities;
 using Tobii.QuavaRia.Common.Data;
 using Timer = System.Timers.Timer;
+using Rect = System.Windows.Rect;
 using System.Timers;
 
 
