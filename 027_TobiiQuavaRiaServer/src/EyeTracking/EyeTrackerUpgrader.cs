@@ -5,7 +5,6 @@ using Tobii.EyeTracking;
 using Tobii.EyeTracking.Common;
 using Tobii.QuavaRia.Common;
 using Tobii.QuavaRia.Common.Data;
-using Tobii.QuavaRia.Common.Diagnostics;
 
 namespace Tobii.QuavaRia.Server.EyeTracking
 {

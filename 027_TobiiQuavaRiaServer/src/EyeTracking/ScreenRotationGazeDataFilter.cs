@@ -6,7 +6,6 @@ using Tobii.EyeTracking;
 using Tobii.EyeTracking.Common;
 using Tobii.QuavaRia.Common;
 using Tobii.QuavaRia.Common.Data;
-using Tobii.QuavaRia.Common.Diagnostics;
 using Tobii.QuavaRia.PlatformServices;
 using Tobii.QuavaRia.PlatformServices.Win32;
 

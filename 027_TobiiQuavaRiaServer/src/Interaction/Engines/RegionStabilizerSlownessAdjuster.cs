@@ -1,5 +1,4 @@
 using Tobii.QuavaRia.Common;
-using Tobii.QuavaRia.Common.Data.Structures;
 using System;
 using System.Linq;
 using System.Windows;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Threading;
 
-namespace Tobii.QuavaRia.Utilities.Threading
+namespace Tobii.QuavaRia.Server
 {
     /// <summary>
     /// Runs the delegates it is given one after another, in the order added, on its own thread, so
