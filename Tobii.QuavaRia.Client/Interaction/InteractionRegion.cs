@@ -9,7 +9,17 @@ namespace Tobii.QuavaRia.Client.Interaction
     /// </summary>
     public abstract class InteractionRegion : IInteractionRegion
     {
-        public abstract object RegionIdentifier { get; }
+        object IInteractionRegion.RegionIdentifier
+        {
+            get { return Identifier; }
+        }
+
+        /// <summary>
+        /// What identifies the region in Regions.Remove; each kind of region shows it typed as
+        /// its RegionIdentifier.
+        /// </summary>
+        protected abstract object Identifier { get; }
+
         public abstract Rect? ScreenBounds { get; }
 
         public bool? Enabled { get; set; }

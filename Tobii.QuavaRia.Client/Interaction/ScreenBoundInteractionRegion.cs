@@ -17,7 +17,12 @@ namespace Tobii.QuavaRia.Client.Interaction
 
         public Rect Region { get; set; }
 
-        public override object RegionIdentifier
+        public object RegionIdentifier
+        {
+            get { return _identifier; }
+        }
+
+        protected override object Identifier
         {
             get { return _identifier; }
         }

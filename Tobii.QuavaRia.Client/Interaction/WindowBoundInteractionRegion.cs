@@ -21,7 +21,12 @@ namespace Tobii.QuavaRia.Client.Interaction
             _identifier = regionIdentifier;
         }
 
-        public override object RegionIdentifier
+        public WindowBoundInteractionRegionIdentifier RegionIdentifier
+        {
+            get { return _identifier; }
+        }
+
+        protected override object Identifier
         {
             get { return _identifier; }
         }

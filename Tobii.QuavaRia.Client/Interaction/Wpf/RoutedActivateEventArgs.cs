@@ -1,0 +1,18 @@
+using System.Windows;
+
+namespace Tobii.QuavaRia.Client.Interaction.Wpf
+{
+    /// <summary>
+    /// WindowBoundInteraction.Activate: the server activated the element's region.
+    /// </summary>
+    public class RoutedActivateEventArgs : RoutedEventArgs
+    {
+        public RoutedActivateEventArgs(RoutedEvent routedEvent, object source, ActivationSource activationSource)
+            : base(routedEvent, source)
+        {
+            ActivationSource = activationSource;
+        }
+
+        public ActivationSource ActivationSource { get; private set; }
+    }
+}
