@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using Tobii.QuavaRia.Common;
 
 namespace ZalreRia.SharedComponents.Logging
 {
@@ -14,10 +15,32 @@ namespace ZalreRia.SharedComponents.Logging
         private static readonly object SyncRoot = new object();
         private static readonly Dictionary<string, int> LogarithmicCounts = new Dictionary<string, int>();
         private static string _logFilePath;
+        private static IErrorReportingService _errorReportingService;
 
         public static string LogFilePath
         {
             get { return _logFilePath; }
+        }
+
+        /// <summary>
+        /// The suite's error reporting service, writing to this log.
+        /// </summary>
+        public static IErrorReportingService ErrorReportingService
+        {
+            get
+            {
+                lock (SyncRoot)
+                {
+                    if (_errorReportingService == null)
+                    {
+                        var service = new Tobii.QuavaRia.Common.ErrorReportingService();
+                        service.AddLogger(new LogTarget());
+                        _errorReportingService = service;
+                    }
+
+                    return _errorReportingService;
+                }
+            }
         }
 
         public static void Configure(string applicationName)
@@ -95,6 +118,15 @@ namespace ZalreRia.SharedComponents.Logging
                     System.Diagnostics.Trace.WriteLine(line);
                 }
             }
+        }
+    
+        private class LogTarget : ILog
+        {
+            public void Debug(object message, Exception e) { Write("DEBUG", Convert.ToString(message, CultureInfo.InvariantCulture), e); }
+            public void Info(object message, Exception e) { Write("INFO", Convert.ToString(message, CultureInfo.InvariantCulture), e); }
+            public void Warn(object message, Exception e) { Write("WARN", Convert.ToString(message, CultureInfo.InvariantCulture), e); }
+            public void Error(object message, Exception e) { Write("ERROR", Convert.ToString(message, CultureInfo.InvariantCulture), e); }
+            public void Fatal(object message, Exception e) { Write("FATAL", Convert.ToString(message, CultureInfo.InvariantCulture), e); }
         }
     }
 }

@@ -75,7 +75,7 @@ namespace Tobii.GazeSelection.Taskbar.Model
 
         private void WriteToSettingsStore(ISettingsStore settingsStore)
         {
-            settingsStore.StoreValue(GazeSelectionSettings.ActivationMethod, UseSwitch ? ActivationMethod.Switch : ActivationMethod.Dwell);
+            settingsStore.StoreValue(GazeSelectionSettings.ActivationMethod, UseSwitch ? ActivationMethod.Switch : ActivationMethod.Fixation);
 
             // Precision below 0.5 skips zooming altogether.
             settingsStore.StoreValue(GazeSelectionSettings.BypassZoom, (Precision < 0.5));

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Tobii.GazeSelection.Common.Win8;
-using ZalreRia.SharedComponents.Color.Immersive;
 using ZalreRia.SharedComponents.Logging;
 
 namespace Tobii.GazeSelection.Taskbar.Resources

@@ -325,9 +325,9 @@ namespace Tobii.GazeSelection.Taskbar.ViewModels
                     ButtonsAlignment = VerticalAlignment.Top;
                     SetTaskbarPageSet(KeyboardTaskPages, false);
                     break;
-                // Off leaves ButtonsAlignment at whatever the last docked keyboard set it to; only
+                // None leaves ButtonsAlignment at whatever the last docked keyboard set it to; only
                 // the constructor sets Center.
-                case KeyboardDockSide.Off:
+                case KeyboardDockSide.None:
                     SetTaskbarPageSet(TaskPages, false);
                     break;
             }

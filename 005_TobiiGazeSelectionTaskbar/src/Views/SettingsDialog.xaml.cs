@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
-using ZalreRia.SharedComponents.Color.Immersive;
+using Tobii.GazeSelection.Common.Win8;
 using ZalreRia.SharedComponents.Logging;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.Views;

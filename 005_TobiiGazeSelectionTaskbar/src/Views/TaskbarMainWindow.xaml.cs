@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Interactivity;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
-using Tobii.GazeSelection.Taskbar.UsageCount;
 using Tobii.GazeSelection.Taskbar.ViewModels;
 using Tobii.GazeSelection.Taskbar.Views.BarWindows;
 

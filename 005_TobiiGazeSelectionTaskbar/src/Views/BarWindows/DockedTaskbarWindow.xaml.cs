@@ -313,7 +313,7 @@ namespace Tobii.GazeSelection.Taskbar.Views.BarWindows
                         {
                             viewModel.TaskbarWindowHeight = Height;
 
-                            if (KeyboardDockSide != KeyboardDockSide.Disabled)
+                            if (KeyboardDockSide != KeyboardDockSide.None)
                             {
                                 var availableScreenHeight = viewModel.GetAvailableScreenHeight;
 

@@ -96,8 +96,8 @@ namespace Tobii.GazeSelection.Taskbar.Views.BarWindows
         {
             switch (eventArgs.Message)
             {
-                case AppBarMessageType.FullscreenEntered:
-                    // The first FullscreenEntered is ignored and only clears the flag, so
+                case AppBarMessageType.FullScreenAppOpened:
+                    // The first FullScreenAppOpened is ignored and only clears the flag, so
                     // fullscreen mode turns on from the second such message onward.
                     if (!_firstTimeEnteringFullscreen)
                     {
@@ -108,7 +108,7 @@ namespace Tobii.GazeSelection.Taskbar.Views.BarWindows
                         _firstTimeEnteringFullscreen = false;
                     }
                     break;
-                case AppBarMessageType.FullscreenExited:
+                case AppBarMessageType.FullScreenAppClosed:
                     _desktopFullscreenModeActive = false;
                     break;
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using Tobii.GazeSelection.Common;
+using Tobii.GazeSelection.Common.Mouse;
 using Tobii.GazeSelection.Common.Views;
 using ZalreRia.SharedComponents.Utilities;
 
@@ -21,7 +22,7 @@ namespace Tobii.GazeSelection.Taskbar.Views.BarWindows
             // Showing the bar does not take focus from the window the user is working in.
             ShowActivated = false;
             // A click on the bar restores the system cursors, which gaze tasks may have changed.
-            MouseDown += (sender, args) => CursorUtilities.ResetAllDefaultCursors();
+            MouseDown += (sender, args) => CursorUtils.ResetAllDefaultCursors();
             // By default hiding the bar also disables tasks; ShowDockWindow resets it to this
             // default.
             DisableTasksOnHide = true;

@@ -6,7 +6,7 @@ namespace Tobii.GazeSelection.Taskbar.Views.BarWindows
     using System.Windows.Interop;
     using Common;
     using Common.DisplayAreaHandling;
-    using ZalreRia.SharedComponents.Color.Immersive;
+    using Tobii.GazeSelection.Common.Win8;
     using ZalreRia.SharedComponents.Extensions;
     using ZalreRia.SharedComponents.Logging;
 

@@ -15,7 +15,7 @@ namespace Tobii.GazeSelection.Taskbar.Views.SampleData
         {
             // Builds its own display area provider on the current dispatcher for the primary
             // screen, so no MEF container is needed.
-            var sampleTaskPageViewModel = new SampleTaskPageViewModel(new DisplayAreaProvider(Dispatcher.CurrentDispatcher, new EyeTrackedScreen.PrimaryScreenProvider()));
+            var sampleTaskPageViewModel = new SampleTaskPageViewModel(new DisplayAreaProvider(Dispatcher.CurrentDispatcher, new Common.DisplayAreaHandling.EyeTrackedScreen.PrimaryScreenProvider()));
 
             TaskPages.Add(sampleTaskPageViewModel);
 

@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+
+namespace Tobii.GazeSelection.Taskbar.Model
+{
+    /// <summary>
+    /// Filters the raw enter and leave events of the registered task buttons into task events.
+    /// </summary>
+    public interface IEnterLeaveFilterModel
+    {
+        event EventHandler<CoordinateLeaveEnterEventArgs> TaskEnter;
+        event EventHandler<CoordinateLeaveEnterEventArgs> TaskLeave;
+
+        void RegisterTaskModelListeners(IEnumerable<ITaskModel> taskModels);
+        void RegisterTaskModelListener(ITaskModel model);
+        void UnregisterTaskModelListeners();
+    }
+}
