@@ -1,7 +1,6 @@
 using System.Threading;
 using System.Windows;
 using Tobii.QuavaRia.Client.Interaction;
-using Tobii.QuavaRia.Client.Tracking;
 using Tobii.QuavaRia.Common;
 using Tobii.QuavaRia.Common.Data;
 using Tobii.QuavaRia.Common.ServiceContracts;
