@@ -186,6 +186,24 @@ namespace Tobii.GazeSelection.Common
             SetOwner(window, ownerWindowHandle);
         }
 
+        public static IntPtr GetHandle(this Window window)
+        {
+            return new WindowInteropHelper(window).Handle;
+        }
+
+        /// <summary>
+        /// The extended window style bits (GWL_EXSTYLE) of the window with the given handle.
+        /// </summary>
+        public static int GetAttributes(this Window window, IntPtr handle)
+        {
+            return NativeMethods.GetWindowLong(handle, NativeMethods.GWL_EXSTYLE);
+        }
+
+        public static void SetAttributes(this Window window, IntPtr handle, int extendedStyles)
+        {
+            NativeMethods.SetWindowLong(handle, NativeMethods.GWL_EXSTYLE, extendedStyles);
+        }
+
         public static IntPtr GetWindowHandle(string windowTitleBarText)
         {
             var windowHandle = IntPtr.Zero;

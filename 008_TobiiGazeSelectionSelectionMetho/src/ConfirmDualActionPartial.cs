@@ -1,3 +1,4 @@
+using Tobii.GazeSelection.SelectionMethods.Zoom;
 using System;
 using System.ComponentModel.Composition;
 using Tobii.GazeSelection.SelectionMethods.Zoom.Models;

@@ -28,7 +28,7 @@ namespace Tobii.GazeSelection.SelectionMethods
             _workflowChangedNotifier = workflowChangedNotifier;
 
             // Locate the move cursor trigger by trigger type MoveCursor
-            _moveCursorTrigger = triggerLocator.Locate(TriggerType.MoveCursor);
+            _moveCursorTrigger = triggerLocator.Locate(TriggerType.ActivationFeedbackTrigger);
 
             // The start state only prepares subscriptions; leaving it depends on the trigger
             // transition added in ChainContinuationOnSuccess.

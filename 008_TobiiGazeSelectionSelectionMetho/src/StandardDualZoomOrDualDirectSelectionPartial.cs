@@ -1,3 +1,4 @@
+using Tobii.GazeSelection.SelectionMethods.Zoom;
 using System.ComponentModel.Composition;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
@@ -54,8 +55,8 @@ namespace Tobii.GazeSelection.SelectionMethods
             IDisplayAreaProvider areaProvider,
             INotifyWorkflowChanged workflowChangeNotifier)
             : base(zoomSelectionMethod, coordinateProvider, settingsStore, areaProvider, new ManualTrigger(),
-                new ManualTrigger(), triggerLocator.Locate(TriggerType.StartZoom),
-                triggerLocator.Locate(TriggerType.StopZoom), workflowChangeNotifier)
+                new ManualTrigger(), triggerLocator.Locate(TriggerType.BeginTrigger),
+                triggerLocator.Locate(TriggerType.BeginTimer), workflowChangeNotifier)
         {
             _triggerLocator = triggerLocator;
 
@@ -68,7 +69,7 @@ namespace Tobii.GazeSelection.SelectionMethods
                 _workflowType = WorkflowType.PureZoom;
             }
             else if (settingsStore.GetValueOrDefault(GazeSelectionSettings.ActivationMethod) !=
-                     ActivationMethod.Tracker)
+                     ActivationMethod.Switch)
             {
                 _workflowType = WorkflowType.PureDirectSelection;
             }
@@ -80,8 +81,8 @@ namespace Tobii.GazeSelection.SelectionMethods
             switch (_workflowType)
             {
                 case WorkflowType.PureZoom:
-                    _standardSecondZoomStartTrigger = _triggerLocator.Locate(TriggerType.StandardSecondZoomStart);
-                    _standardSecondZoomStopTrigger = _triggerLocator.Locate(TriggerType.StandardSecondZoomStop);
+                    _standardSecondZoomStartTrigger = _triggerLocator.Locate(TriggerType.TimerEndDwellTrigger);
+                    _standardSecondZoomStopTrigger = _triggerLocator.Locate(TriggerType.BeginTimer);
                     break;
 
                 case WorkflowType.PureDirectSelection:
@@ -94,8 +95,8 @@ namespace Tobii.GazeSelection.SelectionMethods
                     StartState = _directSelectionWorkflow.StartState;
                     break;
                 case WorkflowType.Mixed:
-                    _startSelectionTrigger = _triggerLocator.Locate(TriggerType.StartDirectSelection);
-                    _completeSelectionTrigger = _triggerLocator.Locate(TriggerType.DirectSelectionFirstSelection);
+                    _startSelectionTrigger = _triggerLocator.Locate(TriggerType.CloseDownTrigger);
+                    _completeSelectionTrigger = _triggerLocator.Locate(TriggerType.BasicSwitchReleaseTrigger);
 
                     _directSelectionWorkflow = new DualDirectSelectionPartial(settingsStore, coordinateProvider,
                         triggerLocator, areaProvider, workflowChangeNotifier, true);
@@ -224,7 +225,7 @@ namespace Tobii.GazeSelection.SelectionMethods
                     // The zoom choice trigger is located lazily and only in mixed mode; it stays
                     // null until the first start, which UnsubscribeFromAllTriggers and
                     // CompleteSelection allow for.
-                    _chooseZoomTrigger = _triggerLocator.Locate(TriggerType.ZoomFirstSelection);
+                    _chooseZoomTrigger = _triggerLocator.Locate(TriggerType.SwitchTimeoutTimerTrigger);
                     _chooseZoomTrigger.Triggered += ChooseZoomTriggerOnTriggered;
                 }
 

@@ -1,3 +1,4 @@
+using Tobii.GazeSelection.SelectionMethods.Zoom;
 using System.ComponentModel.Composition;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.EyeTracking;
@@ -34,7 +35,7 @@ namespace Tobii.GazeSelection.SelectionMethods
             : base(zoomSelectionMethod, resetTrigger, settingsStore, coordinateProvider, triggerLocator,
                 notifyWorkflowChanged, interactionController)
         {
-            _physicalMouseClickTrigger = triggerLocator.Locate(TriggerType.PhysicalMouseClick);
+            _physicalMouseClickTrigger = triggerLocator.Locate(TriggerType.PhysicalMouseClickTrigger);
         }
 
         public override void ChainContinuationOnSuccess(StateBase<object> nextState)

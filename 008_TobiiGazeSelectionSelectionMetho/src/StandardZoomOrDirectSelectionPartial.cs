@@ -1,3 +1,4 @@
+using Tobii.GazeSelection.SelectionMethods.Zoom;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
@@ -60,7 +61,7 @@ namespace Tobii.GazeSelection.SelectionMethods
                 // Pure zoom is executed when bypass is off or confirm button is shown
                 SetupPureZoom(zoomSelectionMethod, triggerLocator, settingsStore);
             }
-            else if (settingsStore.GetValueOrDefault<ActivationMethod>(GazeSelectionSettings.ActivationMethod) != ActivationMethod.Sticky)
+            else if (settingsStore.GetValueOrDefault<ActivationMethod>(GazeSelectionSettings.ActivationMethod) != ActivationMethod.Switch)
             {
                 // Pure direct selection is executed when bypass is on and sticky mode is off
                 SetupPureDirectSelection(resetTrigger, triggerLocator, directSelectionMethod);
@@ -141,7 +142,7 @@ namespace Tobii.GazeSelection.SelectionMethods
                 AllowsCutoff = false
             };
 
-            ITrigger zoomStartTrigger = triggerLocator.Locate(TriggerType.StartZoomSelectionTrigger);
+            ITrigger zoomStartTrigger = triggerLocator.Locate(TriggerType.BeginTrigger);
             var manualStartTrigger = zoomStartTrigger as IManualTrigger;
 
             StartState = new DelegateState<object>("StandardZoomOrDirectSelectionPartial.StartState", obj =>
@@ -176,7 +177,7 @@ namespace Tobii.GazeSelection.SelectionMethods
         {
             // The same located trigger is both subscribed to on entry and used as the transition
             // to averaging in StartState and the strategy state.
-            _directSelectionOrZoomTrigger = triggerLocator.Locate(TriggerType.ConfigurationErrorTrigger);
+            _directSelectionOrZoomTrigger = triggerLocator.Locate(TriggerType.BasicSwitchReleaseTrigger);
 
             StartState = new DelegateState<object>("StandardZoomOrDirectSelectionPartial.StartState", obj =>
             {
@@ -189,7 +190,7 @@ namespace Tobii.GazeSelection.SelectionMethods
                     _directSelectionOrZoomTrigger.Triggered += OnCompleteDirectSelectionOrZoomTriggered;
                 }
 
-                if (settingsStore.GetValueOrDefault<ActivationMethod>(GazeSelectionSettings.ActivationMethod) == ActivationMethod.Sticky)
+                if (settingsStore.GetValueOrDefault<ActivationMethod>(GazeSelectionSettings.ActivationMethod) == ActivationMethod.Switch)
                 {
                     //In prolonged sticky mode, the pause and go button should only interact on first long fixation in left or double click and
                     //when the tracker is not lost. When the workflow is about to change it still should not interact.
@@ -206,7 +207,7 @@ namespace Tobii.GazeSelection.SelectionMethods
 
             _zoomStartTrigger = new ManualTrigger();
             _zoomStopTrigger = new ManualTrigger();
-            _zoomWorkflow = new SingleZoomPartialBase(zoomSelectionMethod, _zoomStartTrigger, _zoomStopTrigger, triggerLocator.Locate(TriggerType.Correctiontimeoutselectiontrigger),
+            _zoomWorkflow = new SingleZoomPartialBase(zoomSelectionMethod, _zoomStartTrigger, _zoomStopTrigger, triggerLocator.Locate(TriggerType.GazeOutsideDesktopTrigger),
                 _notifyWorkflowChanged, _interactionController, settingsStore);
 
             _strategySelectionState = new DelegateState<DiuPoint>("StandardZoomOrDirectSelectionPartial.StrategySelectionState", point =>
@@ -231,15 +232,15 @@ namespace Tobii.GazeSelection.SelectionMethods
                 AllowsCutoff = false
             };
 
-            StartState.AddTransition(new Transition<DiuPoint>(triggerLocator.Locate(TriggerType.StartZoomSelectionTrigger), _strategySelectionState));
-            StartState.AddTransition(new Transition(triggerLocator.Locate(TriggerType.ConfigurationErrorTrigger), _averagingState));
+            StartState.AddTransition(new Transition<DiuPoint>(triggerLocator.Locate(TriggerType.BeginTrigger), _strategySelectionState));
+            StartState.AddTransition(new Transition(triggerLocator.Locate(TriggerType.BasicSwitchReleaseTrigger), _averagingState));
 
             // Created after the states because the strategy state's delegate reads _zoomTransition
             // only when entered, not when built.
-            _zoomTransition = new ExplicitDataTransition<object>(triggerLocator.Locate(TriggerType.PauseZoomSelectionTrigger), _zoomWorkflow.StartState);
+            _zoomTransition = new ExplicitDataTransition<object>(triggerLocator.Locate(TriggerType.SwitchTimeoutTimerTrigger), _zoomWorkflow.StartState);
 
             _strategySelectionState.AddTransition(_zoomTransition);
-            _strategySelectionState.AddTransition(new Transition(triggerLocator.Locate(TriggerType.ConfigurationErrorTrigger), _averagingState));
+            _strategySelectionState.AddTransition(new Transition(triggerLocator.Locate(TriggerType.BasicSwitchReleaseTrigger), _averagingState));
         }
 
         //When workflow is changing the interaction is blocked and the triggers are unsubscribed

@@ -1,3 +1,4 @@
+using Tobii.GazeSelection.SelectionMethods.Zoom;
 using System.ComponentModel.Composition;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.EyeTracking;

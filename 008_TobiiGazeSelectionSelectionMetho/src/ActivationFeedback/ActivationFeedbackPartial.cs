@@ -44,7 +44,7 @@ namespace Tobii.GazeSelection.SelectionMethods.ActivationFeedback
 
             // The same activation trigger both drives the success transition and the feedback
             // handler.
-            _activationTrigger = triggerLocator.Locate(TriggerType.Activate);
+            _activationTrigger = triggerLocator.Locate(TriggerType.ContinousActivationFeedbackTrigger);
             StartState = new DelegateState<object>("ActivationFeedbackPartial.StartState", StartPartialCallback);
         }
 

@@ -30,7 +30,7 @@ namespace Tobii.GazeSelection.SelectionMethods.AutoHide
             ITriggerLocator triggerLocator,
             INotifyWorkflowChanged notifyWorkflowChanged,
             ITaskbarVisibilityMonitor taskbarVisibilityMonitor)
-            : this(triggerLocator.Locate(TriggerType.AutoHideTaskbar), notifyWorkflowChanged, taskbarVisibilityMonitor, false)
+            : this(triggerLocator.Locate(TriggerType.DesktopGazeAreaTrigger), notifyWorkflowChanged, taskbarVisibilityMonitor, false)
         {
         }
 
@@ -89,7 +89,7 @@ namespace Tobii.GazeSelection.SelectionMethods.AutoHide
         private void EnterAction(object o)
         {
             if (!_taskbarVisibilityMonitor.IsVisible
-                || (SettingsStore.Instance.GetValueOrDefault(GazeSelectionSettings.ActivationMethod) == ActivationMethod.Gaze && (!SettingsStore.Instance.GetValueOrDefault(GazeSelectionSettings.GazeAutoHideTaskbar) || _isOnlyForSwitch))
+                || (SettingsStore.Instance.GetValueOrDefault(GazeSelectionSettings.ActivationMethod) == ActivationMethod.Fixation && (!SettingsStore.Instance.GetValueOrDefault(GazeSelectionSettings.GazeAutoHideTaskbar) || _isOnlyForSwitch))
                 || (SettingsStore.Instance.GetValueOrDefault(GazeSelectionSettings.ActivationMethod) == ActivationMethod.Switch && !SettingsStore.Instance.GetValueOrDefault(GazeSelectionSettings.SwitchAutoHideTaskbar)))
             {
                 // Unsubscribes before firing so handlers from an earlier entry cannot fire a

@@ -18,7 +18,7 @@ namespace Tobii.GazeSelection.SelectionMethods.AutoHide
             ITriggerLocator triggerLocator,
             INotifyWorkflowChanged notifyWorkflowChanged,
             ITaskbarVisibilityMonitor taskbarVisibilityMonitor)
-            : base(triggerLocator.Locate(TriggerType.AutoHideTaskbarWithOffset), notifyWorkflowChanged, taskbarVisibilityMonitor, false)
+            : base(triggerLocator.Locate(TriggerType.DesktopGazeAreaWithTaskbarWidthOffsetTrigger), notifyWorkflowChanged, taskbarVisibilityMonitor, false)
         {
         }
     }

@@ -40,7 +40,7 @@ namespace Tobii.GazeSelection.SelectionMethods.DirectSelection
                 AllowsCutoff = false
             };
 
-            _startState.AddTransition(new Transition(triggerLocator.Locate(TriggerType.ClickTrigger), _averagingState));
+            _startState.AddTransition(new Transition(triggerLocator.Locate(TriggerType.CloseDownTrigger), _averagingState));
         }
 
 
@@ -57,7 +57,7 @@ namespace Tobii.GazeSelection.SelectionMethods.DirectSelection
                 AllowsCutoff = false
             };
 
-            _startState.AddTransition(new Transition(triggerLocator.Locate(TriggerType.ClickTrigger), _averagingState));
+            _startState.AddTransition(new Transition(triggerLocator.Locate(TriggerType.CloseDownTrigger), _averagingState));
         }
 
 

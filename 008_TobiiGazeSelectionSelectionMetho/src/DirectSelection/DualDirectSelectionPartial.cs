@@ -66,10 +66,10 @@ namespace Tobii.GazeSelection.SelectionMethods.DirectSelection
                 AllowsCutoff = false
             };
 
-            _selectionTrigger = _selectImmediately ? (ITrigger)new ManualTrigger() : triggerLocator.Locate(TriggerType.ClickTrigger);
+            _selectionTrigger = _selectImmediately ? (ITrigger)new ManualTrigger() : triggerLocator.Locate(TriggerType.CloseDownTrigger);
             _startState.AddTransition(new Transition(_selectionTrigger, _averagingState));
 
-            var abortInWorkflow = triggerLocator.Locate(TriggerType.InWorkflowAbortTrigger);
+            var abortInWorkflow = triggerLocator.Locate(TriggerType.SwitchTrigger);
             // Any workflow change fires the manual trigger, so the start state leaves through
             // FailureState and closes the overlay.
             workflowChangeNotifier.CurrentWorkflowChanging += CurrentWorkflowChangingHandler;

@@ -5,7 +5,6 @@ namespace Tobii.GazeSelection.SelectionMethods.Resources
 
     using Common.Win8;
 
-    using ZalreRia.SharedComponents.Color.Immersive;
     using ZalreRia.SharedComponents.Logging;
 
     /// <summary>

@@ -1,3 +1,4 @@
+using Tobii.GazeSelection.SelectionMethods.Zoom.Models;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

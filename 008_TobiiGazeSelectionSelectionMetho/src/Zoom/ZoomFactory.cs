@@ -1,3 +1,4 @@
+using Tobii.GazeSelection.SelectionMethods.Zoom.Models;
 using System;
 using System.Windows.Threading;
 using Tobii.GazeSelection.Common;

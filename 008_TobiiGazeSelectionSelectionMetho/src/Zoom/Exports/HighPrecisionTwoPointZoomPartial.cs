@@ -36,10 +36,10 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Exports
             ITriggerLocator triggerLocator,
             INotifyWorkflowChanged workflowChangeNotifier)
             : base(
-                startTrigger: triggerLocator.Locate(TriggerType.EyeTrackerHasAlreadyStarted),
-                stopTrigger: triggerLocator.Locate(TriggerType.EyeTrackerHasStopped),
-                applicationShutdownTrigger: triggerLocator.Locate(TriggerType.ApplicationShutdown),
-                starvationTrigger: triggerLocator.Locate(TriggerType.StarvationTimerElapsed),
+                startTrigger: triggerLocator.Locate(TriggerType.EndTrigger),
+                stopTrigger: triggerLocator.Locate(TriggerType.EndTimer),
+                applicationShutdownTrigger: triggerLocator.Locate(TriggerType.GazeOutsideDesktopTrigger),
+                starvationTrigger: triggerLocator.Locate(TriggerType.CoordinateStarvationTrigger),
                 zoomSelectionMethod: zoomSelectionMethod,
                 coordinateProvider: coordinateProvider,
                 settingsStore: settingsStore,

@@ -27,9 +27,9 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Exports
             ISettingsStore settingsStore)
             : base(
                 zoomSelectionMethod: zoomSelectionMethod,
-                startTrigger: triggerLocator.Locate(TriggerType.EyeTrackerHasStarted),
-                stopTrigger: triggerLocator.Locate(TriggerType.EyeTrackerHasStopped),
-                applicationShutdownTrigger: triggerLocator.Locate(TriggerType.ApplicationShutdown),
+                startTrigger: triggerLocator.Locate(TriggerType.EndTrigger),
+                stopTrigger: triggerLocator.Locate(TriggerType.EndTimer),
+                applicationShutdownTrigger: triggerLocator.Locate(TriggerType.GazeOutsideDesktopTrigger),
                 notifyWorkflowChanged: notifyWorkflowChanged,
                 interactionController: interactionController,
                 settingsStore: settingsStore)

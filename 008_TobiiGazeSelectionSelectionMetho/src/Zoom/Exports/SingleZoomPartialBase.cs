@@ -60,7 +60,7 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Exports
                     }
 
                     var activationMethod = settingsStore.GetValueOrDefault(GazeSelectionSettings.ActivationMethod);
-                    if (activationMethod == ActivationMethod.EyeTracker)
+                    if (activationMethod == ActivationMethod.Fixation)
                     {
                         // Unblocking only applies to these four workflow names. Any other workflow
                         // leaves the interaction state as it was.

@@ -31,10 +31,10 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Exports
             ITriggerLocator triggerLocator,
             INotifyWorkflowChanged workflowChangeNotifier)
             : base(zoomSelectionMethod, coordinateProvider, settingsStore, areaProvider, 
-            triggerLocator.Locate(TriggerType.ZoomFixationCompleted),
-            triggerLocator.Locate(TriggerType.StopSelection),
-            triggerLocator.Locate(TriggerType.ApplicationShutDown),
-            triggerLocator.Locate(TriggerType.LocationLock),
+            triggerLocator.Locate(TriggerType.BeginTrigger),
+            triggerLocator.Locate(TriggerType.BeginTimer),
+            triggerLocator.Locate(TriggerType.GazeOutsideDesktopTrigger),
+            triggerLocator.Locate(TriggerType.CoordinateStarvationTrigger),
             workflowChangeNotifier)
         {
         }

@@ -24,8 +24,8 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Exports
             INotifyWorkflowChanged notifyWorkflowChanged,
             IInteractionController interactionController,
             ISettingsStore settingsStore)
-            : base(zoomSelectionMethod, triggerLocator.Locate(TriggerType.SelectionStart),
-                   triggerLocator.Locate(TriggerType.StopSelection), triggerLocator.Locate(TriggerType.ApplicationShutDown), notifyWorkflowChanged, interactionController, settingsStore)
+            : base(zoomSelectionMethod, triggerLocator.Locate(TriggerType.BeginTrigger),
+                   triggerLocator.Locate(TriggerType.BeginTimer), triggerLocator.Locate(TriggerType.GazeOutsideDesktopTrigger), notifyWorkflowChanged, interactionController, settingsStore)
         {
         }
 
@@ -41,8 +41,8 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Exports
             INotifyWorkflowChanged notifyWorkflowChanged,
             IInteractionController interactionController,
             ISettingsStore settingsStore)
-            : base(zoomSelectionMethod, triggerLocator.Locate(TriggerType.SelectionStart), stopTrigger,
-                  triggerLocator.Locate(TriggerType.ApplicationShutDown), notifyWorkflowChanged, interactionController, settingsStore)
+            : base(zoomSelectionMethod, triggerLocator.Locate(TriggerType.BeginTrigger), stopTrigger,
+                  triggerLocator.Locate(TriggerType.GazeOutsideDesktopTrigger), notifyWorkflowChanged, interactionController, settingsStore)
         {
         }
     }

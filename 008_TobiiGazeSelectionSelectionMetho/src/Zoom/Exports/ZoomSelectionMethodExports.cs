@@ -161,7 +161,7 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Exports
             settingsStore.RegisterSettingsChangedListener<TaskbarDockSide>(GazeSelectionSettings.TaskbarDockSide, TaskbarDockSideSettingChangedHandler);
             settingsStore.RegisterSettingsChangedListener<KeyboardDockSide>(GazeSelectionSettings.KeyboardDockside, KeyboardDocksideSettingChangedHandler);
 
-            ITrigger refreshLoopTrigger = triggerLocator.Locate(TriggerType.RefreshLoopTrigger);
+            ITrigger refreshLoopTrigger = triggerLocator.Locate(TriggerType.CoordinateStarvationTrigger);
             ZoomFactory zoomFactory = new ZoomFactory(dispatcher, _zoomBounds, coordinateProvider, _settingsStore, refreshLoopTrigger);
 
             IZoomContext zoomContext =

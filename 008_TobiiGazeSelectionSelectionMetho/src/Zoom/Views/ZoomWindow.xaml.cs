@@ -5,7 +5,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.Common.Views;
-using ZalreRia.SharedComponents.Window;
+using Tobii.GazeSelection.Common;
 
 namespace Tobii.GazeSelection.SelectionMethods.Zoom.Views
 {
