@@ -341,5 +341,6 @@ namespace DranemexComp
         public virtual extern void Set([In] ref DranemexCalibAnalyzeData pData, [In] int len);
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         public virtual extern DranemexCalibAnalyzeData GetAt([In] int index);
+        public virtual extern int Size { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] get; }
     }
 }

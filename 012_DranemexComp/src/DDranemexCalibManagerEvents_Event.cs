@@ -1,0 +1,14 @@
+using System.Runtime.InteropServices;
+
+namespace DranemexComp
+{
+	/// <summary>
+	/// The events of DDranemexCalibManagerEvents as .NET events, implemented by the coclasses that source it and
+	/// by its event provider.
+	/// </summary>
+	[ComVisible(false)]
+	[TypeLibType(TypeLibTypeFlags.FHidden)]
+	public interface DDranemexCalibManagerEvents_Event
+	{
+	}
+}
