@@ -37,7 +37,7 @@ namespace Tobii.GazeSelection.Common
 
         private void TimerOnTick(object sender, EventArgs e)
         {
-            Elapsed.Raise(this, new TimerTickEventArgs(DateTime.UtcNow));
+            Elapsed.Raise(this, new TimerTickEventArgs(DateTime.Now));
         }
     }
 }

@@ -61,7 +61,7 @@ namespace Tobii.GazeSelection.Startup
         private SecureDesktopWatcher _secureDesktopWatcher;
         private KeyboardTypingController _keyboardTypingController;
         private MessageWindow _messageWindow;
-        private ITecSuiteClient _tecSuiteClient;
+        private TecSuiteClient _tecSuiteClient;
         private IDisplayPlaneProvider _displayPlaneProvider;
         private IDisplayAreaProvider _displayAreaProvider;
         private IDockWindowHandler _dockWindowHandler;
@@ -131,9 +131,8 @@ namespace Tobii.GazeSelection.Startup
             {
                 _kernel.CoordinateProvider.Disable();
                 _kernel.TrySetWorkflow(_kernel.IdleWorkflowName);
-                _kernel.LowLevelMouseHook.MouseMoved -= LowLevelMouseHookOnMouseMoved;
-                _kernel.LowLevelKeyboardHook.PauseHook();
-                _kernel.LowLevelMouseHook.PauseHook();
+                _kernel.LowLevelHooksWrapper.MouseMoved -= LowLevelMouseHookOnMouseMoved;
+                _kernel.LowLevelHooksWrapper.EnableHookNotifications(false);
             }
             RunCloseKeyboardWorkflow();
 
@@ -175,7 +174,7 @@ namespace Tobii.GazeSelection.Startup
 
             if (_tecSuiteClient != null)
             {
-                _tecSuiteClient.CloseTecClient();
+                _tecSuiteClient.Sleep();
             }
             // The sleep flag is set only after all teardown is done.
             _isInSleep = true;
@@ -195,11 +194,11 @@ namespace Tobii.GazeSelection.Startup
                 }
                 if (_tecSuiteClient != null)
                 {
-                    _tecSuiteClient.TecSuiteServerClosing -= TecSuiteServerClosingHandler;
+                    _tecSuiteClient.ClientShutdownRequested -= TecSuiteServerClosingHandler;
                     // Interaction is unblocked before the client is closed, so eye control is not
                     // left blocked after exit.
-                    _tecSuiteClient.UnblockTecClientInteraction();
-                    _tecSuiteClient.CloseTecClient();
+                    _tecSuiteClient.UnblockInteraction();
+                    _tecSuiteClient.Dispose();
                 }
                 if (_keyboardTypingController != null)
                 {
@@ -217,7 +216,7 @@ namespace Tobii.GazeSelection.Startup
                 }
                 if (_kernel != null)
                 {
-                    _kernel.LowLevelMouseHook.MouseMoved -= LowLevelMouseHookOnMouseMoved;
+                    _kernel.LowLevelHooksWrapper.MouseMoved -= LowLevelMouseHookOnMouseMoved;
                     _kernel.Dispose();
                     _kernel = null;
                 }
@@ -283,10 +282,8 @@ namespace Tobii.GazeSelection.Startup
             // dispatcher.
             UserInterfaceScheduler = TaskScheduler.FromCurrentSynchronizationContext();
 
-            var gSAssembly = System.Reflection.Assembly.GetExecutingAssembly();
-            // The Common assembly is loaded with this executable's own version number. If the two
-            // assemblies' versions differ, the load throws and startup stops here.
-            var commonAssembly = System.Reflection.Assembly.Load(string.Format(CultureInfo.InvariantCulture, "Tobii.GazeSelection.Common, Version={0}, Culture=neutral, PublicKeyToken=70326046dcdce6cb", gSAssembly.GetName().Version));
+            // The translated resources are those of the Common assembly this program is built with.
+            var commonAssembly = typeof(SettingsStore).Assembly;
             _resourceManager = new LocalizedResourceManager();
             _resourceManager.SetSourceAssembly(commonAssembly);
             _resourceManager.ApplyResources(CultureInfo.CurrentCulture, Current.Resources);
@@ -309,25 +306,32 @@ namespace Tobii.GazeSelection.Startup
 
             var coordinateStarvationTriggerTimeout = settingsStore.GetValueOrDefault<int>(GazeSelectionSettings.CoordinateStarvationTriggerTimeout);
 
-            _tecSuiteClient = new TecSuiteClient();
-            _tecSuiteClient.TecSuiteServerClosing += TecSuiteServerClosingHandler;
+            var lowLevelHooksWrapper = new TecSuiteHooksWrapper(lowLevelMouseHook, lowLevelKeyboardHook,
+                new MouseMovementController(lowLevelMouseHook, TimeSpan.FromMilliseconds(Math.Max(coordinateStarvationTriggerTimeout - 100, 100))), null);
+            _tecSuiteClient = new TecSuiteClient(lowLevelHooksWrapper);
+            _tecSuiteClient.ClientShutdownRequested += TecSuiteServerClosingHandler;
 
             // Give GazeDataProvider a smaller timeout than CoordinateStarvationTrigger in order for presence detection (which uses CoordinateStarvationTrigger) to emerge before GazeDataProvider changes to eye tracking fallback mode.
-            _gazeDataProvider = new GazeDataProvider(Current.Dispatcher, _tecSuiteClient, lowLevelMouseHook, Math.Max(coordinateStarvationTriggerTimeout - 100, 100));
+            _gazeDataProvider = new GazeDataProvider(Current.Dispatcher, _tecSuiteClient, lowLevelHooksWrapper, new EyePositionFilter(), Math.Max(coordinateStarvationTriggerTimeout - 100, 100));
 
             // With mouse tracking, a fixed display plane is used instead of the calibration plane
             // from the TEC client.
             _displayPlaneProvider = useMouseTracking ? (IDisplayPlaneProvider)new DisplayPlaneProvider(470, 300) : _tecSuiteClient.CalibrationPlaneProvider;
 
             _kernel = new Kernel(Current.Dispatcher,
-                settingsStore,
+                InputArgumentsReaderToBeDisposed,
                 _resourceManager,
+                settingsStore,
                 _gazeDataProvider,
                 new InputMethodFactory(settingsStore),
                 _displayPlaneProvider,
-                lowLevelMouseHook,
-                lowLevelKeyboardHook,
-                this);
+                lowLevelHooksWrapper,
+                new PrimaryScreenProvider(),
+                new EmptyActivationFeedbackProvider(),
+                _tecSuiteClient,
+                this,
+                new Model.TaskbarVisibilityMonitor(),
+                _tecSuiteClient);
 
             _model = new Model.TaskbarModel(_kernel, _tecSuiteClient, settingsStore);
             _displayAreaProvider = _kernel.DisplayAreaProvider;
@@ -340,7 +344,7 @@ namespace Tobii.GazeSelection.Startup
             _dockWindowHandler = TaskbarLauncher.LaunchTaskbar(_model, _kernel.CoordinateProvider,_gazeDataProvider,
                                                                _displayAreaProvider,
                                                                new Model.TaskbarTopmostFeature(_tecSuiteClient),
-                                                               _kernel.TriggerLocator.Locate(TriggerType.Click), settingsStore);
+                                                               _kernel.TriggerLocator.Locate(TriggerType.CoordinateStarvationTrigger), settingsStore);
 
             // The default workflow is set only after the taskbar is launched.
             _kernel.SetDefaultWorkflow();
@@ -377,20 +381,20 @@ namespace Tobii.GazeSelection.Startup
             // after a restart.
             if (settingsStore.GetValueOrDefault<bool>(GazeSelectionSettings.EnableCalibrationKeyboardShortcut))
             {
-                _kernel.RegisterKeyEventHandler(Key.F9, KeyMessage.KeyDown, (sender, eventArgs) => { _tecSuiteClient.Calibrate(); });
+                _kernel.LowLevelHooksWrapper.RegisterKeyEventHandler(Key.F9, KeyMessage.KeyDown, (sender, eventArgs) => { _tecSuiteClient.Calibrate(); });
             }
 
             if (settingsStore.GetValueOrDefault<bool>(GazeSelectionSettings.EnableDockSideSwitchingShortcut))
             {
-                _kernel.RegisterKeyEventHandler(Key.F10, KeyMessage.KeyDown, SwitchDockSideHandler);
+                _kernel.LowLevelHooksWrapper.RegisterKeyEventHandler(Key.F10, KeyMessage.KeyDown, SwitchDockSideHandler);
             }
 
             if (settingsStore.GetValueOrDefault<bool>(GazeSelectionSettings.EnableVisibilityShortcut))
             {
-                _kernel.RegisterKeyEventHandler(Key.F11, KeyMessage.KeyDown, ChangeVisibilityHandler);
+                _kernel.LowLevelHooksWrapper.RegisterKeyEventHandler(Key.F11, KeyMessage.KeyDown, ChangeVisibilityHandler);
             }
 
-            _kernel.LowLevelMouseHook.MouseMoved += LowLevelMouseHookOnMouseMoved;
+            _kernel.LowLevelHooksWrapper.MouseMoved += LowLevelMouseHookOnMouseMoved;
 
             _transparentCursor = new TransparentCursor();
 
@@ -404,7 +408,7 @@ namespace Tobii.GazeSelection.Startup
 
             // Debug option to avoid data being overwritten in mouse tracking.
             // When mouse tracking is enabled, start Gaze Selection without Eye Control Server running. 
-            if (!_tecSuiteClient.TryInitializeTecClient() && !useMouseTracking)
+            if (!_tecSuiteClient.TryInitialize() && !useMouseTracking)
             {
                 // The return skips closing the splash and the launch-mode handling. Shutdown has
                 // already ended the app.
@@ -462,7 +466,7 @@ namespace Tobii.GazeSelection.Startup
             {
                 // The result is ignored here, unlike at startup, so a failed registration on wake
                 // does not exit.
-                _tecSuiteClient.TryInitializeTecClient();
+                _tecSuiteClient.TryInitialize();
             }
             
             if (_model != null)
@@ -473,9 +477,8 @@ namespace Tobii.GazeSelection.Startup
             if (_kernel!= null)
             {
                 _kernel.CoordinateProvider.Enable();
-                _kernel.LowLevelMouseHook.MouseMoved += LowLevelMouseHookOnMouseMoved;
-                _kernel.LowLevelKeyboardHook.ResumeHook();
-                _kernel.LowLevelMouseHook.ResumeHook();
+                _kernel.LowLevelHooksWrapper.MouseMoved += LowLevelMouseHookOnMouseMoved;
+                _kernel.LowLevelHooksWrapper.EnableHookNotifications(true);
             }
 
             if (_keyboardTypingController != null)
@@ -644,8 +647,8 @@ namespace Tobii.GazeSelection.Startup
             // The switch keys plus left and right Shift, left and right Ctrl, and right Alt are
             // passed to the controller.
             _keyboardTypingController = new KeyboardTypingController(Current.Dispatcher, _kernel.KeyboardSwitchKey,
-                _kernel.KeyboardSwitchKeyISeriesOne,
-                _kernel.KeyboardSwitchKeyISeriesTwo, Key.LeftShift,
+                _kernel.KeyboardSwitchKeyEyeMobilePlusAndISeriesOne,
+                _kernel.KeyboardSwitchKeyEyeMobilePlusAndISeriesTwo, Key.LeftShift,
                 Key.LeftCtrl, Key.RightShift, Key.RightCtrl, Key.RightAlt);
 
             _keyboardTypingController.KeyboardTypingChanged += KeyboardTypingControllerOnKeyboardTypingChanged;
@@ -710,7 +713,7 @@ namespace Tobii.GazeSelection.Startup
                 _tecSuiteClient.EyeControlInteractionMode == EyeControlInteractionMode.Block &&
                 _kernel.WorkflowChangeNotifier.CurrentWorkflowName.Equals(_kernel.IdleWorkflowName))
             {
-                _tecSuiteClient.UnblockTecClientInteraction();
+                _tecSuiteClient.UnblockInteraction();
             }
         }
 
@@ -734,7 +737,7 @@ namespace Tobii.GazeSelection.Startup
         {
             if (_tecSuiteClient != null)
             {
-                _tecSuiteClient.UnblockTecClientInteraction();
+                _tecSuiteClient.UnblockInteraction();
             }
             // Eye control interaction is unblocked and the cursor restored first, so a crashed
             // instance does not leave either behind.
@@ -761,13 +764,13 @@ namespace Tobii.GazeSelection.Startup
             RestoreDefaultCursor();
         }
 
-        private void TecSuiteServerClosingHandler(object sender, TecSuiteServerClosingEventArgs e)
+        private void TecSuiteServerClosingHandler(object sender, ClientShutdownRequestedEventArgs e)
         {
             // Server-closing events can arrive off the UI thread. The handler re-posts itself to
             // the dispatcher because Shutdown touches windows.
             if (!Dispatcher.CheckAccess())
             {
-                Dispatcher.BeginInvoke(new Action<object, TecSuiteServerClosingEventArgs>(TecSuiteServerClosingHandler),
+                Dispatcher.BeginInvoke(new Action<object, ClientShutdownRequestedEventArgs>(TecSuiteServerClosingHandler),
                                        sender,
                                        e);
                 return;
