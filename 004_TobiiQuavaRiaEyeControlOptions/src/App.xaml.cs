@@ -132,7 +132,7 @@ namespace Tobii.QuavaRia.EyeControlOptions
             // mismatched assembly throws and stops startup.
             Assembly sourceAssembly = Assembly.Load(
                 string.Format(
-                    "Tobii.QuavaRia.LocalizedResources, Version={0}, Culture=neutral, PublicKeyToken=70326046dcdce6cb", 
+                    "Tobii.QuavaRia.LocalizedResources, Version={0}, Culture=neutral", 
                     executingAssemblyInfo.AssemblyVersion));
             _resourceManager = new LocalizedResourceManager();
             _resourceManager.SetSourceAssembly(sourceAssembly);

@@ -68,7 +68,7 @@ namespace Tobii.QuavaRia.Server
             // The localized resource assembly is loaded by the exact version of this assembly, so
             // both must be built and deployed together; a mismatch makes Assembly.Load throw and
             // construction fail.
-            var resourceAssembly = System.Reflection.Assembly.Load(string.Format("Tobii.QuavaRia.LocalizedResources, Version={0}, Culture=neutral, PublicKeyToken=70326046dcdce6cb", assemblyInfo.AssemblyVersion));
+            var resourceAssembly = System.Reflection.Assembly.Load(string.Format("Tobii.QuavaRia.LocalizedResources, Version={0}, Culture=neutral", assemblyInfo.AssemblyVersion));
 
             _resourceManager = resourceManager;
             _resourceManager.SetSourceAssembly(resourceAssembly);
