@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Tobii.QuavaRia.Common.Data;
 using Tobii.QuavaRia.Common.Platform;
+using Tobii.QuavaRia.PlatformServices.Win32;
 using Tobii.QuavaRia.Server.Interaction;
 
 namespace Tobii.QuavaRia.Server.PresentationLogic
@@ -14,6 +15,11 @@ namespace Tobii.QuavaRia.Server.PresentationLogic
     /// </summary>
     public sealed class SystemControlWindowViewModel : INotifyPropertyChanged
     {
+        /// <summary>
+        /// How far beyond the screen edge (a fraction of the screen) the off-screen area reaches.
+        /// </summary>
+        private const double OffScreenAreaDepth = 0.15;
+
         private readonly ServerInteractionManager _interactionManager;
         private readonly IManageUserProfileCollection _userProfileManager;
         private readonly PlatformInfo _platform;
@@ -55,6 +61,36 @@ namespace Tobii.QuavaRia.Server.PresentationLogic
         }
 
         /// <summary>
+        /// The area beyond the chosen screen edge, in screen pixels, whose activation opens the
+        /// menu; empty when the menu is not shown.
+        /// </summary>
+        public Rect OffScreenArea
+        {
+            get
+            {
+                if (!_dockSide.HasValue)
+                {
+                    return Rect.Empty;
+                }
+
+                Size screen = ScreenArea.PrimaryScreenSizePixels;
+                double depthX = screen.Width * OffScreenAreaDepth;
+                double depthY = screen.Height * OffScreenAreaDepth;
+                switch (_dockSide.Value)
+                {
+                    case Dock.Left:
+                        return new Rect(-depthX, 0, depthX, screen.Height);
+                    case Dock.Right:
+                        return new Rect(screen.Width, 0, depthX, screen.Height);
+                    case Dock.Bottom:
+                        return new Rect(0, screen.Height, screen.Width, depthY);
+                    default:
+                        return new Rect(0, -depthY, screen.Width, depthY);
+                }
+            }
+        }
+
+        /// <summary>
         /// The centre of the off-screen area the menu slides in from, on the primary screen's edge.
         /// </summary>
         public Point GetOffScreenAreaCenterPoint()
@@ -86,11 +122,18 @@ namespace Tobii.QuavaRia.Server.PresentationLogic
             _dockSide = dockSide;
             if (allowShow != AllowShow)
             {
-                PropertyChangedEventHandler handler = PropertyChanged;
-                if (handler != null)
-                {
-                    handler(this, new PropertyChangedEventArgs("AllowShow"));
-                }
+                OnPropertyChanged("AllowShow");
+            }
+
+            OnPropertyChanged("OffScreenArea");
+        }
+
+        private void OnPropertyChanged(string propertyName)
+        {
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(propertyName));
             }
         }
     }

@@ -6,6 +6,7 @@ namespace Tobii.QuavaRia.Server.EyeTracking.CalibrationEvaluation
     using System.Windows;
 
     using Tobii.EyeTracking.Utilities;
+    using Tobii.QuavaRia.Common;
 
     /// <summary>
     /// Statistics for one calibration target, in display units scaled from normalized coordinates
