@@ -81,6 +81,23 @@ namespace DranemexComp
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
 		public virtual extern DranemexTimeStamp GetTimeStamp();
 
+		public virtual extern DranemexGazeDataDelivery GazeDataDelivery
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get;
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set;
+		}
+
+		public virtual extern bool IsConnected
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get;
+		}
+
+		public virtual extern event _IDranemexClientEvents_OnGazeDataEventHandler OnGazeData;
+
+		public virtual extern event _IDranemexClientEvents_OnTrackingStartedEventHandler OnTrackingStarted;
+
+		public virtual extern event _IDranemexClientEvents_OnTrackingStoppedEventHandler OnTrackingStopped;
+
 		/// <summary>
 		/// Passed In and Out by reference, so the struct the caller passes may come back modified.
 		/// </summary>

@@ -58,6 +58,17 @@ namespace DranemexComp
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         DranemexTimeStamp GetTimeStamp();
+
+        DranemexGazeDataDelivery GazeDataDelivery
+        {
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] get;
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] set;
+        }
+
+        bool IsConnected
+        {
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)] get;
+        }
     }
 
     /// <summary>

@@ -26,6 +26,12 @@ namespace DranemexComp
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         public virtual extern void Stop();
+
+        public virtual extern event _IDranemexServiceBrowserEvents_OnServiceAddedEventHandler OnServiceAdded;
+
+        public virtual extern event _IDranemexServiceBrowserEvents_OnServiceUpdatedEventHandler OnServiceUpdated;
+
+        public virtual extern event _IDranemexServiceBrowserEvents_OnServiceRemovedEventHandler OnServiceRemoved;
     }
 
     /// <summary>

@@ -14,6 +14,20 @@ namespace Tobii.EyeTracking.Extension.Dranemex2 {
         /// </summary>
         private IDranemexServiceBrowser _browser;
 
+        public Dranemex2Browser() {
+            try {
+                var browser = new DranemexServiceBrowserClass();
+                browser.OnServiceAdded += OnServiceAdded;
+                browser.OnServiceUpdated += OnServiceUpdated;
+                browser.OnServiceRemoved += OnServiceRemoved;
+                _browser = browser;
+                IsBrowsingAvailable = true;
+            }
+            catch (Exception ex) when (ex is COMException || ex is DllNotFoundException) {
+                // Without a registered DranemexComp server, or without COM, there is nothing to browse with.
+            }
+        }
+
 
         public void Start() {
             if (!this.IsBrowsingAvailable) {

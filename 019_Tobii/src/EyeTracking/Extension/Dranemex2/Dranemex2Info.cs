@@ -28,7 +28,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex2 {
             Port = source.port;
             ServiceName = source.servicename;
             FirmwareVersion = source.version;
-            IsAccessible = source.status == DranemexServiceEntryStatus.Online;
+            IsAccessible = source.status == DranemexServiceEntryStatus.DranemexServiceEntryStatus_RUNNING;
         }
 
         public string Name { get; internal set; }

@@ -44,7 +44,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex2 {
             try {
                 var client2 = _apartment.InnerObject as IDranemexClient2;
                 if (client2 != null) {
-                    var protocolExtensions = DranemexProtocolExtension.DRANEMEX_PROTOCOL_EXTENSION_PPU;
+                    var protocolExtensions = DranemexProtocolExtension.DranemexProtocolExtension_PayPerUse;
                     client2.EnableProtocolExtensions(ref protocolExtensions);
 
                     var client3 = _apartment.InnerObject as IDranemexClient3;
@@ -73,8 +73,8 @@ namespace Tobii.EyeTracking.Extension.Dranemex2 {
             try {
                 var client2 = _apartment.InnerObject as IDranemexClient2;
                 if (client2 != null) {
-                    var protocolExtensions = DranemexProtocolExtension.DRANEMEX_PROTOCOL_EXTENSION_PPU |
-                                             DranemexProtocolExtension.DRANEMEX_PROTOCOL_EXTENSION_AUTH;
+                    var protocolExtensions = DranemexProtocolExtension.DranemexProtocolExtension_PayPerUse |
+                                             DranemexProtocolExtension.DranemexProtocolExtension_Authorize;
                     client2.EnableProtocolExtensions(ref protocolExtensions);
 
                     var client3 = _apartment.InnerObject as IDranemexClient3;
@@ -91,9 +91,9 @@ namespace Tobii.EyeTracking.Extension.Dranemex2 {
         public DranemexGazeDataDeliveryMode GazeDataDelivery {
             get {
                 try {
-                    return _apartment.InnerObject.GazeDataDelivery == DranemexGazeDataDelivery.DRANEMEX_GAZE_DATA_DELIVERY_ON_CHANGE_ONLY
-                               ? DranemexGazeDataDeliveryMode.OnChangeOnly
-                               : DranemexGazeDataDeliveryMode.Automatic;
+                    return _apartment.InnerObject.GazeDataDelivery == DranemexGazeDataDelivery.DranemexGazeDataDelivery_RealTime
+                               ? DranemexGazeDataDeliveryMode.RealTime
+                               : DranemexGazeDataDeliveryMode.Post;
                 }
                 catch (COMException ex) {
                     throw new DranemexException("Internal error, see InnerException for details", ex);
@@ -102,9 +102,9 @@ namespace Tobii.EyeTracking.Extension.Dranemex2 {
 
             set {
                 try {
-                    _apartment.InnerObject.GazeDataDelivery = value == DranemexGazeDataDeliveryMode.OnChangeOnly
-                        ? DranemexGazeDataDelivery.DRANEMEX_GAZE_DATA_DELIVERY_ON_CHANGE_ONLY
-                        : DranemexGazeDataDelivery.DRANEMEX_GAZE_DATA_DELIVERY_AUTOMATIC;
+                    _apartment.InnerObject.GazeDataDelivery = value == DranemexGazeDataDeliveryMode.RealTime
+                        ? DranemexGazeDataDelivery.DranemexGazeDataDelivery_RealTime
+                        : DranemexGazeDataDelivery.DranemexGazeDataDelivery_Post;
                 }
                 catch (COMException ex) {
                     throw new DranemexException("Internal error, see InnerException for details", ex);
@@ -144,7 +144,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex2 {
                 try {
                     var client2 = _apartment.InnerObject as IDranemexClient2;
                     if (client2 != null) {
-                        var protocolExtensions = DranemexProtocolExtension.DRANEMEX_PROTOCOL_EXTENSION_CALIB_PLANE;
+                        var protocolExtensions = DranemexProtocolExtension.DranemexProtocolExtension_CalibPlane;
                         client2.EnableProtocolExtensions(ref protocolExtensions);
 
                         var client5 = _apartment.InnerObject as IDranemexClient5;
@@ -168,23 +168,23 @@ namespace Tobii.EyeTracking.Extension.Dranemex2 {
                 try {
                     var client2 = _apartment.InnerObject as IDranemexClient2;
                     if (client2 != null) {
-                        var protocolExtensions = DranemexProtocolExtension.DRANEMEX_PROTOCOL_EXTENSION_CALIB_PLANE;
+                        var protocolExtensions = DranemexProtocolExtension.DranemexProtocolExtension_CalibPlane;
                         client2.EnableProtocolExtensions(ref protocolExtensions);
 
                         var client5 = _apartment.InnerObject as IDranemexClient5;
                         if (client5 != null) {
                             var calibPlane = new CalibPlane() {
-                                lower_left = new DranemexPoint3D() {
+                                lower_left = new Dranemex3DVectorDouble() {
                                     x = value.LowerLeft.X,
                                     y = value.LowerLeft.Y,
                                     z = value.LowerLeft.Z
                                 },
-                                upper_left = new DranemexPoint3D() {
+                                upper_left = new Dranemex3DVectorDouble() {
                                     x = value.UpperLeft.X,
                                     y = value.UpperLeft.Y,
                                     z = value.UpperLeft.Z
                                 },
-                                upper_right = new DranemexPoint3D() {
+                                upper_right = new Dranemex3DVectorDouble() {
                                     x = value.UpperRight.X,
                                     y = value.UpperRight.Y,
                                     z = value.UpperRight.Z
@@ -284,7 +284,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex2 {
             catch (COMException ex) {
                 var dranemexException = new DranemexException("Internal error, see InnerException for details", ex);
                 if (ex.ErrorCode == -2147220981) {
-                    dranemexException.Error = DranemexErrorDescriptor.CalibrationError;
+                    dranemexException.Error = DranemexErrorDescriptor.CalibrationInsufficientData;
                 }
                 throw dranemexException;
             }
@@ -351,7 +351,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex2 {
                 foreach (var point in calibPoints) {
                     var x = (float)point.X;
                     var y = (float)point.Y;
-                    _apartment.InnerObject.RemoveCalibrationPoints(DranemexEye.DRANEMEX_EYE_BOTH, x, y, 0.01f);
+                    _apartment.InnerObject.RemoveCalibrationPoints(DranemexEye.DranemexEye_Both, x, y, 0.01f);
                 }
             }
             catch (COMException ex) {
@@ -383,7 +383,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex2 {
         /// Disposes the specified disposable.
         /// </summary>
         public void Dispose() {
-            Dispose(false);
+            Dispose(true);
             GC.SuppressFinalize(this);
         }
         
@@ -400,8 +400,8 @@ namespace Tobii.EyeTracking.Extension.Dranemex2 {
             }
 
             var descriptor = hr == -2147220990
-                ? DranemexErrorDescriptor.DeviceSuspendedError
-                : DranemexErrorDescriptor.Unknown;
+                ? DranemexErrorDescriptor.ConnectionLost
+                : DranemexErrorDescriptor.InternalError;
             Error.Fire(this, new DranemexErrorEventArgs(descriptor));
         }
 
