@@ -38,32 +38,6 @@ namespace Tobii.GazeSelection.Core.Tests
         }
     }
 
-    /// <summary>The system mouse hook; the mouse is not moved in these tests.</summary>
-    public class MouseHookDouble : ILowLevelMouseHook
-    {
-        public event EventHandler<LowLevelMouseEventArgs> MouseMoved;
-
-        public event EventHandler<LowLevelMouseEventArgs> MouseDown;
-
-        public event EventHandler<LowLevelMouseEventArgs> MouseUp;
-
-        public void RegisterClickConsumer(object requestSource, Func<LowLevelMouseEventArgs, bool> shouldClickBeConsumed)
-        {
-        }
-
-        public void UnregisterClickConsumer(object requestSource)
-        {
-        }
-
-        public void PauseHook()
-        {
-        }
-
-        public void ResumeHook()
-        {
-        }
-    }
-
     /// <summary>A workflow step that records its entry and succeeds when told to.</summary>
     public class StepPartial : IPartialWorkflow
     {

@@ -1,12 +1,12 @@
 namespace Tobii.GazeSelection.Common.EyeTracking
 {
     /// <summary>
-    /// On, Off and Paused are separate states; Paused is neither on nor off.
+    /// Enabled, Blocked and Paused are separate states; Paused is neither enabled nor blocked.
     /// </summary>
     public enum EyeControlInteractionMode
     {
-        On,
-        Off,
+        Enabled,
+        Blocked,
         Paused
     }
 }

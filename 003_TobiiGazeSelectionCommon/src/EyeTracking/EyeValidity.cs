@@ -1,7 +1,8 @@
 namespace Tobii.GazeSelection.Common.EyeTracking
 {
     /// <summary>
-    /// Numeric validity codes from the tracker, kept as plain integers 0 to 4.
+    /// Numeric validity codes from the tracker, kept as plain integers 0 to 4; the client library
+    /// names the same codes, and those names stand for them too.
     /// </summary>
     public enum EyeValidity
     {
@@ -13,6 +14,16 @@ namespace Tobii.GazeSelection.Common.EyeTracking
 
         Validity3 = 3,
 
-        Validity4 = 4
+        Validity4 = 4,
+
+        ValidityValid = Validity0,
+
+        ValidityUnknownn = Validity1,
+
+        ValidityInvalidConverdSecondEye = Validity2,
+
+        ValidityInvalidUnknownToTrackingSystemDoNotUse = Validity3,
+
+        ValidityInvalidNotFound = Validity4
     }
 }

@@ -125,7 +125,7 @@ namespace Tobii.GazeSelection.TecSuiteInteraction
                 gazeCoordinate = new Point(Double.NaN, Double.NaN);
             }
 
-            var gazeDataChangedEventArgs = new GazeDataChangedEventArgs(gazeCoordinate, isLeftEyeValid, isRightEyeValid, cameraLeftEye, cameraRightEye, distanceLeftEye, distanceRightEye, DateTime.UtcNow, isFixation: false);
+            var gazeDataChangedEventArgs = new GazeDataChangedEventArgs(gazeCoordinate, isLeftEyeValid, isRightEyeValid, cameraLeftEye, cameraRightEye, distanceLeftEye, distanceRightEye, DateTime.UtcNow, useEyeX: false);
             OnGazeDataChanged(gazeDataChangedEventArgs);
         }
 
