@@ -47,6 +47,18 @@ namespace Tobii.GazeSelection.Common
         }
 
         /// <summary>
+        /// Consecutive chunks of the given size, the last one possibly shorter; a size below 1
+        /// gives no chunks.
+        /// </summary>
+        public static IEnumerable<List<T>> ChunkBy<T>(this List<T> elements, int chunkSize)
+        {
+            for (var i = 0; chunkSize > 0 && i < elements.Count; i += chunkSize)
+            {
+                yield return elements.GetRange(i, Math.Min(chunkSize, elements.Count - i));
+            }
+        }
+
+        /// <summary>
         /// Alternates skip and take runs, starting with the first count. Example: TakeAndSkip(x, 2,
         /// 3, 1) yields indices 0, 1 and 5. Elements after the last run are dropped.
         /// </summary>

@@ -1,5 +1,4 @@
 using Tobii.GazeSelection.Common.Win8;
-using ZalreRia.SharedComponents.Color.Immersive;
 using ZalreRia.SharedComponents.Logging;
 
 namespace Tobii.GazeSelection.Keyboard

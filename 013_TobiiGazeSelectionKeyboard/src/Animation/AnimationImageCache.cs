@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
-using Tobii.GazeSelection.Common.Logging;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.Keyboard.ViewModels;
 using Tobii.GazeSelection.Keyboard.Views;

@@ -75,7 +75,7 @@ namespace Tobii.GazeSelection.Keyboard.Model
             if (action != null)
                 UnregisterActivation();
             _activator = _settingsStore.GetValueOrDefault<ActivationMethod>(GazeSelectionSettings.ActivationMethod) ==
-                         ActivationMethod.SwitchActivation
+                         ActivationMethod.Switch
                 ? _switchActivator
                 : _fixationActivator;
 

@@ -10,12 +10,10 @@ using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.Keyboard;
 using Tobii.GazeSelection.Common.Selection;
 using Tobii.GazeSelection.Common.Settings;
-using Tobii.GazeSelection.Keyboard.TypeConversion;
 using Tobii.GazeSelection.Keyboard.ViewModels;
 using Tobii.GazeSelection.StateMachine;
 using ZalreRia.SharedComponents.Extensions;
 using ZalreRia.SharedComponents.Logging;
-using IActivator = Tobii.GazeSelection.StateMachine.IActivator;
 using Key = System.Windows.Input.Key;
 
 #endregion

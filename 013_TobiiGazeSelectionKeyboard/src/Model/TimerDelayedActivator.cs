@@ -2,6 +2,7 @@ using System;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.Selection;
 using Tobii.GazeSelection.Common.Settings;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeSelection.Keyboard.Model
 {

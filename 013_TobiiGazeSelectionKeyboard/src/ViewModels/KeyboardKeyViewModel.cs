@@ -447,7 +447,7 @@ namespace Tobii.GazeSelection.Keyboard.ViewModels
             {
                 return new DelegateCommand(() =>
                 {
-                    _activator.RegisterForActivation(() => KeyCommand.Execute(null), firstActivationSkipsProgress:true, invokeActionOnVisualFeedback:true );
+                    _activator.RegisterForActivation(() => KeyCommand.Execute(null), false, true);
                     ShowCurrentWord = true;
                 });
             }
