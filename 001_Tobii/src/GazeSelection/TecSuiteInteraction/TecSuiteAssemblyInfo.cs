@@ -31,7 +31,7 @@ namespace Tobii.GazeSelection.TecSuiteInteraction
             try
             {
                 var version = string.Format(@"{0}.{1}.0.0", Internal.BuildInfo.VersionInfo.Major, Internal.BuildInfo.VersionInfo.Minor);
-                var asmName = @"Tobii.QuavaRia.Client, Version={0}, Culture=neutral, PublicKeyToken=70326046dcdce6cb";
+                var asmName = @"Tobii.QuavaRia.Client, Version={0}, Culture=neutral";
                 AppDomain.CurrentDomain.Load(string.Format(CultureInfo.InvariantCulture, asmName, version));
             }
             catch (FileLoadException)
