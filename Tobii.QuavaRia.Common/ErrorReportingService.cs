@@ -37,6 +37,7 @@ namespace Tobii.QuavaRia.Common
         public void LogInfo(string message) { Write(LogLevel.Info, message, null); }
         public void LogInfo(string message, Exception exception) { Write(LogLevel.Info, message, exception); }
         public void LogInfoFormat(string format, params object[] args) { Write(LogLevel.Info, Format(format, args), null); }
+        public void LogInfoFormat(Exception exception, string format, params object[] args) { Write(LogLevel.Info, Format(format, args), exception); }
 
         public void LogWarn(string message) { Write(LogLevel.Warn, message, null); }
         public void LogWarn(string message, Exception exception) { Write(LogLevel.Warn, message, exception); }

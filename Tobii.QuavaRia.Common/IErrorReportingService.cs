@@ -19,6 +19,7 @@ namespace Tobii.QuavaRia.Common
         void LogInfo(string message);
         void LogInfo(string message, Exception exception);
         void LogInfoFormat(string format, params object[] args);
+        void LogInfoFormat(Exception exception, string format, params object[] args);
 
         void LogWarn(string message);
         void LogWarn(string message, Exception exception);
