@@ -23,7 +23,17 @@ namespace Tobii.EyeTracking
 		/// <summary>
 		/// Some call was disallowed because the interface was not connected.
 		/// </summary>
-		ConnectionLost = 3
+		ConnectionLost = 3,
+
+		/// <summary>
+		/// The calibration was aborted
+		/// </summary>
+		AbortCalibration = 4,
+
+		/// <summary>
+		/// Same as NoError
+		/// </summary>
+		None = NoError
 	};
 
 	/// <summary>
@@ -89,7 +99,17 @@ namespace Tobii.EyeTracking
 		/// <summary>
 		/// The value is not validated
 		/// </summary>
-		Validity4 = 4
+		Validity4 = 4,
+
+		/// <summary>
+		/// Names of the validities as the server reads them: valid (0), probable (1), one eye
+		/// found without knowing which (2), the other eye interpolated (3), the eye missing (4).
+		/// </summary>
+		Valid = Validity0,
+		Probable = Validity1,
+		PredictedGaze = Validity2,
+		PredictedInterpolation = Validity3,
+		PredictedState = Validity4
 	};
 
 	/// <summary>
@@ -105,6 +125,11 @@ namespace Tobii.EyeTracking
 		/// <summary>
 		/// Queues the event until it is posted
 		/// </summary>
-		Post = 1
+		Post = 1,
+
+		/// <summary>
+		/// Delivers gaze data only when it has changed
+		/// </summary>
+		OnChange = 2
 	};
 }

@@ -733,7 +733,7 @@ namespace Tobii.QuavaRia.Server
         /// </summary>
         public WindowsControlSettings GetUserWindowsControlSettings(string userName)
         {
-            UserProfile userProfile = _userProfileManager.GetUserProfile(userName);
+            IManageUserProfile userProfile = _userProfileManager.GetUserProfile(userName);
             return userProfile.GetSettings().WindowsControlSettings;
         }
 

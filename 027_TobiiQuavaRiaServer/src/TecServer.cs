@@ -910,7 +910,7 @@ namespace Tobii.QuavaRia.Server
 		private void EyeTrackerMonitorEyeTrackerDisabled(object sender, EventArgs eventArgs)
 		{
 			// If the eye tracking service has unintentionally been disabled, enable it again
-			bool enableDriverRequestResult = _eyeTrackerManager.BroadcastEnableDriverRequest();
+			_eyeTrackerManager.BroadcastEnableDriverRequest();
 		}
 
 		private void BroadcastEyeTrackerRestartRequest()

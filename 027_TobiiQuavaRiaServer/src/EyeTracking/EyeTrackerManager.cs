@@ -255,10 +255,10 @@ namespace Tobii.QuavaRia.Server.EyeTracking
                 switch (args.Reason)
                 {
                     case Microsoft.Win32.SessionSwitchReason.SessionLock:
-                        _sessionLockWindowsControlEnabledState = WindowsControl.IsEnabled;
+                        _sessionLockWindowsControlEnabledState = Client.WindowsControl.IsEnabled;
                         if (_sessionLockWindowsControlEnabledState)
                         {
-                            WindowsControl.IsEnabled = false;
+                            Client.WindowsControl.IsEnabled = false;
                         }
                         _secureDesktopOverride = true;
                         break;
@@ -266,7 +266,7 @@ namespace Tobii.QuavaRia.Server.EyeTracking
                         _secureDesktopOverride = false;
                         if (_sessionLockWindowsControlEnabledState)
                         {
-                            WindowsControl.IsEnabled = true;
+                            Client.WindowsControl.IsEnabled = true;
                         }
                         break;
                 }

@@ -77,8 +77,8 @@ namespace Tobii.QuavaRia.Server.EyeTracking
             data.RightEyePupilDiameter,
             data.LeftEyePos.Z, 
             data.RightEyePos.Z, 
-            data.ValidityLeftEye, 
-            data.ValidityRightEye, 
+            (EyeValidity)data.ValidityLeftEye, 
+            (EyeValidity)data.ValidityRightEye, 
             activeEye, 
             errorReportingService,
             useWeightedLeftRightAverage)

@@ -79,8 +79,8 @@ namespace Tobii.QuavaRia.Server.EyeTracking
                                             data.LeftEyePupilDiameter,
                                             data.RightEyePos.Z,
                                             data.LeftEyePos.Z,
-                                            data.ValidityRightEye,
-                                            data.ValidityLeftEye,
+                                            (EyeValidity)data.ValidityRightEye,
+                                            (EyeValidity)data.ValidityLeftEye,
                                             InvertTrackedEye(activeEye),
                                             errorReportingService,
                                             useWeightedLeftRightAverage
