@@ -5,6 +5,7 @@ using System.Threading;
 using Tobii.EyeTracker.StandIn;
 using Tobii.EyeTracking.Common;
 using Tobii.EyeTracking.Extension.Dranemex3;
+using Tobii.EyeTracking.Extension.Gaze;
 using EyeTrackerBrowser = Tobii.EyeTracking.IO.EyeTrackerBrowser;
 using EyeTrackerInfo = Tobii.EyeTracking.IO.EyeTrackerInfo;
 using Tobii.EyeTracking.Utilities;
@@ -115,6 +116,9 @@ namespace Tobii.EyeTracking.Tests
             var mapped = data.DataLeftEye[new Point2D(0.9, 0.1)].First();
             Assert.Equal(0.9, mapped.X, 3);
             Assert.Equal(0.1, mapped.Y, 3);
+            // A saved calibration reads back through the gaze extension as the client read it.
+            var saved = GazeProxy.GetCalibrationData(new Tobii.Gaze.Core.Calibration(data.RawData));
+            Assert.Equal(data.TargetPoints.OrderBy(p => p.X).ThenBy(p => p.Y), saved.TargetPoints.OrderBy(p => p.X).ThenBy(p => p.Y));
 
             var samples = new BlockingQueue<IDranemexGazeData>();
             _client.GazeData += (s, e) => samples.Enqueue(e.Data);
