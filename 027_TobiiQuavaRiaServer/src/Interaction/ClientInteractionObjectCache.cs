@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows;
 using Tobii.QuavaRia.Common;
 using Tobii.QuavaRia.Common.Data;
+using Tobii.QuavaRia.Utilities;
 
 namespace Tobii.QuavaRia.Server.Interaction
 {
