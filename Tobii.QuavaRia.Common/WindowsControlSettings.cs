@@ -11,11 +11,17 @@ namespace Tobii.QuavaRia.Common
         {
             MouseEmulationSettings = new MouseEmulationSettings();
             WindowsControlMode = WindowsControlMode.MouseEmulation;
+            ControlbarDockRect = System.Windows.Rect.Empty;
         }
 
         public bool AutoStart { get; set; }
         public bool DisableScrolling { get; set; }
         public WindowsControlMode WindowsControlMode { get; set; }
         public MouseEmulationSettings MouseEmulationSettings { get; set; }
+
+        /// <summary>
+        /// Where the user left the control bar (device independent units); empty until it is first placed.
+        /// </summary>
+        public System.Windows.Rect ControlbarDockRect { get; set; }
     }
 }

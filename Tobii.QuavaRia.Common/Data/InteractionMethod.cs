@@ -9,6 +9,9 @@ namespace Tobii.QuavaRia.Common.Data
         Disabled,
         EyeTracking,
         Gaze = EyeTracking,
+        // The names Windows Control (026) gives steering by the eye tracker.
+        Dwell = EyeTracking,
+        ByEyeTracker = EyeTracking,
         Mouse,
         MouseEmulation,
         InteractionArea

@@ -14,6 +14,15 @@ namespace Tobii.QuavaRia.Common.Data
         [EnumMember] Paused = 1,
         [EnumMember] Manual = 2,
         [EnumMember] Suspended = 3,
-        [EnumMember] Simulating = 4
+        [EnumMember] Simulating = 4,
+        // The names Windows Control (026) gives the same modes.
+        [EnumMember] Normal = Active,
+        [EnumMember] Activate = Active,
+        [EnumMember] GazeInteraction = Active,
+        [EnumMember] Pause = Paused,
+        [EnumMember] GazeInteractionPaused = Paused,
+        [EnumMember] NormalMouse = Manual,
+        [EnumMember] Hide = Suspended,
+        [EnumMember] Keyboard = Simulating
     }
 }

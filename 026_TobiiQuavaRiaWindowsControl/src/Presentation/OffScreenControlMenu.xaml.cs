@@ -208,7 +208,7 @@ namespace Tobii.QuavaRia.WindowsControl.Presentation
 			// For a click command group the selection is then replaced by the view model's current
 			// click command, so the highlighted item follows the view model and not necessarily
 			// the item just activated.
-			if(((SelectableCommandGroup)listBox.DataContext).Type == CommandGroup.GroupType.ClickCommandGroup)
+			if(((SelectableCommandGroup)listBox.DataContext).Type == CommandGroupType.Button)
 				listBox.SelectedValue = _viewModel.SelectedClickButtonCommand;
 
 			// Any choice from a command group closes the menu straight away.

@@ -10,6 +10,8 @@ using Tobii.QuavaRia.Common.Settings;
 using Tobii.QuavaRia.Utilities;
 using Tobii.QuavaRia.WindowsControl.Commands;
 using Tobii.QuavaRia.WindowsControl.Utilities;
+using WindowsControlSettings = Tobii.QuavaRia.Common.WindowsControlSettings;
+using InteractionMode = Tobii.QuavaRia.Common.Data.InteractionMode;
 
 namespace Tobii.QuavaRia.WindowsControl.PresentationLogic
 {

@@ -32,10 +32,10 @@ namespace Tobii.QuavaRia.WindowsControl.Presentation.Converters
     		}
 			else if(item is ControlbarMenuItems)
 			{
-				// Of the menu item values, only MagnifierMenu gets a template; the others fall
+				// Of the menu item values, only AddSign gets a template; the others fall
 				// through to the default selection.
 				var menuItem = (ControlbarMenuItems)item;
-				if(menuItem == ControlbarMenuItems.MagnifierMenu)
+				if(menuItem == ControlbarMenuItems.AddSign)
 					return (DataTemplate)element.FindResource("addSignTemplate");
 			}
     		

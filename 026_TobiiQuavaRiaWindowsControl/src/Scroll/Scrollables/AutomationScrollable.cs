@@ -14,6 +14,7 @@ using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Automation.Provider;
 using interop.UIAutomationCore;
+using ScrollAmount = interop.UIAutomationCore.ScrollAmount;
 
 namespace Tobii.QuavaRia.WindowsControl.Scroll.Scrollables
 {

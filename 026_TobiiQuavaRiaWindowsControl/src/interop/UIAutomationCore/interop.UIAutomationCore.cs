@@ -24,10 +24,12 @@ namespace interop.UIAutomationCore
         [return: MarshalAs(UnmanagedType.Interface)]
         IUIAutomationElement GetFirstChildElement(
             [In, MarshalAs(UnmanagedType.Interface)] IUIAutomationElement element);
+        void _VtblGap1_1();
         [MethodImpl(MethodImplOptions.InternalCall)]
         [return: MarshalAs(UnmanagedType.Interface)]
         IUIAutomationElement GetNextSiblingElement(
             [In, MarshalAs(UnmanagedType.Interface)] IUIAutomationElement element);
+        void _VtblGap2_7();
         /// <summary>
         /// Returns the nearest element in this walker's view, starting at the given element, while
         /// filling the given cache request.
