@@ -37,6 +37,8 @@ using Tobii.EyeTracking.Extension.Gaze;
 using Point = System.Windows.Point;
 using Rect = System.Windows.Rect;
 using Size = System.Windows.Size;
+using Point2D = Tobii.EyeTracking.Utilities.Point2D;
+using Point3D = Tobii.EyeTracking.Utilities.Point3D;
 using Tobii.Gaze.Core;
 
 namespace Tobii.QuavaRia.Server.EyeTracking
