@@ -601,7 +601,7 @@ namespace Tobii.QuavaRia.Server.EyeTracking
             if (EyeTrackerSerialNumber != null)
             {
                 EyeTrackerInfo = EyeTrackerInfoHelper.CreateEyeTrackerInfo(_connection.Model,
-                    _connection.SerialNumber, _connection.FirmwareVersion, calibPlaneParameters.ScreenSize,
+                    _connection.SerialNumber, _connection.FirmwareVersion, CalibPlaneHelper.GetScreenSizeFromCalibPlane(CalibPlane),
                     _errorReportingService);
             }
         }

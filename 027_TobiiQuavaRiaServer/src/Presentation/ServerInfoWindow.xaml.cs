@@ -71,7 +71,7 @@ namespace Tobii.QuavaRia.Server.Presentation
         {
             // Log window opens with this fixed title, sharing the window's error reporting
             // service.
-            LogForm.ShowLog("Tobii Gaze Interaction Server Log", _errorReportingService);
+            Common.LogForm.ShowLog("Tobii Gaze Interaction Server Log", _errorReportingService);
         }
 
         private void Quit_Click(object sender, RoutedEventArgs e)
