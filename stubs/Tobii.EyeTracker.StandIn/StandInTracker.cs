@@ -352,7 +352,7 @@ namespace Tobii.EyeTracker.StandIn
                     (eye == 0 ? calibration.Left : calibration.Right).Apply(eye == 0 ? gaze.LeftX : gaze.RightX, eye == 0 ? gaze.LeftY : gaze.RightY, out gx, out gy);
                 }
                 bool found = gaze != null;
-                Column(data, first, () => Point3D(data, found ? eyeX : 0, found ? 0 : 0, found ? 650 : 0));
+                Column(data, first, () => Point3D(data, found ? eyeX : 0, 0, found ? 650 : 0));
                 Column(data, first + 1, () => Point3D(data, found ? 0.5 + eyeX / 640 : 0, found ? 0.5 : 0, found ? 0.5 : 0));
                 Column(data, first + 2, () => Point3D(data,
                     ul[0] + gx * (ur[0] - ul[0]) + gy * (ll[0] - ul[0]),
