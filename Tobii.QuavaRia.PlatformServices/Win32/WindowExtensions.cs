@@ -42,5 +42,14 @@ namespace Tobii.QuavaRia.PlatformServices.Win32
         {
             NativeMethods.BringToTop(window.GetHandle());
         }
+
+        /// <summary>
+        /// Shows the window as a dialog that stays above the topmost windows until it is closed.
+        /// </summary>
+        public static bool? ShowModalDialog(this Window window)
+        {
+            window.Topmost = true;
+            return window.ShowDialog();
+        }
     }
 }
