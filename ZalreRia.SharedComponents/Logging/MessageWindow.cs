@@ -8,7 +8,7 @@ namespace ZalreRia.SharedComponents.Logging
     /// A hidden window that reports every message sent to it, such as WM_CLOSE from an installer or
     /// WM_DEVICECHANGE when a USB device comes or goes.
     /// </summary>
-    public sealed class MessageWindow : NativeWindow, IDisposable
+    public sealed class MessageWindow : NativeWindow, INativeMessageProvider, IDisposable
     {
         public MessageWindow()
         {
