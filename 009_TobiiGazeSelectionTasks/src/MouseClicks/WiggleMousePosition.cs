@@ -27,7 +27,7 @@ namespace Tobii.GazeSelection.Tasks.MouseClicks {
             base.BeforeMouseCommand();
             // The state is captured before the command, so the fake cursor is hidden only if this
             // call showed it.
-            _isTransparentCursorSet = TransparentCursor.IsSet;
+            _isTransparentCursorSet = Tobii.GazeSelection.Common.Mouse.TransparentCursor.IsSet;
             if (!_isTransparentCursorSet)
             {
                 FakeCursor.Instance.ShowFakeCursor();

@@ -270,8 +270,8 @@ namespace Tobii.GazeSelection.Tasks.Scroll
 
             // Touch-injection scrolling is not started near the screen edges, so the start point
             // is pulled inward before anything uses it.
-            if (currentUserInteractionType == typeof(MouseCursorTypes.TouchInjectionUserInteraction) ||
-                currentUserInteractionType == typeof(MouseCursorTypes.TouchInjectionHorizontalScrollOnlyUserInteraction))
+            if (currentUserInteractionType == typeof(MouseClicks.MouseCursorTypes.TouchInjectionUserInteraction) ||
+                currentUserInteractionType == typeof(MouseClicks.MouseCursorTypes.TouchInjectionHorizontalScrollOnlyUserInteraction))
             {
                 this.CheckTouchInjectionScrollForbiddenArea();
             }

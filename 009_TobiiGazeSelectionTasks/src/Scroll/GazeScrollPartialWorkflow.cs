@@ -83,7 +83,7 @@ namespace Tobii.GazeSelection.Tasks.Scroll
             // trigger.
             var failStartTrigger = this._gazeScroll.FailToStartTrigger;
 
-            var backTrigger = triggerLocator.Locate(TriggerType.CancelByOutsideActivation);
+            var backTrigger = triggerLocator.Locate(TriggerType.SwitchTrigger);
 
             // When the current workflow is about to change, scrolling is ended through the success
             // path, so the overlay is closed and the scroll stopped.
@@ -102,9 +102,9 @@ namespace Tobii.GazeSelection.Tasks.Scroll
 
             // With gaze-stability activation, gaze movement is also a way to end the scroll.
             if (settingsStore.GetValueOrDefault<ActivationMethod>(GazeSelectionSettings.ActivationMethod) ==
-                ActivationMethod.GazeStability)
+                ActivationMethod.Fixation)
             {
-                triggers.Add(triggerLocator.Locate(TriggerType.GazeMovement));
+                triggers.Add(triggerLocator.Locate(TriggerType.CloseDownDwellTrigger));
             }
 
             var intermediateSuccessTrigger = new CompositeTrigger(triggers);

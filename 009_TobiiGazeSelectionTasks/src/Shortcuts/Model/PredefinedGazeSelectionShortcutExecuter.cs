@@ -102,7 +102,7 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.Model
                         {
                             // The keyboard dock side and typing start only follow a successful
                             // base execution.
-                            _settingsStore.StoreValue(GazeSelectionSettings.KeyboardDockside, KeyboardDockSide.Left);
+                            _settingsStore.StoreValue(GazeSelectionSettings.KeyboardDockside, KeyboardDockSide.Top);
                             _gazeType.StartTyping(false);
                         }
                     }

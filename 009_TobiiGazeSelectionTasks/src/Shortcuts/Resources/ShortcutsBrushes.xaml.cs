@@ -6,7 +6,6 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.Resources
 
     using Tobii.GazeSelection.Common.Win8;
 
-    using ZalreRia.SharedComponents.Color.Immersive;
     using ZalreRia.SharedComponents.Logging;
 
     /// <summary>

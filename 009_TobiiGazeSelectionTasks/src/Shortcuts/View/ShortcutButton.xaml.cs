@@ -1,9 +1,11 @@
+using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Tasks.Shortcuts.Model;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using ZalreRia.SharedComponents.Extensions;
 using ZalreRia.SharedComponents.Shortcuts;
 using ZalreRia.SharedComponents.Shortcuts.Utilities.Extensions;
 using ZalreRia.SharedComponents.Utilities;
@@ -166,7 +168,7 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.View
                 if (_activatedCommand == null)
                 {
                     _activatedCommand =
-                        new Command(
+                        new DelegateCommand<object, object>(
                                 (object o) =>
                                 {
                                     // Shortcut is read at execute time, so the event carries

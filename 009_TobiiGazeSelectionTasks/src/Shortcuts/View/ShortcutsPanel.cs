@@ -10,6 +10,7 @@ using Tobii.GazeSelection.Common.DisplayAreaHandling;
 using Tobii.GazeSelection.FrameworkAbstraction;
 using Tobii.GazeSelection.Tasks.Shortcuts.Model;
 using ZalreRia.SharedComponents.Logging;
+using ZalreRia.SharedComponents.Extensions;
 using ZalreRia.SharedComponents.Shortcuts;
 using ZalreRia.SharedComponents.Shortcuts.Utilities.Extensions;
 

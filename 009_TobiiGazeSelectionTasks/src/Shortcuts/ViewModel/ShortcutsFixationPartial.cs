@@ -28,7 +28,7 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.ViewModel
             _notifyWorkflowChanged = notifyWorkflowChanged;
             // We define state required by partial workflow here and define what to do in state between entering
             // and leaving the state.
-            _desktopGazeAreaTrigger = triggerLocator.Locate(TriggerType.DesktopGazeArea);
+            _desktopGazeAreaTrigger = triggerLocator.Locate(TriggerType.DesktopGazeAreaTrigger);
             _success = new ManualTrigger<object>();
             _manualFailure = new ManualTrigger<object>();
             // The failure trigger is a composite, so it fires through whatever it wraps. Here that

@@ -72,7 +72,7 @@ namespace Tobii.GazeSelection.Tasks.MouseClicks.MouseCursorTypes.ScrollMethodSet
                     new ScrollOverride() { ProcName = "explorer", ClassName = "directuihwnd", Mode = MonitorMode.Desktop, Method = "SENDINPUT_DISCRETE" }
                 };
 
-                // The Surface-mode explorer rule is added only when the touch provider it names
+                // The launcher-mode explorer rule is added only when the touch provider it names
                 // has been registered, so the defaults never log an unsupported method.
                 if (touchInjectionIsAvailable)
                 {
@@ -80,7 +80,7 @@ namespace Tobii.GazeSelection.Tasks.MouseClicks.MouseCursorTypes.ScrollMethodSet
                     {
                         ProcName = "explorer",
                         ClassName = "directuihwnd",
-                        Mode = MonitorMode.Surface,
+                        Mode = MonitorMode.Launcher,
                         Method = "TOUCHINJECTION_HORIZONTAL_ONLY"
                     });
                 }

@@ -1,0 +1,21 @@
+using System.Windows.Input;
+using System.Threading;
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+
+namespace Tobii.GazeSelection.Tasks.MouseClicks {
+    public class RightClick : MousePointActionBase {
+        public RightClick(IUserInteraction userInteraction)
+            : base(userInteraction) {
+        }
+
+        public RightClick(IUserInteraction userInteraction, bool moveCursorContinuously)
+            : base(userInteraction, moveCursorContinuously) {
+        }
+
+        protected override void MouseCommand(DiuPoint targetPoint) {
+            UserInteraction.SetPosition(targetPoint);
+            Thread.Sleep(100);
+            UserInteraction.Click(MouseButton.Right);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using ZalreRia.SharedComponents.DisplayAreaHandling;
+
+namespace Tobii.GazeSelection.Tasks.Touch
+{
+    public class Touchdown : TouchAction
+    {
+        public PixelPoint TargetPoint { get; set; }
+    }
+}
