@@ -52,12 +52,14 @@ namespace Tobii.GazeSelection.WordPrediction.Tests
             Assert.Equal("hello ", _emulator.Text);
         }
 
-        [Fact]
-        public void PunctuatorMovesTheStopToTheWordAndCapitalisesTheNextSentence()
+        [Theory]
+        [InlineData("hello .t", "hello. T")]
+        [InlineData("wait... n", "wait... N")]
+        public void PunctuatorMovesTheStopToTheWordAndCapitalisesTheNextSentence(string typed, string written)
         {
-            Type("hello .t");
+            Type(typed);
 
-            Assert.Equal("hello. T", _emulator.Text);
+            Assert.Equal(written, _emulator.Text);
         }
 
         [Fact]
