@@ -51,5 +51,40 @@ namespace Tobii.QuavaRia.PlatformServices.Win32
             window.Topmost = true;
             return window.ShowDialog();
         }
+
+        /// <summary>
+        /// Shows the window as a modal dialog above the topmost windows; when the timeout passes
+        /// first, the dialog closes with the timeout result.
+        /// </summary>
+        public static bool? ShowModalDialog(this Window window, TimeSpan? timeout, bool? timeoutResult)
+        {
+            if (!timeout.HasValue)
+            {
+                return window.ShowModalDialog();
+            }
+
+            var timer = new System.Windows.Threading.DispatcherTimer { Interval = timeout.Value };
+            timer.Tick += (sender, args) =>
+                {
+                    timer.Stop();
+                    if (timeoutResult.HasValue)
+                    {
+                        window.DialogResult = timeoutResult;
+                    }
+                    else
+                    {
+                        window.Close();
+                    }
+                };
+            timer.Start();
+            try
+            {
+                return window.ShowModalDialog();
+            }
+            finally
+            {
+                timer.Stop();
+            }
+        }
     }
 }
