@@ -23,11 +23,6 @@ namespace Tobii.QuavaRia.PlatformServices.Input
         /// <summary>
         /// The pointer moved.
         /// </summary>
-        Move,
-
-        /// <summary>
-        /// A switch was activated.
-        /// </summary>
-        Activated
+        Move
     }
 }

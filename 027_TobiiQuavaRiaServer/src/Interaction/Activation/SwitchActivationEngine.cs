@@ -102,7 +102,7 @@ namespace Tobii.QuavaRia.Server.Interaction.Activation
 
         private void OnSwitchClick(object sender, InputDeviceEventArgs e)
         {
-            if (Enabled && e.Trigger == InputDeviceEvent.Activated)
+            if (Enabled && e.Trigger == InputDeviceEvent.ButtonClick)
             {
                 _interactionManager.Activate(this);
             }
