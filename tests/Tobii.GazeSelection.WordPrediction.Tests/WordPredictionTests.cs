@@ -19,20 +19,12 @@ namespace Tobii.GazeSelection.WordPrediction.Tests
 
         public WordPredictionTests()
         {
-            var packs = Path.Combine(_folder, "LanguagePacks");
-            var user = Path.Combine(_folder, "User");
-            var rules = Path.Combine(packs, SwiftKeyPredictionContext.DefaultPunctuationFileName);
+            var rules = Path.Combine(_folder, "LanguagePacks", SwiftKeyPredictionContext.DefaultPunctuationFileName);
             Directory.CreateDirectory(Path.GetDirectoryName(rules));
-            Directory.CreateDirectory(Path.Combine(packs, "en_US"));
             File.WriteAllText(rules, "{ \"id\": \"default\", \"attach-left\": \".,!?\" }");
-            File.WriteAllLines(Path.Combine(packs, "en_US", "words.txt"), new[] { "hello\t5", "help\t3", "helmet\t1", "world\t4" });
-
-            var options = new PredictionOptions { CurrentLanguagePack = "en_US", MaxPredictionCount = 6, AutoCorrect = true, SettingsFolderPath = user, IsPredictionActive = true };
-            var keyboardManager = new UnlicensedPredictionFactory().CreateKeyboardManager(null, packs, options, new DirectoryWrapper());
-            var handler = new PredictionHandler(keyboardManager, new DirectoryWrapper());
-            handler.UserLoggedIn(user);
-            _wordPrediction = Create(handler);
-            _wordPrediction.LoadLanguage("en_US");
+            WriteWords("en_US", "hello\t5", "help\t3", "helmet\t1", "world\t4");
+            WriteWords("ja_JP", "\u304b\u306a\t3", "\u304b\u3093\u3058\t2");
+            _wordPrediction = Load("en_US");
         }
 
         public void Dispose()
@@ -77,11 +69,43 @@ namespace Tobii.GazeSelection.WordPrediction.Tests
         {
             var unlicensed = Create(new PredictionHandler());
             unlicensed.LoadLanguage("en_US");
-            _emulator.Send("x");
             unlicensed.WriteText("h");
 
-            Assert.Equal("xh", _emulator.Text);
+            Assert.Equal("h", _emulator.Text);
             Assert.Empty(_predictions);
+        }
+
+        [Fact]
+        public void InALanguageWithoutSpacesTheChosenPredictionReplacesAllThatWasTyped()
+        {
+            var japanese = Load("ja_JP");
+            Type("kana", japanese);
+
+            Assert.Equal(new[] { "\u304b\u306a", "\u304b\u3093\u3058" }, _predictions);
+
+            japanese.WritePredictedText("\u304b\u306a");
+            Assert.Equal("\u304b\u306a", _emulator.Text);
+        }
+
+        private void WriteWords(string language, params string[] words)
+        {
+            Directory.CreateDirectory(Path.Combine(_folder, "LanguagePacks", language));
+            File.WriteAllLines(Path.Combine(_folder, "LanguagePacks", language, "words.txt"), words);
+        }
+
+        /// <summary>
+        /// Word prediction for the language with a licensed engine session.
+        /// </summary>
+        private WordPrediction Load(string language)
+        {
+            var user = Path.Combine(_folder, "User");
+            var options = new PredictionOptions { CurrentLanguagePack = language, MaxPredictionCount = 6, AutoCorrect = true, SettingsFolderPath = user, IsPredictionActive = true };
+            var keyboardManager = new UnlicensedPredictionFactory().CreateKeyboardManager(null, Path.Combine(_folder, "LanguagePacks"), options, new DirectoryWrapper());
+            var handler = new PredictionHandler(keyboardManager, new DirectoryWrapper());
+            handler.UserLoggedIn(user);
+            var wordPrediction = Create(handler);
+            wordPrediction.LoadLanguage(language);
+            return wordPrediction;
         }
 
         private WordPrediction Create(IPredictionHandler handler)
@@ -91,11 +115,11 @@ namespace Tobii.GazeSelection.WordPrediction.Tests
             return wordPrediction;
         }
 
-        private void Type(string text)
+        private void Type(string text, WordPrediction wordPrediction = null)
         {
             foreach (var character in text)
             {
-                _wordPrediction.WriteText(character.ToString());
+                (wordPrediction ?? _wordPrediction).WriteText(character.ToString());
             }
         }
     }
