@@ -50,6 +50,8 @@ namespace Tobii.GazeSelection.Core.Tests
         public void Dispose()
         {
             _settings.StoreValue(GazeSelectionSettings.ActivationMethod, ActivationMethod.Fixation);
+            _settings.StoreValue(GazeSelectionSettings.KeyboardSwitchTriggerEnabled, true);
+            _settings.StoreValue(GazeSelectionSettings.DefaultWorkflowForSwitch, string.Empty);
         }
 
         [Fact]
@@ -84,6 +86,36 @@ namespace Tobii.GazeSelection.Core.Tests
             Assert.Single(points);
             Assert.InRange(points[0].X, kernel.DisplayAreaProvider.DiuLeft + 0.4 * kernel.DisplayAreaProvider.DiuWidth, kernel.DisplayAreaProvider.DiuLeft + 0.6 * kernel.DisplayAreaProvider.DiuWidth);
             Assert.InRange(points[0].Y, kernel.DisplayAreaProvider.DiuTop + 0.4 * kernel.DisplayAreaProvider.DiuHeight, kernel.DisplayAreaProvider.DiuTop + 0.6 * kernel.DisplayAreaProvider.DiuHeight);
+        }
+
+        [Fact]
+        public void WithTheKeyboardSwitchOffTheKeyDoesNotBegin()
+        {
+            _settings.StoreValue(GazeSelectionSettings.KeyboardSwitchTriggerEnabled, false);
+            var kernel = CreateKernel();
+            _settings.StoreValue(GazeSelectionSettings.ActivationMethod, ActivationMethod.Switch);
+            var count = 0;
+            kernel.TriggerLocator.Locate(TriggerType.BeginTrigger).Triggered += (sender, e) => count++;
+
+            _gaze.Look(0.5, 0.5, 300);
+            _keyboard.Press(Key.F12, KeyMessage.KeyDown);
+            _gaze.Look(0.5, 0.5, 30);
+
+            Assert.Equal(0, count);
+        }
+
+        [Fact]
+        public void UnderSwitchActivationAFinishedWorkflowRevertsToTheDefaultOneAndStartsIt()
+        {
+            var kernel = CreateKernel();
+            _settings.StoreValue(GazeSelectionSettings.ActivationMethod, ActivationMethod.Switch);
+            _settings.StoreValue(GazeSelectionSettings.DefaultWorkflowForSwitch, WorkflowNameDefinitions.ShortcutsWorkflowName);
+
+            kernel.TrySetWorkflow(WorkflowNameDefinitions.ShortcutsEmptyWorkflowName);
+            kernel.ExecuteWorkflow();
+            _steps.Steps["EmptyPartial"].Succeed();
+
+            Assert.Equal(new[] { "EmptyPartial", "ShortcutsPartial" }, _steps.Entered);
         }
 
         [Fact]
