@@ -48,14 +48,7 @@ namespace ZalreRia.SharedComponents.Feedback.Dwell
 
         public void ProcessGazeData(Point point)
         {
-            ProcessGazeData(point, DateTime.UtcNow);
-        }
-
-        /// <summary>
-        /// Feeds one gaze point taken at the given time.
-        /// </summary>
-        public void ProcessGazeData(Point point, DateTime timestamp)
-        {
+            var timestamp = DateTime.UtcNow;
             if (!_isEnabled || double.IsNaN(point.X) || double.IsNaN(point.Y))
             {
                 return;

@@ -15,12 +15,6 @@ namespace ZalreRia.SharedComponents.IO.Mouse
 
         public Point Position
         {
-            get
-            {
-                POINT point;
-                return GetCursorPos(out point) ? new Point(point.X, point.Y) : new Point();
-            }
-
             set
             {
                 var bounds = _virtualDesktopBounds;
@@ -41,17 +35,7 @@ namespace ZalreRia.SharedComponents.IO.Mouse
             return new Rect(screen.Left, screen.Top, screen.Width, screen.Height);
         }
 
-        [StructLayout(LayoutKind.Sequential)]
-        private struct POINT
-        {
-            public int X;
-            public int Y;
-        }
-
         [DllImport("user32.dll")]
         private static extern bool SetCursorPos(int x, int y);
-
-        [DllImport("user32.dll")]
-        private static extern bool GetCursorPos(out POINT point);
     }
 }
