@@ -25,11 +25,13 @@ namespace Tobii.QuavaRia.PlatformServices.Usb
         public UsbDeviceType DeviceType { get; private set; }
 
         /// <summary>
-        /// Tells whether the device has the given vendor and product identifiers.
+        /// Tells whether the device has the given vendor and product identifiers; a device whose
+        /// identifiers are not known matches none.
         /// </summary>
         public bool Matches(string vendorId, string productId)
         {
-            return string.Equals(VendorId, vendorId, StringComparison.OrdinalIgnoreCase)
+            return !string.IsNullOrEmpty(VendorId) && !string.IsNullOrEmpty(ProductId)
+                && string.Equals(VendorId, vendorId, StringComparison.OrdinalIgnoreCase)
                 && string.Equals(ProductId, productId, StringComparison.OrdinalIgnoreCase);
         }
 
