@@ -13,7 +13,7 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines.EyeTracking
     /// Filter chain whose element at index 0 is the set itself. The set feeds incoming gaze data to
     /// the first gaze filter and re-emits the final coordinates in screen pixels.
     /// </summary>
-    public class EyeTrackingFilterSet : IInteractionFilter, IGazeDataProvider
+    public class EyeTrackingFilterSet : IInteractionFilter, IGazeDataProvider, ICoordinateProvider
     {
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines.EyeTracking.Filters
     /// Smooths pointer coordinates with an exponential weighted average whose strength follows the
     /// context's Slowness setting and is scaled by the measured sampling rate.
     /// </summary>
-    public class FilterCToCAdjustableSmoother : IInteractionFilter, ICoordinateFilter
+    public class FilterCToCAdjustableSmoother : IInteractionFilter, ICoordinateFilter, ICoordinateProvider
     {
         private const double _timeWindowLengthSeconds = 0.25;
 

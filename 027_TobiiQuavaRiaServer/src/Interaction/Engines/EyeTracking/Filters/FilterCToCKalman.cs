@@ -10,7 +10,7 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines.EyeTracking.Filters
     /// Wraps a fixed-lag Kalman filter whose noise and micro-saccade sizes are fixed in degrees and
     /// converted to pixels.
     /// </summary>
-    internal class FilterCToCKalman : IInteractionFilter, ICoordinateFilter
+    internal class FilterCToCKalman : IInteractionFilter, ICoordinateFilter, ICoordinateProvider
     {
         private const double StandardDeviationDegrees = 0.25;
         private const double MicroSaccadeSizeDegrees = 0.08;

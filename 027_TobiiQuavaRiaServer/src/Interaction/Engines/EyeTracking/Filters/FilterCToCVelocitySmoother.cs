@@ -13,7 +13,7 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines.EyeTracking.Filters
     /// Smoother whose alpha drops as gaze speed rises, so slow fixations are held steady and fast
     /// saccades follow quickly.
     /// </summary>
-    internal class FilterCToCVelocitySmoother : IInteractionFilter, ICoordinateFilter
+    internal class FilterCToCVelocitySmoother : IInteractionFilter, ICoordinateFilter, ICoordinateProvider
     {
         private const double _nominalSamplingFrequency = 60;
         

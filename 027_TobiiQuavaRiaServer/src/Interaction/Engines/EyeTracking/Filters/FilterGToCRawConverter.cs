@@ -10,7 +10,7 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines.EyeTracking.Filters
     /// Converts each gaze sample into a coordinate event with its screen gaze point and timestamp,
     /// without filtering.
     /// </summary>
-    internal class FilterGToCRawConverter : IInteractionFilter, IGazeDataFilter
+    internal class FilterGToCRawConverter : IInteractionFilter, IGazeDataFilter, ICoordinateProvider
     {
         private IGazeDataProvider _gazeDataProvider;
 

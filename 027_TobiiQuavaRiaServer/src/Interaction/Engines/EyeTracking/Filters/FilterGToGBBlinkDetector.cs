@@ -9,7 +9,7 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines.EyeTracking.Filters
     /// Reports a blink when an eye is missing for longer than MinClosedDuration and shorter than
     /// MaxClosedDuration, and fires only when the eye reopens.
     /// </summary>
-    internal class FilterGToGBBlinkDetector : IInteractionFilter, IGazeDataFilter
+    internal class FilterGToGBBlinkDetector : IInteractionFilter, IGazeDataFilter, IGazeDataProvider
     {
 
         #region Private Variables 

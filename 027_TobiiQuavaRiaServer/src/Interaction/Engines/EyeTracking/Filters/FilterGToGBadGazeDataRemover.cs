@@ -6,7 +6,7 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines.EyeTracking.Filters
 {
     // It removes any invalid frames and also frames that have non-increasing timestamps.
 
-    internal class FilterGToGBadGazeDataRemover : IInteractionFilter, IGazeDataFilter
+    internal class FilterGToGBadGazeDataRemover : IInteractionFilter, IGazeDataFilter, IGazeDataProvider
     {
         private IGazeDataProvider _gazeDataProvider;
         private ulong _previousTimeStamp;

@@ -9,7 +9,7 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines.EyeTracking.Filters
     /// Tracks two hysteresis states from the gaze stream: whether an eye is tracked, and whether
     /// gaze is inside the screen.
     /// </summary>
-    public class FilterGToGPresenceDetector : IInteractionFilter, IGazeDataFilter
+    public class FilterGToGPresenceDetector : IInteractionFilter, IGazeDataFilter, IGazeDataProvider
     {
         private IGazeDataProvider _gazeDataProvider;
         private bool _hasStableEyeTracking;
