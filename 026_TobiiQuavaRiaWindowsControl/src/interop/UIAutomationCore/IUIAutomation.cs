@@ -7,7 +7,7 @@ namespace interop.UIAutomationCore
     /// COM interop declaration of UI Automation's IUIAutomation (UIAutomationClient.h), the entry
     /// point object of the CUIAutomation class, with only the members called here.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("30CBE57D-D9D0-452A-AB13-7AC5AC4825EE"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [ComImport, Guid("30CBE57D-D9D0-452A-AB13-7AC5AC4825EE"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IUIAutomation
     {
         void _VtblGap1_8();

@@ -7,7 +7,7 @@ namespace interop.UIAutomationCore
     /// COM interop declaration of UI Automation's IUIAutomationCacheRequest (UIAutomationClient.h),
     /// with only the members called here.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("B32A92B5-BC25-4078-9C08-D7EE95C48E03"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [ComImport, Guid("B32A92B5-BC25-4078-9C08-D7EE95C48E03"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IUIAutomationCacheRequest
     {
         [MethodImpl(MethodImplOptions.InternalCall)]

@@ -8,7 +8,7 @@ namespace interop.UIAutomationCore
     /// COM interop declaration of UI Automation's IUIAutomationElement (UIAutomationClient.h), with
     /// only the members called here; the _VtblGap methods keep the native vtable slots of the rest.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("D22108AA-8AC5-49A5-837B-37BBB3D7591E"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [ComImport, Guid("D22108AA-8AC5-49A5-837B-37BBB3D7591E"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IUIAutomationElement
     {
         void _VtblGap1_7();

@@ -7,7 +7,7 @@ namespace interop.UIAutomationCore
     /// COM interop declaration of UI Automation's IUIAutomationScrollPattern (UIAutomationClient.h),
     /// with only the members called here.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("88F4D42A-E881-459D-A77C-73BBBB7E02DC"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [ComImport, Guid("88F4D42A-E881-459D-A77C-73BBBB7E02DC"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IUIAutomationScrollPattern
     {
         [MethodImpl(MethodImplOptions.InternalCall)]
