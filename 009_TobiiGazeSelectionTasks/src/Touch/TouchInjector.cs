@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using Tobii.GazeSelection.Tasks.PlatformServices;
 using ZalreRia.SharedComponents.DisplayAreaHandling;
+using ZalreRia.SharedComponents.Extensions;
 
 namespace Tobii.GazeSelection.Tasks.Touch
 {
@@ -15,7 +16,7 @@ namespace Tobii.GazeSelection.Tasks.Touch
 
         public static bool IsAvailable
         {
-            get { return Environment.OSVersion.Version >= new Version(6, 2); }
+            get { return Environment.OSVersion.HasWindows8Capabilities(); }
         }
 
         public static bool Down(uint identifier, PixelPoint point)

@@ -1,0 +1,164 @@
+using Xunit;
+
+// The settings store is one for the process, and these tests change the activation method.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tobii.GazeSelection.Tasks.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using Tobii.GazeSelection.Common;
+    using Tobii.GazeSelection.Common.Settings;
+    using Tobii.GazeSelection.Common.Triggers;
+    using Tobii.GazeSelection.Core;
+    using Tobii.GazeSelection.InputMethods.Tests;
+    using Tobii.GazeSelection.SelectionMethods;
+    using Tobii.GazeSelection.SelectionMethods.DirectSelection;
+    using Tobii.GazeSelection.SelectionMethods.Zoom;
+    using Tobii.GazeSelection.SelectionMethods.Zoom.Models;
+    using Tobii.GazeSelection.StateMachine;
+    using Tobii.GazeSelection.Tasks.MouseClicks.Exports;
+    using ZalreRia.SharedComponents.DisplayAreaHandling;
+
+    public class SelectionAndTaskTests
+    {
+        [Fact]
+        public void ScrollWorkflowHandsTheGazePointAveragedAfterTheSwitchPressToTheScroll()
+        {
+            var workflows = new TaskWorkflows(new Dictionary<string, Func<Kernel, IPartialWorkflow>>
+            {
+                { "DirectSelectionPartialWithoutClickMarker", k => new DirectSelectionPartialWithoutClickMarker(k.SettingsStore, k.CoordinateProvider, k.TriggerLocator) }
+            });
+
+            workflows.Run(WorkflowNameDefinitions.ScrollWorkflowName);
+            workflows.Gaze.Look(0.25, 0.75, 600);
+            Assert.False(workflows.Entered.ContainsKey("GazeScrollPartial"));
+            workflows.SelectAt(0.25, 0.75);
+
+            var area = workflows.Kernel.DisplayAreaProvider;
+            var point = (DiuPoint)Assert.Single(workflows.Entered["GazeScrollPartial"]);
+            Assert.InRange(point.X, area.DiuLeft + 0.2 * area.DiuWidth, area.DiuLeft + 0.3 * area.DiuWidth);
+            Assert.InRange(point.Y, area.DiuTop + 0.7 * area.DiuHeight, area.DiuTop + 0.8 * area.DiuHeight);
+        }
+
+        [WpfFact]
+        public void LeftClickWorkflowClicksWhereTheUserLookedWhenPressingTheSwitch()
+        {
+            var mouse = new RecordingUserInteraction();
+            var workflows = new TaskWorkflows(new Dictionary<string, Func<Kernel, IPartialWorkflow>>
+            {
+                { "StandardZoomOrDirectSelectionPartial", SelectionWithoutZoom },
+                { "LeftClickAction", k => new LeftClickAction(mouse) }
+            });
+
+            workflows.Run(WorkflowNameDefinitions.LeftClickWorkflowName);
+            workflows.SelectAt(0.5, 0.5);
+
+            var area = workflows.Kernel.DisplayAreaProvider;
+            Assert.Equal("click Left", mouse.Calls[1]);
+            Assert.InRange(mouse.Positions[0].X, area.DiuLeft + 0.45 * area.DiuWidth, area.DiuLeft + 0.55 * area.DiuWidth);
+            Assert.InRange(mouse.Positions[0].Y, area.DiuTop + 0.45 * area.DiuHeight, area.DiuTop + 0.55 * area.DiuHeight);
+            Assert.Single(workflows.Entered["AutoHideTaskbarOnlySwitchPartial"]);
+        }
+
+        [WpfFact]
+        public void RightClickWorkflowRightClicksAtTheSelectedPoint()
+        {
+            var mouse = new RecordingUserInteraction();
+            var workflows = new TaskWorkflows(new Dictionary<string, Func<Kernel, IPartialWorkflow>>
+            {
+                { "StandardZoomDirectSelectionOrMouseClickPartial", SelectionWithoutZoom },
+                { "RightClickAction", k => new RightClickAction(mouse) }
+            });
+
+            workflows.Run(WorkflowNameDefinitions.RightClickWorkflowName);
+            workflows.SelectAt(0.5, 0.5);
+
+            Assert.Equal("click Right", mouse.Calls[mouse.Calls.Count - 1]);
+        }
+
+        [WpfFact]
+        public void DragDropWorkflowPressesAtTheFirstPointAndReleasesAtTheSecond()
+        {
+            var mouse = new RecordingUserInteraction();
+            var done = new System.Threading.ManualResetEventSlim();
+            var workflows = new TaskWorkflows(new Dictionary<string, Func<Kernel, IPartialWorkflow>>
+            {
+                { "StandardZoomOrDirectSelectionPartialWithoutClickMarker", SelectionWithoutZoom },
+                { "StandardDualZoomOrDualDirectSelectionPartial", k => new StandardDualZoomOrDualDirectSelectionPartial(Zoom(k), k.SettingsStore, k.CoordinateProvider, k.TriggerLocator, k.DisplayAreaProvider, k.WorkflowChangeNotifier) },
+                { "DragDropAction", k => new DragDropAction(mouse) }
+            });
+            workflows.Kernel.WorkflowChangeNotifier.CurrentWorkflowChanged += (sender, e) => done.Set();
+
+            workflows.Run(WorkflowNameDefinitions.DragDropWorkflowName);
+            done.Reset();
+            workflows.SelectAt(0.25, 0.5);
+            workflows.SelectAt(0.75, 0.5);
+            Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+
+            Assert.Equal("press Left", mouse.Calls[1]);
+            Assert.Equal(new[] { "release Left", "release Left" }, mouse.Calls.GetRange(mouse.Calls.Count - 3, 3).FindAll(c => c.StartsWith("release")).ToArray());
+            Assert.True(mouse.Calls.IndexOf("press Left") < mouse.Calls.IndexOf("release Left"));
+        }
+
+        [Fact]
+        public void ZoomMapsAGazePointInTheMagnifiedViewBackToTheScreenPointUnderIt()
+        {
+            var corrector = new OffsetCorrector(new Gaze(t => new DiuPoint(700, 500)));
+
+            var selected = corrector.GetCoordinateWithoutCorrection(DateTime.UtcNow, 4, new DiuPoint(500, 300));
+
+            // Magnified four times about (500, 300), the screen point (550, 350) is shown at (700, 500).
+            Assert.Equal(550, selected.X, 6);
+            Assert.Equal(350, selected.Y, 6);
+        }
+
+        [Fact]
+        public void ZoomSelectsThePointFirstLookedAtWhileTheGazeFollowsItAsTheViewGrows()
+        {
+            var start = DateTime.UtcNow;
+            var center = new DiuPoint(500, 300);
+            // At factor 2 the user looks at (600, 400), which shows the screen point (550, 350); at
+            // factor 4 that point is shown at (700, 500), and the gaze has followed it there.
+            var corrector = new OffsetCorrector(new Gaze(t => t <= start ? new DiuPoint(600, 400) : new DiuPoint(700, 500)));
+            corrector.InitializeCorrection(start, 2);
+
+            var selected = corrector.GetCorrectedCoordinate(start.AddMilliseconds(300), 4, center);
+
+            Assert.Equal(550, selected.X, 6);
+            Assert.Equal(350, selected.Y, 6);
+        }
+
+        private static IPartialWorkflow SelectionWithoutZoom(Kernel kernel)
+        {
+            return new StandardZoomOrDirectSelectionPartial(Zoom(kernel),
+                new DirectSelectionMethod(kernel.CoordinateProvider, (SelectionMethods.ClickMarker.IClickMarker)null) { PointsToAverage = 3 },
+                new ManualTrigger(), kernel.SettingsStore, kernel.TriggerLocator, kernel.WorkflowChangeNotifier, kernel.InteractionController);
+        }
+
+        /// <summary>The standard zoom with no window; with BypassZoom on, the selections here do not zoom.</summary>
+        private static ZoomSelectionMethod Zoom(Kernel kernel)
+        {
+            var bounds = new ZoomBounds(kernel.DisplayAreaProvider);
+            var context = new ZoomContext(new DispatcherTimerRefreshPump(TimeSpan.FromMilliseconds(30)), kernel.CoordinateProvider, bounds,
+                new DateTimeProvider(), new ManualTrigger(), kernel.RegionInteractionUiAccessPoint);
+            return new ZoomSelectionMethod(context, null, null, false);
+        }
+
+        /// <summary>Gaze as a function of time.</summary>
+        private class Gaze : ICoordinateInterpolator
+        {
+            private readonly Func<DateTime, DiuPoint> _at;
+
+            public Gaze(Func<DateTime, DiuPoint> at)
+            {
+                _at = at;
+            }
+
+            public DiuPoint GetInterpolatedPoint(DateTime timestamp)
+            {
+                return _at(timestamp);
+            }
+        }
+    }
+}
