@@ -85,6 +85,11 @@ namespace Tobii.GazeSelection.Common.Settings
         /// </summary>
         public static readonly Setting<bool> EnableVisibilityShortcut = new Setting<bool>(false);
 
+        /// <summary>
+        /// Turns off pausing gaze interaction while the physical keyboard is being typed on.
+        /// </summary>
+        public static readonly Setting<bool> DisablePhysicalKeyboardTypingController = new Setting<bool>(false);
+
         [HiddenSetting]
         public static readonly Setting<int> NumberOfCoordinateAveragePoints = new Setting<int>(3);
 

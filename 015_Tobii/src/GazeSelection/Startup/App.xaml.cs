@@ -11,7 +11,11 @@ using System.Windows.Threading;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.Application;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
+using Tobii.GazeSelection.Common.DisplayAreaHandling.EyeTrackedScreen;
+using Tobii.GazeSelection.Common.Feedback;
 using Tobii.GazeSelection.Common.EyeTracking;
+using Tobii.GazeSelection.Common.InputArgument;
+using Tobii.GazeSelection.Common.LowLevelHooks;
 using Tobii.GazeSelection.Common.Mouse;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.Common.Triggers;
@@ -31,6 +35,7 @@ using ZalreRia.SharedComponents.Localization;
 using ZalreRia.SharedComponents.Logging;
 using ZalreRia.SharedComponents.Utilities;
 using ZalreRia.SharedComponents.Utilities.Keyboard;
+using ZalreRia.SharedComponents.Utilities.Mouse;
 using MessageBox = System.Windows.MessageBox;
 
 namespace Tobii.GazeSelection.Startup
@@ -114,7 +119,7 @@ namespace Tobii.GazeSelection.Startup
             // Resolution changes are ignored while asleep. Wakeup subscribes again.
             if (_displayAreaProvider != null)
             {
-                _displayAreaProvider.ScreenResolutionOrOrientationChanged -= OnScreenResolutionOrOrientationChanged;
+                _displayAreaProvider.DisplayAreaChanged -= OnScreenResolutionOrOrientationChanged;
             }
 
             // Let modules know that we are going to sleep.
@@ -222,7 +227,7 @@ namespace Tobii.GazeSelection.Startup
                 }
                 if (_displayAreaProvider != null)
                 {
-                    _displayAreaProvider.ScreenResolutionOrOrientationChanged -= OnScreenResolutionOrOrientationChanged;
+                    _displayAreaProvider.DisplayAreaChanged -= OnScreenResolutionOrOrientationChanged;
                     _displayAreaProvider.Dispose();
                     _displayAreaProvider = null;
                 }
@@ -338,7 +343,7 @@ namespace Tobii.GazeSelection.Startup
 
             if (_displayAreaProvider != null)
             {
-                _displayAreaProvider.ScreenResolutionOrOrientationChanged += OnScreenResolutionOrOrientationChanged;
+                _displayAreaProvider.DisplayAreaChanged += OnScreenResolutionOrOrientationChanged;
             }
 
             _dockWindowHandler = TaskbarLauncher.LaunchTaskbar(_model, _kernel.CoordinateProvider,_gazeDataProvider,
@@ -361,7 +366,7 @@ namespace Tobii.GazeSelection.Startup
             // The setting is in seconds and is passed in milliseconds. For example, 30 becomes
             // 30000.
             var coordinateStarvationTrigger = new CoordinateStarvationTrigger(_kernel.CoordinateProvider,
-                lowLevelMouseHook,
+                lowLevelHooksWrapper,
                 (int)TimeSpan.FromSeconds(settingsStore.GetValueOrDefault<int>(GazeSelectionSettings.PresenceDetectionTimeoutInSeconds)).TotalMilliseconds,
                 new DateTimeProvider(),
                 new DispatcherTimerRefreshPump(TimeSpan.FromSeconds(1.0)));
@@ -488,7 +493,7 @@ namespace Tobii.GazeSelection.Startup
 
             if (_displayAreaProvider != null)
             {
-                _displayAreaProvider.ScreenResolutionOrOrientationChanged += OnScreenResolutionOrOrientationChanged;
+                _displayAreaProvider.DisplayAreaChanged += OnScreenResolutionOrOrientationChanged;
             }
 
             // Show taskbar if not starting in a mode where taskbar should not be shown
@@ -710,14 +715,14 @@ namespace Tobii.GazeSelection.Startup
         {
             // If the current workflow is the idle one, TecClient is still blocked and the taskbar is shown, unblock TecClient interaction
             if (_dockedTaskbarWindow.IsVisible &&
-                _tecSuiteClient.EyeControlInteractionMode == EyeControlInteractionMode.Block &&
+                _tecSuiteClient.EyeControlInteractionMode == EyeControlInteractionMode.Blocked &&
                 _kernel.WorkflowChangeNotifier.CurrentWorkflowName.Equals(_kernel.IdleWorkflowName))
             {
                 _tecSuiteClient.UnblockInteraction();
             }
         }
 
-        private void OnScreenResolutionOrOrientationChanged(object sender, ScreenResolutionOrOrientationChangedEventArgs screenResolutionOrOrientationChangedEventArgs)
+        private void OnScreenResolutionOrOrientationChanged(object sender, DisplayAreaChangedEventArgs screenResolutionOrOrientationChangedEventArgs)
         {
             _kernel.SetDefaultWorkflow();
         }

@@ -8,6 +8,7 @@ namespace Tobii.GazeSelection.Startup
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
+    using Tobii.GazeSelection.Common.InputArgument;
 
     /// <summary>
     /// Runs the first copy of the application; later launches only hand their arguments to it and
@@ -71,7 +72,7 @@ namespace Tobii.GazeSelection.Startup
                 _inputArgumentReader.NewInputArgumentReceived += OnNewInputArgumentReceivedFromOtherInstance;
                 // Opened before Run so that arguments from later launches reach this copy while it
                 // runs.
-                _inputArgumentReader.Open();
+                _inputArgumentReader.Start();
 
                 // The app takes over disposing the reader.
                 _application.InputArgumentsReaderToBeDisposed = _inputArgumentReader;
