@@ -19,6 +19,7 @@ namespace Tobii.GazeSelection.Tasks.Tests
     using Tobii.GazeSelection.StateMachine;
     using Tobii.GazeSelection.Tasks.MouseClicks.Exports;
     using ZalreRia.SharedComponents.DisplayAreaHandling;
+    using ZalreRia.SharedComponents.Utilities;
 
     public class SelectionAndTaskTests
     {
@@ -39,6 +40,29 @@ namespace Tobii.GazeSelection.Tasks.Tests
             var point = (DiuPoint)Assert.Single(workflows.Entered["GazeScrollPartial"]);
             Assert.InRange(point.X, area.DiuLeft + 0.2 * area.DiuWidth, area.DiuLeft + 0.3 * area.DiuWidth);
             Assert.InRange(point.Y, area.DiuTop + 0.7 * area.DiuHeight, area.DiuTop + 0.8 * area.DiuHeight);
+        }
+
+        [Fact]
+        public void UnderSwitchWithBypassedZoomTheReleaseSelectsWhereTheUserLooksAndAHeldSwitchSelectsNothing()
+        {
+            var workflows = new TaskWorkflows(new Dictionary<string, Func<Kernel, IPartialWorkflow>>
+            {
+                { "StandardZoomOrDirectSelectionPartial", SelectionWithoutZoom }
+            });
+
+            workflows.Run(WorkflowNameDefinitions.LeftClickWorkflowName);
+            workflows.Gaze.Look(0.5, 0.5, 300);
+            workflows.Keyboard.Press(System.Windows.Input.Key.F12, KeyMessage.KeyDown);
+            workflows.Gaze.Look(0.5, 0.5, 600);
+            workflows.Gaze.Look(0.75, 0.25, 600);
+            Assert.False(workflows.Entered.ContainsKey("LeftClickAction"));
+            workflows.Keyboard.Press(System.Windows.Input.Key.F12, KeyMessage.KeyUp);
+            workflows.Gaze.Look(0.75, 0.25, 300);
+
+            var area = workflows.Kernel.DisplayAreaProvider;
+            var point = (DiuPoint)Assert.Single(workflows.Entered["LeftClickAction"]);
+            Assert.InRange(point.X, area.DiuLeft + 0.7 * area.DiuWidth, area.DiuLeft + 0.8 * area.DiuWidth);
+            Assert.InRange(point.Y, area.DiuTop + 0.2 * area.DiuHeight, area.DiuTop + 0.3 * area.DiuHeight);
         }
 
         [WpfFact]
@@ -67,7 +91,7 @@ namespace Tobii.GazeSelection.Tasks.Tests
             var mouse = new RecordingUserInteraction();
             var workflows = new TaskWorkflows(new Dictionary<string, Func<Kernel, IPartialWorkflow>>
             {
-                { "StandardZoomDirectSelectionOrMouseClickPartial", SelectionWithoutZoom },
+                { "StandardZoomDirectSelectionOrMouseClickPartial", k => new StandardZoomDirectSelectionOrMouseClickPartial(Zoom(k), new ManualTrigger(), k.SettingsStore, k.CoordinateProvider, k.TriggerLocator, k.WorkflowChangeNotifier, k.InteractionController) },
                 { "RightClickAction", k => new RightClickAction(mouse) }
             });
 
@@ -78,27 +102,20 @@ namespace Tobii.GazeSelection.Tasks.Tests
         }
 
         [WpfFact]
-        public void DragDropWorkflowPressesAtTheFirstPointAndReleasesAtTheSecond()
+        public void DragDropPressesAtTheFirstSelectedPointGlidesAndReleasesAtTheSecond()
         {
             var mouse = new RecordingUserInteraction();
             var done = new System.Threading.ManualResetEventSlim();
-            var workflows = new TaskWorkflows(new Dictionary<string, Func<Kernel, IPartialWorkflow>>
-            {
-                { "StandardZoomOrDirectSelectionPartialWithoutClickMarker", SelectionWithoutZoom },
-                { "StandardDualZoomOrDualDirectSelectionPartial", k => new StandardDualZoomOrDualDirectSelectionPartial(Zoom(k), k.SettingsStore, k.CoordinateProvider, k.TriggerLocator, k.DisplayAreaProvider, k.WorkflowChangeNotifier) },
-                { "DragDropAction", k => new DragDropAction(mouse) }
-            });
-            workflows.Kernel.WorkflowChangeNotifier.CurrentWorkflowChanged += (sender, e) => done.Set();
+            var drag = new DragDropAction(mouse);
+            drag.ChainContinuationOnSuccess(new DelegateState<object>("Dropped", _ => done.Set()));
+            drag.ChainContinuationOnFailure(new DelegateState<object>("Failed", _ => { }));
+            var machine = new CoreStateMachine();
+            machine.TrySetWorkflow(new Workflow<object>("Drag", drag.StartState, new IDisposable[0], Tuple.Create(new DiuPoint(100, 100), new DiuPoint(300, 100))));
+            machine.ExecuteWorkflow();
 
-            workflows.Run(WorkflowNameDefinitions.DragDropWorkflowName);
-            done.Reset();
-            workflows.SelectAt(0.25, 0.5);
-            workflows.SelectAt(0.75, 0.5);
             Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
-
-            Assert.Equal("press Left", mouse.Calls[1]);
-            Assert.Equal(new[] { "release Left", "release Left" }, mouse.Calls.GetRange(mouse.Calls.Count - 3, 3).FindAll(c => c.StartsWith("release")).ToArray());
-            Assert.True(mouse.Calls.IndexOf("press Left") < mouse.Calls.IndexOf("release Left"));
+            Assert.Equal(new[] { "move 100,100", "press Left" }, mouse.Calls.GetRange(0, 2).ToArray());
+            Assert.Equal(new[] { "move 300,100", "release Left", "move 300,100", "release Left" }, mouse.Calls.GetRange(mouse.Calls.Count - 4, 4).ToArray());
         }
 
         [Fact]

@@ -21,6 +21,7 @@ namespace Tobii.GazeSelection.Tasks.Tests
     using Tobii.GazeSelection.InputMethods.Triggers;
     using Tobii.GazeSelection.InputMethods.GameController;
     using ZalreRia.SharedComponents.Utilities;
+    using Tobii.GazeSelection.SelectionMethods.Zoom.Exports;
     using Tobii.GazeSelection.StateMachine;
     using ZalreRia.SharedComponents.Localization;
     using ZalreRia.SharedComponents.Utilities.Mouse;
@@ -44,7 +45,7 @@ namespace Tobii.GazeSelection.Tasks.Tests
 
             SettingsStore.Instance.StoreValue(GazeSelectionSettings.ActivationMethod, ActivationMethod.Switch);
             SettingsStore.Instance.StoreValue(GazeSelectionSettings.BypassZoom, true);
-            var container = new CompositionContainer(new TypeCatalog(typeof(PointTriggerExports), typeof(InputMethodExports)), this);
+            var container = new CompositionContainer(new TypeCatalog(typeof(PointTriggerExports), typeof(BasicSwitchTriggerExports), typeof(InputMethodExports), typeof(PhysicalMouseClickTrigger), typeof(ApplicationShutdownTrigger)), this);
             var mouse = new MouseHookDouble();
             var host = new HostDouble();
             var hooks = new TecSuiteHooksWrapper(mouse, Keyboard, new MouseMovementController(mouse, TimeSpan.FromSeconds(1)), null);
@@ -68,16 +69,24 @@ namespace Tobii.GazeSelection.Tasks.Tests
             Kernel.ExecuteWorkflow();
         }
 
-        /// <summary>Looks at the normalized point and presses the switch key there.</summary>
+        /// <summary>Looks at the normalized point and presses and releases the switch key there.</summary>
         public void SelectAt(double x, double y)
         {
             Gaze.Look(x, y, 300);
             Keyboard.Press(System.Windows.Input.Key.F12, KeyMessage.KeyDown);
+            Gaze.Look(x, y, 90);
+            Keyboard.Press(System.Windows.Input.Key.F12, KeyMessage.KeyUp);
             Gaze.Look(x, y, 600);
         }
 
         protected override IEnumerable<Export> GetExportsCore(ImportDefinition definition, AtomicComposition atomicComposition)
         {
+            // The switch timeout after which a held switch zooms; it never runs out here.
+            if (definition.ContractName == "SwitchTimeoutTimerTrigger")
+            {
+                return new[] { new Export(new ExportDefinition(definition.ContractName, new Dictionary<string, object>()), () => new ManualTrigger()) };
+            }
+
             if (definition.ContractName != typeof(IPartialWorkflow).FullName)
             {
                 return Enumerable.Empty<Export>();
