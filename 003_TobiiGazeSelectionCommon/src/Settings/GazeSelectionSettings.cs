@@ -28,6 +28,13 @@ namespace Tobii.GazeSelection.Common.Settings
         [HiddenSetting]
         public static readonly Setting<int> TaskbarButtonOffScreenInflation = new Setting<int>(50);
 
+        /// <summary>
+        /// Gap kept between the overlay areas' hit-test regions and the taskbar, as the overlay
+        /// views keep between its visible areas and the taskbar.
+        /// </summary>
+        [HiddenSetting]
+        public static readonly Setting<int> InvisibleOverlayFromTaskbarMargin = new Setting<int>(6);
+
         [HiddenSetting]
         public static readonly Setting<int> TaskbarButtonSecondaryTimeout = new Setting<int>(800);
 

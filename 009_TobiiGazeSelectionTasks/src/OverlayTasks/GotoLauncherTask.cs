@@ -36,7 +36,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
         public override void PerformTask()
         {
             // Press and release go out as one call, so nothing comes between them.
-            this._keyboardEmulator.Send(SystemKey.Windows.Press(), SystemKey.Windows.Release());
+            this._keyboardEmulator.Send(new[] { SystemKey.Windows.Press(), SystemKey.Windows.Release() });
 
             this.OnOverlayTaskCompleted();
         }

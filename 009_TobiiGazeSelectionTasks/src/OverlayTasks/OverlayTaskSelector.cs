@@ -45,7 +45,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
             _coordinateProvider = coordinateProvider;
 
             StartState = new DelegateState<object>("OverlayTaskSelector.StartState", OnEnterStartState);
-            var dwell = triggerLocator.Locate(TriggerType.Dwell);
+            var dwell = triggerLocator.Locate(TriggerType.CloseDownDwellTrigger);
             // Trigger the fail state once some things has happened so the gaze cursor is back to normal again:
             // 1. We moved outside the editor
             // 2. We get mouse input

@@ -25,7 +25,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
             // Both branches give Left, so the stored dock side is always Left after this call.
             SettingsStore.Instance.StoreValue<TaskbarDockSide>(GazeSelectionSettings.TaskbarDockSide,
                 SettingsStore.Instance.GetValueOrDefault<TaskbarDockSide>(GazeSelectionSettings.TaskbarDockSide)
-                            == TaskbarDockSide.Bottom
+                            == TaskbarDockSide.Right
                     ? TaskbarDockSide.Left
                     : TaskbarDockSide.Left);
 

@@ -115,16 +115,16 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
                     return;
                 }
 
-                // On Windows 10 the drag only runs in tablet mode; on the desktop, or in Modern
-                // mode, the task completes at once without grabbing anything.
-                if (MetroHelper.Instance.CurrentMode == PrimaryMonitorMode.Modern ||
+                // On Windows 10 the drag only runs in tablet mode; on the desktop, or while the
+                // launcher shows, the task completes at once without grabbing anything.
+                if (MetroHelper.Instance.GetMonitorMode(System.Windows.Forms.Screen.PrimaryScreen.ToBoundsRect()) == MonitorMode.Launcher ||
                     (OperatingSystemExtensions.IsWindows10(Environment.OSVersion) && !TabletModeListener.IsTabletMode))
                 {
                     OnOverlayTaskCompleted();
                     return;
                 }
                 
-                if (!MetroHelper.Instance.CanGrabAppAtPoint(PointToGrabAt))
+                if (!IMetroHelperExtensions.CanGrabAppAtPoint(MetroHelper.Instance, PointToGrabAt))
                 {
                     OnOverlayTaskCompleted();
                     return;
@@ -166,7 +166,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
             // same set, so both lists must stay in step.
             _coordinateProvider.CoordinateChanged += CoordinateChangedHandler;
 
-            _abortTrigger = _triggerLocator.Locate(TriggerType.KillOverlay);
+            _abortTrigger = _triggerLocator.Locate(TriggerType.GazeOutsideDesktopTrigger);
             _abortTrigger.Triggered += AbortTriggerOnTriggered;
 
             foreach (var area in _targetAreaFacade.TargetAreas)
@@ -180,7 +180,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
             // If neither trigger fires within the timeout, the tick cancels the drag.
             _timeoutTimer.Start();
 
-            _trigger = _triggerLocator.Locate(TriggerType.EndTask);
+            _trigger = _triggerLocator.Locate(TriggerType.EndTrigger);
             _trigger.Triggered += TriggeredHandler;
         }
 

@@ -85,7 +85,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
 			this._displayAreaProvider = displayAreaProvider;
 
 			this.StartState = new DelegateState<object>("VisualOverlayPartial.StartState", this.EnterAction);
-			var dwell = triggerLocator.Locate(TriggerType.Dwell);
+			var dwell = triggerLocator.Locate(TriggerType.CloseDownDwellTrigger);
 			// Trigger the fail state once some things has happened so the gaze cursor is back to normal again:
 			this._success = new ManualTrigger<object>();
 			this._manualFailure = new ManualTrigger<object>();
@@ -131,7 +131,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
             DateTime now = DateTime.UtcNow;
             // Read from the SettingsStore singleton, not the injected store; the gaze block lasts
             // this many milliseconds after TemporarilyDisableGaze.
-            TimeSpan timeToWaitAfterClick = TimeSpan.FromMilliseconds(SettingsStore.Instance.GetValueOrDefault<int>(GazeSelectionSettings.MillisecondsToDisableOverlayOnClick));
+            TimeSpan timeToWaitAfterClick = TimeSpan.FromMilliseconds(SettingsStore.Instance.GetValueOrDefault<int>(GazeSelectionSettings.MillisecondsToDisableTaskbarOnClick));
             // The expired flag is cleared here, so later calls return false without comparing
             // times.
             if (now - this._gazeDisabledTimestamp > timeToWaitAfterClick)
@@ -207,7 +207,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
 		private void AreaCoordinateTriggerOnTriggered(object sender, TriggeredEventArgs triggeredEventArgs)
 		{
 			bool isClickingToActivateTask = this._settingsStore.GetValueOrDefault<ActivationMethod>(GazeSelectionSettings.ActivationMethod)
-											== ActivationMethod.Click;
+											== ActivationMethod.Switch;
 			if (isClickingToActivateTask)
             {
 				this._manualFailure.Trigger(new Nil());
@@ -236,7 +236,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
 
 			// A new mouse trigger is made on every entry; Stop unsubscribes from the one held at
 			// that time.
-			this._trigger = this._triggerLocator.Locate(TriggerType.MouseUp);
+			this._trigger = this._triggerLocator.Locate(TriggerType.EndTrigger);
 			this._mouseTrigger = new ManualTrigger();
 			this._trigger.Triggered += TriggerOnTriggered;
 			this._mouseTrigger.Triggered += TriggerOnTriggered;
@@ -268,14 +268,14 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
 
 			// In start screen mode the subareas are removed, not left from an earlier desktop
 			// session.
-			if (MetroHelper.Instance.CurrentMode == PrimaryMonitorMode.StartScreen)
+			if (MetroHelper.Instance.GetMonitorMode(System.Windows.Forms.Screen.PrimaryScreen.ToBoundsRect()) == MonitorMode.Launcher)
 			{
 				snapOrCloseApp.ClearSubareasAndDividers();
 				return;
 			}
 			
 			var dividers = new List<int>();
-			foreach (var dockRegion in MetroHelper.Instance.DockRegions)
+			foreach (var dockRegion in MetroHelper.Instance.GetDockRegions(this._displayAreaProvider))
 			{
 				// A region starting at 0 percent adds no divider, since it begins at the left
 				// edge.
@@ -403,8 +403,8 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
             }
 
 			this._overlayAreaViewModel = this._overlayViewModel.GetOverlayAreaViewModel(this.CurrentSelectedTask);
-			// The task runs only when its area view model exists and is not enabled.
-			if (this._overlayAreaViewModel == null || this._overlayAreaViewModel.IsEnabled)
+			// The task runs only when its area view model exists and is enabled.
+			if (this._overlayAreaViewModel == null || this._overlayAreaViewModel.IsEnabled != Visibility.Visible)
 			{
 				return;
 			}
@@ -475,8 +475,8 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
 		private void GsTaskbarShouldCoverWindowsTaskbar(bool cover)
 		{
 			var value = cover
-				? CoverWindowsTaskbarWinParameter.On
-				: CoverWindowsTaskbarWinParameter.Off;
+				? CoverWindowsTaskbarWinParameter.CoverTaskbar
+				: CoverWindowsTaskbarWinParameter.DoNotCoverTaskbar;
 			IntPtr parameter = new IntPtr((int)value);
 			// Private window message sent to the taskbar window handle; the parameter carries the
 			// on or off value.

@@ -229,10 +229,10 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
 
         private void OnCortanaTaskCompleted(object sender, OverlayTaskCompletedEventArgs e)
         {
-            var dockSide = KeyboardDockSide.Left;
+            var dockSide = KeyboardDockSide.Top;
 
-            // In tablet mode the keyboard always docks left. Otherwise it docks right only when
-            // the space below the assistant window is taller than the keyboard.
+            // In tablet mode the keyboard always docks at the top. Otherwise it docks at the bottom
+            // only when the space below the assistant window is taller than the keyboard.
             if (!TabletModeListener.IsTabletMode)
             {
                 var desktopWindowManager = new Scroll.DesktopWindowManager();
@@ -246,7 +246,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
                     var keyboardSpace = DisplayAreaProvider.DiuHeight - (bounds.Top + bounds.Height);
                     if (keyboardSpace > KeyboardSizeCalculator.KeyboardHeight)
                     {
-                        dockSide = KeyboardDockSide.Right;
+                        dockSide = KeyboardDockSide.Bottom;
                     }
                 }
             }

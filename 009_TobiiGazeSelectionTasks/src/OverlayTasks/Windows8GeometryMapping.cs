@@ -67,18 +67,18 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
             // Bottom-left: goto launcher
             AddTaskAreaMapping(
                 (rect, padding) => new Rect(rect.BottomLeft, Snapped.BottomLeft).WithPadding(padding).ToPoints(),
-                _gotoLauncherTask, overlayIconName: "OverlayIconGotoLauncher", selectedAreaOpacity: SelectedAreaOpacityDefault);
+                _gotoLauncherTask, "OverlayIconGotoLauncher", SelectedAreaOpacityDefault);
 
             // Bottom-right: Move taskbar
             var moveBottom = new Rect(Snapped.BottomRight, Bounds.BottomRight).SplitVertical(0.6).Item1.Bottom;
             AddTaskAreaMapping(
                 (rect, padding) => new Rect(Snapped.BottomRight, new Point(rect.Right, moveBottom)).WithPadding(padding).ToPoints(),
-                _moveTaskbarTask, overlayIconName: "OverlayIconMoveTaskbar", selectedAreaOpacity: SelectedAreaOpacityDefault);
+                _moveTaskbarTask, "OverlayIconMoveTaskbar", SelectedAreaOpacityDefault);
 
             // Bottom-right: Hide taskbar
             AddTaskAreaMapping(
                 (rect, padding) => new Rect(new Point(Snapped.Right, moveBottom), rect.BottomRight).WithPadding(padding).ToPoints(),
-                _hideTaskbarTask, overlayIconName: "OverlayIconHideTaskbar", selectedAreaOpacity: SelectedAreaOpacityDefault);
+                _hideTaskbarTask, "OverlayIconHideTaskbar", SelectedAreaOpacityDefault);
 
             // Top-right: Charms
             AddTaskAreaMapping(
@@ -91,7 +91,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
                     Snapped.BottomRight.WithOffset(padding, -padding),
                     new Point(rect.Right, Snapped.Bottom).WithOffset(-padding, -padding)
                 },
-                _charmsTask, overlayIconName: "OverlayIconCharms", overlayIconPosition: new Point(-1, ScreenCenter.Y), selectedAreaOpacity: SelectedAreaOpacityDefault);
+                _charmsTask, "OverlayIconCharms", new Point(-1, ScreenCenter.Y), SelectedAreaOpacityDefault);
 
             // Left: Recent apps
             AddTaskAreaMapping(
@@ -104,12 +104,12 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
                     Snapped.BottomLeft.WithOffset(-padding, -padding),
                     new Point(rect.Left, Snapped.Bottom).WithOffset(padding, -padding)
                 },
-                _recentAppsTask, overlayIconName: "OverlayIconRecentApps", overlayIconPosition: new Point(-1, ScreenCenter.Y), selectedAreaOpacity: SelectedAreaOpacityDefault);
+                _recentAppsTask, "OverlayIconRecentApps", new Point(-1, ScreenCenter.Y), SelectedAreaOpacityDefault);
 
             // Center: Switch app
             AddTaskAreaMapping(
                 (rect, padding) => Center.WithPadding(padding).ToPoints(),
-                _switchAppTask, overlayIconName: "OverlayIconSwitchApp", overlayIconPosition: ScreenCenter, selectedAreaOpacity: SelectedAreaOpacityDefault);
+                _switchAppTask, "OverlayIconSwitchApp", ScreenCenter, SelectedAreaOpacityDefault);
 
             // Bottom: App bar
             AddTaskAreaMapping(
@@ -122,7 +122,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
                     new Point(Snapped.Left, rect.Bottom).WithOffset(padding, -padding),
                     Snapped.BottomLeft.WithOffset(padding, padding)
                 },
-                _appBarTask, overlayIconName: "OverlayIconShowAppbar", overlayIconPosition: new Point(ScreenCenter.X, -1),  selectedAreaOpacity: SelectedAreaOpacityDefault);
+                _appBarTask, "OverlayIconShowAppbar", new Point(ScreenCenter.X, -1),  SelectedAreaOpacityDefault);
 
             // Top: Snap or Close
             var snapOrCloseIconPosition = new Point(ScreenCenter.X, -1);
@@ -132,13 +132,13 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
             {
                 AddTaskAreaMapping(
                     (rect, padding) => CreateSnapOrCloseArea(rect, padding).ToArray(),
-                    _snapOrCloseMainAppTask, overlayIconName: "OverlayIconSnapOrClose", overlayIconPosition: snapOrCloseIconPosition, selectedAreaOpacity: SelectedAreaOpacitySnapOrClose);
+                    _snapOrCloseMainAppTask, "OverlayIconSnapOrClose", snapOrCloseIconPosition, SelectedAreaOpacitySnapOrClose);
             }
             else
             {
                 AddTaskAreaMapping(
                     CreateSnapOrCloseArea,
-                    _snapOrCloseMainAppTask, overlayIconName: "OverlayIconClose", overlayIconPosition: snapOrCloseIconPosition, selectedAreaOpacity: SelectedAreaOpacitySnapOrClose);
+                    _snapOrCloseMainAppTask, "OverlayIconClose", snapOrCloseIconPosition, SelectedAreaOpacitySnapOrClose);
             }
         }
 

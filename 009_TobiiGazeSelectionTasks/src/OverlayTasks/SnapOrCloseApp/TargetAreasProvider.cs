@@ -119,7 +119,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks.SnapOrCloseApp
 
         private void GetDockedRegions()
         {
-            _dockRegions = MetroHelper.Instance.DockRegions;
+            _dockRegions = MetroHelper.Instance.GetDockRegions(_displayAreaProvider);
         }
 
         private void CreateTargetAreas()

@@ -8,7 +8,7 @@ using Tobii.GazeSelection.Common.Win8;
 namespace Tobii.GazeSelection.Tasks.OverlayTasks.ViewModel
 {
     /// <summary>
-    /// Hides the app bar area while the primary monitor is in partial Metro mode. The view model
+    /// Hides the app bar area while the primary monitor shows the plain desktop. The view model
     /// subscribes to a shared singleton, so it must be disposed or the singleton keeps it alive.
     /// </summary>
     public class AppBarOverlayAreaViewModel : OverlayAreaViewModel, IDisposable
@@ -27,7 +27,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks.ViewModel
             {
                 // Recomputed on every read from the helper's current mode.
                 // MetroHelperOnModeChanged raises the change notification.
-                return _metroHelper.CurrentMode == PrimaryMonitorMode.MetroModePartial ? Visibility.Collapsed : Visibility.Visible;
+                return _metroHelper.GetMonitorMode(System.Windows.Forms.Screen.PrimaryScreen.ToBoundsRect()) == MonitorMode.Desktop ? Visibility.Collapsed : Visibility.Visible;
             }
         }
 
@@ -47,7 +47,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks.ViewModel
 
         }
 
-        private void MetroHelperOnModeChanged(object sender, PrimaryMonitorModeChangedEventArgs primaryMonitorModeChangedEventArgs)
+        private void MetroHelperOnModeChanged(object sender, MonitorModeChangedEventArgs monitorModeChangedEventArgs)
         {
             NotifyPropertyChanged(() => IsEnabled);
         }

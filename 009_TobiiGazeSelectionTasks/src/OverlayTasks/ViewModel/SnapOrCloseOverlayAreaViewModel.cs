@@ -66,7 +66,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks.ViewModel
         {
             get
             {
-                return MetroHelper.Instance.CurrentMode == PrimaryMonitorMode.Launcher;
+                return MetroHelper.Instance.GetMonitorMode(System.Windows.Forms.Screen.PrimaryScreen.ToBoundsRect()) == MonitorMode.Launcher;
             }
         }
 
