@@ -146,6 +146,27 @@ namespace Tobii.GazeSelection.Tasks.Tests
             Assert.Equal(350, selected.Y, 6);
         }
 
+        [Fact]
+        public void ZoomStartsOnlyOutsideBlockedAreasAndItsWindowStaysOnTheScreen()
+        {
+            var area = new TaskWorkflows(new Dictionary<string, Func<Kernel, IPartialWorkflow>>()).Kernel.DisplayAreaProvider;
+            var bounds = new ZoomBounds(area) { ZoomWindowSize = new System.Windows.Size(400, 300), BoundsMargin = 20 };
+            var left = area.DiuLeft;
+            var top = area.DiuTop;
+            bounds.AddRestrictedArea("Taskbar", new System.Windows.Rect(left, top, 100, area.DiuHeight));
+
+            Assert.True(bounds.WithinWorkingAreaMargin(new DiuPoint(left + 300, top + 200)));
+            Assert.False(bounds.WithinWorkingAreaMargin(new DiuPoint(left + 50, top + 200)));
+            // Just outside the screen: beside the taskbar no zoom starts, along the free top edge it does.
+            Assert.False(bounds.WithinWorkingAreaMargin(new DiuPoint(left - 10, top + 200)));
+            Assert.True(bounds.WithinWorkingAreaMargin(new DiuPoint(left + 300, top - 10)));
+            Assert.False(bounds.WithinWorkingAreaMargin(new DiuPoint(left + 300, top - 30)));
+
+            bounds.PlaceZoomWindowBoundsAround(new DiuPoint(left + area.DiuWidth - 10, top + area.DiuHeight - 10));
+            Assert.Equal(left + area.DiuWidth - 400, bounds.ZoomWindowBounds.Left, 6);
+            Assert.Equal(top + area.DiuHeight - 300, bounds.ZoomWindowBounds.Top, 6);
+        }
+
         private static IPartialWorkflow SelectionWithoutZoom(Kernel kernel)
         {
             return new StandardZoomOrDirectSelectionPartial(Zoom(kernel),
