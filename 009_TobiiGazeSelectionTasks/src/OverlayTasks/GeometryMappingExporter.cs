@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel.Composition;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
+using Tobii.GazeSelection.Common.LowLevelHooks;
 using Tobii.GazeSelection.Common.Selection;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.Keyboard;
@@ -18,7 +19,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
     {
         [ImportingConstructor]
         public GeometryMappingExporter(IGazeType gazeType, IDisplayAreaProvider displayArea, ICoordinateProvider coordinateProvider, 
-            ITriggerLocator triggerLocator, ISettingsStore settingsStore, ILowLevelMouseHook mouseHook)
+            ITriggerLocator triggerLocator, ISettingsStore settingsStore, ILowLevelHooksWrapper mouseHook)
         {
             // Windows 10 is checked first; only it receives the gaze type, and anything older than
             // 8.0 falls through to the basic mapping.

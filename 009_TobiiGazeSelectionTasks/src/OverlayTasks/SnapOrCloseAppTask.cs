@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Threading;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
+using Tobii.GazeSelection.Common.LowLevelHooks;
 using Tobii.GazeSelection.Common.Selection;
 using Tobii.GazeSelection.Common.Settings;
 using Tobii.GazeSelection.Common.Triggers;
@@ -29,7 +30,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
         private readonly ICoordinateProvider _coordinateProvider;
         private readonly ITriggerLocator _triggerLocator;
         private readonly DispatcherTimer _timeoutTimer;
-        private readonly ILowLevelMouseHook _mouseHook;
+        private readonly ILowLevelHooksWrapper _mouseHook;
         private readonly ISnapOrCloseAppInputProvider _inputProvider;
         private readonly VisualFeedback _feedbackManager;
         private readonly ITargetAreaFacade _targetAreaFacade;
@@ -50,7 +51,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
             bool createWindow,
             ITargetAreaFacade targetAreaFacade,
             TabletModeListener tabletModeListener, 
-            ILowLevelMouseHook mouseHook)
+            ILowLevelHooksWrapper mouseHook)
             : this(
                 displayAreaProvider,
                 coordinateProvider,
@@ -71,7 +72,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
             bool createWindow,
             ITargetAreaFacade targetAreaFacade,
             TabletModeListener tabletModeListener,
-            ILowLevelMouseHook mouseHook)
+            ILowLevelHooksWrapper mouseHook)
         {
             _coordinateProvider = coordinateProvider;
             _triggerLocator = triggerLocator;

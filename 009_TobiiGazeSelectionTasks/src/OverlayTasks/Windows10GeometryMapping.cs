@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
+using Tobii.GazeSelection.Common.LowLevelHooks;
 using Tobii.GazeSelection.Common.Keyboard;
 using Tobii.GazeSelection.Common.Selection;
 using ZalreRia.SharedComponents.Utilities;
@@ -42,7 +43,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
             ICoordinateProvider coordinateProvider,
             ITriggerLocator triggerLocator,
             ISettingsStore settingsStore,
-            ILowLevelMouseHook mouseHook)
+            ILowLevelHooksWrapper mouseHook)
             : base(displayAreaProvider, settingsStore)
         {
             _gazeType = gazeType;

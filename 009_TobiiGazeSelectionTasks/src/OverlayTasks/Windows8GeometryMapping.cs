@@ -1,6 +1,7 @@
 using System.Windows;
 using Tobii.GazeSelection.Common;
 using Tobii.GazeSelection.Common.DisplayAreaHandling;
+using Tobii.GazeSelection.Common.LowLevelHooks;
 using Tobii.GazeSelection.Common.Keyboard;
 using Tobii.GazeSelection.Common.Selection;
 using Tobii.GazeSelection.Common.Settings;
@@ -31,7 +32,7 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
         /// All keyboard-driven tasks share one KeyboardEmulator. Only the snap-or-close task gets
         /// the mouse hook and tablet-mode listener, and it is the only task disposed here.
         /// </summary>
-        public Windows8GeometryMapping(IDisplayAreaProvider displayAreaProvider, ICoordinateProvider coordinateProvider, ITriggerLocator triggerLocator, ISettingsStore settingsStore, ILowLevelMouseHook mouseHook)
+        public Windows8GeometryMapping(IDisplayAreaProvider displayAreaProvider, ICoordinateProvider coordinateProvider, ITriggerLocator triggerLocator, ISettingsStore settingsStore, ILowLevelHooksWrapper mouseHook)
             : base(displayAreaProvider, settingsStore)
         {
             // Instantiate task
