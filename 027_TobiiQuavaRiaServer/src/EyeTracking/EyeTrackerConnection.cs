@@ -18,7 +18,12 @@ namespace Tobii.QuavaRia.Server.EyeTracking
         private const int AsyncConnectionAttemptCount = 100;
         private const int PingTimeoutMillis = 100;
         private const int AddressSearchAttemptCount = 60;
-        private const string DefaultEyeTrackerAddress = "203.0.113.1";
+        /// <summary>
+        /// The address tried when no tracker adapter reports one; the server's configuration sets
+        /// it (appSettings "DefaultEyeTrackerAddress").
+        /// </summary>
+        private static readonly string DefaultEyeTrackerAddress =
+            System.Configuration.ConfigurationManager.AppSettings["DefaultEyeTrackerAddress"] ?? "203.0.113.1";
 
         private readonly object _stateLock = new object();
         private readonly object _connectDisconnectLock = new object();
