@@ -17,7 +17,7 @@ namespace Tobii.GazeSelection.TecSuiteInteraction
     /// connection and pause/block state. Initialization state is static and so shared by all
     /// instances in the process.
     /// </summary>
-    public class TecSuiteClient : DisposableBase, IEyeTrackingEngineClient
+    public class TecSuiteClient : DisposableBase, IEyeTrackingEngineClient, IEyeTrackingDeviceStatusProvider
     {
         /// <summary>
         /// Static so a second instance sees an already initialized SDK and TryInitialize returns
