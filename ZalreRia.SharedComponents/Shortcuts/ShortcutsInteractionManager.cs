@@ -22,7 +22,7 @@ namespace ZalreRia.SharedComponents.Shortcuts
 
         public bool Execute(IShortcut shortcut)
         {
-            return shortcut != null && _executers.Any(executer => executer.Execute(shortcut));
+            return _executers.Any(executer => executer.Execute(shortcut));
         }
     }
 }

@@ -11,11 +11,6 @@ namespace Tobii.GazeSelection.FrameworkAbstraction
         public static readonly DependencyProperty HasGazeProperty =
             DependencyProperty.RegisterAttached("HasGaze", typeof(bool), typeof(WpfRegionProperties), new FrameworkPropertyMetadata(false));
 
-        public static bool GetHasGaze(DependencyObject element)
-        {
-            return (bool)element.GetValue(HasGazeProperty);
-        }
-
         public static void SetHasGaze(DependencyObject element, bool value)
         {
             element.SetValue(HasGazeProperty, value);

@@ -8,10 +8,6 @@ namespace Tobii.GazeSelection.Tasks.MouseClicks {
             : base(userInteraction) {
         }
 
-        public RightClick(IUserInteraction userInteraction, bool moveCursorContinuously)
-            : base(userInteraction, moveCursorContinuously) {
-        }
-
         protected override void MouseCommand(DiuPoint targetPoint) {
             UserInteraction.SetPosition(targetPoint);
             Thread.Sleep(100);

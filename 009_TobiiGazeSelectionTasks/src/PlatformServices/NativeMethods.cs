@@ -82,11 +82,6 @@ namespace Tobii.GazeSelection.Tasks.PlatformServices
         public const uint MOUSEEVENTF_VIRTUALDESK = 0x4000;
         public const uint MOUSEEVENTF_ABSOLUTE = 0x8000;
 
-        public const int SM_XVIRTUALSCREEN = 76;
-        public const int SM_YVIRTUALSCREEN = 77;
-        public const int SM_CXVIRTUALSCREEN = 78;
-        public const int SM_CYVIRTUALSCREEN = 79;
-
         /// <summary>
         /// An INPUT of type mouse (MOUSEINPUT is the largest member of the INPUT union).
         /// </summary>
@@ -104,9 +99,6 @@ namespace Tobii.GazeSelection.Tasks.PlatformServices
 
         [DllImport("user32.dll", SetLastError = true)]
         public static extern uint SendInput(uint numberOfInputs, MOUSE_INPUT[] inputs, int structSize);
-
-        [DllImport("user32.dll")]
-        public static extern int GetSystemMetrics(int index);
 
         public const uint POINTER_FLAG_INRANGE = 0x00000002;
         public const uint POINTER_FLAG_INCONTACT = 0x00000004;

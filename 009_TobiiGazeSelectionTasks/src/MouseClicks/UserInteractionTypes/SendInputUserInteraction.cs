@@ -19,10 +19,11 @@ namespace Tobii.GazeSelection.Tasks.MouseClicks.UserInteractionTypes {
 
         public void SetPosition(DiuPoint targetPoint) {
             PixelPoint pixel = targetPoint.ToPixelPoint();
-            int left = NativeMethods.GetSystemMetrics(NativeMethods.SM_XVIRTUALSCREEN);
-            int top = NativeMethods.GetSystemMetrics(NativeMethods.SM_YVIRTUALSCREEN);
-            int width = Math.Max(1, NativeMethods.GetSystemMetrics(NativeMethods.SM_CXVIRTUALSCREEN) - 1);
-            int height = Math.Max(1, NativeMethods.GetSystemMetrics(NativeMethods.SM_CYVIRTUALSCREEN) - 1);
+            var desktop = System.Windows.Forms.SystemInformation.VirtualScreen;
+            int left = desktop.Left;
+            int top = desktop.Top;
+            int width = Math.Max(1, desktop.Width - 1);
+            int height = Math.Max(1, desktop.Height - 1);
 
             Send(new NativeMethods.MOUSE_INPUT {
                 Type = NativeMethods.INPUT_MOUSE,

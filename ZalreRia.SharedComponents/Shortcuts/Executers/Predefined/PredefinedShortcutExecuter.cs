@@ -47,7 +47,7 @@ namespace ZalreRia.SharedComponents.Shortcuts.Executers.Predefined
             }
 
             Key[] keys;
-            if (action == null || !_keyCombinations.TryGetValue(action, out keys))
+            if (!_keyCombinations.TryGetValue(action, out keys))
             {
                 return false;
             }

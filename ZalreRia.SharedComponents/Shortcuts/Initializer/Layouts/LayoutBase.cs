@@ -16,13 +16,10 @@ namespace ZalreRia.SharedComponents.Shortcuts.Initializer.Layouts
             ShortcutsLayout = new IShortcut[Rows, Columns];
             StaticShortcutsLayout = new List<PredefinedShortcut>();
 
-            for (int i = 0; i < actions.Length && i < Rows * Columns; i++)
+            for (int i = 0; i < actions.Length; i++)
             {
-                string title = null;
-                if (titles != null)
-                {
-                    titles.TryGetValue(actions[i], out title);
-                }
+                string title;
+                titles.TryGetValue(actions[i], out title);
 
                 ShortcutsLayout[i / Columns, i % Columns] = new PredefinedShortcut(actions[i], title, true, false, false);
             }
