@@ -18,7 +18,7 @@ namespace Tobii.QuavaRia.Client.Loss
             Level = level;
         }
 
-        public LogLevel Level { get; set; }
+        public LogLevel Level { get; private set; }
 
         public void LogDebug(string message)
         {

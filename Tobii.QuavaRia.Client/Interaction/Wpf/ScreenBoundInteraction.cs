@@ -25,19 +25,9 @@ namespace Tobii.QuavaRia.Client.Interaction.Wpf
             element.SetValue(RegionProperty, value);
         }
 
-        public static Rect GetRegion(DependencyObject element)
-        {
-            return (Rect)element.GetValue(RegionProperty);
-        }
-
         public static void AddActivateHandler(DependencyObject element, EventHandler<RoutedActivateEventArgs> handler)
         {
             ((UIElement)element).AddHandler(ActivateEvent, handler);
-        }
-
-        public static void RemoveActivateHandler(DependencyObject element, EventHandler<RoutedActivateEventArgs> handler)
-        {
-            ((UIElement)element).RemoveHandler(ActivateEvent, handler);
         }
 
         private static void OnRegionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

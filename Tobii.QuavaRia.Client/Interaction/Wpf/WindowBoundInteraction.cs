@@ -40,11 +40,6 @@ namespace Tobii.QuavaRia.Client.Interaction.Wpf
             element.SetValue(IsInteractionRegionProperty, value);
         }
 
-        public static bool GetIsInteractionRegion(DependencyObject element)
-        {
-            return (bool)element.GetValue(IsInteractionRegionProperty);
-        }
-
         public static void SetIsEnabled(DependencyObject element, bool value)
         {
             element.SetValue(IsEnabledProperty, value);
@@ -82,29 +77,14 @@ namespace Tobii.QuavaRia.Client.Interaction.Wpf
             SetIsInteractionRegion(uiElement, true);
         }
 
-        public static void RemoveActivateHandler(DependencyObject element, EventHandler<RoutedActivateEventArgs> handler)
-        {
-            ((UIElement)element).RemoveHandler(ActivateEvent, handler);
-        }
-
         public static void AddFocusEnterHandler(DependencyObject element, EventHandler<RoutedRegionFocusEventArgs> handler)
         {
             ((UIElement)element).AddHandler(FocusEnterEvent, handler);
         }
 
-        public static void RemoveFocusEnterHandler(DependencyObject element, EventHandler<RoutedRegionFocusEventArgs> handler)
-        {
-            ((UIElement)element).RemoveHandler(FocusEnterEvent, handler);
-        }
-
         public static void AddFocusLeaveHandler(DependencyObject element, EventHandler<RoutedRegionFocusEventArgs> handler)
         {
             ((UIElement)element).AddHandler(FocusLeaveEvent, handler);
-        }
-
-        public static void RemoveFocusLeaveHandler(DependencyObject element, EventHandler<RoutedRegionFocusEventArgs> handler)
-        {
-            ((UIElement)element).RemoveHandler(FocusLeaveEvent, handler);
         }
 
         private static void OnIsInteractionRegionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
