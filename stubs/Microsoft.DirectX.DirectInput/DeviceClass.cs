@@ -3,10 +3,6 @@ namespace Microsoft.DirectX.DirectInput
 {
     public enum DeviceClass
     {
-        All = 0,
-        Other = 1,
-        Pointer = 2,
-        Keyboard = 3,
         GameControl = 4
     }
 }

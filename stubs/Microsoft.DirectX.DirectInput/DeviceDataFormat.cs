@@ -3,8 +3,6 @@ namespace Microsoft.DirectX.DirectInput
 {
     public enum DeviceDataFormat
     {
-        Keyboard = 0,
-        Mouse = 1,
         Joystick = 2
     }
 }

@@ -11,8 +11,6 @@ namespace Microsoft.DirectX.DirectInput
 
         public string ProductName { get; set; }
 
-        public string InstanceName { get; set; }
-
         public DeviceClass DeviceClass { get; set; }
 
         public short UsagePage { get; set; }

@@ -13,11 +13,6 @@ namespace Microsoft.DirectX.DirectInput
             _devices = new List<DeviceInstance>(devices);
         }
 
-        public int Count
-        {
-            get { return _devices.Count; }
-        }
-
         public IEnumerator GetEnumerator()
         {
             return _devices.GetEnumerator();

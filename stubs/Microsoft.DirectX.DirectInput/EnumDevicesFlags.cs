@@ -6,7 +6,6 @@ namespace Microsoft.DirectX.DirectInput
     [Flags]
     public enum EnumDevicesFlags
     {
-        AllDevices = 0,
         AttachedOnly = 1
     }
 }

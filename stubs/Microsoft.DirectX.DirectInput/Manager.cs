@@ -18,7 +18,7 @@ namespace Microsoft.DirectX.DirectInput
             lock (Sync)
             {
                 return new DeviceList(AttachedDevices
-                    .Where(device => deviceClass == DeviceClass.All || device.DeviceInformation.DeviceClass == deviceClass)
+                    .Where(device => device.DeviceInformation.DeviceClass == deviceClass)
                     .Select(device => device.DeviceInformation));
             }
         }

@@ -5,7 +5,6 @@ namespace TouchType.TextPrediction
     {
         OFF,
         DEBUG,
-        INFO,
         WARN,
         ERROR,
         Debug = DEBUG,
