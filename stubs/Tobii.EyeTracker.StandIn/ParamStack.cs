@@ -8,7 +8,6 @@ namespace Tobii.EyeTracker.StandIn
 {
     internal sealed class ParamStack
     {
-        public const int Void = 0;
         public const int Int32 = 1;
         public const int UInt32 = 2;
         public const int Fixed15x16 = 3;

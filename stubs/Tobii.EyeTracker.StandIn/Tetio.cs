@@ -34,21 +34,9 @@ namespace Tobii.EyeTracker.StandIn
 
         public static void tobii_sdk_error_destroy(IntPtr error) { Handles.Free(error); }
 
-        public static IntPtr tobii_sdk_error_clone(IntPtr error)
-        {
-            var e = Handles.Get<NativeError>(error);
-            return Handles.New(new NativeError(e.Code, e.Message));
-        }
-
         public static IntPtr tobii_sdk_error_get_message(IntPtr error) { return Marshal.StringToHGlobalAnsi(Handles.Get<NativeError>(error).Message); }
 
         public static UInt32 tobii_sdk_error_get_code(IntPtr error) { return Handles.Get<NativeError>(error).Code; }
-
-        public static IntPtr tobii_sdk_error_to_string(IntPtr error)
-        {
-            var e = Handles.Get<NativeError>(error);
-            return Marshal.StringToHGlobalAnsi(string.Format("Error {0}: {1}", e.Code, e.Message));
-        }
 
         public static void tobii_sdk_init(ref IntPtr error) { _isInitialized = true; }
 
@@ -70,8 +58,6 @@ namespace Tobii.EyeTracker.StandIn
                 }
             });
         }
-
-        public static IntPtr tobii_sdk_blob_create(UInt32 size, ref IntPtr error) { return Handles.New(new Blob(new byte[size])); }
 
         public static UInt32 tobii_sdk_blob_get_size(IntPtr blob, ref IntPtr error)
         {
@@ -97,15 +83,6 @@ namespace Tobii.EyeTracker.StandIn
         #region Parameter stacks and vectors
 
         public static IntPtr tobii_sdk_param_stack_create(ref IntPtr error) { return Handles.New(new ParamStack()); }
-
-        public static IntPtr tobii_sdk_param_stack_create_test_stack(ref IntPtr error)
-        {
-            var stack = new ParamStack();
-            stack.Push(ParamStack.Int32, -1);
-            stack.Push(ParamStack.UInt32, 1u);
-            stack.Push(ParamStack.String, "test");
-            return Handles.New(stack);
-        }
 
         public static void tobii_sdk_param_stack_destroy(IntPtr paramStack)
         {

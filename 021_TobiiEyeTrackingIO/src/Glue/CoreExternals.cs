@@ -6,10 +6,8 @@ namespace Tobii.EyeTracking.IO.Glue
 {
     internal class CoreExternals
     {
-        // The calls of the native tetio library. Here they are served by the eye tracker stand-in
-        // (Tetio of Tobii.EyeTracker.StandIn) in place of platform invoke, so the binding runs
-        // where neither the native library nor a tracker can be had; its callbacks and handles
-        // keep the native library's forms.
+        // The calls of the native tetio library, served by the eye tracker stand-in (Tetio of
+        // Tobii.EyeTracker.StandIn); its callbacks and handles keep the native library's forms.
 
         /// <summary>
         /// Backed by uint so the values can be passed to or returned from native code as a 32-bit
@@ -172,60 +170,29 @@ namespace Tobii.EyeTracking.IO.Glue
             return Tetio.tobii_sdk_hmac_perform(algorithm, key, keyLength, input, inputLength, ref error);
         }
 
-        internal static IntPtr tobii_sdk_blob_create(UInt32 size, ref IntPtr error)
-
-        {
-
-            return Tetio.tobii_sdk_blob_create(size, ref error);
-
-        }
-
         internal static UInt32 tobii_sdk_blob_get_size(IntPtr blob, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_blob_get_size(blob, ref error);
-
         }
 
         internal static IntPtr tobii_sdk_blob_get_data(IntPtr blob, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_blob_get_data(blob, ref error);
-
         }
 
         internal static void tobii_sdk_blob_destroy(IntPtr blob)
-
         {
-
             Tetio.tobii_sdk_blob_destroy(blob);
-
         }
 
         internal static IntPtr tobii_sdk_param_stack_create(ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_param_stack_create(ref error);
-
-        }
-
-        internal static IntPtr tobii_sdk_param_stack_create_test_stack(ref IntPtr error)
-
-        {
-
-            return Tetio.tobii_sdk_param_stack_create_test_stack(ref error);
-
         }
 
         internal static void tobii_sdk_param_stack_destroy(IntPtr paramStack)
-
         {
-
             Tetio.tobii_sdk_param_stack_destroy(paramStack);
-
         }
 
         /// <summary>
@@ -249,51 +216,33 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static Int32 tobii_sdk_param_stack_get_int32(HandleRef paramStack, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_param_stack_get_int32(paramStack, index, ref error);
-
         }
 
         internal static UInt32 tobii_sdk_param_stack_get_uint32(HandleRef paramStack, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_param_stack_get_uint32(paramStack, index, ref error);
-
         }
 
         internal static Int64 tobii_sdk_param_stack_get_int64(HandleRef paramStack, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_param_stack_get_int64(paramStack, index, ref error);
-
         }
 
         internal static UInt64 tobii_sdk_param_stack_get_uint64(HandleRef paramStack, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_param_stack_get_uint64(paramStack, index, ref error);
-
         }
 
         internal static Single tobii_sdk_param_stack_get_float32(HandleRef paramStack, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_param_stack_get_float32(paramStack, index, ref error);
-
         }
 
         internal static Double tobii_sdk_param_stack_get_float64(HandleRef paramStack, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_param_stack_get_float64(paramStack, index, ref error);
-
         }
 
         /// <summary>
@@ -306,19 +255,13 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static Double tobii_sdk_param_stack_get_fixed_22x41_as_float64(HandleRef paramStack, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_param_stack_get_fixed_22x41_as_float64(paramStack, index, ref error);
-
         }
 
         internal static UInt32 tobii_sdk_param_stack_get_node_prolog(HandleRef paramStack, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_param_stack_get_node_prolog(paramStack, index, ref error);
-
         }
 
         /// <summary>
@@ -331,67 +274,43 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static Int32 tobii_sdk_param_stack_get_string_length(HandleRef paramStack, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_param_stack_get_string_length(paramStack, index, ref error);
-
         }
 
         internal static IntPtr tobii_sdk_param_stack_get_blob(HandleRef paramStack, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_param_stack_get_blob(paramStack, index, ref error);
-
         }
 
         internal static Int32 tobii_sdk_param_stack_get_blob_length(HandleRef paramStack, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_param_stack_get_blob_length(paramStack, index, ref error);
-
         }
 
         internal static IntPtr tobii_sdk_param_stack_get_vector(HandleRef paramStack, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_param_stack_get_vector(paramStack, index, ref error);
-
         }
 
         internal static void tobii_sdk_param_stack_push_int32(HandleRef paramStack, Int32 value, ref IntPtr error)
-
         {
-
             Tetio.tobii_sdk_param_stack_push_int32(paramStack, value, ref error);
-
         }
 
         internal static void tobii_sdk_param_stack_push_uint32(HandleRef paramStack, UInt32 value, ref IntPtr error)
-
         {
-
             Tetio.tobii_sdk_param_stack_push_uint32(paramStack, value, ref error);
-
         }
 
         internal static void tobii_sdk_param_stack_push_int64(HandleRef paramStack, Int64 value, ref IntPtr error)
-
         {
-
             Tetio.tobii_sdk_param_stack_push_int64(paramStack, value, ref error);
-
         }
 
         internal static void tobii_sdk_param_stack_push_uint64(HandleRef paramStack, UInt64 value, ref IntPtr error)
-
         {
-
             Tetio.tobii_sdk_param_stack_push_uint64(paramStack, value, ref error);
-
         }
 
         /// <summary>
@@ -405,43 +324,28 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static void tobii_sdk_param_stack_push_float32(HandleRef paramStack, Single value, ref IntPtr error)
-
         {
-
             Tetio.tobii_sdk_param_stack_push_float32(paramStack, value, ref error);
-
         }
 
         internal static void tobii_sdk_param_stack_push_float64(HandleRef paramStack, Double value, ref IntPtr error)
-
         {
-
             Tetio.tobii_sdk_param_stack_push_float64(paramStack, value, ref error);
-
         }
 
         internal static void tobii_sdk_param_stack_push_float32_as_fixed_15x16(HandleRef paramStack, Single value, ref IntPtr error)
-
         {
-
             Tetio.tobii_sdk_param_stack_push_float32_as_fixed_15x16(paramStack, value, ref error);
-
         }
 
         internal static void tobii_sdk_param_stack_push_float64_as_fixed_22x41(HandleRef paramStack, Double value, ref IntPtr error)
-
         {
-
             Tetio.tobii_sdk_param_stack_push_float64_as_fixed_22x41(paramStack, value, ref error);
-
         }
 
         internal static void tobii_sdk_param_stack_push_node_prolog(HandleRef paramStack, UInt32 value, ref IntPtr error)
-
         {
-
             Tetio.tobii_sdk_param_stack_push_node_prolog(paramStack, value, ref error);
-
         }
 
         /// <summary>
@@ -454,11 +358,8 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static void tobii_sdk_param_stack_push_vector(HandleRef paramStack, IntPtr vector, ref IntPtr error)
-
         {
-
             Tetio.tobii_sdk_param_stack_push_vector(paramStack, vector, ref error);
-
         }
 
         /// <summary>
@@ -471,99 +372,63 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static void tobii_sdk_vector_destroy(IntPtr vector)
-
         {
-
             Tetio.tobii_sdk_vector_destroy(vector);
-
         }
 
         internal static ParamTypes tobii_sdk_vector_get_element_type(IntPtr vector, ref IntPtr error)
-
         {
-
             return (ParamTypes)Tetio.tobii_sdk_vector_get_element_type(vector, ref error);
-
         }
 
         internal static Int32 tobii_sdk_vector_get_length(IntPtr vector, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_vector_get_length(vector, ref error);
-
         }
 
         internal static Int32 tobii_sdk_vector_get_int32(IntPtr vector, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_vector_get_int32(vector, index, ref error);
-
         }
 
         internal static UInt32 tobii_sdk_vector_get_uint32(IntPtr vector, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_vector_get_uint32(vector, index, ref error);
-
         }
 
         internal static Single tobii_sdk_vector_get_fixed_15x16_as_float32(IntPtr vector, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_vector_get_fixed_15x16_as_float32(vector, index, ref error);
-
         }
 
         internal static Double tobii_sdk_vector_get_fixed_22x41_as_float64(IntPtr vector, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_vector_get_fixed_22x41_as_float64(vector, index, ref error);
-
         }
 
         internal static IntPtr tobii_sdk_vector_get_string(IntPtr vector, Int32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_vector_get_string(vector, index, ref error);
-
         }
 
         internal static void tobii_sdk_vector_set_int32(IntPtr vector, Int32 index, Int32 value, ref IntPtr error)
-
         {
-
             Tetio.tobii_sdk_vector_set_int32(vector, index, value, ref error);
-
         }
 
         internal static void tobii_sdk_vector_set_uint32(IntPtr vector, Int32 index, UInt32 value, ref IntPtr error)
-
         {
-
             Tetio.tobii_sdk_vector_set_uint32(vector, index, value, ref error);
-
         }
 
         internal static void tobii_sdk_vector_set_fixed_15x16_as_float32(IntPtr vector, Int32 index, Single value, ref IntPtr error)
-
         {
-
             Tetio.tobii_sdk_vector_set_fixed_15x16_as_float32(vector, index, value, ref error);
-
         }
 
         internal static void tobii_sdk_vector_set_fixed_22x41_as_float64(IntPtr vector, Int32 index, Double value, ref IntPtr error)
-
         {
-
             Tetio.tobii_sdk_vector_set_fixed_22x41_as_float64(vector, index, value, ref error);
-
         }
 
         /// <summary>
@@ -575,11 +440,8 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static IntPtr tobii_sdk_clock_get_default(ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_clock_get_default(ref error);
-
         }
 
         /// <summary>
@@ -593,27 +455,18 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static Int64 tobii_sdk_clock_get_time(HandleRef clock, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_clock_get_time(clock, ref error);
-
         }
 
         internal static Int64 tobii_sdk_clock_get_resolution(HandleRef clock, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_clock_get_resolution(clock, ref error);
-
         }
 
         internal static Int64 tobii_sdk_clock_destroy(IntPtr clock)
-
         {
-
             return Tetio.tobii_sdk_clock_destroy(clock);
-
         }
 
         /// <summary>
@@ -637,59 +490,38 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static Int64 tobii_sdk_sync_manager_convert_from_remote_to_local(HandleRef syncManager, Int64 remoteTime, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_sync_manager_convert_from_remote_to_local(syncManager, remoteTime, ref error);
-
         }
 
         internal static IntPtr tobii_sdk_sync_manager_get_sync_state(HandleRef syncManager, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_sync_manager_get_sync_state(syncManager, ref error);
-
         }
 
         internal static void tobii_sdk_sync_manager_destroy(IntPtr syncManager)
-
         {
-
             Tetio.tobii_sdk_sync_manager_destroy(syncManager);
-
         }        
 
         internal static IntPtr tobii_sdk_sync_state_clone(IntPtr syncState, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_sync_state_clone(syncState, ref error);
-
         }
 
         internal static void tobii_sdk_sync_state_destroy(IntPtr syncState)
-
         {
-
             Tetio.tobii_sdk_sync_state_destroy(syncState);
-
         }
 
         internal static SyncStateFlag tobii_sdk_sync_state_get_sync_state_flag(HandleRef syncState, ref IntPtr error)
-
         {
-
             return (SyncStateFlag)Tetio.tobii_sdk_sync_state_get_sync_state_flag(syncState, ref error);
-
         }
 
         internal static UInt32 tobii_sdk_sync_state_get_number_of_points_in_use(HandleRef syncState, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_sync_state_get_number_of_points_in_use(syncState, ref error);
-
         }
 
         /// <summary>
@@ -702,11 +534,8 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static Int64 tobii_sdk_sync_state_get_error_approximation(HandleRef syncState, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_sync_state_get_error_approximation(syncState, ref error);
-
         }
 
         /// <summary>
@@ -719,11 +548,8 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static void tobii_sdk_message_passer_destroy(IntPtr mpi)
-
         {
-
             Tetio.tobii_sdk_message_passer_destroy(mpi);
-
         }
 
         /// <summary>
@@ -745,27 +571,18 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static IntPtr tobii_sdk_message_passer_add_error_handler(HandleRef mpi, [MarshalAs(UnmanagedType.FunctionPtr)] tobii_sdk_error_handler_t error_handler, IntPtr user_data, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_message_passer_add_error_handler(mpi, error_handler == null ? null : new Tetio.tobii_sdk_error_handler_t(error_handler.Invoke), user_data, ref error);
-
         }
 
         internal static void tobii_sdk_callback_connection_destroy(IntPtr callback_connection)
-
         {
-
             Tetio.tobii_sdk_callback_connection_destroy(callback_connection);
-
         }
 
         internal static IntPtr tobii_sdk_mainloop_create(ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_mainloop_create(ref error);
-
         }
 
         /// <summary>
@@ -778,19 +595,13 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static void tobii_sdk_mainloop_quit(HandleRef mainLoop, ref IntPtr error)
-
         {
-
             Tetio.tobii_sdk_mainloop_quit(mainLoop, ref error);
-
         }
 
         internal static void tobii_sdk_mainloop_destroy(IntPtr mainLoop)
-
         {
-
             Tetio.tobii_sdk_mainloop_destroy(mainLoop);
-
         }
 
         /// <summary>
@@ -802,67 +613,43 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static IntPtr tobii_sdk_factory_info_get_representation(HandleRef factory_info, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_factory_info_get_representation(factory_info, ref error);
-
         }
 
         internal static void tobii_sdk_factory_info_destroy(IntPtr factory_info)
-
         {
-
             Tetio.tobii_sdk_factory_info_destroy(factory_info);
-
         }
 
         internal static IntPtr tobii_sdk_device_info_clone(IntPtr device_info, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_device_info_clone(device_info, ref error);
-
         }
 
         internal static IntPtr tobii_sdk_device_info_get_product_id(IntPtr device_info, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_device_info_get_product_id(device_info, ref error);
-
         }
 
         internal static IntPtr tobii_sdk_device_info_get(IntPtr device_info, String key, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_device_info_get(device_info, key, ref error);
-
         }
 
         internal static IntPtr tobii_sdk_device_info_get_iterator(IntPtr device_info, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_device_info_get_iterator(device_info, ref error);
-
         }
 
         internal static IntPtr tobii_sdk_device_info_get_factory_info(IntPtr device_info, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_device_info_get_factory_info(device_info, ref error);
-
         }
 
         internal static void tobii_sdk_device_info_destroy(IntPtr device_info)
-
         {
-
             Tetio.tobii_sdk_device_info_destroy(device_info);
-
         }
 
         /// <summary>
@@ -874,67 +661,43 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static IntPtr tobii_sdk_device_info_iterator_get_key_name(HandleRef device_info_iterator, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_device_info_iterator_get_key_name(device_info_iterator, ref error);
-
         }
 
         internal static IntPtr tobii_sdk_device_info_iterator_destroy(IntPtr device_info_iterator)
-
         {
-
             return Tetio.tobii_sdk_device_info_iterator_destroy(device_info_iterator);
-
         }
 
         internal static void tobii_sdk_device_info_list_destroy(IntPtr device_info_list)
-
         {
-
             Tetio.tobii_sdk_device_info_list_destroy(device_info_list);
-
         }
 
         internal static UInt32 tobii_sdk_device_info_list_get_size(HandleRef device_info_list, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_device_info_list_get_size(device_info_list, ref error);
-
         }
 
         internal static IntPtr tobii_sdk_device_info_list_get_at_index(HandleRef device_info_list, UInt32 index, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_device_info_list_get_at_index(device_info_list, index, ref error);
-
         }
 
         internal static IntPtr tobii_sdk_device_browser_create(HandleRef mainLoop, DeviceBrowserCallback callback, IntPtr user_data, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_device_browser_create(mainLoop, callback == null ? null : new Tetio.DeviceBrowserCallback(callback.Invoke), user_data, ref error);
-
         }
 
         internal static IntPtr tobii_sdk_device_browser_get_device_list(HandleRef mainLoop, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_device_browser_get_device_list(mainLoop, ref error);
-
         }
 
         internal static void tobii_sdk_device_browser_destroy(IntPtr device_browser)
-
         {
-
             Tetio.tobii_sdk_device_browser_destroy(device_browser);
-
         }
 
         /// <summary>
@@ -947,11 +710,8 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static void tobii_sdk_upgrade_package_destroy(IntPtr package)
-
         {
-
             Tetio.tobii_sdk_upgrade_package_destroy(package);
-
         }
 
         /// <summary>
@@ -964,35 +724,23 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static void tobii_sdk_upgrade_progress_reporter_get_progress(HandleRef progress_reporter, ref uint current_step, ref uint number_of_steps, ref uint percent, ref IntPtr error)
-
         {
-
             Tetio.tobii_sdk_upgrade_progress_reporter_get_progress(progress_reporter, ref current_step, ref number_of_steps, ref percent, ref error);
-
         }
 
         internal static UInt32 tobii_sdk_upgrade_progress_get_can_cancel(HandleRef progress_reporter, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_upgrade_progress_get_can_cancel(progress_reporter, ref error);
-
         }
 
         internal static UInt32 tobii_sdk_upgrade_progress_cancel(HandleRef progress_reporter, ref IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_upgrade_progress_cancel(progress_reporter, ref error);
-
         }
 
         internal static void tobii_sdk_upgrade_progress_reporter_destroy(IntPtr progress_reporter)
-
         {
-
             Tetio.tobii_sdk_upgrade_progress_reporter_destroy(progress_reporter);
-
         }
 
         /// <summary>
@@ -1013,19 +761,8 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static void tobii_sdk_error_destroy(IntPtr error)
-
         {
-
             Tetio.tobii_sdk_error_destroy(error);
-
-        }
-
-        internal static IntPtr tobii_sdk_error_clone(IntPtr error)
-
-        {
-
-            return Tetio.tobii_sdk_error_clone(error);
-
         }
 
         /// <summary>
@@ -1038,19 +775,8 @@ namespace Tobii.EyeTracking.IO.Glue
         }
 
         internal static UInt32 tobii_sdk_error_get_code(IntPtr error)
-
         {
-
             return Tetio.tobii_sdk_error_get_code(error);
-
-        }
-
-        internal static IntPtr tobii_sdk_error_to_string(IntPtr error)
-
-        {
-
-            return Tetio.tobii_sdk_error_to_string(error);
-
         }
 
         /// <summary>
