@@ -250,9 +250,6 @@ namespace Tobii.GazeSelection.Common
         [DllImport("user32.dll", SetLastError = true)]
         public static extern int EnumWindows(EnumWindowsProc callback, IntPtr lParam);
 
-        [DllImport("user32.dll", SetLastError = true)]
-        public static extern uint GetWindowThreadProcessId(IntPtr hwnd, ref IntPtr processId);
-
         [DllImport("user32.dll", EntryPoint = "GetWindowLongW", SetLastError = true)]
         public static extern int GetWindowLong(IntPtr hwnd, int index);
 
@@ -296,9 +293,6 @@ namespace Tobii.GazeSelection.Common
         public static extern IntPtr GetWindow(IntPtr hwnd, GetWindowCmd cmd);
 
         [DllImport("user32.dll")]
-        public static extern IntPtr GetForegroundWindow();
-
-        [DllImport("user32.dll")]
         public static extern IntPtr GetDesktopWindow();
 
         [DllImport("user32.dll")]
@@ -318,9 +312,6 @@ namespace Tobii.GazeSelection.Common
 
         [DllImport("user32.dll", CharSet = CharSet.Unicode)]
         public static extern uint MapVirtualKeyExW(uint code, uint mapType, IntPtr keyboardLayout);
-
-        [DllImport("user32.dll")]
-        public static extern IntPtr GetKeyboardLayout(uint threadId);
 
         [DllImport("user32.dll", SetLastError = true)]
         public static extern uint SendInput(uint numberOfInputs, KEYBOARD_INPUT[] inputs, int structSize);

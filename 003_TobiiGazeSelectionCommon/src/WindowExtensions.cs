@@ -216,7 +216,7 @@ namespace Tobii.GazeSelection.Common
                                               if (NativeMethods.IsWindowVisible(candidateWindowHandle))
                                               {
                                                   var processId = IntPtr.Zero;
-                                                  NativeMethods.GetWindowThreadProcessId(candidateWindowHandle, ref processId);
+                                                  ZalreRia.SharedComponents.PInvokes.NativeMethods.GetWindowThreadProcessId(candidateWindowHandle, out processId);
                                                   if (processId.ToInt32() == thisProcessId)
                                                   {
                                                       int length = NativeMethods.GetWindowTextLengthW(candidateWindowHandle);

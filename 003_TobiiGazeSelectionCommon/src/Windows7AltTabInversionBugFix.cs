@@ -28,7 +28,7 @@ namespace Tobii.GazeSelection.Common
             if (NativeMethods.EnumWindows((IntPtr hwnd, IntPtr lParam) =>
                 {
                     IntPtr processId = IntPtr.Zero;
-                    NativeMethods.GetWindowThreadProcessId(hwnd, ref processId);
+                    ZalreRia.SharedComponents.PInvokes.NativeMethods.GetWindowThreadProcessId(hwnd, out processId);
                     var windowStyle = NativeMethods.GetWindowLong(hwnd, NativeMethods.GWL_STYLE);
                     // Both styles are read before any change, so the logged values show the state
                     // before the visible bit is cleared.

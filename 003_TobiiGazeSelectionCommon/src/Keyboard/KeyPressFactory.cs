@@ -360,12 +360,12 @@ namespace Tobii.GazeSelection.Common.Keyboard
 
         private static IntPtr GetCurrentKeyboardLayout()
         {
-            IntPtr foregroundWindow = NativeMethods.GetForegroundWindow();
+            IntPtr foregroundWindow = ZalreRia.SharedComponents.PInvokes.NativeMethods.GetForegroundWindow();
             IntPtr placeHolder = IntPtr.Zero;
             // Despite the variable name, GetWindowThreadProcessId returns the thread id, which is
             // what GetKeyboardLayout expects.
-            uint foregroundProcess = NativeMethods.GetWindowThreadProcessId(foregroundWindow, ref placeHolder);
-            return NativeMethods.GetKeyboardLayout(foregroundProcess);
+            uint foregroundProcess = ZalreRia.SharedComponents.PInvokes.NativeMethods.GetWindowThreadProcessId(foregroundWindow, out placeHolder);
+            return ZalreRia.SharedComponents.PInvokes.NativeMethods.GetKeyboardLayout(foregroundProcess);
         }
 
         private static bool TryAddCharacterViaAltPlusNumPad(char character, IList<KeyPress> list)
