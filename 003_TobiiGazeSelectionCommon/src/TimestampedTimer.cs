@@ -6,7 +6,7 @@ using ZalreRia.SharedComponents.Utilities;
 namespace Tobii.GazeSelection.Common
 {
     /// <summary>
-    /// A dispatcher timer of the creating thread whose ticks carry the UTC time they happened at.
+    /// A dispatcher timer of the creating thread whose ticks carry the local time they happened at.
     /// </summary>
     public class TimestampedTimer : ITimestampedTimer
     {

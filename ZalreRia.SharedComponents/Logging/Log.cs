@@ -17,11 +17,6 @@ namespace ZalreRia.SharedComponents.Logging
         private static string _logFilePath;
         private static IErrorReportingService _errorReportingService;
 
-        public static string LogFilePath
-        {
-            get { return _logFilePath; }
-        }
-
         /// <summary>
         /// The suite's error reporting service, writing to this log.
         /// </summary>
