@@ -9,7 +9,7 @@ namespace Tobii.QuavaRia.Common.Data
         Disabled,
         EyeTracking,
         Gaze = EyeTracking,
-        // The names Windows Control (026) gives steering by the eye tracker.
+        // Other names of steering by the eye tracker.
         Dwell = EyeTracking,
         ByEyeTracker = EyeTracking,
         Mouse,

@@ -15,7 +15,7 @@ namespace Tobii.QuavaRia.Common.Data
         [EnumMember] Manual = 2,
         [EnumMember] Suspended = 3,
         [EnumMember] Simulating = 4,
-        // The names Windows Control (026) gives the same modes.
+        // Other names of the same modes.
         [EnumMember] Normal = Active,
         [EnumMember] Activate = Active,
         [EnumMember] GazeInteraction = Active,

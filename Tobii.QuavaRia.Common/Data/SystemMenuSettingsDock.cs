@@ -4,8 +4,7 @@ using Tobii.QuavaRia.Common.Settings;
 namespace Tobii.QuavaRia.Common.Data
 {
     /// <summary>
-    /// The system menu's screen edge as a WPF Dock, kept out of SystemMenuSettings so that it
-    /// holds no WPF framework type.
+    /// The system menu's screen edge, stored as a number, as a WPF Dock.
     /// </summary>
     public static class SystemMenuSettingsDock
     {

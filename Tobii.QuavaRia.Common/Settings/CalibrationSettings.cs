@@ -4,9 +4,8 @@ using System.Windows;
 namespace Tobii.QuavaRia.Common.Settings
 {
     /// <summary>
-    /// How a calibration runs and looks. The colours are kept as ARGB values (read and set as
-    /// WPF colours through CalibrationSettingsColors), so the settings can be read and written
-    /// where WPF's media types are not at hand.
+    /// How a calibration runs and looks. The colours are kept as ARGB values, read and set as
+    /// WPF colours through CalibrationSettingsColors.
     /// </summary>
     [DataContract(Namespace = "")]
     public class CalibrationSettings

@@ -3,8 +3,7 @@ using System.Windows.Media;
 namespace Tobii.QuavaRia.Common.Settings
 {
     /// <summary>
-    /// The colours of calibration settings as WPF colours. They are extension properties so that
-    /// CalibrationSettings itself holds no WPF media type and can be serialized without WPF.
+    /// The colours of calibration settings, stored as ARGB values, as WPF colours.
     /// </summary>
     public static class CalibrationSettingsColors
     {

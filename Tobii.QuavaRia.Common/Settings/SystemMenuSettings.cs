@@ -4,8 +4,7 @@ namespace Tobii.QuavaRia.Common.Settings
 {
     /// <summary>
     /// The system control menu: the screen edge whose off-screen area opens it (null: no menu).
-    /// The edge is kept as a number (read and set as a WPF Dock through Data.SystemMenuSettingsDock),
-    /// so the settings can be serialized where WPF's framework types are not at hand.
+    /// The edge is kept as a number, read and set as a WPF Dock through Data.SystemMenuSettingsDock.
     /// </summary>
     [DataContract(Namespace = "")]
     public class SystemMenuSettings
