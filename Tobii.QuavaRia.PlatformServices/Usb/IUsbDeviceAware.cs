@@ -1,3 +1,5 @@
+using ZalreRia.SharedComponents.IO.Usb;
+
 namespace Tobii.QuavaRia.PlatformServices.Usb
 {
     /// <summary>

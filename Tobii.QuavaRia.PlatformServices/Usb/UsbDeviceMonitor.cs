@@ -5,6 +5,7 @@ using System.Management;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using Tobii.QuavaRia.PlatformServices.Win32;
+using ZalreRia.SharedComponents.IO.Usb;
 using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.QuavaRia.PlatformServices.Usb

@@ -1,4 +1,5 @@
 using System;
+using ZalreRia.SharedComponents.IO.Usb;
 
 namespace Tobii.QuavaRia.PlatformServices.Usb
 {

@@ -105,9 +105,6 @@ namespace Tobii.QuavaRia.PlatformServices.Win32
         [return: MarshalAs(UnmanagedType.Bool)]
         internal static extern bool PostMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
 
-        [DllImport("user32.dll")]
-        internal static extern IntPtr GetForegroundWindow();
-
         internal delegate bool EnumWindowsProc(IntPtr hWnd, IntPtr lParam);
 
         [StructLayout(LayoutKind.Sequential)]

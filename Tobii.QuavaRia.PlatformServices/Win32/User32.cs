@@ -25,12 +25,7 @@ namespace Tobii.QuavaRia.PlatformServices.Win32
         /// </summary>
         public enum BeepType : uint
         {
-            SimpleBeep = 0xFFFFFFFF,
-            OK = 0x00000000,
-            Asterisk = 0x00000040,
-            Exclamation = 0x00000030,
-            Hand = 0x00000010,
-            Question = 0x00000020
+            SimpleBeep = 0xFFFFFFFF
         }
 
         /// <summary>

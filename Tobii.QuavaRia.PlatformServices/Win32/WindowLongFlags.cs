@@ -5,7 +5,6 @@ namespace Tobii.QuavaRia.PlatformServices.Win32
     /// </summary>
     public enum WindowLongFlags
     {
-        GWL_EXSTYLE = -20,
-        GWL_STYLE = -16
+        GWL_EXSTYLE = -20
     }
 }

@@ -57,7 +57,7 @@ namespace Tobii.QuavaRia.PlatformServices.Win32
             }
             else
             {
-                NativeMethods.PostMessage(NativeMethods.GetForegroundWindow(), (int)WindowsMessage.WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
+                NativeMethods.PostMessage(User32.GetForegroundWindow(), (int)WindowsMessage.WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
             }
         }
     }

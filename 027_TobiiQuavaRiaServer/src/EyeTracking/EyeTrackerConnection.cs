@@ -8,6 +8,7 @@ namespace Tobii.QuavaRia.Server.EyeTracking
     using Tobii.QuavaRia.Common;
     using Tobii.QuavaRia.PlatformServices.Usb;
     using Tobii.QuavaRia.Server.Platform;
+    using ZalreRia.SharedComponents.IO.Usb;
 
     /// <summary>
     /// Connection management implementations.

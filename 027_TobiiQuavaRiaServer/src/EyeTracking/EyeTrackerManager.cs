@@ -13,6 +13,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using ZalreRia.SharedComponents.Licensing;
 using ZalreRia.SharedComponents.Logging;
+using ZalreRia.SharedComponents.IO.Usb;
 using Tobii.EyeTracking;
 using Tobii.EyeTracking.Common;
 using Tobii.EyeTracking.Presentation.Wpf;

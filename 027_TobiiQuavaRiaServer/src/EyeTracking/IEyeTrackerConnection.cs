@@ -4,6 +4,7 @@ namespace Tobii.QuavaRia.Server.EyeTracking
 
     using Tobii.EyeTracking;
     using Tobii.QuavaRia.PlatformServices.Usb;
+    using ZalreRia.SharedComponents.IO.Usb;
 
     /// <summary>
     /// A layer between IEyeTrackerManager and Tobii.EyeTracking.Common.IDranemexConnection. 

@@ -3,6 +3,7 @@ using Tobii.QuavaRia.Server;
 using Tobii.QuavaRia.Server.Interaction;
 using Tobii.QuavaRia.PlatformServices.Input;
 using Tobii.QuavaRia.PlatformServices.Usb;
+using ZalreRia.SharedComponents.IO.Usb;
 using Tobii.QuavaRia.Common;
 using System.Windows.Threading;
 using Tobii.QuavaRia.Server.Platform;

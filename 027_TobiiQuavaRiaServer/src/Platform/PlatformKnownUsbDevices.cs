@@ -1,11 +1,10 @@
-using Tobii.QuavaRia.PlatformServices.Usb;
+using ZalreRia.SharedComponents.IO.Usb;
 
 namespace Tobii.QuavaRia.Server.Platform
 {
     /// <summary>
-    /// The USB devices the server watches for: the eye trackers' own USB devices and the switch
-    /// interfaces. Their vendor and product ids are not in the code base, so they are left
-    /// unknown (null) and the devices are known by name only.
+    /// The USB devices the server watches for: the eye trackers' own USB devices (known by name
+    /// only, their ids unknown) and the switch interfaces of the shared known devices.
     /// </summary>
     public static class PlatformKnownUsbDevices
     {
@@ -17,9 +16,9 @@ namespace Tobii.QuavaRia.Server.Platform
         public static readonly UsbDeviceInfo TobiiIs4PcEyeMini = new UsbDeviceInfo("Tobii IS4 PCEye Mini", null, null, UsbDeviceType.Unknown);
         public static readonly UsbDeviceInfo TobiiEyeXController = new UsbDeviceInfo("Tobii EyeX Controller", null, null, UsbDeviceType.Unknown);
         public static readonly UsbDeviceInfo TobiiPcEyeExplore = new UsbDeviceInfo("Tobii PCEye Explore", null, null, UsbDeviceType.Unknown);
-        public static readonly UsbDeviceInfo JoyCableA6700 = new UsbDeviceInfo("JoyCable A6700", null, null, UsbDeviceType.HumanInterfaceDevice);
-        public static readonly UsbDeviceInfo JoyCable2 = new UsbDeviceInfo("JoyCable 2", null, null, UsbDeviceType.HumanInterfaceDevice);
-        public static readonly UsbDeviceInfo CxControllerRev1 = new UsbDeviceInfo("CX Controller Rev 1", null, null, UsbDeviceType.HumanInterfaceDevice);
-        public static readonly UsbDeviceInfo CxControllerRev2 = new UsbDeviceInfo("CX Controller Rev 2", null, null, UsbDeviceType.HumanInterfaceDevice);
+        public static readonly UsbDeviceInfo JoyCableA6700 = KnownUsbDevices.JoyCableA6700;
+        public static readonly UsbDeviceInfo JoyCable2 = KnownUsbDevices.JoyCable2;
+        public static readonly UsbDeviceInfo CxControllerRev1 = KnownUsbDevices.CXControllerRev1;
+        public static readonly UsbDeviceInfo CxControllerRev2 = KnownUsbDevices.CXControllerRev2;
     }
 }
