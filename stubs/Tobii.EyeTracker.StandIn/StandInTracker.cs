@@ -40,13 +40,13 @@ namespace Tobii.EyeTracker.StandIn
 
         public string ProductId { get; private set; }
 
-        public string GivenName { get; set; }
+        public string GivenName { get; private set; }
 
-        public string Model { get; set; }
+        public string Model { get; private set; }
 
-        public string Generation { get; set; }
+        public string Generation { get; private set; }
 
-        public string FirmwareVersion { get; set; }
+        public string FirmwareVersion { get; private set; }
 
         public string Address { get; private set; }
 

@@ -6,7 +6,6 @@ namespace Tobii.EyeTracker.StandIn
 {
     internal sealed class TetioException : Exception
     {
-        public const uint Generic = 1;
         public const uint InvalidArguments = 2;
         public const uint OutOfRange = 4;
         public const uint NotInitialized = 5;
