@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace Tobii.GazeSelection.Taskbar.Model
 {
@@ -10,9 +9,5 @@ namespace Tobii.GazeSelection.Taskbar.Model
     {
         event EventHandler<CoordinateLeaveEnterEventArgs> TaskEnter;
         event EventHandler<CoordinateLeaveEnterEventArgs> TaskLeave;
-
-        void RegisterTaskModelListeners(IEnumerable<ITaskModel> taskModels);
-        void RegisterTaskModelListener(ITaskModel model);
-        void UnregisterTaskModelListeners();
     }
 }

@@ -9,17 +9,12 @@ namespace Tobii.GazeSelection.Taskbar.Model
     {
         string PrimaryTaskName { get; set; }
         string SecondaryTaskName { get; set; }
-        string MouseTaskName { get; set; }
         TaskActions PrimaryTaskActions { get; set; }
         TaskActions SecondaryTaskActions { get; set; }
-        TaskActions MouseTaskActions { get; set; }
         TaskActions LeaveActions { get; set; }
         bool HasAdditionalTasks { get; set; }
 
         event EventHandler<CoordinateLeaveEnterEventArgs> CoordinateEnter;
         event EventHandler<CoordinateLeaveEnterEventArgs> CoordinateLeave;
-
-        void TriggerTaskEnterEvent(DateTime timestamp);
-        void TriggerTaskLeaveEvent(DateTime timestamp);
     }
 }

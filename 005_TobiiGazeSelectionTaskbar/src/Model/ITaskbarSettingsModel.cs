@@ -21,7 +21,5 @@ namespace Tobii.GazeSelection.Taskbar.Model
         KeyboardSize KeyboardSize { get; set; }
 
         event EventHandler<ActivationMethodEventArgs> ActivationMethodChanged;
-
-        void PersistSettings();
     }
 }

@@ -10,7 +10,6 @@ namespace Tobii.GazeSelection.Taskbar.Views.BarWindows
     {
         DockedWindow Window { get; }
 
-        void AddFeature(IDockWindowFeature feature);
         void ToggleVisibility();
         void Close();
         IList<Window> Windows();
