@@ -27,7 +27,7 @@ namespace Tobii.GazeSelection.SelectionMethods
             _interactionController = interactionController;
             _workflowChangedNotifier = workflowChangedNotifier;
 
-            // Locate the move cursor trigger by trigger type MoveCursor
+            // Locate the move cursor trigger by trigger type ActivationFeedbackTrigger
             _moveCursorTrigger = triggerLocator.Locate(TriggerType.ActivationFeedbackTrigger);
 
             // The start state only prepares subscriptions; leaving it depends on the trigger

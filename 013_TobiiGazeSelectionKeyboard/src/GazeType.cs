@@ -68,7 +68,7 @@ namespace Tobii.GazeSelection.Keyboard
         {
             _settingsStore = settingsStore;
             _keyboardModel = keyboardModel;
-            // The SendKeyDown trigger sets the pace of key sending in the KeyboardProvider.
+            // The switch trigger sets the pace of key sending in the KeyboardProvider.
             var delayTrigger = triggerLocator.Locate(TriggerType.SwitchTrigger);
 
             _currentWordViewModel = new CurrentWordViewModel();

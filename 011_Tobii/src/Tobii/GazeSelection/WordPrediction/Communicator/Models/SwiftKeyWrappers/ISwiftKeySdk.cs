@@ -4,8 +4,8 @@ using TouchType.TextPrediction;
 namespace Tobii.GazeSelection.WordPrediction.Communicator.Models.SwiftKeyWrappers
 {
     /// <summary>
-    /// The older copy's SDK entry point: creates licensed sessions in its own session wrapper and
-    /// forwards SDK log events.
+    /// The SDK entry point of the LanriNia prediction context: creates licensed sessions in its
+    /// own session wrapper and forwards SDK log events.
     /// </summary>
     public interface ISwiftKeySdk
     {
