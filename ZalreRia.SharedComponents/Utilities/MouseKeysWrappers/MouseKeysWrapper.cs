@@ -38,11 +38,6 @@ namespace ZalreRia.SharedComponents.Utilities.MouseKeysWrappers
 
         public void SetSettings(MouseKeysSettings settings)
         {
-            if (settings == null)
-            {
-                throw new ArgumentNullException("settings");
-            }
-
             var mouseKeys = new MOUSEKEYS
                 {
                     cbSize = (uint)Marshal.SizeOf(typeof(MOUSEKEYS)),
