@@ -7,11 +7,5 @@ namespace Tobii.QuavaRia.Client
     /// </summary>
     public class CurrentCultureChangedEventArgs : EventArgs
     {
-        public CurrentCultureChangedEventArgs(string cultureName)
-        {
-            CultureName = cultureName;
-        }
-
-        public string CultureName { get; private set; }
     }
 }

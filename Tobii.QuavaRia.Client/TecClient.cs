@@ -237,7 +237,7 @@ namespace Tobii.QuavaRia.Client
                     Raise(InteractionModeChanged, new InteractionModeChangedEventArgs(DataMapper.Map<InteractionMode>(args[0])));
                     break;
                 case EyeControlServiceEventId.CurrentCultureChanged:
-                    Raise(CurrentCultureChanged, new CurrentCultureChangedEventArgs((string)args[0]));
+                    Raise(CurrentCultureChanged, new CurrentCultureChangedEventArgs());
                     break;
                 case EyeControlServiceEventId.ShuttingDown:
                 case EyeControlServiceEventId.ServerStopped:

@@ -37,7 +37,7 @@ namespace Tobii.QuavaRia.Client.Interaction
             var handler = FocusEnter;
             if (handler != null)
             {
-                handler(this, new RegionFocusEventArgs(fromRegion));
+                handler(this, new RegionFocusEventArgs());
             }
         }
 
@@ -46,7 +46,7 @@ namespace Tobii.QuavaRia.Client.Interaction
             var handler = FocusLeave;
             if (handler != null)
             {
-                handler(this, new RegionFocusEventArgs(toRegion));
+                handler(this, new RegionFocusEventArgs());
             }
         }
 
