@@ -23,6 +23,11 @@ namespace Tobii.QuavaRia.Common
         WindowsControlMode CurrentWindowsControlMode { get; set; }
         event EventHandler CurrentWindowsControlModeChanged;
 
+        /// <summary>
+        /// A client asked for the on-screen keyboard.
+        /// </summary>
+        event EventHandler<ShowKeyboardRequestedArgs> ShowKeyboard;
+
         bool IsWindowsControlInteractionBlocked { get; }
         event EventHandler IsWindowsControlInteractionBlockedChanged;
 

@@ -74,7 +74,7 @@ namespace Tobii.QuavaRia.Common
 
         public static string GazeSelectionExecutableLocation
         {
-            get { return Path.Combine(TecSuiteProgramFilesFolder, "Tobii.GazeSelection.exe"); }
+            get { return Path.Combine(TecSuiteProgramFilesFolder, "GazeSelection.exe"); }
         }
 
         public static string NotifierExecutableLocation

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using Tobii.QuavaRia.Common;
+using Tobii.QuavaRia.Common.Data;
 using Tobii.QuavaRia.Common.Settings;
 
 namespace Tobii.QuavaRia.WindowsControl.GazeSelection
@@ -9,6 +10,8 @@ namespace Tobii.QuavaRia.WindowsControl.GazeSelection
     /// <summary>
     /// The GazeSelection front end of windows control: while windows control is enabled in
     /// GazeSelection mode the GazeSelection program runs; when either is switched off, it is closed.
+    /// A client's request to show the keyboard starts the program with its keyboard options; a
+    /// running program receives them from the new start.
     /// </summary>
     public class GazeSelectionServer : IDisposable
     {
@@ -32,6 +35,7 @@ namespace Tobii.QuavaRia.WindowsControl.GazeSelection
             _errorReportingService = errorReportingService;
             _server.IsWindowsControlEnabledChanged += OnServerStateChanged;
             _server.CurrentWindowsControlModeChanged += OnServerStateChanged;
+            _server.ShowKeyboard += OnShowKeyboard;
             Update();
         }
 
@@ -39,12 +43,29 @@ namespace Tobii.QuavaRia.WindowsControl.GazeSelection
         {
             _server.IsWindowsControlEnabledChanged -= OnServerStateChanged;
             _server.CurrentWindowsControlModeChanged -= OnServerStateChanged;
+            _server.ShowKeyboard -= OnShowKeyboard;
             Stop();
         }
 
         private void OnServerStateChanged(object sender, EventArgs e)
         {
             Update();
+        }
+
+        private void OnShowKeyboard(object sender, ShowKeyboardRequestedArgs e)
+        {
+            var arguments = "-keyboard";
+            if (e.Dock.HasValue)
+            {
+                arguments += e.Dock.Value == WindowsControlKeyboardDockSide.Top ? " -keyboarddock top" : " -keyboarddock bottom";
+            }
+
+            if (e.CloseOnEnterClick)
+            {
+                arguments += " -closekeyboardonenter";
+            }
+
+            Launch(arguments);
         }
 
         private void Update()
@@ -66,20 +87,26 @@ namespace Tobii.QuavaRia.WindowsControl.GazeSelection
                 return;
             }
 
+            _process = Launch(string.Empty);
+        }
+
+        private Process Launch(string arguments)
+        {
             string path = PathsAndConstants.GazeSelectionExecutableLocation;
             if (string.IsNullOrEmpty(path) || !File.Exists(path))
             {
                 _errorReportingService.LogWarnFormat("GazeSelection is not installed (path: {0}).", path);
-                return;
+                return null;
             }
 
             try
             {
-                _process = Process.Start(path);
+                return Process.Start(path, arguments);
             }
             catch (Exception ex)
             {
                 _errorReportingService.LogWarn("Could not start GazeSelection.", ex);
+                return null;
             }
         }
 
