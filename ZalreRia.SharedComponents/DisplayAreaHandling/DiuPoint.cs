@@ -47,11 +47,6 @@ namespace ZalreRia.SharedComponents.DisplayAreaHandling
             return new DiuPoint(point.X + vector.X, point.Y + vector.Y);
         }
 
-        public static DiuPoint operator -(DiuPoint point, DiuVector vector)
-        {
-            return new DiuPoint(point.X - vector.X, point.Y - vector.Y);
-        }
-
         public static bool operator ==(DiuPoint point1, DiuPoint point2)
         {
             return point1.X.Equals(point2.X) && point1.Y.Equals(point2.Y);

@@ -15,11 +15,6 @@ namespace ZalreRia.SharedComponents.DisplayAreaHandling
 
         public double Y { get; set; }
 
-        public double Length
-        {
-            get { return System.Math.Sqrt(X * X + Y * Y); }
-        }
-
         public static DiuVector operator *(double scalar, DiuVector vector)
         {
             return new DiuVector(scalar * vector.X, scalar * vector.Y);
@@ -33,11 +28,6 @@ namespace ZalreRia.SharedComponents.DisplayAreaHandling
         public static DiuVector operator /(DiuVector vector, double scalar)
         {
             return new DiuVector(vector.X / scalar, vector.Y / scalar);
-        }
-
-        public static DiuVector operator +(DiuVector vector1, DiuVector vector2)
-        {
-            return new DiuVector(vector1.X + vector2.X, vector1.Y + vector2.Y);
         }
     }
 }
