@@ -15,10 +15,6 @@ namespace Tobii.QuavaRia.PlatformServices.Input
 
         void RefreshDevices();
 
-        InputDeviceInfo[] GetDeviceInformation();
-
-        InputDeviceInfo[] GetDeviceInformation(InputDeviceType deviceType);
-
         InputDeviceInfo[] GetCachedDeviceInformation(InputDeviceType deviceType);
 
         InputDeviceConfig GetDeviceConfiguration(InputDeviceInfo deviceInfo);
@@ -34,9 +30,5 @@ namespace Tobii.QuavaRia.PlatformServices.Input
         void RemoveRawInputHandler(InputDeviceInfo deviceInfo, EventHandler<InputDeviceEventArgs> handler);
 
         void SetDeviceEnabled(InputDeviceInfo deviceInfo, bool enabled);
-
-        bool IsDeviceEnabled(InputDeviceInfo deviceInfo);
-
-        int GetUniqueIdentifierForDevice(InputDeviceInfo deviceInfo);
     }
 }

@@ -8,7 +8,7 @@ namespace Tobii.QuavaRia.PlatformServices.Interop
     /// A thread of its own running a dispatcher loop, for work (such as hooks) that needs a thread
     /// that pumps messages.
     /// </summary>
-    public sealed class DispatcherContext : IDisposable
+    public class DispatcherContext : IDisposable
     {
         private readonly Thread _thread;
 

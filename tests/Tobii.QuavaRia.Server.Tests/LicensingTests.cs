@@ -25,9 +25,10 @@ namespace Tobii.QuavaRia.Server.Tests
                 Assert.True(last.RequestLicense);
                 Assert.Contains("TT060-301-00000001", last.Reason);
 
+                last = null;
                 eyeTracker.Raise(m => m.ConnectionStateChanged += null, EventArgs.Empty);
                 Assert.Equal(2, requests);
-                Assert.True(strategy.IsLicenseRequested);
+                Assert.True(last.RequestLicense);
             }
         }
     }

@@ -43,11 +43,6 @@ namespace Tobii.QuavaRia.Server.Licensing
         public event EventHandler<LicenseRequestedEventArgs> LicenseRequested;
 
         /// <summary>
-        /// True after a check that granted no licence.
-        /// </summary>
-        public bool IsLicenseRequested { get; private set; }
-
-        /// <summary>
         /// Checks the licence for the connected eye tracker and reports the outcome.
         /// </summary>
         public void CheckConditions()
@@ -55,7 +50,6 @@ namespace Tobii.QuavaRia.Server.Licensing
             string reason;
             bool licensed = _licensingManager.IsLicensed(_eyeTrackerManager.EyeTrackerSerialNumber, out reason);
             _reason = licensed ? null : reason;
-            IsLicenseRequested = !licensed;
 
             EventHandler<LicenseRequestedEventArgs> handler = LicenseRequested;
             if (handler != null)

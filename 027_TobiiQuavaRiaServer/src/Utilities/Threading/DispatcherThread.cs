@@ -1,5 +1,4 @@
-using System.Threading;
-using System.Windows.Threading;
+using Tobii.QuavaRia.PlatformServices.Interop;
 
 namespace Tobii.QuavaRia.Utilities.Threading
 {
@@ -7,26 +6,11 @@ namespace Tobii.QuavaRia.Utilities.Threading
     /// A background thread that runs its own dispatcher; work is sent to it through Dispatcher, and
     /// Dispatcher.BeginInvokeShutdown ends it.
     /// </summary>
-    public sealed class DispatcherThread
+    public sealed class DispatcherThread : DispatcherContext
     {
         public DispatcherThread(string name)
+            : base(name)
         {
-            using (var started = new ManualResetEvent(false))
-            {
-                var thread = new Thread(() =>
-                    {
-                        Dispatcher = Dispatcher.CurrentDispatcher;
-                        started.Set();
-                        Dispatcher.Run();
-                    });
-                thread.Name = name;
-                thread.IsBackground = true;
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.Start();
-                started.WaitOne();
-            }
         }
-
-        public Dispatcher Dispatcher { get; private set; }
     }
 }
