@@ -7,11 +7,5 @@ namespace Tobii.QuavaRia.Client.Interaction
     /// </summary>
     public class ActivateEventArgs : EventArgs
     {
-        public ActivateEventArgs(ActivationSource source)
-        {
-            Source = source;
-        }
-
-        public ActivationSource Source { get; private set; }
     }
 }

@@ -55,7 +55,7 @@ namespace Tobii.QuavaRia.Client.Interaction
             var handler = Activate;
             if (handler != null)
             {
-                handler(this, new ActivateEventArgs(source));
+                handler(this, new ActivateEventArgs());
             }
         }
     }

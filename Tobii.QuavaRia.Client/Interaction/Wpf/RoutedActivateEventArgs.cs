@@ -7,12 +7,9 @@ namespace Tobii.QuavaRia.Client.Interaction.Wpf
     /// </summary>
     public class RoutedActivateEventArgs : RoutedEventArgs
     {
-        public RoutedActivateEventArgs(RoutedEvent routedEvent, object source, ActivationSource activationSource)
+        public RoutedActivateEventArgs(RoutedEvent routedEvent, object source)
             : base(routedEvent, source)
         {
-            ActivationSource = activationSource;
         }
-
-        public ActivationSource ActivationSource { get; private set; }
     }
 }

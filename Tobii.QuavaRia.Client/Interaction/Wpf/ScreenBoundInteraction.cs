@@ -55,7 +55,7 @@ namespace Tobii.QuavaRia.Client.Interaction.Wpf
             region = new ScreenBoundInteractionRegion(area);
             region.Activate += (sender, args) =>
                 {
-                    var routedArgs = new RoutedActivateEventArgs(ActivateEvent, element, args.Source);
+                    var routedArgs = new RoutedActivateEventArgs(ActivateEvent, element);
                     if (element.Dispatcher.CheckAccess())
                     {
                         element.RaiseEvent(routedArgs);

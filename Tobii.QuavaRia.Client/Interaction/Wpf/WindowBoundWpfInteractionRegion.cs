@@ -54,7 +54,7 @@ namespace Tobii.QuavaRia.Client.Interaction.Wpf
         public override void OnActivate(ActivationSource source)
         {
             base.OnActivate(source);
-            Raise(new RoutedActivateEventArgs(WindowBoundInteraction.ActivateEvent, _element, source));
+            Raise(new RoutedActivateEventArgs(WindowBoundInteraction.ActivateEvent, _element));
         }
 
         internal void Detach()
