@@ -8,11 +8,6 @@ namespace Tobii.QuavaRia.WindowsControl.Commands
         /// <summary>
         /// The plus sign between the button and the method groups.
         /// </summary>
-        AddSign,
-
-        /// <summary>
-        /// The magnifier toggle.
-        /// </summary>
-        MagnifierMenu
+        AddSign
     }
 }
