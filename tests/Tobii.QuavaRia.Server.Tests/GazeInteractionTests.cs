@@ -69,7 +69,7 @@ namespace Tobii.QuavaRia.Server.Tests
         [Fact]
         public void GazeJumpingBetweenTargets_NeverCompletesAFixation()
         {
-            // 300 ms on each of two targets far apart, for 3.6 s: shorter than the 1.2 s dwell.
+            // 300 ms on each of two targets far apart in turn, for 3.6 s: each stay is shorter than the 1.2 s dwell.
             var gaze = Enumerable.Range(0, 120).Select(i => (i / 10) % 2 == 0 ? new Point(0.2, 0.2) : new Point(0.8, 0.8));
 
             int started;
