@@ -83,12 +83,19 @@ namespace Tobii.GazeSelection.Tasks.PlatformServices
         public const uint MOUSEEVENTF_ABSOLUTE = 0x8000;
 
         /// <summary>
-        /// An INPUT of type mouse (MOUSEINPUT is the largest member of the INPUT union).
+        /// An INPUT of type mouse (MOUSEINPUT is the largest member of the INPUT union, which is
+        /// pointer-aligned after the type).
         /// </summary>
         [StructLayout(LayoutKind.Sequential)]
         public struct MOUSE_INPUT
         {
             public uint Type;
+            public MOUSEINPUT Mouse;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct MOUSEINPUT
+        {
             public int Dx;
             public int Dy;
             public int MouseData;

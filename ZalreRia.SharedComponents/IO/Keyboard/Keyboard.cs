@@ -26,18 +26,26 @@ namespace ZalreRia.SharedComponents.IO.Keyboard
             return new KeyboardInput
             {
                 Type = InputKeyboard,
-                VirtualKey = (ushort)KeyInterop.VirtualKeyFromKey(key),
-                Flags = flags
+                Key = new KeybdInput { VirtualKey = (ushort)KeyInterop.VirtualKeyFromKey(key), Flags = flags }
             };
         }
 
         /// <summary>
-        /// An INPUT of type keyboard, padded to the size of the INPUT union (MOUSEINPUT is larger).
+        /// An INPUT of type keyboard; the union after the type is pointer-aligned.
         /// </summary>
         [StructLayout(LayoutKind.Sequential)]
         private struct KeyboardInput
         {
             public uint Type;
+            public KeybdInput Key;
+        }
+
+        /// <summary>
+        /// KEYBDINPUT, padded to the size of the INPUT union (MOUSEINPUT is larger).
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
+        private struct KeybdInput
+        {
             public ushort VirtualKey;
             public ushort ScanCode;
             public uint Flags;

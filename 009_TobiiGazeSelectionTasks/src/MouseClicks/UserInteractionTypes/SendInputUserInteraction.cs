@@ -27,9 +27,11 @@ namespace Tobii.GazeSelection.Tasks.MouseClicks.UserInteractionTypes {
 
             Send(new NativeMethods.MOUSE_INPUT {
                 Type = NativeMethods.INPUT_MOUSE,
-                Dx = (int)Math.Round((pixel.X - left) * AbsoluteRange / width),
-                Dy = (int)Math.Round((pixel.Y - top) * AbsoluteRange / height),
-                Flags = NativeMethods.MOUSEEVENTF_MOVE | NativeMethods.MOUSEEVENTF_ABSOLUTE | NativeMethods.MOUSEEVENTF_VIRTUALDESK
+                Mouse = new NativeMethods.MOUSEINPUT {
+                    Dx = (int)Math.Round((pixel.X - left) * AbsoluteRange / width),
+                    Dy = (int)Math.Round((pixel.Y - top) * AbsoluteRange / height),
+                    Flags = NativeMethods.MOUSEEVENTF_MOVE | NativeMethods.MOUSEEVENTF_ABSOLUTE | NativeMethods.MOUSEEVENTF_VIRTUALDESK
+                }
             });
         }
 
@@ -52,8 +54,10 @@ namespace Tobii.GazeSelection.Tasks.MouseClicks.UserInteractionTypes {
         public void Scroll(DiuPoint startScrollPoint, int delta, bool horizontal) {
             Send(new NativeMethods.MOUSE_INPUT {
                 Type = NativeMethods.INPUT_MOUSE,
-                MouseData = delta,
-                Flags = horizontal ? NativeMethods.MOUSEEVENTF_HWHEEL : NativeMethods.MOUSEEVENTF_WHEEL
+                Mouse = new NativeMethods.MOUSEINPUT {
+                    MouseData = delta,
+                    Flags = horizontal ? NativeMethods.MOUSEEVENTF_HWHEEL : NativeMethods.MOUSEEVENTF_WHEEL
+                }
             });
         }
 
@@ -62,7 +66,7 @@ namespace Tobii.GazeSelection.Tasks.MouseClicks.UserInteractionTypes {
         }
 
         private static NativeMethods.MOUSE_INPUT ButtonInput(uint flag) {
-            return new NativeMethods.MOUSE_INPUT { Type = NativeMethods.INPUT_MOUSE, Flags = flag };
+            return new NativeMethods.MOUSE_INPUT { Type = NativeMethods.INPUT_MOUSE, Mouse = new NativeMethods.MOUSEINPUT { Flags = flag } };
         }
 
         private static uint DownFlag(MouseButton button) {
