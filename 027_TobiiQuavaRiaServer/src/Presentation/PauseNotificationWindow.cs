@@ -1,13 +1,10 @@
 using System;
-using System.CodeDom.Compiler;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
-using System.Windows.Markup;
 using Microsoft.Win32;
 using Tobii.QuavaRia.Common.Settings;
 using Tobii.QuavaRia.PlatformServices.Win32;
@@ -17,7 +14,7 @@ using Size = System.Windows.Size;
 
 namespace Tobii.QuavaRia.Server.Presentation
 {
-    public class PauseNotificationWindow : Window, IComponentConnector
+    public partial class PauseNotificationWindow : Window
     {
         private const int GwlStyle = -16;
         private const int WsMaximizeBox = 0x00010000;
@@ -25,11 +22,6 @@ namespace Tobii.QuavaRia.Server.Presentation
         private const uint SwpNoMove = 0x0002;
 
         private readonly IProvideSettings _settingsProvider;
-        internal PauseNotificationWindow _pauseNotificationWindow;
-
-        internal Image _pauseImage;
-
-        private bool _contentLoaded;
 
         public PauseNotificationWindow(IProvideSettings settingsProvider)
         {
@@ -115,39 +107,6 @@ namespace Tobii.QuavaRia.Server.Presentation
                 Marshal.StructureToPtr(windowpos, lParam, false);
             }
             return IntPtr.Zero;
-        }
-
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            var resourceLocater =
-                new Uri("/FenbeVik;component/presentation/pausenotificationwindow.xaml", UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    _pauseNotificationWindow = (PauseNotificationWindow) target;
-                    return;
-                case 2:
-                    _pauseImage = (Image) target;
-                    return;
-                default:
-                    _contentLoaded = true;
-                    return;
-            }
         }
     }
 }

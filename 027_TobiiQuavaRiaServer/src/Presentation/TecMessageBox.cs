@@ -1,12 +1,9 @@
 using System;
-using System.CodeDom.Compiler;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
-using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Tobii.QuavaRia.Client.Interaction.Wpf;
@@ -17,29 +14,11 @@ using Image = System.Windows.Controls.Image;
 
 namespace Tobii.QuavaRia.Server.Presentation
 {
-    public class TecMessageBox : Window, IComponentConnector, IStyleConnector
+    public partial class TecMessageBox : Window
     {
         private const int GwlStyle = -16;
         private const int WsMaximizeBox = 0x00010000;
         private const int WsSysMenu = 0x00080000;
-
-        internal TecMessageBox _messageBoxWindow;
-
-        internal StackPanel _contentPanel;
-
-        internal Image _iconImage;
-
-        internal StackPanel _textPanel;
-
-        internal TextBlock _captionTextBlock;
-
-        internal TextBlock _messageTextBlock;
-
-        internal System.Windows.Controls.CheckBox _quenchCheckBox;
-
-        internal ContentControl _buttonHost;
-
-        private bool _contentLoaded;
 
         internal TecMessageBox(bool isModal)
         {
@@ -295,74 +274,6 @@ namespace Tobii.QuavaRia.Server.Presentation
         {
             return Show(message, caption, MessageBoxButton.YesNo, TecMessageBoxSeverity.Question,
                 owner, errorReportingService, timeout, timeoutDialogResult);
-        }
-
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            Uri resourceLocater =
-                new Uri("/FenbeVik;component/presentation/tecmessagebox.xaml", UriKind.Relative);
-            System.Windows.Application.LoadComponent(
-                this, resourceLocater);
-        }
-
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    _messageBoxWindow = (TecMessageBox) target;
-                    return;
-                case 3:
-                    _contentPanel = (StackPanel) target;
-                    return;
-                case 4:
-                    _iconImage = (Image) target;
-                    return;
-                case 5:
-                    _textPanel = (StackPanel) target;
-                    return;
-                case 6:
-                    _captionTextBlock = (TextBlock) target;
-                    return;
-                case 7:
-                    _messageTextBlock = (TextBlock) target;
-                    return;
-                case 8:
-                    _quenchCheckBox = (System.Windows.Controls.CheckBox) target;
-                    return;
-                case 9:
-                    _buttonHost = (ContentControl) target;
-                    return;
-                default:
-                    _contentLoaded = true;
-                    return;
-            }
-        }
-
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        void IStyleConnector.Connect(int connectionId, object target)
-        {
-            if (connectionId == 2)
-            {
-                var setter = new EventSetter
-                    {
-                        Event = WindowBoundInteraction.ActivateEvent,
-                        Handler = new EventHandler<RoutedActivateEventArgs>(OnButtonClick)
-                    };
-                ((Style) target).Setters.Add(setter);
-            }
         }
     }
 }
