@@ -59,6 +59,21 @@ namespace Tobii.QuavaRia.Common.Tests
         }
 
         [Fact]
+        public void TheTrackStatusWindowOfAStoredProfileOpensInAnAreaItCanBeSeenIn()
+        {
+            using (CreateManager())
+            {
+            }
+
+            using (var manager = CreateManager())
+            {
+                // The area the server's track status window takes its size and place from.
+                var area = manager.GetCurrentUserProfile().GetSettings().TrackStatusSettings.TrackStatusArea;
+                Assert.True(area.Width > 0 && area.Height > 0, area.ToString());
+            }
+        }
+
+        [Fact]
         public void InvalidProfileOperationsAreRefused()
         {
             using (var manager = CreateManager())
