@@ -29,6 +29,14 @@ namespace Tobii.QuavaRia.EyeControlOptions.PresentationLogic
         }
 
         /// <summary>
+        /// The main view model, whose applications view the page chooses the application from.
+        /// </summary>
+        public MainWindowViewModel MainViewModel
+        {
+            get { return _mainViewModel; }
+        }
+
+        /// <summary>
         /// True while the profile's own settings are edited, false for the selected
         /// application's. Switching shows the values of the other target; unapplied edits are
         /// applied to the old target first.
@@ -104,6 +112,20 @@ namespace Tobii.QuavaRia.EyeControlOptions.PresentationLogic
         }
 
         /// <summary>
+        /// Whether an activation box follows the dwell feedback; unset counts as off, as in the
+        /// page's preview.
+        /// </summary>
+        public bool ShowActivationBox
+        {
+            get { return _feedbackSettings.ShowActivationBox ?? false; }
+            set
+            {
+                _feedbackSettings.ShowActivationBox = value;
+                Changed("ShowActivationBox");
+            }
+        }
+
+        /// <summary>
         /// The feedback as edited, shown by the page's feedback preview.
         /// </summary>
         public FeedbackSettings FeedbackSettings
@@ -142,6 +164,7 @@ namespace Tobii.QuavaRia.EyeControlOptions.PresentationLogic
             OnPropertyChanged("FeedbackBrush");
             OnPropertyChanged("DwellFeedbackType");
             OnPropertyChanged("StaticFeedbackType");
+            OnPropertyChanged("ShowActivationBox");
         }
 
         /// <summary>
