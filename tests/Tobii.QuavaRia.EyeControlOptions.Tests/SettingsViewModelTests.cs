@@ -47,6 +47,29 @@ namespace Tobii.QuavaRia.EyeControlOptions.Tests
         }
 
         [Fact]
+        public void AProfilesChangedActivationMethodAndDwellTimeComeBackAfterApply()
+        {
+            using (var server = new TestServer(ClientName))
+            {
+                // The interaction page's Apply writes into the profile, the main Apply persists
+                // the profiles, and the page's Load reads them back over the defaults.
+                var profiles = new ProfileCollection(Settings.AllUsers);
+                var profile = profiles.GetUserProfile("Default");
+                var edited = profile.Profile.InteractionSettings ?? (profile.Profile.InteractionSettings = new InteractionSettings());
+                edited.ActivationMethod = ActivationMethod.Switch;
+                edited.DwellTime = TimeSpan.FromMilliseconds(1800);
+                profile.IsModified = true;
+                profiles.PersistChanges();
+                Assert.Equal(Common.Settings.ActivationMethod.Switch, server.Service.Profiles["Default"].InteractionSettings.ActivationMethod);
+
+                var loaded = InteractionSettings.Default;
+                loaded.OverrideBy(new ProfileCollection(Settings.AllUsers).GetUserProfile("Default").Profile.InteractionSettings);
+                Assert.Equal(ActivationMethod.Switch, loaded.ActivationMethod);
+                Assert.Equal(TimeSpan.FromMilliseconds(1800), loaded.DwellTime);
+            }
+        }
+
+        [Fact]
         public void AnApplicationsChangedInteractionSettingReachesTheServerAndKeepsWhatTheClientDoesNotKnow()
         {
             using (var server = new TestServer(ClientName))
