@@ -332,7 +332,7 @@ namespace Tobii.GazeSelection.Startup
                 _displayPlaneProvider,
                 lowLevelHooksWrapper,
                 new PrimaryScreenProvider(),
-                new EmptyActivationFeedbackProvider(),
+                new ActivationFeedbackProvider(_gazeDataProvider),
                 _tecSuiteClient,
                 this,
                 new Model.TaskbarVisibilityMonitor(),
