@@ -25,6 +25,7 @@ namespace Tobii.GazeSelection.SelectionMethods.ActivationFeedback
         private readonly INotifyWorkflowChanged _workflowChangedNotifier;
         private readonly IClickMarker _clickMarker;
         private readonly ITrigger _activationTrigger;
+        private readonly ManualTrigger<object> _activatedTrigger = new ManualTrigger<object>();
 
         [ImportingConstructor]
         public ActivationFeedbackPartial(ITriggerLocator triggerLocator, IInteractionController interactionController, INotifyWorkflowChanged workflowChangedNotifier)
@@ -42,8 +43,6 @@ namespace Tobii.GazeSelection.SelectionMethods.ActivationFeedback
             _workflowChangedNotifier = workflowChangedNotifier;
             _clickMarker = clickMarker;
 
-            // The same activation trigger both drives the success transition and the feedback
-            // handler.
             _activationTrigger = triggerLocator.Locate(TriggerType.ContinousActivationFeedbackTrigger);
             StartState = new DelegateState<object>("ActivationFeedbackPartial.StartState", StartPartialCallback);
         }
@@ -51,12 +50,13 @@ namespace Tobii.GazeSelection.SelectionMethods.ActivationFeedback
         public StateBase<object> StartState { get; private set; }
 
         /// <summary>
-        /// The transition and the feedback handler both listen to the activation trigger, so
-        /// activation advances the workflow and blocks input together.
+        /// Only the feedback handler listens to the activation trigger; it advances the workflow
+        /// once it has left the trigger, so a sticky workflow that comes round to this step again
+        /// finds the trigger without listeners and starts it afresh.
         /// </summary>
         public void ChainContinuationOnSuccess(StateBase<object> nextState)
         {
-            var state2StateTransition = new Transition<object>(_activationTrigger, nextState);
+            var state2StateTransition = new Transition<object>(_activatedTrigger, nextState);
             StartState.AddTransition(state2StateTransition);
         }
 
@@ -92,6 +92,8 @@ namespace Tobii.GazeSelection.SelectionMethods.ActivationFeedback
                 // Non-point trigger data marks a default point instead of throwing on the cast.
                 _clickMarker.Mark(((TriggeredEventArgs<object>)triggeredEventArgs).Data is DiuPoint ? ((DiuPoint) ((TriggeredEventArgs<object>)triggeredEventArgs).Data) : new DiuPoint());
             }
+
+            _activatedTrigger.Trigger(triggeredEventArgs.Data);
         }
 
         /// <summary>
