@@ -10,6 +10,8 @@ namespace Tobii.GazeSelection.Tasks.Tests
     using Tobii.GazeSelection.Common;
     using Tobii.GazeSelection.Common.DisplayAreaHandling;
     using Tobii.GazeSelection.Common.DisplayAreaHandling.EyeTrackedScreen;
+    using Tobii.GazeSelection.Common.EyeTracking;
+    using Tobii.GazeSelection.Common.Feedback;
     using Tobii.GazeSelection.Common.InputArgument;
     using Tobii.GazeSelection.Common.LowLevelHooks;
     using Tobii.GazeSelection.Common.Settings;
@@ -27,9 +29,9 @@ namespace Tobii.GazeSelection.Tasks.Tests
     using ZalreRia.SharedComponents.Utilities.Mouse;
 
     /// <summary>
-    /// A kernel over switch activation (F12 at the gaze point) whose workflow table is filled with
-    /// the real parts a test names and with recording steps for the others; every workflow gets
-    /// new parts, as the NonShared exports give them.
+    /// A kernel, by default over switch activation (F12 at the gaze point), whose workflow table is
+    /// filled with the real parts a test names and with recording steps for the others; every
+    /// workflow gets new parts, as the NonShared exports give them.
     /// </summary>
     public class TaskWorkflows : ExportProvider
     {
@@ -37,21 +39,31 @@ namespace Tobii.GazeSelection.Tasks.Tests
         private readonly string[] _ids;
 
         public TaskWorkflows(Dictionary<string, Func<Kernel, IPartialWorkflow>> parts)
+            : this(parts, ActivationMethod.Switch, gaze => new EmptyActivationFeedbackProvider())
+        {
+        }
+
+        /// <summary>
+        /// A kernel over the activation method, handed the activation feedback provider made over
+        /// its gaze; the trigger parts named are added to the switch ones.
+        /// </summary>
+        public TaskWorkflows(Dictionary<string, Func<Kernel, IPartialWorkflow>> parts, ActivationMethod activationMethod,
+            Func<IGazeDataProvider, IActivationFeedbackProvider> activationFeedback, params Type[] triggerParts)
         {
             SynchronizationContext.SetSynchronizationContext(null);
             _parts = parts;
             var reader = new WorkflowDefinitionReader();
             _ids = reader.DefinedWorkflowNames.SelectMany(name => reader.GetDefinition(name).WorkflowParts).Distinct().ToArray();
 
-            SettingsStore.Instance.StoreValue(GazeSelectionSettings.ActivationMethod, ActivationMethod.Switch);
+            SettingsStore.Instance.StoreValue(GazeSelectionSettings.ActivationMethod, activationMethod);
             SettingsStore.Instance.StoreValue(GazeSelectionSettings.BypassZoom, true);
-            var container = new CompositionContainer(new TypeCatalog(typeof(PointTriggerExports), typeof(BasicSwitchTriggerExports), typeof(InputMethodExports), typeof(PhysicalMouseClickTrigger), typeof(ApplicationShutdownTrigger)), this);
+            var container = new CompositionContainer(new TypeCatalog(new[] { typeof(PointTriggerExports), typeof(BasicSwitchTriggerExports), typeof(InputMethodExports), typeof(PhysicalMouseClickTrigger), typeof(ApplicationShutdownTrigger) }.Concat(triggerParts)), this);
             var mouse = new MouseHookDouble();
             var host = new HostDouble();
             var hooks = new TecSuiteHooksWrapper(mouse, Keyboard, new MouseMovementController(mouse, TimeSpan.FromSeconds(1)), null);
             Kernel = new Kernel(Dispatcher.CurrentDispatcher, new InputArgumentsReader("TaskWorkflows"), new LocalizedResourceManager(), SettingsStore.Instance,
                 new CompositionFacade(container), Gaze, new InputMethodFactory(SettingsStore.Instance), new DisplayPlaneProvider(470, 300), hooks,
-                new PrimaryScreenProvider(), host, host, host, false);
+                new PrimaryScreenProvider(), activationFeedback(Gaze), host, host, host, false, null);
         }
 
         public Kernel Kernel { get; }
