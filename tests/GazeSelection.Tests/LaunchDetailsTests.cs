@@ -1,10 +1,13 @@
 namespace GazeSelection.Tests
 {
+    using System;
+    using System.Diagnostics;
     using System.IO;
-    using System.IO.Pipes;
+    using System.Linq;
     using System.Reflection;
     using System.Threading;
     using System.Threading.Tasks;
+    using System.Windows;
     using Tobii.GazeSelection.Common;
     using Tobii.GazeSelection.InputMethods.Tests;
     using Tobii.GazeSelection.Startup;
@@ -35,30 +38,82 @@ namespace GazeSelection.Tests
             Assert.Equal(KeyboardDockSide.None, LaunchDetails.Parse(new[] { "-k", "-kd" }).KeyboardDockSide);
         }
 
-        // The context holds the WPF application, so it loads only where WPF is.
+        // The context holds the WPF application, so it loads only where WPF is. The running copy
+        // is the program's context with the program's identifier, around an application that
+        // starts nothing; the second start is the program itself.
         [WpfFact]
-        public void ASecondStartForwardsItsArgumentsToTheRunningInstanceLineByLine()
+        public void ASecondStartOfTheProgramForwardsItsArgumentsToTheRunningCopyLineByLine()
         {
-            var pipeName = "GazeSelectionTests" + Path.GetRandomFileName();
-            using (var server = new NamedPipeServerStream(pipeName))
+            var started = new ManualResetEventSlim();
+            var received = new TaskCompletionSource<string[]>();
+            RunningCopy app = null;
+            Exception failure = null;
+            var running = new Thread(() =>
             {
-                var received = Task.Run(() =>
+                try
                 {
-                    server.WaitForConnection();
-                    return new StreamReader(server).ReadToEnd();
-                });
+                    app = new RunningCopy(started, received);
+                    using (var context = new SingleInstanceApplicationContext())
+                    {
+                        context.Run(app, new string[0], Program.UniqueId);
+                    }
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                    started.Set();
+                }
+            });
+            running.SetApartmentState(ApartmentState.STA);
+            running.Start();
+            try
+            {
+                Assert.True(started.Wait(10000));
+                using (var secondStart = Process.Start(new ProcessStartInfo(typeof(Program).Assembly.Location, "-hk -kd top") { UseShellExecute = false }))
+                {
+                    Assert.True(secondStart.WaitForExit(10000));
+                }
 
-                Forward(new[] { "-k", "-kd", "top" }, pipeName);
-
-                Assert.True(received.Wait(5000));
-                Assert.Equal("-k\n-kd\ntop\n", received.Result.Replace("\r\n", "\n"));
+                Assert.True(received.Task.Wait(5000));
+                Assert.Equal(new[] { "-hk", "-kd", "top" }, received.Task.Result);
             }
+            finally
+            {
+                if (app != null)
+                {
+                    app.Dispatcher.Invoke(() => ((Application)app).Shutdown());
+                }
+
+                running.Join();
+            }
+
+            Assert.Null(failure);
         }
 
         [WpfFact]
         public void ForwardingGivesUpWhenNoInstanceListens()
         {
             Forward(new[] { "-s" }, "GazeSelectionTests" + Path.GetRandomFileName());
+        }
+
+        private class RunningCopy : App
+        {
+            private readonly ManualResetEventSlim _started;
+            private readonly TaskCompletionSource<string[]> _received;
+
+            public RunningCopy(ManualResetEventSlim started, TaskCompletionSource<string[]> received)
+            {
+                _started = started;
+                _received = received;
+            }
+
+            protected override void OnStartup(StartupEventArgs e)
+            {
+                // The program's start gives the context its scheduler for the arguments it hands on.
+                typeof(App).GetProperty("UserInterfaceScheduler").SetValue(this, TaskScheduler.FromCurrentSynchronizationContext());
+                InputArgumentsReaderToBeDisposed.NewInputArgumentReceived += (sender, args) => _received.TrySetResult(args.Args.ToArray());
+                _started.Set();
+            }
         }
 
         private static void Forward(string[] args, string pipeName)

@@ -8,7 +8,11 @@ namespace Tobii.GazeSelection.Startup
     /// </summary>
     public static class Program
     {
-        private const string UniqueId = "Tobii.GazeSelection.5C0D3E1A-6A4B-4E0F-9F6B-2D1C8E7A9B31";
+        /// <summary>
+        /// Names the single-instance mutex and the pipe on which the running copy reads the
+        /// arguments of later starts.
+        /// </summary>
+        internal const string UniqueId = "Tobii.GazeSelection.5C0D3E1A-6A4B-4E0F-9F6B-2D1C8E7A9B31";
 
         [STAThread]
         public static void Main(string[] args)

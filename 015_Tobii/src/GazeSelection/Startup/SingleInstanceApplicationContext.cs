@@ -68,7 +68,7 @@ namespace Tobii.GazeSelection.Startup
 
                 _application.LaunchDetails = launchDetails;
 
-                _inputArgumentReader = new InputArgumentsReader("4B794FF5-B19A-4F67-A24C-BA030600933D");
+                _inputArgumentReader = new InputArgumentsReader(uniqueId);
                 _inputArgumentReader.NewInputArgumentReceived += OnNewInputArgumentReceivedFromOtherInstance;
                 // Opened before Run so that arguments from later launches reach this copy while it
                 // runs.
