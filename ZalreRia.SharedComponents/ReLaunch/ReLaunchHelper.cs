@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using ZalreRia.SharedComponents.Logging;
 
@@ -5,7 +6,8 @@ namespace ZalreRia.ReLaunch
 {
     /// <summary>
     /// Starts the running program again, with the given arguments, after it ran into a problem;
-    /// the caller then ends the current process.
+    /// the caller then ends the current process, and the new copy starts as it exits, once a
+    /// single-instance program has released its instance.
     /// </summary>
     public static class ReLaunchHelper
     {
@@ -13,7 +15,8 @@ namespace ZalreRia.ReLaunch
         {
             Log.Warn(message);
             var executable = Process.GetCurrentProcess().MainModule.FileName;
-            Process.Start(new ProcessStartInfo(executable, arguments ?? string.Empty) { UseShellExecute = false });
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
+                Process.Start(new ProcessStartInfo(executable, arguments ?? string.Empty) { UseShellExecute = false });
         }
     }
 }

@@ -169,6 +169,10 @@ namespace Tobii.GazeSelection.Startup
             if (created)
             {
                 _mutex.ReleaseMutex();
+                // Released first thing at exit, before a relaunch requested later starts the
+                // new copy, so that copy runs instead of forwarding to this one.
+                var mutex = _mutex;
+                AppDomain.CurrentDomain.ProcessExit += (sender, e) => mutex.Dispose();
             }
 
             return !created;
