@@ -11,10 +11,12 @@ namespace Tobii.QuavaRia.WindowsControl.GazeSelection
     /// The GazeSelection front end of windows control: while windows control is enabled in
     /// GazeSelection mode the GazeSelection program runs; when either is switched off, it is closed.
     /// A client's request to show the keyboard starts the program with its keyboard options; a
-    /// running program receives them from the new start.
+    /// running program receives them from the new start, and so its shutdown option.
     /// </summary>
     public class GazeSelectionServer : IDisposable
     {
+        private const int ShutdownTimeoutMs = 5000;
+
         private readonly IServerFacade _server;
         private readonly IErrorReportingService _errorReportingService;
         private Process _process;
@@ -101,7 +103,8 @@ namespace Tobii.QuavaRia.WindowsControl.GazeSelection
 
             try
             {
-                return Process.Start(path, arguments);
+                // The program composes its parts from its working folder.
+                return Process.Start(new ProcessStartInfo(path, arguments) { WorkingDirectory = Path.GetDirectoryName(path) });
             }
             catch (Exception ex)
             {
@@ -119,9 +122,18 @@ namespace Tobii.QuavaRia.WindowsControl.GazeSelection
 
             try
             {
-                if (!_process.HasExited && !_process.CloseMainWindow())
+                if (!_process.HasExited)
                 {
-                    _process.Kill();
+                    // The program shuts down, saving its settings, when a new start passes it the
+                    // option; it is killed only when it has not ended in time.
+                    using (Launch("-shutdown"))
+                    {
+                    }
+
+                    if (!_process.WaitForExit(ShutdownTimeoutMs))
+                    {
+                        _process.Kill();
+                    }
                 }
             }
             catch (Exception ex)
