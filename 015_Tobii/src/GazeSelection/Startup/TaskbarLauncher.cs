@@ -47,7 +47,7 @@ namespace Tobii.GazeSelection.Startup
                     }
                     else
                     {
-                        window.HideDockWindow(false, false);
+                        window.HideDockWindow(true, false);
                     }
                 };
             }
