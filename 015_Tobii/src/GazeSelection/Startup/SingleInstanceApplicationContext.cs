@@ -68,7 +68,7 @@ namespace Tobii.GazeSelection.Startup
 
                 _application.LaunchDetails = launchDetails;
 
-                _inputArgumentReader = new InputArgumentsReader("4B794FF5-B19A-4F67-A24C-BA030600933D");
+                _inputArgumentReader = new InputArgumentsReader(uniqueId);
                 _inputArgumentReader.NewInputArgumentReceived += OnNewInputArgumentReceivedFromOtherInstance;
                 // Opened before Run so that arguments from later launches reach this copy while it
                 // runs.
@@ -169,6 +169,10 @@ namespace Tobii.GazeSelection.Startup
             if (created)
             {
                 _mutex.ReleaseMutex();
+                // Released first thing at exit, before a relaunch requested later starts the
+                // new copy, so that copy runs instead of forwarding to this one.
+                var mutex = _mutex;
+                AppDomain.CurrentDomain.ProcessExit += (sender, e) => mutex.Dispose();
             }
 
             return !created;
