@@ -7,6 +7,7 @@ namespace Tobii.QuavaRia.Common.Settings
     {
         public EyeTrackerSettings()
         {
+            Port = 4455;
             UseTrackerDetection = true;
             RecommendedTrackBoxWidth = 300;
             RecommendedTrackBoxHeight = 200;
