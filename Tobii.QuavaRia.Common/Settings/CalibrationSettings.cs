@@ -15,6 +15,7 @@ namespace Tobii.QuavaRia.Common.Settings
 
         public CalibrationSettings()
         {
+            CalibrationArea = new Rect(0, 0, 1, 1);
             Pattern = CalibrationPattern.Nine;
             StimulusType = CalibrationStimulusType.Basic;
             StimulusSize = CalibrationStimulusSize.Medium;
@@ -28,7 +29,7 @@ namespace Tobii.QuavaRia.Common.Settings
         }
 
         /// <summary>
-        /// Area calibrated, relative to the screen (0..1); empty for the whole screen.
+        /// Area calibrated, relative to the screen (0..1); the whole screen by default.
         /// </summary>
         [DataMember]
         public Rect CalibrationArea { get; set; }
