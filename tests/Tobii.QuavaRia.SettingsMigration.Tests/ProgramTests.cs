@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Tobii.QuavaRia.Common;
+using Tobii.QuavaRia.Server.Settings;
+using Tobii.QuavaRia.Utilities.Settings;
 using Xunit;
 
 namespace Tobii.QuavaRia.SettingsMigration.Tests
@@ -73,6 +76,20 @@ namespace Tobii.QuavaRia.SettingsMigration.Tests
             Assert.True(File.Exists(Path.Combine(_version3, "Server", "Settings", "ServerSettings.xml")));
 
             Assert.Equal(0x04, RunMigration());
+        }
+
+        [Fact]
+        public void Version1ProfilesCalibrationFileIsCopiedUnderTheProfilesName()
+        {
+            Write(Path.Combine(_version1, "Server", "Settings", "Settings.xml"),
+                "<Settings><ServerSettings><UserProfiles><UserProfile><Name>Anna</Name><ProfileData>" +
+                "<CalibrationFilename>Anna.cal</CalibrationFilename></ProfileData></UserProfile></UserProfiles></ServerSettings></Settings>");
+            Write(Path.Combine(_version1, "Server", "Calibration", "Anna.cal"), "calibration");
+
+            Assert.Equal(0x01, RunMigration());
+            var profiles = new UserProfileManager(new SettingsRepository(Path.Combine(_version3, "Server", "Settings", "UserProfiles.xml")), new ErrorReportingService());
+            Assert.Equal("Anna.cal", profiles.GetUserProfile("Anna").GetSettings().CalibrationFileName);
+            Assert.Equal("calibration", File.ReadAllText(Path.Combine(_version3, "Server", "Calibration", "Anna.cal")));
         }
 
         [Fact]

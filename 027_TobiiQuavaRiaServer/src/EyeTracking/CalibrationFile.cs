@@ -66,6 +66,7 @@ namespace Tobii.QuavaRia.Server.EyeTracking
                 //
                 // [calibration data: bytes][metadata: bytes][metadata length: int][metadata signature: int]
                 CalibrationData = File.ReadAllBytes(DranemexCalibrationFilePath);
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(calibrationFilePath)));
 
                 using (var fs = new FileStream(calibrationFilePath, FileMode.Create, FileAccess.Write))
                 {

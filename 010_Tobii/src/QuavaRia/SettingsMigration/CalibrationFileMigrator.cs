@@ -33,6 +33,7 @@ namespace Tobii.QuavaRia.SettingsMigration
                 {
                     // Overwrite is allowed, so a file already in the destination with the same
                     // name is replaced.
+                    Directory.CreateDirectory(PathsAndConstants.ServerCalibrationFolder);
                     File.Copy(sourceCalibrationFilePath, destinationCalibrationFilePath, true);
                 }
             }
