@@ -8,5 +8,11 @@ namespace Tobii.QuavaRia.Common.Settings
         public double? FeedbackSize { get; set; }
         public DwellFeedbackType? DwellFeedbackType { get; set; }
         public StaticFeedbackType? StaticFeedbackType { get; set; }
+
+        /// <summary>
+        /// The feedback colour as 0xAARRGGBB.
+        /// </summary>
+        public uint? FeedbackColorArgb { get; set; }
+        public bool? ShowActivationBox { get; set; }
     }
 }

@@ -25,7 +25,9 @@ namespace Tobii.QuavaRia.Common.Settings
                     {
                         FeedbackSize = 1.0,
                         DwellFeedbackType = Common.DwellFeedbackType.Shrinking,
-                        StaticFeedbackType = Common.StaticFeedbackType.Dot
+                        StaticFeedbackType = Common.StaticFeedbackType.Dot,
+                        FeedbackColorArgb = 0xFF007ACC,
+                        ShowActivationBox = true
                     },
                     SwitchSettings = new SwitchSettings { ClickPressDurationMs = 200, ClickRepeatDurationMs = 1000 },
                     BlinkSettings = new BlinkSettings { MinBlinkDurationMs = 300, MaxBlinkDurationMs = 1500 }
@@ -61,7 +63,9 @@ namespace Tobii.QuavaRia.Common.Settings
                 {
                     FeedbackSize = other.FeedbackSettings.FeedbackSize ?? feedback.FeedbackSize,
                     DwellFeedbackType = other.FeedbackSettings.DwellFeedbackType ?? feedback.DwellFeedbackType,
-                    StaticFeedbackType = other.FeedbackSettings.StaticFeedbackType ?? feedback.StaticFeedbackType
+                    StaticFeedbackType = other.FeedbackSettings.StaticFeedbackType ?? feedback.StaticFeedbackType,
+                    FeedbackColorArgb = other.FeedbackSettings.FeedbackColorArgb ?? feedback.FeedbackColorArgb,
+                    ShowActivationBox = other.FeedbackSettings.ShowActivationBox ?? feedback.ShowActivationBox
                 };
             }
             if (other.SwitchSettings != null)
@@ -100,7 +104,8 @@ namespace Tobii.QuavaRia.Common.Settings
             return Enabled == other.Enabled && ActivationMethod == other.ActivationMethod &&
                    DwellTime == other.DwellTime && HideFeedbackIndicator == other.HideFeedbackIndicator &&
                    Same(FeedbackSettings, other.FeedbackSettings, (a, b) => a.FeedbackSize == b.FeedbackSize &&
-                       a.DwellFeedbackType == b.DwellFeedbackType && a.StaticFeedbackType == b.StaticFeedbackType) &&
+                       a.DwellFeedbackType == b.DwellFeedbackType && a.StaticFeedbackType == b.StaticFeedbackType &&
+                       a.FeedbackColorArgb == b.FeedbackColorArgb && a.ShowActivationBox == b.ShowActivationBox) &&
                    Same(SwitchSettings, other.SwitchSettings, (a, b) => a.ClickPressDurationMs == b.ClickPressDurationMs &&
                        a.ClickRepeatDurationMs == b.ClickRepeatDurationMs) &&
                    Same(BlinkSettings, other.BlinkSettings, (a, b) => a.MinBlinkDurationMs == b.MinBlinkDurationMs &&

@@ -16,5 +16,8 @@ namespace Tobii.QuavaRia.Common.Settings
 
         [DataMember(Name = "SystemControlWindowDockSide")]
         internal int? DockSide { get; set; }
+
+        [DataMember]
+        public int SystemControlWindowPopupDelayMs { get; set; }
     }
 }
