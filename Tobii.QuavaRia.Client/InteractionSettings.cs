@@ -29,7 +29,7 @@ namespace Tobii.QuavaRia.Client
                     FeedbackSettings = new FeedbackSettings
                     {
                         DwellFeedbackType = Client.DwellFeedbackType.Shrinking,
-                        StaticFeedbackType = Client.StaticFeedbackType.Highlight,
+                        StaticFeedbackType = Client.StaticFeedbackType.Dot,
                         FeedbackColorArgb = 0xFF007ACC,
                         FeedbackSize = 40,
                         ShowActivationBox = true

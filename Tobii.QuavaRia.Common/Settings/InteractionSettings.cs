@@ -23,7 +23,7 @@ namespace Tobii.QuavaRia.Common.Settings
                     HideFeedbackIndicator = false,
                     FeedbackSettings = new FeedbackSettings
                     {
-                        FeedbackSize = 1.0,
+                        FeedbackSize = 40,
                         DwellFeedbackType = Common.DwellFeedbackType.Shrinking,
                         StaticFeedbackType = Common.StaticFeedbackType.Dot,
                         FeedbackColorArgb = 0xFF007ACC,
