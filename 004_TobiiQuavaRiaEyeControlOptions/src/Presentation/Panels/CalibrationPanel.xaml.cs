@@ -44,22 +44,26 @@ namespace Tobii.QuavaRia.EyeControlOptions.Presentation.Panels
 
         /// <summary>
         /// The area window starts on the current area; what it covers when closed with OK becomes
-        /// the new area.
+        /// the new area. The area is kept relative to the primary screen (0..1), the window in
+        /// screen units.
         /// </summary>
         private void OnCalibrationAreaClick(object sender, RoutedEventArgs e)
         {
             var area = CalibViewModel.CalibArea;
+            double screenWidth = SystemParameters.PrimaryScreenWidth;
+            double screenHeight = SystemParameters.PrimaryScreenHeight;
             var window = new CalibAreaWindow { Owner = Window.GetWindow(this) };
             if (!area.IsEmpty && area.Width > 0 && area.Height > 0)
             {
-                window.Left = area.Left;
-                window.Top = area.Top;
-                window.Width = area.Width;
-                window.Height = area.Height;
+                window.Left = area.Left * screenWidth;
+                window.Top = area.Top * screenHeight;
+                window.Width = area.Width * screenWidth;
+                window.Height = area.Height * screenHeight;
             }
             if (window.ShowDialog() == true)
             {
-                CalibViewModel.CalibArea = new Rect(window.Left, window.Top, window.Width, window.Height);
+                CalibViewModel.CalibArea = new Rect(window.Left / screenWidth, window.Top / screenHeight,
+                                                    window.Width / screenWidth, window.Height / screenHeight);
             }
         }
     }
