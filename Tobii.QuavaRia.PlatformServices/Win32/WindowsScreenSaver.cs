@@ -9,6 +9,7 @@ namespace Tobii.QuavaRia.PlatformServices.Win32
     {
         private const uint SPI_GETSCREENSAVEACTIVE = 0x0010;
         private const uint SPI_SETSCREENSAVEACTIVE = 0x0011;
+        private const uint SPI_GETSCREENSAVERRUNNING = 0x0072;
         private const uint SPIF_SENDWININICHANGE = 0x0002;
         private const uint DESKTOP_READOBJECTS = 0x0001;
         private const uint DESKTOP_WRITEOBJECTS = 0x0080;
@@ -37,10 +38,16 @@ namespace Tobii.QuavaRia.PlatformServices.Win32
 
         /// <summary>
         /// Closes a running screen saver: the windows on the screen saver's desktop or, where it runs
-        /// on the user's desktop, the foreground window.
+        /// on the user's desktop, the foreground window. Does nothing while no screen saver runs.
         /// </summary>
         public static void Kill()
         {
+            int running = 0;
+            if (!NativeMethods.SystemParametersInfo(SPI_GETSCREENSAVERRUNNING, 0, ref running, 0) || running == 0)
+            {
+                return;
+            }
+
             IntPtr desktop = NativeMethods.OpenDesktop("Screen-saver", 0, false, DESKTOP_READOBJECTS | DESKTOP_WRITEOBJECTS);
             if (desktop != IntPtr.Zero)
             {
