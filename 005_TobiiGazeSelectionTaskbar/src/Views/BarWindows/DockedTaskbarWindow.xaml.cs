@@ -3,6 +3,7 @@ namespace Tobii.GazeSelection.Taskbar.Views.BarWindows
     using System;
     using System.Threading.Tasks;
     using System.Windows;
+    using System.Windows.Data;
     using System.Windows.Interop;
     using System.Windows.Media;
     using System.Windows.Media.Animation;
@@ -71,6 +72,12 @@ namespace Tobii.GazeSelection.Taskbar.Views.BarWindows
             // All slide animations move this transform's X, so the window slides without its Left
             // changing.
             RenderTransform = _translateTransform;
+
+            // The taskbar view model follows the bar's dock side and visibility, and the bar makes
+            // room for a docked keyboard as the view model reports it. Two-way, as the property
+            // setter writes the value again, which would replace a one-way binding.
+            DataContextChanged += OnDataContextChanged;
+            SetBinding(KeyboardDockSideProperty, new Binding("KeyboardDockSide") { Mode = BindingMode.TwoWay });
         }
 
         public bool ShowTheShowWindowOnHide { get; set; }
@@ -276,6 +283,21 @@ namespace Tobii.GazeSelection.Taskbar.Views.BarWindows
                 CoverWindowsTaskbar = (winParam.ToInt32() == 1);
             }
             return IntPtr.Zero;
+        }
+
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var oldViewModel = e.OldValue as TaskbarViewModel;
+            if (oldViewModel != null)
+            {
+                oldViewModel.UnregisterTaskBarEvents(this);
+            }
+
+            var newViewModel = e.NewValue as TaskbarViewModel;
+            if (newViewModel != null)
+            {
+                newViewModel.RegisterTaskBarEvents(this);
+            }
         }
 
         private void WindowSizeChanged(object sender, SizeChangedEventArgs e)
