@@ -27,8 +27,9 @@ namespace Tobii.QuavaRia.Common.SingleInstanceApplication
         }
 
         /// <summary>
-        /// True when another instance holds the identifier. The first caller keeps holding it for
-        /// as long as this context lives.
+        /// True when another instance holds the identifier. The first caller keeps holding it until
+        /// its process exits, and releases it first thing then, before a relaunch requested later
+        /// starts the new copy, so that copy runs instead of forwarding to this one.
         /// </summary>
         protected bool IsAlreadyRunning(string uniqueId)
         {
@@ -41,6 +42,7 @@ namespace Tobii.QuavaRia.Common.SingleInstanceApplication
             }
 
             _mutex = mutex;
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => mutex.Dispose();
             return false;
         }
 
