@@ -222,9 +222,9 @@ namespace Tobii.QuavaRia.Server
             if (_disposed) return;
 
             // The Windows control filter feeds gaze into mouse control. It does so only when
-            // control is on, the mode is MouseControl, the interaction mode is not Manual, and the
-            // method is InteractionArea. In every other case the filter is switched off and no
-            // Coordinate events arrive.
+            // control is on, the mode is MouseControl, the interaction mode is not Manual, and gaze
+            // drives interaction (InteractionArea, the method TecServer sets as Gaze). In every
+            // other case the filter is switched off and no Coordinate events arrive.
             if (IsWindowsControlEnabled && CurrentWindowsControlMode == WindowsControlMode.MouseControl && 
                 (CurrentInteractionMode != InteractionMode.Manual && CurrentInteractionMethod == InteractionMethod.InteractionArea))
             {

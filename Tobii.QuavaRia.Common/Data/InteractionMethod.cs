@@ -1,8 +1,8 @@
 namespace Tobii.QuavaRia.Common.Data
 {
     /// <summary>
-    /// What drives interaction: the eye tracker (gaze), the mouse, mouse emulation over gaze, an
-    /// interaction area, or nothing.
+    /// What drives interaction: the eye tracker (gaze, also named by the interaction area it
+    /// steers), the mouse, mouse emulation over gaze, or nothing.
     /// </summary>
     public enum InteractionMethod
     {
@@ -12,8 +12,8 @@ namespace Tobii.QuavaRia.Common.Data
         // Other names of steering by the eye tracker.
         Dwell = EyeTracking,
         ByEyeTracker = EyeTracking,
+        InteractionArea = EyeTracking,
         Mouse,
-        MouseEmulation,
-        InteractionArea
+        MouseEmulation
     }
 }

@@ -66,6 +66,18 @@ namespace Tobii.QuavaRia.Server.Tests
             Assert.InRange(completed.CoordinateItem.Point.Y, 280, 320);
         }
 
+        /// <summary>
+        /// TecServer lets gaze drive interaction as InteractionMethod.Gaze. ServerFacade switches the
+        /// Windows Control filter, whose points and fixations reach mouse control, on only for
+        /// InteractionArea, and MouseControl moves and clicks only for Dwell.
+        /// </summary>
+        [Fact]
+        public void GazeDrivenInteraction_IsTheMethodWindowsControlTakesGazeFor()
+        {
+            Assert.Equal(InteractionMethod.InteractionArea, InteractionMethod.Gaze);
+            Assert.Equal(InteractionMethod.Dwell, InteractionMethod.Gaze);
+        }
+
         [Fact]
         public void GazeJumpingBetweenTargets_NeverCompletesAFixation()
         {
