@@ -41,9 +41,10 @@ namespace Tobii.QuavaRia.WindowsControl
         private MouseButton _currentClickButton;
 
         /// <summary>
-        /// Current <see cref="Tobii.QuavaRia.WindowsControl.ClickMethod" /> to be used with mouse control.
+        /// Current <see cref="Tobii.QuavaRia.Common.ClickMethod" /> to be used with mouse control. It
+        /// starts on a single click with the left button, the default button.
         /// </summary>
-        private ClickMethod _currentClickMethod;
+        private ClickMethod _currentClickMethod = ClickMethod.Single;
 
         /// <summary>
         /// Current ongoing operation state. It is mutually exclusive.

@@ -9,8 +9,11 @@ namespace Tobii.QuavaRia.WindowsControl.Presentation
     using System;
     using System.Windows;
     using System.Windows.Controls;
+    using System.Windows.Controls.Primitives;
+    using System.Windows.Data;
     using Tobii.QuavaRia.Common;
     using Tobii.QuavaRia.PlatformServices.Win32;
+    using Tobii.QuavaRia.WindowsControl.Presentation.Converters;
     using Tobii.QuavaRia.WindowsControl.PresentationLogic;
 
     public class Controlbar : Window
@@ -37,6 +40,9 @@ namespace Tobii.QuavaRia.WindowsControl.Presentation
 
             var items = new ItemsControl { ItemsSource = _viewModel.MenuItems };
             items.ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(WrapPanel)));
+            items.ItemTemplateSelector = new ControlBarItemTemplateSelector();
+            Resources["selectableCommandGroupTemplate"] = CommandGroupTemplate();
+            Resources["addSignTemplate"] = AddSignTemplate();
             Content = items;
 
             Loaded += (s, e) => NativeMethods.SetHiddenOwnerTopmost(this);
@@ -75,6 +81,31 @@ namespace Tobii.QuavaRia.WindowsControl.Presentation
         {
             settings.ControlbarDockRect = this.ActualRect();
             _viewModel.UpdateSettings(userName, settings);
+        }
+
+        /// <summary>
+        /// A command group: its name above its commands, listed by name; the selected command is
+        /// the group's, so choosing one sets the click button or method.
+        /// </summary>
+        private static DataTemplate CommandGroupTemplate()
+        {
+            var name = new FrameworkElementFactory(typeof(TextBlock));
+            name.SetBinding(TextBlock.TextProperty, new Binding("Name"));
+            var commands = new FrameworkElementFactory(typeof(ListBox));
+            commands.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("Commands"));
+            commands.SetBinding(Selector.SelectedItemProperty, new Binding("SelectedCommand"));
+            commands.SetValue(ItemsControl.DisplayMemberPathProperty, "Name");
+            var group = new FrameworkElementFactory(typeof(StackPanel));
+            group.AppendChild(name);
+            group.AppendChild(commands);
+            return new DataTemplate { VisualTree = group };
+        }
+
+        private static DataTemplate AddSignTemplate()
+        {
+            var sign = new FrameworkElementFactory(typeof(TextBlock));
+            sign.SetValue(TextBlock.TextProperty, "+");
+            return new DataTemplate { VisualTree = sign };
         }
 
         private void CenterOnMenuCenterPoint()
