@@ -230,12 +230,14 @@ namespace Tobii.QuavaRia.WindowsControl.Presentation
 
 		/// <summary>
 		/// Event handler for magnifier control menu.
-		/// This method is called when the user activates the magnifier control button.
+		/// This method is called when the user activates the magnifier control button by gaze; a
+		/// mouse click runs the button's command itself.
 		/// </summary>
 		/// <param name="sender">The sender.</param>
 		/// <param name="args">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
 		private void OnMagnifierToggleButtonActivated(object sender, RoutedEventArgs args)
 		{
+			this._viewModel.ToggleMagnifierCommand.Execute(null);
 			this._viewModel.CloseOffScreenWindow(OffScreenMenuCloseReason.Normal);
 		}
 

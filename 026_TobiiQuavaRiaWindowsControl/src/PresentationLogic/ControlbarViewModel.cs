@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using Tobii.QuavaRia.Client;
 using Tobii.QuavaRia.Common;
@@ -255,10 +256,16 @@ namespace Tobii.QuavaRia.WindowsControl.PresentationLogic
 
 		/// <summary>
 		/// The region is enabled only while the bar is docked and mouse control is on; the centre
-		/// of the menu bounds becomes its origin.
+		/// of the menu bounds becomes its origin. The bar is docked on the primary screen's edge it
+		/// touches (the top first, as it starts there), and the menu slides in from that side.
 		/// </summary>
 		internal void UpdateOffScreenRegion( Rect windowsControlMenuBounds )
 		{
+			DockSide = windowsControlMenuBounds.Top <= 0 ? Dock.Top
+				: windowsControlMenuBounds.Bottom >= SystemParameters.PrimaryScreenHeight ? Dock.Bottom
+				: windowsControlMenuBounds.Left <= 0 ? Dock.Left
+				: windowsControlMenuBounds.Right >= SystemParameters.PrimaryScreenWidth ? Dock.Right
+				: (Dock?)null;
 			Origin = windowsControlMenuBounds.Center();
 			IsOffScreenRegionEnabled = DockSide.HasValue && _stateMachine.IsMouseControlEnabled;
 		}
