@@ -32,15 +32,16 @@ namespace Tobii.QuavaRia.WindowsControl.Magnifier
             DataContext = _viewModel;
             InitializeComponent();
             SourceInitialized += MagnifierWindow_SourceInitialized;
-            // Animations change ResultingLeft and ResultingTop; these handlers copy them to the
-            // real window position.
+            // ResultingLeft and ResultingTop follow the view model's position; these handlers copy
+            // them to the real window position, shifted as the view model keeps a magnified lens
+            // on the screen.
             DependencyPropertyDescriptor.FromProperty(ResultingLeftProperty, typeof(MagnifierWindowBase))
                 .AddValueChanged(this, (d, e) => {
-                    Left = ResultingLeft;
+                    Left = ResultingLeft + _viewModel.AdjustWindowTranslateX;
                 });
             DependencyPropertyDescriptor.FromProperty(ResultingTopProperty, typeof(MagnifierWindowBase))
                 .AddValueChanged(this, (d, e) => {
-                    Top = ResultingTop;
+                    Top = ResultingTop + _viewModel.AdjustWindowTranslateY;
                 });
             // Topmost is enforced every 200 ms, and only from when the lens leaves Disabled until
             // it returns there.
@@ -178,6 +179,10 @@ namespace Tobii.QuavaRia.WindowsControl.Magnifier
                     _topmostTimer.Stop();
                     break;
             }
+            // A state change sets or clears the shift that keeps the magnified lens on the screen.
+            Left = ResultingLeft + _viewModel.AdjustWindowTranslateX;
+            Top = ResultingTop + _viewModel.AdjustWindowTranslateY;
+
             // Recorded last, so the next call can tell which transition happened.
             _lastState = _viewModel.State;
         }
