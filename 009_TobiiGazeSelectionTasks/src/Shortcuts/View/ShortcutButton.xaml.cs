@@ -20,8 +20,6 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.View
         #region Constructors
         public ShortcutButton()
         {
-            // The XAML declares an empty UserControl, so the visual content must come from a
-            // template or style applied from outside.
             InitializeComponent();
         }
         #endregion
