@@ -17,6 +17,7 @@ namespace ZalreRia.SharedComponents.Localization
     public class LocalizedResourceManager : DisposableBase, ILocalizedResources
     {
         private const string ResourcesExtension = ".resources";
+        private const string CompiledXamlResources = ".g.resources";
 
         private ResourceManager _resourceManager;
 
@@ -30,11 +31,12 @@ namespace ZalreRia.SharedComponents.Localization
         public CultureInfo CurrentCulture { get; private set; }
 
         /// <summary>
-        /// Takes the assembly's first embedded string table as the source of translations.
+        /// Takes the assembly's first embedded string table as the source of translations; WPF's
+        /// compiled XAML (.g.resources) is no string table.
         /// </summary>
         public void SetSourceAssembly(Assembly assembly)
         {
-            var resourceName = assembly.GetManifestResourceNames().FirstOrDefault(name => name.EndsWith(ResourcesExtension, StringComparison.Ordinal));
+            var resourceName = assembly.GetManifestResourceNames().FirstOrDefault(name => name.EndsWith(ResourcesExtension, StringComparison.Ordinal) && !name.EndsWith(CompiledXamlResources, StringComparison.Ordinal));
             _resourceManager = resourceName == null
                                    ? null
                                    : new ResourceManager(resourceName.Substring(0, resourceName.Length - ResourcesExtension.Length), assembly);

@@ -8,6 +8,7 @@ namespace GazeSelection.Tests
     using System;
     using System.Collections.Generic;
     using System.ComponentModel.Composition.Hosting;
+    using System.Linq;
     using System.Threading;
     using System.Windows.Threading;
     using Tobii.GazeSelection.Common;
@@ -73,6 +74,17 @@ namespace GazeSelection.Tests
             Assert.Equal(WorkflowNameDefinitions.LeftClickWorkflowName, _kernel.WorkflowChangeNotifier.CurrentWorkflowName);
             Assert.Equal(new[] { "WiggleMousePositionAction" }, _steps.Entered);
             Assert.Contains(WorkflowNameDefinitions.LeftClickWorkflowName, _model.AvailableTasks);
+        }
+
+        [WpfFact]
+        public void AFreshSettingsStoreShowsTheTaskbarsTasksAsTheTaskbarFileHasThem()
+        {
+            _settings.ClearSettingsWithoutNotifyingSettingsChanged();
+
+            var taskbar = TaskbarContentSettings.GetTaskbarViewModel(_model, TaskbarContentSettings.TaskbarFileName, null, null,
+                _kernel.DisplayAreaProvider, _kernel.LocalizedResources, _settings);
+
+            Assert.Contains(taskbar.TaskPages.SelectMany(page => page.TaskButtons), button => button.Id == "LeftClick" && button.IsTaskEnabled);
         }
 
         [Fact]

@@ -418,12 +418,15 @@ namespace Tobii.GazeSelection.Taskbar.Model
             // variant id, Dictionary.Add would throw on the duplicate key.
             foreach (KeyValuePair<string, string> additionalIdMapping in TertiaryTaskIdMappings)
             {
-                // The visibility string must hold an entry for every base id in
-                // TertiaryTaskIdMappings, because the indexer throws KeyNotFoundException for a
-                // missing key. Each sticky and safe variant takes the value of its base task. For
-                // example "LeftClick:false" also gives StickyLeftClick and SafeLeftClick the value
-                // false.
-                extendedVisibilitySettingsDictionary.Add(additionalIdMapping.Key, visibilitySettingsDictionary[additionalIdMapping.Value]);
+                // Each sticky and safe variant takes the value of its base task. For example
+                // "LeftClick:false" also gives StickyLeftClick and SafeLeftClick the value false.
+                // A variant whose base task has no entry gets none either, and keeps the flag
+                // stored in the taskbar file, as its base task does.
+                bool baseTaskVisible;
+                if (visibilitySettingsDictionary.TryGetValue(additionalIdMapping.Value, out baseTaskVisible))
+                {
+                    extendedVisibilitySettingsDictionary.Add(additionalIdMapping.Key, baseTaskVisible);
+                }
             }
 
             return extendedVisibilitySettingsDictionary;
