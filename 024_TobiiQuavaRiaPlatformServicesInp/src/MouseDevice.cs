@@ -53,7 +53,11 @@ namespace Tobii.QuavaRia.PlatformServices.Input
                 return false;
             }
 
-            this.LastSignificantActivityTime = now;
+            if ((hookStruct.flags & LLMHF_INJECTED) == 0)
+            {
+                this.LastSignificantActivityTime = now;
+            }
+
             InputClickInfo? info = this.DeviceConfig.SupportedInputClickInfoFrom((int)button, (int)Control.ModifierKeys);
             if (info == null)
             {
