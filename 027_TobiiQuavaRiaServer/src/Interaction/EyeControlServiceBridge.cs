@@ -83,8 +83,10 @@ namespace Tobii.QuavaRia.Server.Interaction
 
             // The client uses the manager's settings provider and user profile manager, so
             // settings and profiles are shared with the rest of the server and are not copies.
+            // It holds the server's screen-bound regions, past the screen edges under no window,
+            // so it processes off-window points.
             _clientApp = new ClientApplication(processId, clientName, _callbackService, this, true,
-                _interactionManager.SettingsProvider, _interactionManager.UserProfileManager);
+                _interactionManager.SettingsProvider, _interactionManager.UserProfileManager) { OffWindowProcessing = true };
             // The client is built before it is added. If AddClient throws, _clientApp stays set,
             // and later Register calls are still rejected.
             _interactionManager.AddClient(_clientApp);
