@@ -242,6 +242,18 @@ namespace Tobii.QuavaRia.WindowsControl.Presentation
 		}
 
 		/// <summary>
+		/// Event handler for the close and undock buttons.
+		/// This method is called when the user activates one of them by gaze; it runs the
+		/// button's command, as a mouse click does.
+		/// </summary>
+		/// <param name="sender">The sender.</param>
+		/// <param name="args">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
+		private void OnCommandButtonActivated(object sender, RoutedEventArgs args)
+		{
+			((Button)sender).Command.Execute(null);
+		}
+
+		/// <summary>
 		/// Called when [off screen window closed].
 		/// </summary>
 		/// <param name="reason">The reason.</param>
