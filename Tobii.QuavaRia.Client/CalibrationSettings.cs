@@ -51,7 +51,7 @@ namespace Tobii.QuavaRia.Client
         public bool AnimateStimuli { get; set; }
         public bool RandomizePoints { get; set; }
         public bool UseUserPositioningGuide { get; set; }
-        public double UserPositioningGuideTimeout { get; set; }
+        public double UserPositioningGuideTimeout { get; set; } = 10;
         public Rect CalibrationArea { get; set; }
         public CalibrationPattern Pattern { get; set; }
         public bool ShowResultDialog { get; set; }

@@ -5,8 +5,8 @@ namespace Tobii.QuavaRia.Client
     /// </summary>
     public class DeviceInformation
     {
-        public string SerialNumber { get; set; }
-        public string FirmwareVersion { get; set; }
-        public string ProductName { get; set; }
+        public string SerialNumber { get; set; } = string.Empty;
+        public string FirmwareVersion { get; set; } = string.Empty;
+        public string ProductName { get; set; } = string.Empty;
     }
 }

@@ -22,8 +22,8 @@ namespace Tobii.EyeTracking {
                     0.0 <= calibArea.Y && calibArea.Y <= 1.0 &&
                     0.0 <= calibArea.Width && calibArea.Width <= 1.0 &&
                     0.0 <= calibArea.Height && calibArea.Height <= 1.0 &&
-                    calibArea.X <= calibArea.Width && calibArea.X + calibArea.Width <= 1.0 &&
-                    calibArea.Y <= calibArea.Height && calibArea.Y + calibArea.Height <= 1.0;
+                    calibArea.X + calibArea.Width <= 1.0 &&
+                    calibArea.Y + calibArea.Height <= 1.0;
 
             if (!isValid) {
                 throw new ArgumentException("Invalid calibration area");

@@ -8,10 +8,10 @@ namespace Tobii.QuavaRia.Common.Data
     [DataContract]
     public class EyeTrackerInfo
     {
-        [DataMember] public string ProductName { get; set; }
-        [DataMember] public string FriendlyName { get; set; }
-        [DataMember] public string SerialNumber { get; set; }
-        [DataMember] public string FirmwareVersion { get; set; }
+        [DataMember] public string ProductName { get; set; } = string.Empty;
+        [DataMember] public string FriendlyName { get; set; } = string.Empty;
+        [DataMember] public string SerialNumber { get; set; } = string.Empty;
+        [DataMember] public string FirmwareVersion { get; set; } = string.Empty;
         [DataMember] public double DynamicMinDistance { get; set; }
         [DataMember] public double DistanceToFarLimitOfBox { get; set; }
     }

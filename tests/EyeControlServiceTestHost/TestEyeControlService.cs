@@ -159,9 +159,12 @@ namespace Tobii.QuavaRia.Tests
             get { throw new NotSupportedException(); }
         }
 
+        public CalibrationSettings CalibratedWith { get; private set; }
+
         public void Calibrate(CalibrationSettings settings)
         {
-            throw new NotSupportedException();
+            Check();
+            CalibratedWith = settings;
         }
 
         public void RecalibrateWithSettings(CalibrationSettings settings, IEnumerable<Point> targetPointsForRecalibration)
@@ -224,9 +227,12 @@ namespace Tobii.QuavaRia.Tests
             get { throw new NotSupportedException(); }
         }
 
+        /// <summary>
+        /// As the server's eye tracker manager holds it until it has read a tracker.
+        /// </summary>
         public EyeTrackerInfo EyeTrackerInfo
         {
-            get { throw new NotSupportedException(); }
+            get { Check(); return new EyeTrackerInfo(); }
         }
 
         public bool IsEyeTrackerAvailable
