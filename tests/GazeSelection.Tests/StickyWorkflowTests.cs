@@ -4,8 +4,6 @@ namespace GazeSelection.Tests
     using System.Collections.Generic;
     using System.Diagnostics;
     using System.Linq;
-    using System.Runtime.ExceptionServices;
-    using System.Threading;
     using System.Windows.Threading;
     using Tobii.GazeSelection.Common;
     using Tobii.GazeSelection.Common.Feedback;
@@ -29,7 +27,7 @@ namespace GazeSelection.Tests
         public void StickyLeftClickClicksWhereTheGazeDwellsAndAgainAtTheNextDwell()
         {
             // The dwell trigger shows its feedback in a window, which needs a user interface thread.
-            OnUserInterfaceThread(() =>
+            WpfFactAttribute.RunOnUserInterfaceThread(() =>
             {
                 var mouse = new RecordingUserInteraction();
                 var workflows = new TaskWorkflows(new Dictionary<string, Func<Kernel, IPartialWorkflow>>
@@ -84,33 +82,6 @@ namespace GazeSelection.Tests
                 var timer = new DispatcherTimer(TimeSpan.FromMilliseconds(30), DispatcherPriority.Background, (sender, e) => frame.Continue = false, Dispatcher.CurrentDispatcher);
                 Dispatcher.PushFrame(frame);
                 timer.Stop();
-            }
-        }
-
-        private static void OnUserInterfaceThread(Action test)
-        {
-            Exception failure = null;
-            var thread = new Thread(() =>
-            {
-                try
-                {
-                    test();
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-                finally
-                {
-                    Dispatcher.CurrentDispatcher.InvokeShutdown();
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (failure != null)
-            {
-                ExceptionDispatchInfo.Capture(failure).Throw();
             }
         }
     }

@@ -2,8 +2,6 @@ namespace Tobii.GazeSelection.Core.Tests
 {
     using System;
     using System.IO;
-    using System.Runtime.ExceptionServices;
-    using System.Threading;
     using System.Windows.Threading;
     using Tobii.GazeSelection.Common;
     using Tobii.GazeSelection.Common.DisplayAreaHandling;
@@ -30,7 +28,7 @@ namespace Tobii.GazeSelection.Core.Tests
         [WpfFact]
         public void TheKernelAsTheProgramComposesItPreloadsEveryWorkflowOfItsTable()
         {
-            RunOnUserInterfaceThread(() =>
+            WpfFactAttribute.RunOnUserInterfaceThread(() =>
             {
                 var workingFolder = Environment.CurrentDirectory;
                 Environment.CurrentDirectory = Path.GetDirectoryName(typeof(Program).Assembly.Location);
@@ -53,29 +51,6 @@ namespace Tobii.GazeSelection.Core.Tests
                     Environment.CurrentDirectory = workingFolder;
                 }
             });
-        }
-
-        private static void RunOnUserInterfaceThread(Action action)
-        {
-            Exception failure = null;
-            var thread = new Thread(() =>
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (failure != null)
-            {
-                ExceptionDispatchInfo.Capture(failure).Throw();
-            }
         }
     }
 }

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.ExceptionServices;
-using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using Moq;
@@ -31,7 +29,7 @@ namespace Tobii.QuavaRia.Server.Tests
         [WpfFact]
         public void ARegionPastTheScreenEdge_IsFoundForTheServersOwnClient()
         {
-            RunOnUserInterfaceThread(() =>
+            WpfFactAttribute.RunOnUserInterfaceThread(() =>
             {
                 string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
                 var log = new Mock<IErrorReportingService>().Object;
@@ -60,29 +58,6 @@ namespace Tobii.QuavaRia.Server.Tests
                     TecClient.Close();
                 }
             });
-        }
-
-        private static void RunOnUserInterfaceThread(Action action)
-        {
-            Exception failure = null;
-            var thread = new Thread(() =>
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (failure != null)
-            {
-                ExceptionDispatchInfo.Capture(failure).Throw();
-            }
         }
     }
 }
