@@ -1,7 +1,9 @@
 namespace Tobii.QuavaRia.Common.Settings
 {
     /// <summary>
-    /// How the server finds its eye tracker, and the recommended track box (mm).
+    /// How the server finds its eye tracker, and the recommended part of the track box that the
+    /// user positioning guide asks the user to keep the eyes in, as fractions (0..1) of the track
+    /// box's width, height and depth.
     /// </summary>
     public class EyeTrackerSettings
     {
@@ -9,9 +11,9 @@ namespace Tobii.QuavaRia.Common.Settings
         {
             Port = 4455;
             UseTrackerDetection = true;
-            RecommendedTrackBoxWidth = 300;
-            RecommendedTrackBoxHeight = 200;
-            RecommendedTrackBoxDepth = 300;
+            RecommendedTrackBoxWidth = 0.5;
+            RecommendedTrackBoxHeight = 0.5;
+            RecommendedTrackBoxDepth = 0.5;
         }
 
         public string Address { get; set; }

@@ -5,7 +5,9 @@ using Moq;
 using Tobii.EyeTracking;
 using Tobii.EyeTracking.Utilities;
 using Tobii.QuavaRia.Common;
+using Tobii.QuavaRia.Common.Data;
 using Tobii.QuavaRia.Server.EyeTracking;
+using Tobii.QuavaRia.Server.Presentation;
 using Tobii.QuavaRia.Server.Settings;
 using Tobii.QuavaRia.Utilities.Settings;
 using Xunit;
@@ -50,6 +52,22 @@ namespace Tobii.QuavaRia.Server.Tests
 
             Assert.Equal(new[] { 0.1, 0.5, 0.9 }, points.Select(p => p.X));
             Assert.Equal(new[] { 0.1, 0.5, 0.9 }, points.Select(p => p.Y));
+        }
+
+        [Fact]
+        public void ACalibrationWithTheDefaultProfilesSettings_BuildsItsPositioningGuide()
+        {
+            var profiles = new UserProfileManager(new SettingsRepository(PathsAndConstants.UserProfilesFile), new Mock<IErrorReportingService>().Object);
+            var calibration = profiles.GetCurrentUserProfile().GetSettings().CalibrationSettings;
+            var eyeTracker = new SettingsManager(new SettingsRepository(PathsAndConstants.ServerSettingsFile)).GetEyeTrackerSettings();
+            Assert.True(calibration.UseUserPositioningGuide);
+
+            // As EyeTrackerManager builds the guide when the calibration has started.
+            var guide = new UserPositioningGuideViewModel(new EyeTrackerInfo(), new Mock<IDranemexClient>().Object,
+                eyeTracker.RecommendedTrackBoxWidth, eyeTracker.RecommendedTrackBoxHeight, eyeTracker.RecommendedTrackBoxDepth,
+                TimeSpan.FromSeconds(calibration.UserPositioningGuideTimeout));
+
+            Assert.Equal(eyeTracker.RecommendedTrackBoxWidth, guide.PreferredBoxWidth);
         }
 
         [Fact]
