@@ -154,10 +154,10 @@ namespace Tobii.GazeSelection.TecSuiteInteraction
             // removed.
             int essentialIndex = latestPoints.FindLastIndex(p => p != null && p.Value.X.Equals(essentialPoint.X) && p.Value.Y.Equals(essentialPoint.Y));
 
-            // FindIndex takes the first match, so if an earlier entry has the same coordinates,
-            // combatIndex points earlier and distance grows. If both points are equal, distance is
-            // 0, but the difference is also 0, so the result is just that point.
-            int combatIndex = latestPoints.FindIndex(p => p != null && p.Value.X.Equals(combatPoint.X) && p.Value.Y.Equals(combatPoint.Y));
+            // The search runs backward from just before essentialIndex, so combatIndex is the
+            // nearest earlier match. If both points are equal, the difference is 0, so the result
+            // is just that point.
+            int combatIndex = latestPoints.FindLastIndex(essentialIndex - 1, p => p != null && p.Value.X.Equals(combatPoint.X) && p.Value.Y.Equals(combatPoint.Y));
 
             // Lag estimate.
             // 过滤器处理误差。
