@@ -26,6 +26,10 @@ namespace Tobii.GazeSelection.TecSuiteInteraction
 
         private bool _mouseOverrideEnabled;
 
+        private readonly object _mouseOverrideLock = new object();
+
+        private DateTime _lastMouseMoveTime;
+
         private EventHandler<GazeDataChangedEventArgs> _gazeDataChanged;
 
         public GazeDataProvider(Dispatcher dispatcher, IEyeTrackingEngineClient tecSuiteClient, ILowLevelHooksWrapper lowLevelHooksWrapper, IEyePositionFilter eyePositionFilter, int mouseOverrideTimeout)
@@ -44,7 +48,17 @@ namespace Tobii.GazeSelection.TecSuiteInteraction
             _mouseOverrideIdleTimer = new Timer { AutoReset = true, Interval = mouseOverrideTimeout };
             // Runs on a thread-pool thread, not the dispatcher; it only clears the flag, which the
             // next gaze sample reads.
-            _mouseOverrideIdleTimer.Elapsed += (sender, args) => { _mouseOverrideEnabled = false; };
+            _mouseOverrideIdleTimer.Elapsed += (sender, args) =>
+            {
+                lock (_mouseOverrideLock)
+                {
+                    // A signal raised before the latest mouse move leaves the flag set.
+                    if (args.SignalTime > _lastMouseMoveTime)
+                    {
+                        _mouseOverrideEnabled = false;
+                    }
+                }
+            };
             _eyePositionFilter = eyePositionFilter;
         }
 
@@ -81,6 +95,8 @@ namespace Tobii.GazeSelection.TecSuiteInteraction
                 // removed by the event remove accessor.
                 _tecSuiteClient.RawGazeData -= RawGazeDataHandler;
                 _lowLevelHooksWrapper.MouseMoved -= LowLevelHooksWrapperOnMouseMoved;
+                _mouseOverrideIdleTimer.Stop();
+                _mouseOverrideIdleTimer.Dispose();
             }
         }
 
@@ -132,9 +148,13 @@ namespace Tobii.GazeSelection.TecSuiteInteraction
         private void LowLevelHooksWrapperOnMouseMoved(object sender, LowLevelMouseEventArgs mouseClientEventArgs)
         {
             // Stop then Start restarts the countdown from zero on each move.
-            _mouseOverrideIdleTimer.Stop();
-            _mouseOverrideEnabled = true;
-            _mouseOverrideIdleTimer.Start();
+            lock (_mouseOverrideLock)
+            {
+                _mouseOverrideIdleTimer.Stop();
+                _lastMouseMoveTime = DateTime.Now;
+                _mouseOverrideEnabled = true;
+                _mouseOverrideIdleTimer.Start();
+            }
         }
     }
 }
