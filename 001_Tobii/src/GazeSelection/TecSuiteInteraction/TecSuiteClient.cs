@@ -366,8 +366,8 @@ namespace Tobii.GazeSelection.TecSuiteInteraction
             if (disposeManaged)
             {
                 // Handlers are removed and interaction unblocked before Close so the SDK is still
-                // reachable for them; any SDK error skips the remaining steps, including clearing
-                // the static flag.
+                // reachable for them; after any SDK error, Close is still attempted and the static
+                // flag is cleared.
                 if (isTecClientInitialized)
                 {
                     try
@@ -384,8 +384,19 @@ namespace Tobii.GazeSelection.TecSuiteInteraction
                         Client.TecClient.Close();
                         isTecClientInitialized = false;
                     }
-                    catch (Client.QuavaRiaException)
+                    catch (Client.QuavaRiaException ex)
                     {
+                        Log.Error("Error while disposing the Tec client.", ex);
+                        try
+                        {
+                            Client.TecClient.Close();
+                        }
+                        catch (Client.QuavaRiaException closeException)
+                        {
+                            Log.Error("Could not close the Tec client.", closeException);
+                        }
+
+                        isTecClientInitialized = false;
                     }
                 }
 
