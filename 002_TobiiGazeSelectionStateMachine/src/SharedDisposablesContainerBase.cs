@@ -87,6 +87,8 @@ namespace Tobii.GazeSelection.StateMachine
                             disposable.Dispose();
                         }
                     }
+
+                    this._disposablesContainedInThisInstance.Clear();
                 }
             }
         }
