@@ -92,7 +92,11 @@ namespace Tobii.GazeSelection.Common
                         accumulatedIndex += skipOrTake;
                         skipping = !skipping;
                     }
-                    while (skipOrTake == 0);
+                    while (skipOrTake == 0 && skipAndTakesStack.Count > 0);
+                    if (skipOrTake == 0)
+                    {
+                        break;
+                    }
                 }
                 if (false == skipping)
                 {
