@@ -27,9 +27,9 @@ namespace Tobii.GazeSelection.Common.Tests
             var output = Collect(filter);
 
             source.Send(100, 40, Start);
-            source.Send(100, 40, Start.AddMilliseconds(30));
+            source.Send(50, 20, Start.AddMilliseconds(30));
 
-            Assert.Equal(new[] { new DiuPoint(50, 20), new DiuPoint(75, 30) }, output);
+            Assert.Equal(new[] { new DiuPoint(100, 40), new DiuPoint(75, 30) }, output);
             Assert.Equal(new DiuPoint(75, 30), filter.LastCoordinate.Coordinate);
         }
 

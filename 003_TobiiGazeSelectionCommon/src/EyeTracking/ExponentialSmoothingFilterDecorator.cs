@@ -29,12 +29,13 @@ namespace Tobii.GazeSelection.Common.EyeTracking
 		{
 			DiuPoint medianCoordinate = _medianFilter.FilterCoordinate(new TimestampedCoordinate(e.Coordinate, e.Timestamp)).Coordinate;
 
-			var alpha = Alpha;
+			var alpha = _hasPreviousCoordinate ? Alpha : 1.0;
 			var currentCoordinate = new DiuPoint(
 										medianCoordinate.X * alpha + _previousCoordinate.Coordinate.X * (1.0 - alpha),
 										medianCoordinate.Y * alpha + _previousCoordinate.Coordinate.Y * (1.0 - alpha));
 			var timestampedCoordinate = new TimestampedCoordinate(currentCoordinate, e.Timestamp);
 			_previousCoordinate = timestampedCoordinate;
+			_hasPreviousCoordinate = true;
 
 			LastCoordinate = timestampedCoordinate;
 		}
@@ -46,9 +47,11 @@ namespace Tobii.GazeSelection.Common.EyeTracking
 
 		private double _alpha;
 
+		private bool _hasPreviousCoordinate;
+
 		/// <summary>
 		/// This is initialized to point DiuPoint(0,0) due to we can't initialize it in the constructor. 
-		/// It is temporary used before first scaled/adjusted points are calculated/set.
+		/// It is not blended into the first point, which is taken as it is.
 		/// </summary>
 		private TimestampedCoordinate _previousCoordinate = new TimestampedCoordinate(new DiuPoint(), DateTime.MinValue);
 
