@@ -72,7 +72,7 @@ namespace Tobii.GazeSelection.Common.EyeTracking
 			var lastPoint = points.Last();
 			var beforeLastPoint = points.ElementAt(points.Count - 2);
 			var lastIndexOfLastPoint = latestPoints.FindLastIndex(p => p != null && Equals(p.Value.X, lastPoint.X) && Equals(p.Value.Y, lastPoint.Y));
-			var indexOfBeforeLastPoint = latestPoints.FindIndex(p => p != null && Equals(p.Value.X, beforeLastPoint.X) && Equals(p.Value.Y, beforeLastPoint.Y));
+			var indexOfBeforeLastPoint = latestPoints.FindLastIndex(lastIndexOfLastPoint - 1, p => p != null && Equals(p.Value.X, beforeLastPoint.X) && Equals(p.Value.Y, beforeLastPoint.Y));
 			var pointsWithoutGazeData = latestPoints.Count - 1 - lastIndexOfLastPoint;
 			var distancebetweenTwoLastPoints = lastIndexOfLastPoint - indexOfBeforeLastPoint;
 			return new Point(lastPoint.X + (lastPoint.X - beforeLastPoint.X) * pointsWithoutGazeData / distancebetweenTwoLastPoints,
