@@ -19,7 +19,21 @@ namespace Tobii.GazeSelection.Common.EyeTracking
 		public MedianCalculator(TimeSpan timeWindow)
 		{
 			_timeWindow = timeWindow;
-			SystemEvents.TimeChanged += SystemEventsOnTimeChanged;
+			var weakSelf = new WeakReference(this);
+			EventHandler handler = null;
+			handler = (sender, eventArgs) =>
+			{
+				var self = weakSelf.Target as MedianCalculator;
+				if (self == null)
+				{
+					SystemEvents.TimeChanged -= handler;
+				}
+				else
+				{
+					self.SystemEventsOnTimeChanged(sender, eventArgs);
+				}
+			};
+			SystemEvents.TimeChanged += handler;
 		}
 
 		public double Calculate(double newValue, double timestampMilliseconds)
