@@ -44,7 +44,10 @@ namespace Tobii.GazeSelection.Common.InputArgument
 			// Signal the worker thread to stop waiting and exit
 			_waitForConnectionSignal.Set();
 
-			_workThread.Join(2000);
+			if (_workThread.IsAlive)
+			{
+				_workThread.Join(2000);
+			}
 			if (_workThread.IsAlive)
 			{
 				_workThread.Abort();
@@ -63,7 +66,7 @@ namespace Tobii.GazeSelection.Common.InputArgument
 					}
 					WaitForConnectionAndReadInput();
 				}
-				catch (ThreadAbortException ex)
+				catch (Exception ex)
 				{
 					Log.Error("InputArgumentsReader Worker thread error", ex);
 				}
