@@ -109,6 +109,7 @@ namespace Tobii.GazeSelection.Common.Mouse
             _fakeCursorViewModel.CursorHeight = newCursorImageHeight;
             _fakeCursorViewModel.CursorWidth = newCursorImageWidth;
             // Every call builds a fresh view from the factory.
+            if (_fakeCursorView != null) _fakeCursorView.Close();
             _fakeCursorView = _viewService.GetViewForViewModel(_fakeCursorViewModel);
             // The real cursors are made transparent before the view appears, so only the fake one
             // is seen. If transparent.cur was not found, this changes nothing.
@@ -175,10 +176,15 @@ namespace Tobii.GazeSelection.Common.Mouse
             NativeMethods.ICONINFO iconInfo = new NativeMethods.ICONINFO();
 
             if (!NativeMethods.GetIconInfo(hicon, ref iconInfo))
+            {
+                NativeMethods.DestroyIcon(hicon);
                 return null;
+            }
 
             using (var maskBitmap = Image.FromHbitmap(iconInfo.hbmMask))
             {
+                NativeMethods.DeleteObject(iconInfo.hbmMask);
+                if (iconInfo.hbmColor != IntPtr.Zero) NativeMethods.DeleteObject(iconInfo.hbmColor);
                 // Is this a monochrome cursor?
                 if (maskBitmap.Height == maskBitmap.Width * 2)
                 {
@@ -195,11 +201,11 @@ namespace Tobii.GazeSelection.Common.Mouse
                     {
                         IntPtr resultHdc = resultGraphics.GetHdc();
 
-                        // Copies the lower XOR half (from row 32), then XORs the upper AND half
+                        // Copies the lower XOR half (from the row equal to the width), then XORs the upper AND half
                         // onto it. Transparent cursor pixels end up white.
-                        NativeMethods.BitBlt(resultHdc, 0, 0, 32, 32, maskHdc, 0, 32, NativeMethods.TernaryRasterOperations.SRCCOPY);
+                        NativeMethods.BitBlt(resultHdc, 0, 0, maskBitmap.Width, maskBitmap.Width, maskHdc, 0, maskBitmap.Width, NativeMethods.TernaryRasterOperations.SRCCOPY);
 
-                        NativeMethods.BitBlt(resultHdc, 0, 0, 32, 32, maskHdc, 0, 0, NativeMethods.TernaryRasterOperations.SRCINVERT);
+                        NativeMethods.BitBlt(resultHdc, 0, 0, maskBitmap.Width, maskBitmap.Width, maskHdc, 0, 0, NativeMethods.TernaryRasterOperations.SRCINVERT);
 
                         resultGraphics.ReleaseHdc(resultHdc);
                     }
@@ -209,6 +215,8 @@ namespace Tobii.GazeSelection.Common.Mouse
                     NativeMethods.DeleteObject(NativeMethods.SelectObject(maskHdc, maskPreviousObject));
                     NativeMethods.DeleteDC(maskHdc);
                     desktopGraphics.ReleaseHdc(desktopHdc);
+                    desktopGraphics.Dispose();
+                    NativeMethods.DestroyIcon(hicon);
                     // The white pixels from the XOR step become transparent.
                     resultBitmap.MakeTransparent(Color.White);
 
@@ -219,7 +227,9 @@ namespace Tobii.GazeSelection.Common.Mouse
             // This is a color cursor.
             Icon newicon = Icon.FromHandle(hicon);
             // Reached for color cursors, whose mask is not twice as tall as wide.
-            return newicon.ToBitmap();
+            Bitmap colorBitmap = newicon.ToBitmap();
+            NativeMethods.DestroyIcon(hicon);
+            return colorBitmap;
 
         }
         #endregion
