@@ -174,7 +174,7 @@ namespace Tobii.GazeSelection.Common.Selection
                     // example, calls at 0, 50 and 99 ms reuse one result.
                     if (now.Subtract(latestGenerationTimestamp).TotalMilliseconds < MinimumTriggerAreaUpdateIntervalMilliseconds)
                     {
-                        if (ElementTriggerAreaLookup.ContainsKey(AssociatedObject))
+                        if (ElementTriggerAreaLookup.ContainsKey(AssociatedObject) && ElementTriggerAreaLookup[AssociatedObject] == _screenTriggerArea)
                             return ElementTriggerAreaLookup[AssociatedObject];
                     }
 
@@ -323,6 +323,7 @@ namespace Tobii.GazeSelection.Common.Selection
 
             // Unsubscribe from stop trigger
             StarvationTrigger.Triggered -= StarvationTriggerOnTriggered;
+            IsSubscribedToStarvationTrigger = false;
 
             // Remove trigger area from lookups
             if (AssociatedObject != null)
