@@ -77,10 +77,10 @@ namespace Tobii.GazeSelection.Common.Settings
         public string GetPredictionLanguage(string keyboardFilePath)
         {
             // A null path goes straight to the system input language, which can be string.Empty
-            // and is returned without '-' being replaced.
+            // and has '-' replaced like any other prediction language code.
             if (keyboardFilePath == null)
             {
-                return GetSystemDefaultInputLanguage();
+                return GetValidPredictionLanaugeCode(GetSystemDefaultInputLanguage());
             }
 
             string predictionLanguage;
