@@ -54,9 +54,8 @@ namespace Tobii.GazeSelection.Common.Settings
             return WrapParsingOperationInReport(
                 () =>
                 {
-                    // The text is encoded as ASCII, so any character outside that range reaches
-                    // the parser as '?'.
-                    using (var stream = new MemoryStream(System.Text.Encoding.ASCII.GetBytes(xml)))
+                    // The text is encoded as UTF-8 before it reaches the parser.
+                    using (var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml)))
                     using (var reader = XmlReader.Create(stream, CreateReaderSettings()))
                     {
                         var doc = new XPathDocument(reader);
@@ -285,9 +284,8 @@ namespace Tobii.GazeSelection.Common.Settings
                 }
                 try
                 {
-                    // InnerXml keeps markup and entity escapes as written, so an escaped value is
-                    // not unescaped before conversion.
-                    var valueAsText = node.InnerXml;
+                    // Value returns the text with entity escapes resolved before conversion.
+                    var valueAsText = node.Value;
 
                     var type = setting.Type;
 
@@ -310,6 +308,10 @@ namespace Tobii.GazeSelection.Common.Settings
                     settingsFileParsingErrorReport.AddErroneousSetting(name);
                 }
                 catch (FormatException)
+                {
+                    settingsFileParsingErrorReport.AddErroneousSetting(name);
+                }
+                catch (OverflowException)
                 {
                     settingsFileParsingErrorReport.AddErroneousSetting(name);
                 }
