@@ -287,7 +287,7 @@ namespace Tobii.GazeSelection.Common.Settings
             {
                 var listeners = (List<EventHandler<SettingsChangedEventArgs<T>>>)obj;
 
-                foreach (var settingsChanged in listeners)
+                foreach (var settingsChanged in listeners.ToList())
                 {
                     settingsChanged.Invoke(this, new SettingsChangedEventArgs<T>(setting, value));
                 }
@@ -298,7 +298,7 @@ namespace Tobii.GazeSelection.Common.Settings
                 var weakListeners = (List<WeakReference>)obj;
                 var deadListeners = new List<WeakReference>();
 
-                foreach (var weakListener in weakListeners)
+                foreach (var weakListener in weakListeners.ToList())
                 {
                     var l = weakListener.Target as EventHandler<SettingsChangedEventArgs<T>>;
                     if (l != null)
