@@ -96,14 +96,14 @@ namespace Tobii.GazeSelection.Common.Win8
                 // For example, a divider from 950 to 970 splits at 960.
                 var width = (rect.right - rect.left)/2;
                 var screenPos = rect.left + width;
-                regions.Add(new DockRegion(dockIndex, PixelToPercent(lastPos, screenWidth),
-                    PixelToPercent(screenPos, screenWidth)));
+                regions.Add(new DockRegion(dockIndex, PixelToPercent(lastPos - displayAreaProvider.DiuLeft, screenWidth),
+                    PixelToPercent(screenPos - displayAreaProvider.DiuLeft, screenWidth)));
                 lastPos = screenPos;
                 dockIndex += 1;
             }
 
             // Add last part
-            regions.Add(new DockRegion(dockIndex, PixelToPercent(lastPos, screenWidth), 100));
+            regions.Add(new DockRegion(dockIndex, PixelToPercent(lastPos - displayAreaProvider.DiuLeft, screenWidth), 100));
             return regions;
         }
 
