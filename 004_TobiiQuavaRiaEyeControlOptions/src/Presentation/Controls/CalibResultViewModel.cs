@@ -57,6 +57,7 @@ namespace Tobii.QuavaRia.EyeControlOptions.Presentation.Controls
         {
             _selectedPoints.Clear();
             OnSelectionChanged();
+            HasSelection = false;
 
             _data = data;
             
@@ -76,8 +77,9 @@ namespace Tobii.QuavaRia.EyeControlOptions.Presentation.Controls
 
         public void Clear()
         {
-            _lResult = null;
-            _rResult = null;
+            _data = null;
+            LeftEyeData = null;
+            RightEyeData = null;
         }
 
         public void SetSelection(int[] pointIndexes)
