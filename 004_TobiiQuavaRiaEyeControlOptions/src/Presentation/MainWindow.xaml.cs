@@ -254,7 +254,7 @@ namespace Tobii.QuavaRia.EyeControlOptions.Presentation
             {
                 _hasClosed = true;
 
-                // Closing without OK or Apply reverts any pending changes in the view model.
+                // Closing without OK reverts the changes not yet applied in the view model.
                 if (!_ignoreCloseHandler)
                 {
                     if (_viewModel != null)
@@ -310,7 +310,7 @@ namespace Tobii.QuavaRia.EyeControlOptions.Presentation
         void OnApplyClick(object sender, RoutedEventArgs e)
         {
             _viewModel.Apply();
-            _ignoreCloseHandler = true;
+            _ignoreCloseHandler = false;
         }
     }
 }
