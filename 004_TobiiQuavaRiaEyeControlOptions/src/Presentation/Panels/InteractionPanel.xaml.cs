@@ -122,7 +122,14 @@ namespace Tobii.QuavaRia.EyeControlOptions.Presentation.Panels
                             // The method is read again because it may have changed during the
                             // pause. The value 0.75 shows a partly filled dwell as a preview.
                             _feedbackIndicator.DwellProgress = ViewModel.ActivationMethod == ActivationMethod.Dwell ? 0.75d : 0d;
-                            _feedbackIndicator.SelectDwellTemplate();
+                            if (ViewModel.ActivationMethod == ActivationMethod.Dwell)
+                            {
+                                _feedbackIndicator.SelectDwellTemplate();
+                            }
+                            else
+                            {
+                                _feedbackIndicator.SelectStaticTemplate();
+                            }
                             _feedbackIndicator.Visibility = Visibility.Visible;
 
                             _animationInProgress = false;
