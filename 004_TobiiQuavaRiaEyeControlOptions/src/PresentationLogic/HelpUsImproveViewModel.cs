@@ -59,8 +59,8 @@ namespace Tobii.QuavaRia.EyeControlOptions.PresentationLogic
         }
 
         /// <summary>
-        /// Load and server change events go through this setter too, so they also set
-        /// HasUnappliedChanges when the value differs.
+        /// Load and server change events go through this setter too, and clear
+        /// HasUnappliedChanges afterwards.
         /// </summary>
         public bool GatherStatisticsEnabled
         {
@@ -113,7 +113,7 @@ namespace Tobii.QuavaRia.EyeControlOptions.PresentationLogic
         #region
 
         /// <summary>
-        /// Set by the setter above and reset only by Apply.
+        /// Set by the setter above and reset by Apply, Load and server settings changes.
         /// </summary>
         public override bool HasUnappliedChanges
         {
@@ -128,6 +128,7 @@ namespace Tobii.QuavaRia.EyeControlOptions.PresentationLogic
         {
             var serverSettings = Client.Settings.ServerSettings.GetServerSettings();
             GatherStatisticsEnabled = serverSettings.GatherStatisticsEnabled;
+            HasUnappliedChanges = false;
         }
 
         public override void Apply()
@@ -155,6 +156,7 @@ namespace Tobii.QuavaRia.EyeControlOptions.PresentationLogic
         private void ServerSettingsOnServerSettingsChanged(object sender, ServerSettingsChangedEventArgs e)
         {
             GatherStatisticsEnabled = e.ServerSettings.GatherStatisticsEnabled;
+            HasUnappliedChanges = false;
         }
 
         void LocalizedResourceManagerOnCultureChanged(object sender, CultureChangedEventArgs cultureChangedEventArgs)
