@@ -256,6 +256,10 @@ namespace Tobii.QuavaRia.EyeControlOptions.PresentationLogic
             }
             catch (QuavaRiaException)
             {
+                UnhookProfileEvents();
+                UnhookClientEvents();
+                HookClientEvents();
+                HookProfileEvents();
             }
 
             UpdateHasSettingsChanged();
@@ -411,7 +415,7 @@ namespace Tobii.QuavaRia.EyeControlOptions.PresentationLogic
             // Load the new view model for the selected application.
             LoadViewModels(false);
             OnPropertyChanged("CurrentApplication");
-            OnPropertyChanged("IsCurrentApplicationSet");
+            OnPropertyChanged("HasCurrentApplication");
         }
         #endregion
 
@@ -468,6 +472,13 @@ namespace Tobii.QuavaRia.EyeControlOptions.PresentationLogic
             if(e.ChangeType != UserProfileChangeType.Removed)
             {
                 throw new ArgumentException(@"OnServerProfileRemoved was given the changetype " + e.ChangeType);
+            }
+
+            // Execute the logic required on the UI thread.
+            if(!_userProfilesViewSource.Dispatcher.CheckAccess())
+            {
+                _userProfilesViewSource.Dispatcher.BeginInvoke((Action<object, UserProfileChangedEventArgs>)OnServerUserProfileRemoved, sender, e);
+                return;
             }
 
             // If the removed user was the current user, switch to default profile
@@ -542,6 +553,12 @@ namespace Tobii.QuavaRia.EyeControlOptions.PresentationLogic
 
         private void OnClientInteractionSettingsChanged(object sender, ClientInteractionSettingsChangedEventArgs e)
         {
+            // Execute the logic required on the UI thread.
+            if(!_applicationsViewSource.Dispatcher.CheckAccess())
+            {
+                _applicationsViewSource.Dispatcher.BeginInvoke((Action<object, ClientInteractionSettingsChangedEventArgs>)OnClientInteractionSettingsChanged, sender, e);
+                return;
+            }
             ApplicationCollection.ReloadClientForUser(e.UserProfileName, e.ClientName);
             LoadViewModels(false);
         }
