@@ -103,9 +103,10 @@ namespace Tobii.QuavaRia.EyeControlOptions.PresentationLogic
                 return;
             }
             var dockside = SystemControlWindowDockSide;
+            var hasUnappliedChanges = HasUnappliedChanges;
             BuildDockSides();
             SystemControlWindowDockSide = dockside;
-            HasUnappliedChanges = true;
+            HasUnappliedChanges = hasUnappliedChanges;
             OnPropertyChanged("SystemControlWindowPopupDelayMs");
             base.OnCurrentCultureChanged();
         }
