@@ -37,7 +37,7 @@ namespace Tobii.QuavaRia.EyeControlOptions.Utilities
 
         public string AssemblyVersion
         {
-            get { return Assembly.GetExecutingAssembly().GetName().Version.ToString(); }
+            get { return _assembly.GetName().Version.ToString(); }
         }
 
         public string AssemblyDescription
