@@ -35,6 +35,7 @@ namespace Tobii.QuavaRia.EyeControlOptions.Utilities
             : this(executeAction)
         {
             _canExecuteFunction = canExecuteFunction;
+            _alwaysReturnTrue = canExecuteFunction == null;
         }
 
         public event EventHandler CanExecuteChanged;
