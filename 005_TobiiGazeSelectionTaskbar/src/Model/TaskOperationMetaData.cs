@@ -32,10 +32,15 @@ namespace Tobii.GazeSelection.Taskbar.Model
 
         /// <summary>
         /// Equality is by task identity only: two records for the same task object are equal
-        /// whatever their durations. Null on either side is never equal, even null to null.
+        /// whatever their durations. Null equals only null.
         /// </summary>
         public static bool operator ==(TaskOperationMetaData op1, TaskOperationMetaData op2)
         {
+            if (ReferenceEquals(op1, op2))
+            {
+                return true;
+            }
+
             if (ReferenceEquals(op1, null) || ReferenceEquals(op2, null))
             {
                 return false;
