@@ -821,14 +821,21 @@ namespace Tobii.GazeSelection.Taskbar.Model
                 return;
             }
 
-            using (var reader = XmlReader.Create(LegacyTaskbarFileName))
+            try
             {
-                var serializer = new DataContractSerializer(typeof(TaskbarContentSettings));
-                var taskbarContentSettings = (TaskbarContentSettings)serializer.ReadObject(reader);
-                if (taskbarContentSettings != null)
+                using (var reader = XmlReader.Create(LegacyTaskbarFileName))
                 {
-                    taskbarContentSettings.Save(TaskbarFileName);
+                    var serializer = new DataContractSerializer(typeof(TaskbarContentSettings));
+                    var taskbarContentSettings = (TaskbarContentSettings)serializer.ReadObject(reader);
+                    if (taskbarContentSettings != null)
+                    {
+                        taskbarContentSettings.Save(TaskbarFileName);
+                    }
                 }
+            }
+            catch (SerializationException e)
+            {
+                Log.Warn("Failed to read legacy settings file " + LegacyTaskbarFileName + ", using defaults...", e);
             }
         }
 
