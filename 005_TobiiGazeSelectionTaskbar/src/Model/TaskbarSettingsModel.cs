@@ -136,6 +136,7 @@ namespace Tobii.GazeSelection.Taskbar.Model
                                    (firstActivationTimeout - TypingDelayMinValue)/(TypingDelayMaxValue - TypingDelayMinValue) + 1, 1.3);
 
             KeyboardLanguageFilePath = settingsStore.GetValueOrDefault(GazeSelectionSettings.KeyboardLanguageFilePath);
+            KeyboardToPredictionLanguageMapping = settingsStore.GetValueOrDefault(GazeSelectionSettings.KeyboardLanguageToWordPredictionLanguageMapping);
 
             MaximizeExpandableTasks = settingsStore.GetValueOrDefault(GazeSelectionSettings.MaximizeExpandableTasks);
         }
