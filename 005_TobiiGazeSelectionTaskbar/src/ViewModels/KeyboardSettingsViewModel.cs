@@ -392,14 +392,17 @@ namespace Tobii.GazeSelection.Taskbar.ViewModels
             {
                 case KeyboardSize.Small:
                     IsSmallEnabled = true;
+                    IsLargeEnabled = false;
                     break;
                 case KeyboardSize.Large:
                     IsLargeEnabled = true;
+                    IsSmallEnabled = false;
                     break;
                 // Any size other than Small shows as Large. Only the flag is set here;
                 // KeyboardSize keeps the model's value.
                 default:
                     IsLargeEnabled = true;
+                    IsSmallEnabled = false;
                     break;
             }
         }
