@@ -33,6 +33,7 @@ namespace Tobii.GazeSelection.Taskbar.ViewModels
             SaveCommand = new DelegateCommand(() =>
             {
                 CopySettingsToModel();
+                ReleaseSubscriptions();
                 if (Done != null)
                 {
                     Done.Invoke(this, new TaskbarSettingsDoneEventArgs(true));
@@ -41,6 +42,7 @@ namespace Tobii.GazeSelection.Taskbar.ViewModels
 
             CancelCommand = new DelegateCommand(() =>
             {
+                ReleaseSubscriptions();
                 if (Done != null)
                 {
                     Done.Invoke(this, new TaskbarSettingsDoneEventArgs(false));
@@ -95,6 +97,12 @@ namespace Tobii.GazeSelection.Taskbar.ViewModels
         {
             // When a switch is used, typing speed cannot be edited.
             KeyboardSettings.IsTypingSpeedEnabled = !args.UseSwitch;
+        }
+
+        private void ReleaseSubscriptions()
+        {
+            DisplayAreaProvider.DisplayAreaChanged -= DisplayAreaProviderOnDisplayAreaChanged;
+            _taskbarSettingsModel.ActivationMethodChanged -= OnActivationMethodChanged;
         }
     }
 }
