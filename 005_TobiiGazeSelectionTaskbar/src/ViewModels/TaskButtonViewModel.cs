@@ -520,7 +520,15 @@ namespace Tobii.GazeSelection.Taskbar.ViewModels
             // Redundant after the two setters only when a value changed; on first call with
             // default zero values the setters skip, so this call guarantees padding is computed.
             CalculateTaskbarTaskGazePadding(DockSide, TaskbarWidth);
-            SettingsStore.Instance.RegisterSettingsChangedListener(GazeSelectionSettings.TaskbarWidth, (o, e) => TaskbarWidth = e.NewValue);
+            var weakSelf = new WeakReference<TaskButtonViewModel>(this);
+            SettingsStore.Instance.RegisterSettingsChangedListener(GazeSelectionSettings.TaskbarWidth, (o, e) =>
+            {
+                TaskButtonViewModel self;
+                if (weakSelf.TryGetTarget(out self))
+                {
+                    self.TaskbarWidth = e.NewValue;
+                }
+            });
         }
 
         private void CalculateTaskbarTaskGazePadding(TaskbarDockSide dockSide, int taskbarWidth)
