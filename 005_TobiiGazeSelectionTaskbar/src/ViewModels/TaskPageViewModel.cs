@@ -164,7 +164,7 @@ namespace Tobii.GazeSelection.Taskbar.ViewModels
 
                 // For example, 1200 available with 4 normal and 2 expandable buttons gives 1200 /
                 // (4 + 6) = 120 for normal and 360 for expandable.
-                var maximumNormalButtonHeight = screenHeight / (numNormalTasks + numExtendableTasks * 3.0);
+                var maximumNormalButtonHeight = screenHeight / Math.Max( numNormalTasks + numExtendableTasks * 3.0, 1 );
 
                 var maximumExpandableButtonHeight = maximumNormalButtonHeight * 3.0;
                 // For example, 800 with 4 normal and 2 expandable gives 80. Normal buttons then
@@ -196,7 +196,7 @@ namespace Tobii.GazeSelection.Taskbar.ViewModels
                 var numTasks = _taskButtons.Count( taskButton => taskButton.IsTaskEnabled );
                 // For example, 900 over 6 buttons gives 150, while 900 over 12 gives 75, which is
                 // raised to 100.
-                var height = screenHeight / numTasks;
+                var height = screenHeight / Math.Max( numTasks, 1 );
                 if( height < 100.0 )
                 {
                     height = 100.0;
