@@ -41,11 +41,7 @@ namespace Tobii.GazeSelection.Taskbar.Views.BarWindows
         private VisibilityChangeEventArgs _scheduledVisibilityChangeCompletedEvent;
         private AnimationClock _currentAnimationClock;
 
-        /// <summary>
-        /// Instance field rather than the usual static one, so it is registered once per window; a
-        /// second window of this class would register the same name on the same owner type.
-        /// </summary>
-        internal readonly DependencyProperty KeyboardDockSideProperty = DependencyProperty.Register(
+        internal static readonly DependencyProperty KeyboardDockSideProperty = DependencyProperty.Register(
             "KeyboardDockSide",
             typeof(KeyboardDockSide),
             typeof(DockedTaskbarWindow),
@@ -139,6 +135,17 @@ namespace Tobii.GazeSelection.Taskbar.Views.BarWindows
         public override void HideDockWindow(bool showTheShowWindow)
         {
             ShowTheShowWindowOnHide = showTheShowWindow;
+
+            // A hide during a side change ends the change at once: the window is hidden without
+            // its pan out and then takes the new side, as a hidden window does.
+            if (IsDockSideChanging)
+            {
+                AbortAnimation();
+                IsDockSideChanging = false;
+                base.HideDockWindow(showTheShowWindow);
+                base.SetDockSide(_scheduledDockSideChange.NewValue);
+                return;
+            }
 
             lock (_animationLock)
             {
