@@ -239,11 +239,11 @@ namespace Tobii.GazeSelection.Taskbar.Views.BarWindows
             Task.Delay(delay)
                 .ContinueWith(task => Window.Dispatcher.Invoke(() =>
                 {
-                    // The right-side position uses the old Window.Width, read before _width is
+                    // The right-side position uses _width, the same width that is
                     // applied on the next line.
                     var side = Window.DockSide == TaskbarDockSide.Left
                                    ? DisplayAreaProvider.DiuLeft
-                                   : DisplayAreaProvider.DiuLeft + DisplayAreaProvider.DiuWidth - Window.Width;
+                                   : DisplayAreaProvider.DiuLeft + DisplayAreaProvider.DiuWidth - _width;
 
                     Window.Width = _width;
                     Window.Left = side;
