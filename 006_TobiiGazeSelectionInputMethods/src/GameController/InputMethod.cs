@@ -141,9 +141,12 @@ namespace Tobii.GazeSelection.InputMethods.GameController
         /// </summary>
         protected virtual void AddClickHandler(EventHandler<InputDeviceEventArgs> handler)
         {
-            if (!_clickHandlers.Contains(handler))
+            lock (_clickHandlers)
             {
-                _clickHandlers.Add(handler);
+                if (!_clickHandlers.Contains(handler))
+                {
+                    _clickHandlers.Add(handler);
+                }
             }
         }
 
@@ -152,9 +155,12 @@ namespace Tobii.GazeSelection.InputMethods.GameController
         /// </summary>
         protected virtual void RemoveClickHandler(EventHandler<InputDeviceEventArgs> handler)
         {
-            if (_clickHandlers.Contains(handler))
+            lock (_clickHandlers)
             {
-                _clickHandlers.Remove(handler);
+                if (_clickHandlers.Contains(handler))
+                {
+                    _clickHandlers.Remove(handler);
+                }
             }
         }
 
@@ -163,9 +169,13 @@ namespace Tobii.GazeSelection.InputMethods.GameController
         /// </summary>
         protected virtual void OnClick(InputDeviceEventArgs e)
         {
-            // Handlers must not add or remove click handlers inside this loop; modifying the list
-            // during enumeration throws InvalidOperationException.
-            foreach (var handler in _clickHandlers)
+            List<EventHandler<InputDeviceEventArgs>> handlers;
+            lock (_clickHandlers)
+            {
+                handlers = new List<EventHandler<InputDeviceEventArgs>>(_clickHandlers);
+            }
+
+            foreach (var handler in handlers)
             {
                 if (handler != null)
                 {
@@ -207,7 +217,13 @@ namespace Tobii.GazeSelection.InputMethods.GameController
         {
             // Moves go to the same click handlers, on the raising thread rather than Context;
             // handlers tell them apart by Trigger.
-            foreach (var handler in _clickHandlers)
+            List<EventHandler<InputDeviceEventArgs>> handlers;
+            lock (_clickHandlers)
+            {
+                handlers = new List<EventHandler<InputDeviceEventArgs>>(_clickHandlers);
+            }
+
+            foreach (var handler in handlers)
             {
                 if (handler != null)
                 {
