@@ -35,14 +35,18 @@ namespace Tobii.GazeSelection.InputMethods.GameController.Switch
         public bool Enabled { get; set; }
 
         /// <summary>
-        /// Every call registers the hooks again; calling this repeatedly can leave duplicate hook
-        /// registrations.
+        /// The hooks are registered only when no handler is stored yet; later calls just replace
+        /// the stored handler.
         /// </summary>
         public void AddEventHandler(EventHandler<InputDeviceEventArgs> handler)
         {
+            bool hooksRegistered = _registeredHandlers.ContainsKey(_triggerKey);
             _registeredHandlers[_triggerKey] = handler;
-            _lowLevelHooksWrapper.RegisterKeyEventHandler(_triggerKey, KeyMessage.KeyUp, false, KeyUpEventHandler);
-            _lowLevelHooksWrapper.RegisterKeyEventHandler(_triggerKey, KeyMessage.KeyDown, false, KeyDownEventHandler);
+            if (!hooksRegistered)
+            {
+                _lowLevelHooksWrapper.RegisterKeyEventHandler(_triggerKey, KeyMessage.KeyUp, false, KeyUpEventHandler);
+                _lowLevelHooksWrapper.RegisterKeyEventHandler(_triggerKey, KeyMessage.KeyDown, false, KeyDownEventHandler);
+            }
         }
 
         public void RemoveEventHandler(EventHandler<InputDeviceEventArgs> handler)
