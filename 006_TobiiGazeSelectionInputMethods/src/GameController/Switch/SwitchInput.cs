@@ -20,6 +20,8 @@ namespace Tobii.GazeSelection.InputMethods.GameController.Switch
 
         private readonly IInputManager _inputManager;
 
+        private readonly MessageWindow _messageWindow;
+
         private readonly IUsbDeviceMonitor _usbDeviceMonitor;
 
         private readonly DispatcherTimer _usbDeviceStatusChangedTimer;
@@ -34,7 +36,8 @@ namespace Tobii.GazeSelection.InputMethods.GameController.Switch
             _usbDeviceStatusChangedTimer.Interval = TimeSpan.FromMilliseconds(500);
 
             _inputManager = inputManager;
-            _usbDeviceMonitor = new UsbDeviceMonitor(new MessageWindow());
+            _messageWindow = new MessageWindow();
+            _usbDeviceMonitor = new UsbDeviceMonitor(_messageWindow);
 
             InitDetectionOfNewUsbDevices();
             // Devices already attached are loaded at start, because the monitor reports only later
@@ -66,6 +69,15 @@ namespace Tobii.GazeSelection.InputMethods.GameController.Switch
             {
                 _usbDeviceMonitor.IsEnabled = false;
                 _usbDeviceMonitor.DeviceStatusChanged -= OnUsbDeviceStatusChanged;
+                _usbDeviceStatusChangedTimer.Stop();
+                _usbDeviceStatusChangedTimer.Tick -= UsbDeviceStatusChangedCallback;
+                var disposableMonitor = _usbDeviceMonitor as IDisposable;
+                if (disposableMonitor != null)
+                {
+                    disposableMonitor.Dispose();
+                }
+
+                _messageWindow.Dispose();
             }
         }
 
