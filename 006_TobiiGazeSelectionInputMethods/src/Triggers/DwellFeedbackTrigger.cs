@@ -133,8 +133,8 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
         }
 
         /// <summary>
-        /// Unhooks every handler the constructor attached. Coordinate events are detached only by
-        /// removing the last subscriber or by a full dwell.
+        /// Unhooks every handler the constructor attached, and the coordinate handler if it is
+        /// still attached.
         /// </summary>
         protected override void Dispose(bool disposeManaged)
         {
@@ -156,6 +156,11 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
                 {
                     _eyeTrackedScreenProvider.EyeTrackedScreenChanged -= EyeTrackedScreenProviderOnEyeTrackedScreenChanged;
                     _eyeTrackedScreenProvider.DisplaySizeChanged -= EyeTrackedScreenProviderOnDisplaySizeChanged;
+                }
+
+                if (_coordinateProvider != null)
+                {
+                    _coordinateProvider.CoordinateChanged -= CoordinateProviderOnCoordinateChanged;
                 }
 
                 if (_dwellClick != null)
@@ -213,12 +218,13 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
         private void NotifyActivationIsPerformed()
         {
             StopActivationProcess();
+            var dwellPoint = _latestPoint;
 
             Task.Delay(DelayBeforeFeedbackIsHiddenInMs).ContinueWith(_ =>
             {
-                // _latestPoint is read when the delayed action runs, not when the dwell completed.
+                // The point is taken when the dwell completed, not when the delayed action runs.
                 // It is converted from pixels to DIUs for subscribers.
-                _dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => _triggered.Raise(this, new TriggeredEventArgs(new PixelPoint(_latestPoint).ToDiuPoint()))));
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => _triggered.Raise(this, new TriggeredEventArgs(new PixelPoint(dwellPoint).ToDiuPoint()))));
             });
         }
 
