@@ -105,6 +105,7 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
         {
             if (disposeManaged)
             {
+                _gazeDataProvider.GazeDataChanged -= GazeDataChangedHandler;
                 _gazeDataQueueLock.Dispose();
             }
         }
