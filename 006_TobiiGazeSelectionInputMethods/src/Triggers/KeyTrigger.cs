@@ -8,15 +8,17 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
 {
     /// <summary>
     /// Fires Triggered with Nil whenever the given key goes down on the target element, including
-    /// auto-repeat key-downs. The handler on the element is never removed.
+    /// auto-repeat key-downs. The handler on the element is removed when the trigger is disposed.
     /// </summary>
     public class KeyTrigger : DisposableBase, ITrigger
     {
         private readonly Key _key;
+        private readonly IInputElement _targetElement;
 
         public KeyTrigger(IInputElement targetElement, Key key)
         {
             _key = key;
+            _targetElement = targetElement;
             targetElement.KeyDown += KeyDown;
         }
 
@@ -24,6 +26,10 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
 
         protected override void Dispose(bool disposeManaged)
         {
+            if (disposeManaged)
+            {
+                _targetElement.KeyDown -= KeyDown;
+            }
         }
 
         private void KeyDown(object sender, KeyEventArgs e)
