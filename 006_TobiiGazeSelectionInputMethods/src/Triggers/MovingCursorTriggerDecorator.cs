@@ -31,6 +31,7 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
 		private readonly ITrigger _trigger;
 		private readonly Dispatcher _dispatcher;
 		private readonly MouseCursor _mouseCursor;
+		private readonly ILowLevelHooksWrapper _lowLevelHooksWrapper;
 		private TransparentCursor _transparentCursor;
 		private EventHandler<TriggeredEventArgs> _triggered;
 		private KalmanFilter _kalmanFilter;
@@ -74,13 +75,19 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
 			_transparentCursor = new TransparentCursor();
 			_kalmanFilter = new KalmanFilter();
 			_mouseCursor = new MouseCursor();
+			_lowLevelHooksWrapper = lowLevelHooksWrapper;
 
 			lowLevelHooksWrapper.MouseOverrideActiveChanged += LowLevelHooksWrapperOnMouseOverrideActiveChanged;
 			UpdateFilterContextAndCursorSettings();
 			// Any screen or display-size change rebuilds the filter and pixel scaling so smoothing
 			// is not carried across different screen geometry.
-			eyeTrackedScreenProvider.EyeTrackedScreenChanged += (sender, args) => UpdateFilterContextAndCursorSettings();
-			eyeTrackedScreenProvider.DisplaySizeChanged += (sender, args) => UpdateFilterContextAndCursorSettings();
+			eyeTrackedScreenProvider.EyeTrackedScreenChanged += EyeTrackedScreenProviderOnScreenChanged;
+			eyeTrackedScreenProvider.DisplaySizeChanged += EyeTrackedScreenProviderOnScreenChanged;
+		}
+
+		private void EyeTrackedScreenProviderOnScreenChanged(object sender, EventArgs args)
+		{
+			UpdateFilterContextAndCursorSettings();
 		}
 
 		///<inheritdoc/>
@@ -117,10 +124,20 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
 				return;
 			}
 
+			_lowLevelHooksWrapper.MouseOverrideActiveChanged -= LowLevelHooksWrapperOnMouseOverrideActiveChanged;
+			_eyeTrackedScreenProvider.EyeTrackedScreenChanged -= EyeTrackedScreenProviderOnScreenChanged;
+			_eyeTrackedScreenProvider.DisplaySizeChanged -= EyeTrackedScreenProviderOnScreenChanged;
+
 			if (_transparentCursor != null)
 			{
 				_transparentCursor.Dispose();
 				_transparentCursor = null;
+			}
+
+			// Stopped after the cursor is released, so disposing leaves the system cursor as it is.
+			if (_triggered != null)
+			{
+				StopMovementProcess();
 			}
 		}
 
@@ -149,7 +166,10 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
 				_trigger.Triggered-= TriggeredHandler;
 			}
 
-			_transparentCursor.OverrideDefaultCursor();
+			if (_transparentCursor != null)
+			{
+				_transparentCursor.OverrideDefaultCursor();
+			}
 		}
 
 		private void NotifyActivationIsPerformed()
