@@ -42,11 +42,11 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
             _resetTrigger = resetTrigger;
             _timestamp = dateTimeProvider.CurrentTime;
 
+            _internalState = new InternalState();
             _changeStrategyTimer.Elapsed += OnChangeStrategyTimerElapsed;
             _switchInput.AddEventHandler(OnSwitchAdapterStateChanged);
             // The switch is enabled only after the handler is attached, so no early press is lost.
             _switchInput.Enabled = true;
-            _internalState = new InternalState();
         }
 
         public event EventHandler<TriggeredEventArgs> Triggered;
@@ -59,6 +59,8 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
                 _switchInput.RemoveEventHandler(OnSwitchAdapterStateChanged);
                 _changeStrategyTimer.Elapsed -= OnChangeStrategyTimerElapsed;
                 _resetTrigger.Triggered -= ResetTriggeredHandler;
+                _zoomStartedTrigger.Triggered -= ZoomStartedTriggeredHandler;
+                _timerTrigger.Triggered -= OnTimerTriggered;
             }
         }
 
@@ -101,6 +103,7 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
                 // ActivationStart would never be reached without a reset.
                 if (_internalState.Is(WaitingFor.SelectionDone) && args.Trigger == InputDeviceEvent.ButtonDown)
                 {
+                    _resetTrigger.Triggered -= ResetTriggeredHandler;
                     _internalState.SetTo(WaitingFor.ActivationStart);
                 }
                 UpdateInternalState(sender, args);
@@ -172,6 +175,7 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
                 }
                 else if (_internalState.Is(WaitingFor.SelectionDone))
                 {
+                    _resetTrigger.Triggered -= ResetTriggeredHandler;
                     _internalState.SetTo(WaitingFor.TimerTick);
                     _timerTrigger.Triggered += OnTimerTriggered;
                 }
