@@ -57,9 +57,9 @@ namespace Tobii.GazeSelection.InputMethods.Triggers
 
         private void OnSwitchStateChanged(object sender, InputDeviceEventArgs args)
         {
-            // Only None is filtered here; ButtonDown, ButtonUp and any other trigger value all
-            // reach OnTriggered.
-            if (args.Trigger == InputDeviceEvent.None)
+            // Only ButtonUp reaches OnTriggered; None, ButtonDown and any other trigger value are
+            // filtered here.
+            if (args.Trigger != InputDeviceEvent.ButtonUp)
             {
                 return;
             }
