@@ -247,14 +247,17 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Exports
                 _settingsStore.UnregisterSettingsChangedListener<double>(GazeSelectionSettings.HighPrecisionScalingVelocity, HighPrecisionScalingVelocitySettingChangedHandler);
                 _settingsStore.UnregisterSettingsChangedListener<TaskbarDockSide>(GazeSelectionSettings.TaskbarDockSide, TaskbarDockSideSettingChangedHandler);
                 _settingsStore.UnregisterSettingsChangedListener<KeyboardDockSide>(GazeSelectionSettings.KeyboardDockside, KeyboardDocksideSettingChangedHandler);
+                _taskbarVisibilityMonitor.TaskbarVisibilityChanged -= OnTaskbarVisibilityChanged;
 
                 _standardTransformationCalculator.Dispose();
                 _highPrecisionTransformationCalculator.Dispose();
 
                 StandardZoomSelectionMethod.Dispose();
                 StandardZoomSelectionMethodWithoutClickMarker.Dispose();
+                StandardZoomSelectionMethodWithConfirmation.Dispose();
                 HighPrecisionZoomSelectionMethod.Dispose();
                 HighPrecisionZoomSelectionMethodWithoutClickMarker.Dispose();
+                HighPrecisionZoomSelectionMethodWithConfirmation.Dispose();
 
                 if (StandardZoomSelectionMethod != null)
                 {
