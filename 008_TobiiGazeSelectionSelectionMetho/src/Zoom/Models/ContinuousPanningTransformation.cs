@@ -175,8 +175,8 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Models
             }
             if (currentTime == _transformationStartTime)
             {
-                // At the start instant the center jumps straight to the gaze instead of panning.
-                _panningTransformationTarget = target;
+                // At the start instant the center stays at the middle of the zoom window.
+                _panningTransformationTarget = _initialTransformationCenter;
             }
             else
             {
