@@ -90,6 +90,7 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Models
             // Timestamps and points are cleared together so that their indices stay aligned.
             _timeToRelativeTimeConverter.ClearData();
             _dataPoints.Clear();
+            _smoothPursuitCalculator = null;
         }
 
         /// <summary>
