@@ -19,6 +19,8 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Models
 
 	    public DiuPoint GetCorrectedCoordinate(DateTime timestamp, double scalingFactor, DiuPoint scalingCenter)
         {
+            if (scalingFactor == _scalingFactorAtStartTime)
+                return GetCoordinateWithoutCorrection(timestamp, scalingFactor, scalingCenter);
             var startCoordinate = _interpolator.GetInterpolatedPoint(_startTime);
             var currentCoordinate = _interpolator.GetInterpolatedPoint(timestamp);
 
@@ -26,8 +28,7 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Models
 			// factor to the current one.
 			var zoomedStartCoordinate = scalingCenter + scalingFactor * (startCoordinate - scalingCenter) / _scalingFactorAtStartTime;
 
-            // Dividing by the factor growth scales the drift per unit of zoom. When the factor
-            // equals the start factor, the divisor is zero.
+            // Dividing by the factor growth scales the drift per unit of zoom.
             var correctionVector = (currentCoordinate - zoomedStartCoordinate) / (scalingFactor - _scalingFactorAtStartTime);
             var correctedSelectionPoint = currentCoordinate + correctionVector;
 
