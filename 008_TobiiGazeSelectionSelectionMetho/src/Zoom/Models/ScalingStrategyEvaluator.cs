@@ -127,18 +127,18 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Models
                     var coordinatesIfCallibrationLine =
                         (averageCoordinate - _startPoint) * 1.5; // 1.5 is based on median looking angle in callibration
 
-                    // TimeSpan.Seconds is only the whole-seconds component, so 0.5 s counts as 0
-                    // and the factor is 1.
-                    var estimatedScalingFactorAfterEvaluation = timeFromStart.Seconds * ScalingVelocity + 1;
-                    var estimatedScalingFactorAfterScaling = ScalingDuration.Seconds * ScalingVelocity + 1;
+                    // TimeSpan.TotalSeconds includes the fractional part, so 0.5 s gives a
+                    // factor of 2.
+                    var estimatedScalingFactorAfterEvaluation = timeFromStart.TotalSeconds * ScalingVelocity + 1;
+                    var estimatedScalingFactorAfterScaling = ScalingDuration.TotalSeconds * ScalingVelocity + 1;
 
                     var vectorEstimatedAfterEvaluation = coordinatesIfCallibrationLine / estimatedScalingFactorAfterEvaluation;
 
                     var vectorEstimatedAfterScaling = vectorEstimatedAfterEvaluation * estimatedScalingFactorAfterScaling;
 
                     // Example: a start point of 100 and an average of 120 give 30. After
-                    // evaluation this is 30/1 = 30, and after scaling 30*3 = 90, so the estimate
-                    // is 100 + 90 + 30 = 220.
+                    // evaluation this is 30/2 = 15, and after scaling 15*3 = 45, so the estimate
+                    // is 100 + 45 + 15 = 160.
                     var estimatedPositionAfterScaling = _startPoint + vectorEstimatedAfterScaling + vectorEstimatedAfterEvaluation;
 
                     var window = _bounds.ZoomWindowBounds;
