@@ -113,7 +113,8 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Models
 
                 // If a confirmation step was still open at disposal, this gives the feedback
                 // window parent back to whatever held it before the zoom borrowed it.
-                if (_context.RegionInteractionUiAccessPoint != null)
+                if (_context.RegionInteractionUiAccessPoint != null
+                    && _context.RegionInteractionUiAccessPoint.RegionInteractionFeedbackWindowParent == _backgroundSurface)
                 {
                     _context.RegionInteractionUiAccessPoint.RegionInteractionFeedbackWindowParent = _regionInteractionFeedbackParent;
                 }
@@ -179,7 +180,8 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Models
         /// </summary>
         private void CloseZoom()
         {
-            if (_context.RegionInteractionUiAccessPoint != null)
+            if (_context.RegionInteractionUiAccessPoint != null
+                && _context.RegionInteractionUiAccessPoint.RegionInteractionFeedbackWindowParent == _backgroundSurface)
             {
                 _context.RegionInteractionUiAccessPoint.RegionInteractionFeedbackWindowParent = _regionInteractionFeedbackParent;
             }
@@ -260,8 +262,11 @@ namespace Tobii.GazeSelection.SelectionMethods.Zoom.Models
         {
             if (_dispatcher.CheckAccess())
             {
-				// The marker is drawn here regardless of ShouldShowClickMarker.
-				_clickMarker.Mark(eventArgs.SelectionPoint);
+				// The marker is drawn here only when ShouldShowClickMarker is set.
+				if (this.ShouldShowClickMarker)
+				{
+					_clickMarker.Mark(eventArgs.SelectionPoint);
+				}
                 this.CloseConfirmationZoomWindow();
             }
             else
