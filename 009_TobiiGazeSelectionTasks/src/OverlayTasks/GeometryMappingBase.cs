@@ -328,6 +328,11 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
             // call, whatever the value of disposeManaged.
             base.Dispose(disposeManaged);
 
+            if (disposeManaged && this._displayAreaProvider != null)
+            {
+                this._displayAreaProvider.DisplayAreaChanged -= this.DisplayAreaProviderOnDisplayAreaChanged;
+            }
+
             if (this._tabletModeListener != null)
             {
                 this._tabletModeListener.Dispose();
