@@ -86,11 +86,13 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
 
         private void OnEnterStartState(object obj)
         {
-            // A task is already running, so re-entering the start state does not start a second
-            // one or subscribe its handlers twice.
+            // A task left over from an earlier visit is cancelled and detached, so re-entering the
+            // start state does not run two tasks or subscribe its handlers twice.
             if (_currentSelectedTask != null)
             {
-                return;
+                UnsubscribeFromEvents();
+                this._currentSelectedTask.CancelTask();
+                this._currentSelectedTask = null;
             }
 
             DiuPoint downPoint;
