@@ -105,16 +105,18 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks.SnapOrCloseApp
         {
             if (_window != null)
             {
-                // Close must run on the window's own thread; from another thread it queues itself
-                // there and returns right away.
-                if (_window.Dispatcher.CheckAccess())
+                var window = _window;
+                _window = null;
+
+                // Close must run on the window's own thread; from another thread the close is queued
+                // there and this returns right away.
+                if (window.Dispatcher.CheckAccess())
                 {
-                    _window.Close();
-                    _window = null;
+                    window.Close();
                 }
                 else
                 {
-                    _window.Dispatcher.BeginInvoke(new Action(CloseAndThrowAwayWindow));
+                    window.Dispatcher.BeginInvoke(new Action(window.Close));
                 }
             }
         }
