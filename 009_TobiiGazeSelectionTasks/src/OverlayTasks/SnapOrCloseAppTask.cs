@@ -226,6 +226,19 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
                     {
                         _tabletModeListener.Dispose();
                     }
+                    _stateLock.EnterWriteLock();
+                    try
+                    {
+                        if (_isPerformingTask)
+                        {
+                            UnhookEventListeners();
+                            _isPerformingTask = false;
+                        }
+                    }
+                    finally
+                    {
+                        _stateLock.ExitWriteLock();
+                    }
                     _stateLock.Dispose();
                 }
             }
@@ -355,6 +368,18 @@ namespace Tobii.GazeSelection.Tasks.OverlayTasks
             // can still end it.
             if (!_targetAreaFacade.CanComplete)
             {
+                _stateLock.EnterReadLock();
+                try
+                {
+                    if (_isPerformingTask)
+                    {
+                        _coordinateProvider.CoordinateChanged += CoordinateChangedHandler;
+                    }
+                }
+                finally
+                {
+                    _stateLock.ExitReadLock();
+                }
                 return;
             }
 
