@@ -72,8 +72,13 @@ namespace Tobii.GazeSelection.Tasks.Scroll
             uint processId;
             NativeMethods.GetWindowThreadProcessId(window, out processId);
 
-            // If GetWindowThreadProcessId fails the id is 0, and the lookup fails in
-            // GetProcessById.
+            // If GetWindowThreadProcessId fails the id is 0, which would name the Idle process,
+            // so the lookup fails here as it does in GetProcessById.
+            if (processId == 0)
+            {
+                throw new ArgumentException("Could not get process id from window");
+            }
+
             return Process.GetProcessById((int)processId);
         }
 
