@@ -246,6 +246,11 @@ namespace Tobii.GazeSelection.Tasks.Scroll
                 scrollableWidth,
                 this._displayAreaProvider.DiuHeight);
 
+            if (this._scrollMethod != null)
+            {
+                this._scrollMethod.Dispose();
+            }
+
             this._scrollMethod = new ScrollMethod(
                 this._coordinateProvider, 
                 this._userInteraction, 
@@ -376,6 +381,9 @@ namespace Tobii.GazeSelection.Tasks.Scroll
         {
             if (disposeManaged)
             {
+                this._overlayDisplayTimer.Stop();
+                this._overlayDisplayTimer.Tick -= this.OverlayDisplayTimerTickHandler;
+
                 // Nulled after disposing so a second Dispose does nothing.
                 if (this._transparentCursor != null)
                 {
@@ -424,19 +432,19 @@ namespace Tobii.GazeSelection.Tasks.Scroll
             var changedStartScrollPoint = false;
             double startScrollPointX;
 
-            // The bounds are measured from 0 and use the display size only, without DiuLeft or
-            // DiuTop.
-            if (this.StartScrollPoint.X < forbiddenMargin)
+            // The bounds are measured from the display's DiuLeft and DiuTop edges and use the
+            // display size.
+            if (this.StartScrollPoint.X < this._displayAreaProvider.DiuLeft + forbiddenMargin)
             {
                 changedStartScrollPoint = true;
-                startScrollPointX = forbiddenMargin;
+                startScrollPointX = this._displayAreaProvider.DiuLeft + forbiddenMargin;
             }
-            else if (this.StartScrollPoint.X > this._displayAreaProvider.DiuWidth - forbiddenMargin)
+            else if (this.StartScrollPoint.X > this._displayAreaProvider.DiuLeft + this._displayAreaProvider.DiuWidth - forbiddenMargin)
             {
                 changedStartScrollPoint = true;
                 // When clamped to the far edge the value is cut to a whole DIU; when clamped to
                 // the near edge it is not.
-                startScrollPointX = (int)(this._displayAreaProvider.DiuWidth - forbiddenMargin);
+                startScrollPointX = (int)(this._displayAreaProvider.DiuLeft + this._displayAreaProvider.DiuWidth - forbiddenMargin);
             }
             else
             {
@@ -445,15 +453,15 @@ namespace Tobii.GazeSelection.Tasks.Scroll
 
             double startScrollPointY;
 
-            if (this.StartScrollPoint.Y < forbiddenMargin)
+            if (this.StartScrollPoint.Y < this._displayAreaProvider.DiuTop + forbiddenMargin)
             {
                 changedStartScrollPoint = true;
-                startScrollPointY = forbiddenMargin;
+                startScrollPointY = this._displayAreaProvider.DiuTop + forbiddenMargin;
             }
-            else if (this.StartScrollPoint.Y > this._displayAreaProvider.DiuHeight - forbiddenMargin)
+            else if (this.StartScrollPoint.Y > this._displayAreaProvider.DiuTop + this._displayAreaProvider.DiuHeight - forbiddenMargin)
             {
                 changedStartScrollPoint = true;
-                startScrollPointY = (int)(this._displayAreaProvider.DiuHeight - forbiddenMargin);
+                startScrollPointY = (int)(this._displayAreaProvider.DiuTop + this._displayAreaProvider.DiuHeight - forbiddenMargin);
             }
             else
             {
