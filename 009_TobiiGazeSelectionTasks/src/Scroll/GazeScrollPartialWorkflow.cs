@@ -26,6 +26,7 @@ namespace Tobii.GazeSelection.Tasks.Scroll
         private readonly ManualTrigger<object> _intermediateSuccessTrigger;
         private readonly ManualTrigger<object> _intermediateFailureTrigger;
         private readonly ManualTrigger _manualGotoEndTrigger;
+        private readonly INotifyWorkflowChanged _workflowChangeNotifier;
 
         [ImportingConstructor]        
         public GazeScrollPartialWorkflow(
@@ -87,6 +88,7 @@ namespace Tobii.GazeSelection.Tasks.Scroll
 
             // When the current workflow is about to change, scrolling is ended through the success
             // path, so the overlay is closed and the scroll stopped.
+            this._workflowChangeNotifier = workflowChangeNotifier;
             workflowChangeNotifier.CurrentWorkflowChanging += CurrentWorkflowChangingHandler;
 
             this._manualGotoEndTrigger = new ManualTrigger();
@@ -164,6 +166,7 @@ namespace Tobii.GazeSelection.Tasks.Scroll
         {
             if (disposeManaged)
             {
+                this._workflowChangeNotifier.CurrentWorkflowChanging -= CurrentWorkflowChangingHandler;
                 ((IDisposable)this._coordinateProvider).Dispose();
                 this._gazeScroll.Dispose();
             }
