@@ -119,11 +119,12 @@ namespace Tobii.GazeSelection.Tasks.Scroll
             }
 
             // The scroll runs on a pool thread, so calls from successive samples may overlap or
-            // finish out of order. The current direction is read when the task runs, not when it
-            // is queued.
+            // finish out of order. The current direction is read when the task is queued, not when
+            // it runs.
+            var isHorizontal = _currentDirection == ScrollDirection.Horizontal;
             Task.Run(() =>
                 {
-                    _userInteraction.Scroll(StartScrollPoint, scrollDelta, _currentDirection == ScrollDirection.Horizontal);
+                    _userInteraction.Scroll(StartScrollPoint, scrollDelta, isHorizontal);
                 });
         }
 
