@@ -87,6 +87,7 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.View
 
         private const int PopulateTimerGracePeriodInMilliseconds = 50;
         private readonly DispatcherTimer _populateTimer;
+        private IDisplayAreaProvider _subscribedDisplayAreaProvider;
 
         public event EventHandler<ShortcutActivatedEventArgs> ShortcutActivated;
         public event EventHandler PanelReady;
@@ -96,7 +97,19 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.View
             InitializeComponent();
             // DisplayAreaProvider must be set by the time the control loads. A display change
             // restarts the same debounce as a property change.
-            Loaded += (sender, args) => DisplayAreaProvider.DisplayAreaChanged += (o, eventArgs) => DisplayChanged();
+            Loaded += (sender, args) =>
+                {
+                    _subscribedDisplayAreaProvider = DisplayAreaProvider;
+                    _subscribedDisplayAreaProvider.DisplayAreaChanged += OnDisplayAreaChanged;
+                };
+            Unloaded += (sender, args) =>
+                {
+                    if (_subscribedDisplayAreaProvider != null)
+                    {
+                        _subscribedDisplayAreaProvider.DisplayAreaChanged -= OnDisplayAreaChanged;
+                        _subscribedDisplayAreaProvider = null;
+                    }
+                };
             // A single timer is shared by property changes and display changes, so both coalesce
             // into one rebuild.
             _populateTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(PopulateTimerGracePeriodInMilliseconds) };
@@ -203,8 +216,8 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.View
         }
 
         /// <summary>
-        /// This clears the gaze flag on buttons found directly in the container or one grid level
-        /// down, then turns off GazeEnabled for the panel.
+        /// This clears the gaze flag on buttons found directly in the container or up to two grid
+        /// levels down, then turns off GazeEnabled for the panel.
         /// </summary>
         internal void DisableGaze()
         {
@@ -225,6 +238,19 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.View
                         if (shortcutButton != null)
                         {
                             WpfRegionProperties.SetHasGaze(shortcutButton, false);
+                        }
+
+                        var innerPanel = shortcutPanelObject as Grid;
+                        if (innerPanel != null)
+                        {
+                            foreach (var innerPanelObject in innerPanel.Children)
+                            {
+                                shortcutButton = innerPanelObject as ShortcutButton;
+                                if (shortcutButton != null)
+                                {
+                                    WpfRegionProperties.SetHasGaze(shortcutButton, false);
+                                }
+                            }
                         }
                     }
                 }
@@ -250,6 +276,11 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.View
             // to a single Populate.
             shortcutsPanel._populateTimer.Stop();
             shortcutsPanel._populateTimer.Start();
+        }
+
+        private void OnDisplayAreaChanged(object sender, EventArgs eventArgs)
+        {
+            DisplayChanged();
         }
 
         private void DisplayChanged()
