@@ -254,6 +254,13 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.View
                     _shortcutsPanelBackground.Margin = new Thickness(marginValue, 0, 0, 0);
                     _shortcutsPanel.Margin = new Thickness(marginValue, 0, 0, 0);
                     _isPanelOpen = false;
+                    lock (_hideLock)
+                    {
+                        if (_shouldHide)
+                        {
+                            base.Hide();
+                        }
+                    }
                 }
             });
         }
@@ -328,8 +335,15 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.View
         {
             if (CheckIfWindowIsVisible())
             {
+                if (!_settingsStore.GetValueOrDefault<bool>(GazeSelectionSettings.ShowShortcutsPanelAnimation))
+                {
+                    UpdatePanel();
+                    ShowShortcutsPanel();
+                    return;
+                }
+
                 // Relocating waits until the slide-out finishes; the handler removes itself after
-                // one run. When animation is off, Completed never fires and no relocation follows.
+                // one run. When animation is off, the panel is relocated and shown again at once.
                 _shortcutsPanelBackgroundOnHideAnimation.Completed += OnHideDueToDisplayChanges;
                 HideShortcutsPanel();
             }
