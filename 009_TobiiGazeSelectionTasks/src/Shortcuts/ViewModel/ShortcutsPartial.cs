@@ -79,7 +79,7 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.ViewModel
             // Font sizes follow the screen this panel is on, and are re-pointed whenever the
             // display area changes.
             ResolutionBasedFontSizeProvider.Instance.ScreenName = DisplayAreaProvider.ScreenDeviceName;
-            DisplayAreaProvider.DisplayAreaChanged += (o, e) => ResolutionBasedFontSizeProvider.Instance.ScreenName = DisplayAreaProvider.ScreenDeviceName;
+            DisplayAreaProvider.DisplayAreaChanged += OnDisplayAreaChanged;
             _localizedResources.CultureChanged += LocalizedResourcesOnCultureChanged;
 
             CreateView();
@@ -101,10 +101,19 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.ViewModel
         {
             base.Dispose(disposeManaged);
 
+            _localizedResources.CultureChanged -= LocalizedResourcesOnCultureChanged;
+            DisplayAreaProvider.DisplayAreaChanged -= OnDisplayAreaChanged;
+            _notifyWorkflowChanged.CurrentWorkflowChanging -= OnCurrentWorkflowChanging;
+
             if (_shortcutsViewModel != null)
             {
                 _shortcutsViewModel.Dispose();
             }
+        }
+
+        private void OnDisplayAreaChanged(object sender, EventArgs e)
+        {
+            ResolutionBasedFontSizeProvider.Instance.ScreenName = DisplayAreaProvider.ScreenDeviceName;
         }
 
         private void LocalizedResourcesOnCultureChanged(object sender, CultureChangedEventArgs cultureChangedEventArgs)
@@ -182,7 +191,11 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.ViewModel
             GazeSelectionPredefinedShortcutsInitializer.InitializeShortcuts(_shortcutsComponent, _localizedResources);
 
             _shortcutsViewModel = new ShortcutsViewModel(_shortcutsComponent, _lowLevelHooksWrapper, DisplayAreaProvider, _localizedResources);
-            _shortcutsViewModel.Close += (sender, args) => _success.Trigger(new Nil());
+            _shortcutsViewModel.Close += (sender, args) =>
+            {
+                LeaveAction();
+                _success.Trigger(new Nil());
+            };
             // Built in the constructor and reused for every entry; the view's Loaded handler
             // requires this DataContext to be a ShortcutsViewModel.
             _shortcutsView = new ShortcutsView(_settingsStore) { DataContext = _shortcutsViewModel };
