@@ -80,7 +80,7 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.ViewModel
 
             // Title has no setter and reads the translation on every get. This notification is
             // what makes bindings pick up a new culture.
-            _localizedResources.CultureChanged += (sender, args) => NotifyPropertyChanged(() => Title);
+            _localizedResources.CultureChanged += OnCultureChanged;
 
             // Initial fill; later refreshes come only from the provider's Changed event.
             UpdateShortcuts();
@@ -229,7 +229,7 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.ViewModel
         }
 
         /// <summary>
-        /// Detaches from the provider service and the hooks so they stop calling into a disposed
+        /// Detaches from the provider service, the hooks and the localized resources so they stop calling into a disposed
         /// view model.
         /// </summary>
         private void Dispose(bool disposeManaged)
@@ -244,6 +244,11 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.ViewModel
                 if (_lowLevelHooksWrapper != null)
                 {
                     _lowLevelHooksWrapper.MouseOverrideActiveChanged -= OnMouseOverrideActiveChanged;
+                }
+
+                if (_localizedResources != null)
+                {
+                    _localizedResources.CultureChanged -= OnCultureChanged;
                 }
             }
         }
@@ -266,6 +271,11 @@ namespace Tobii.GazeSelection.Tasks.Shortcuts.ViewModel
         private void OnMouseOverrideActiveChanged(object sender, MouseMovementEventArgs e)
         {
             IsMouseOverrideActive = e.IsMoving;
+        }
+
+        private void OnCultureChanged(object sender, EventArgs args)
+        {
+            NotifyPropertyChanged(() => Title);
         }
     }
 }
