@@ -87,8 +87,13 @@ namespace LanriNia.Communicator.Prediction.Models.SwiftKeyCommands
                 {
                     // Replaces the stored filter, so after a sentence-initial call the initial
                     // upper-case hint stays for every later call on this instance; the prior
-                    // filter is not disposed here.
+                    // filter is disposed here.
+                    var previousFilter = _filter;
                     _filter = _filter.With(CapitalizationHint.InitialUpperCase);
+                    if (!ReferenceEquals(previousFilter, _filter))
+                    {
+                        previousFilter.Dispose();
+                    }
                 }
                 var result = predictor.GetPredictions(sequence, history, _filter);
                 Result = result.Select(p => new SwiftKeyPredictionItem(p))
