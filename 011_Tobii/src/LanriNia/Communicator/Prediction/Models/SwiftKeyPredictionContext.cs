@@ -350,12 +350,21 @@ namespace LanriNia.Communicator.Prediction.Models
                     var tmpPath = Path.Combine(_userDirectoryPath, _tmpFolder);
 
                     Directory.CreateDirectory(tmpPath);
-                    File.Move(Path.Combine(_userDirectoryPath, _fileToMove), Path.Combine(tmpPath, _fileToMove));
+                    var modelExists = File.Exists(Path.Combine(_userDirectoryPath, _fileToMove));
+                    if (modelExists)
+                    {
+                        File.Move(Path.Combine(_userDirectoryPath, _fileToMove), Path.Combine(tmpPath, _fileToMove));
+                    }
+
                     LoadDynamicModels();
                     SaveLearnedPredictions();
                     UnloadDynamicModels();
-                    File.Delete(Path.Combine(_userDirectoryPath, _fileToMove));
-                    File.Move(Path.Combine(tmpPath, _fileToMove), Path.Combine(_userDirectoryPath, _fileToMove));
+                    if (modelExists)
+                    {
+                        File.Delete(Path.Combine(_userDirectoryPath, _fileToMove));
+                        File.Move(Path.Combine(tmpPath, _fileToMove), Path.Combine(_userDirectoryPath, _fileToMove));
+                    }
+
                     Directory.Delete(tmpPath);
 
                     _settingsStore.StoreValue(GazeSelectionSettings.RecoverCorruptedPredictionData, false);
@@ -364,6 +373,19 @@ namespace LanriNia.Communicator.Prediction.Models
             catch (Exception e)
             {
                 Logger.Error("Failed to fix corrupted prediction data.", e);
+                var parkedModel = Path.Combine(_userDirectoryPath, _tmpFolder, _fileToMove);
+                try
+                {
+                    if (File.Exists(parkedModel))
+                    {
+                        File.Delete(Path.Combine(_userDirectoryPath, _fileToMove));
+                        File.Move(parkedModel, Path.Combine(_userDirectoryPath, _fileToMove));
+                    }
+                }
+                catch (Exception restoreException)
+                {
+                    Logger.Error("Failed to restore learned prediction model.", restoreException);
+                }
             }
         }
 
