@@ -78,19 +78,30 @@ namespace Tobii.GazeSelection.WordPrediction.Models.SwiftKeyCommands
                 using (var history = new TouchHistory(currentWord))
                 {
                     var prediction = context.Session.Predictor;
+                    var filter = _filter;
 
                     // The 6 limits how far back the tokenizer reads context to decide whether a
                     // sentence starts here.
                     var contextCurrentWord = context.Session.Tokenizer.SplitContextCurrentWord(arguments, 6);
                     if (context.Session.SentenceSegmenter.IsSentenceInitial(contextCurrentWord.Context) && !_onlyLowerCase)
                     {
-                        // With() returns a new filter that replaces the field, so the FIRST hint
-                        // stays for every later call on this instance.
-                        _filter = _filter.With(CapitalizationHint.FIRST);
+                        // With() returns a new filter that is used for this call only and
+                        // released afterwards.
+                        filter = _filter.With(CapitalizationHint.FIRST);
                     }
 
-                    var result = prediction.GetPredictions(sequence, history, _filter);
-                    Result = result.Select<TouchType.TextPrediction.Prediction, IPredictionItem>(p => new SwiftKeyPredictionItem(p)).ToArray();
+                    try
+                    {
+                        var result = prediction.GetPredictions(sequence, history, filter);
+                        Result = result.Select<TouchType.TextPrediction.Prediction, IPredictionItem>(p => new SwiftKeyPredictionItem(p)).ToArray();
+                    }
+                    finally
+                    {
+                        if (filter != _filter)
+                        {
+                            filter.Dispose();
+                        }
+                    }
                 }
             }
         }
