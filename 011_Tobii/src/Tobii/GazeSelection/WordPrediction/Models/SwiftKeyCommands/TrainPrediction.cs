@@ -10,8 +10,10 @@ namespace Tobii.GazeSelection.WordPrediction.Models.SwiftKeyCommands
     {
         protected override void Execute(ISwiftKeyPredictionContext context, string arguments)
         {
-            var sequence = context.Session.Tokenizer.Split(arguments);
-            context.Session.Trainer.AddSequence(sequence, context.Selector);
+            using (var sequence = context.Session.Tokenizer.Split(arguments))
+            {
+                context.Session.Trainer.AddSequence(sequence, context.Selector);
+            }
         }
     }
 }
