@@ -23,7 +23,11 @@ namespace LanriNia.Communicator.Prediction.Models.SwiftKeyCommands
         protected override void Execute(ISwiftKeyPredictionContext context, string arguments)
         {
             // Passes no tags and the default dynamic model type, so the model is loaded untagged.
-            context.Session.Load(ModelSetDescription.DynamicWithFile(_directory, _order, new string[0], default(ModelSetDescription.DynamicModelType)));
+            using (var description = ModelSetDescription.DynamicWithFile(_directory, _order, new string[0], default(ModelSetDescription.DynamicModelType)))
+            {
+                context.Session.Load(description);
+            }
+
             Logger.Log(string.Format(CultureInfo.InvariantCulture, "Successfully added {0}-gram model in \"{1}\"", _order, _directory));
         }
     }

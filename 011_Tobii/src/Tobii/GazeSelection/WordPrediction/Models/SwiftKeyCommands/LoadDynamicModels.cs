@@ -26,8 +26,12 @@ namespace Tobii.GazeSelection.WordPrediction.Models.SwiftKeyCommands
             // An adaptive model backed by a file in the directory with no extra tags; the success
             // message is logged even when the session's Load failed, since that failure is
             // swallowed.
-            context.Session.Load(ModelSetDescription.DynamicWithFile(_directory, _order, Enumerable.Empty<string>(),
-                ModelSetDescription.DynamicModelType.Adaptive));
+            using (var description = ModelSetDescription.DynamicWithFile(_directory, _order, Enumerable.Empty<string>(),
+                ModelSetDescription.DynamicModelType.Adaptive))
+            {
+                context.Session.Load(description);
+            }
+
             Logger.Log(string.Format(CultureInfo.InvariantCulture, "Successfully added {0}-gram model in \"{1}\"",
                     _order, _directory));
         }

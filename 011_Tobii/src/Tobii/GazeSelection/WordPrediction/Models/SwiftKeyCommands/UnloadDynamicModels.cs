@@ -24,7 +24,10 @@ namespace Tobii.GazeSelection.WordPrediction.Models.SwiftKeyCommands
         {
             // The description is built from the stored directory and order with an empty tag list
             // and the UNIQUE type.
-            context.Session.Unload(ModelSetDescription.DynamicWithFile(_directory, _order, new List<string>(), ModelSetDescription.DynamicModelType.UNIQUE));
+            using (var description = ModelSetDescription.DynamicWithFile(_directory, _order, new List<string>(), ModelSetDescription.DynamicModelType.UNIQUE))
+            {
+                context.Session.Unload(description);
+            }
 
             Logger.Log(string.Format(CultureInfo.InvariantCulture, "Successfully unloaded {0}-gram model in \"{1}\"", _order, _directory));
         }
