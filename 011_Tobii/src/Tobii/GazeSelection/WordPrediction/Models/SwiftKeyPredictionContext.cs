@@ -280,6 +280,7 @@ namespace Tobii.GazeSelection.WordPrediction.Models
             if (_currentLanguage == null) return;
 
             var languagePackFolder = Path.Combine(_languagePackInstallationFolder, Utilities.GetLanguagePackFromLanguage(_currentLanguage));
+            if (_currentLanguage.Equals(LangCodeZhCn, StringComparison.OrdinalIgnoreCase)) languagePackFolder = Path.Combine(languagePackFolder, ImputTypePinyin);
             // Learned data is written before the dynamic model is unloaded; reversing this would
             // lose the session's learning.
             SaveLearnedPredictions();
@@ -441,12 +442,16 @@ namespace Tobii.GazeSelection.WordPrediction.Models
 
                     var tmpPath = Path.Combine(_userDirectoryPath, TmpFolder);
                     Directory.CreateDirectory(tmpPath);
-                    File.Move(Path.Combine(_userDirectoryPath, FileToMove), Path.Combine(tmpPath, FileToMove));
+                    var modelExists = File.Exists(Path.Combine(_userDirectoryPath, FileToMove));
+                    if (modelExists) File.Move(Path.Combine(_userDirectoryPath, FileToMove), Path.Combine(tmpPath, FileToMove));
                     LoadDynamicModels();
                     SaveLearnedPredictions();
                     UnloadDynamicModels();
-                    File.Delete(Path.Combine(_userDirectoryPath, FileToMove));
-                    File.Move(Path.Combine(tmpPath, FileToMove), Path.Combine(_userDirectoryPath, FileToMove));
+                    if (modelExists)
+                    {
+                        File.Delete(Path.Combine(_userDirectoryPath, FileToMove));
+                        File.Move(Path.Combine(tmpPath, FileToMove), Path.Combine(_userDirectoryPath, FileToMove));
+                    }
                     Directory.Delete(tmpPath);
                     _settingsStore.StoreValue(GazeSelectionSettings.RecoverCorruptedPredictionData, false);
                 }
@@ -454,6 +459,19 @@ namespace Tobii.GazeSelection.WordPrediction.Models
             catch (Exception e)
             {
                 Logger.Error("Failed to fix corrupted prediction data.", e);
+                var parkedModel = Path.Combine(_userDirectoryPath, TmpFolder, FileToMove);
+                try
+                {
+                    if (File.Exists(parkedModel))
+                    {
+                        File.Delete(Path.Combine(_userDirectoryPath, FileToMove));
+                        File.Move(parkedModel, Path.Combine(_userDirectoryPath, FileToMove));
+                    }
+                }
+                catch (Exception restoreException)
+                {
+                    Logger.Error("Failed to restore learned prediction model.", restoreException);
+                }
             }
         }
 
