@@ -48,10 +48,10 @@ namespace DranemexComp
 		ITF_E_CLIENT_ASYNCSTATE = -2147220859,
 		ITF_E_CLIENT_TTIMENOTSUPPORTED = -2147220858,
 		/// <summary>
-		/// This shares its value with ITF_E_CLIENT_ASYNCSTATE, so a switch on these two cannot tell
-		/// them apart and will not compile with both as cases.
+		/// This has its own value, distinct from ITF_E_CLIENT_ASYNCSTATE, so a switch can tell
+		/// them apart and take both as cases.
 		/// </summary>
-		ITF_E_CLIENT_TRACKING = -2147220859,
+		ITF_E_CLIENT_TRACKING = -2147220857,
 		ITF_E_CLIENT_NOTTRACKING = -2147220856,
 		ITF_E_TRACKSTATUS_INVALIDPARAMETER = -2147220608,
 		ITF_E_TRACKSTATUS_FATALINTERNALERROR = -2147220607,
