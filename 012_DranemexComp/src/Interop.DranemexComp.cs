@@ -301,9 +301,21 @@ namespace DranemexComp
 
     public void Dispose()
     {
-	// Finalize is called through reflection and then suppressed, so the finalizer does not run a
-	// second time later.
-	this.GetType().GetMethod("Finalize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(this, null);
+	// Every sink still advised is unadvised and the connection point released, as the last
+	// remove does; a later add connects again through Init.
+	lock(this)
+	{
+	    if ((m_ConnectionPoint != null))
+	    {
+		for (int i = 0; (i < m_aEventSinkHelpers.Count); i = (i + 1))
+		{
+		    m_ConnectionPoint.Unadvise(((_IDranemexServiceBrowserEvents_SinkHelper)(m_aEventSinkHelpers[i])).m_dwCookie);
+		}
+		System.Runtime.InteropServices.Marshal.ReleaseComObject(m_ConnectionPoint);
+		m_ConnectionPoint = null;
+		m_aEventSinkHelpers = null;
+	    }
+	}
 	System.GC.SuppressFinalize(this);
     }
 

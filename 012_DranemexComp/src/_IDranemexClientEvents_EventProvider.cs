@@ -558,11 +558,31 @@ namespace DranemexComp
 		}
 		
 		/// <summary>
-		/// This only suppresses finalization; subscriptions end only through the event remove
-		/// accessors.
+		/// Unadvises every remaining subscription, releases the connection point and suppresses
+		/// finalization.
 		/// </summary>
 		public void Dispose()
 		{
+			System.Threading.Monitor.Enter(this);
+			try
+			{
+				if(m_ConnectionPoint != null)
+				{
+					int aEventSinkHelpersLength = m_aEventSinkHelpers.Count;
+					for(int i = 0;i < aEventSinkHelpersLength;i++)
+					{
+						_IDranemexClientEvents_SinkHelper d = (_IDranemexClientEvents_SinkHelper)m_aEventSinkHelpers[i];
+						m_ConnectionPoint.Unadvise(d.m_dwCookie);
+					}
+					Marshal.ReleaseComObject(m_ConnectionPoint);
+					m_ConnectionPoint = null;
+					m_aEventSinkHelpers = null;
+				}
+			}
+			finally
+			{
+				System.Threading.Monitor.Exit(this);
+			}
 			System.GC.SuppressFinalize(this);
 		}
 	}
