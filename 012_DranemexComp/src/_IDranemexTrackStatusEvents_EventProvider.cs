@@ -95,6 +95,25 @@ namespace DranemexComp
 		
 		public void Dispose()
 		{
+			System.Threading.Monitor.Enter(this);
+			try
+			{
+				if(m_ConnectionPoint != null)
+				{
+					for(int i = 0;i < m_aEventSinkHelpers.Count;i++)
+					{
+						_IDranemexTrackStatusEvents_SinkHelper d = (_IDranemexTrackStatusEvents_SinkHelper)m_aEventSinkHelpers[i];
+						m_ConnectionPoint.Unadvise(d.m_dwCookie);
+					}
+					Marshal.ReleaseComObject(m_ConnectionPoint);
+					m_ConnectionPoint = null;
+					m_aEventSinkHelpers = null;
+				}
+			}
+			finally
+			{
+				System.Threading.Monitor.Exit(this);
+			}
 			System.GC.SuppressFinalize(this);
 		}
 	}
