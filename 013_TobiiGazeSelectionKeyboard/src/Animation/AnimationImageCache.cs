@@ -175,7 +175,10 @@ namespace Tobii.GazeSelection.Keyboard.Animation
                 {
                     // Red fill shows through wherever the rendered page is transparent.
                     scaledBitmapGraphics.FillRectangle(brush, 0, 0, (int)(renderTargetBitmap.Width * widthScalingFactor), (int)(renderTargetBitmap.Height * widthScalingFactor));
-                    scaledBitmapGraphics.DrawImage(BitmapSourceToGdi(renderTargetBitmap), 0, 0, (int)(renderTargetBitmap.Width * widthScalingFactor), (int)(renderTargetBitmap.Height * widthScalingFactor));
+                    using (Image pageImage = BitmapSourceToGdi(renderTargetBitmap))
+                    {
+                        scaledBitmapGraphics.DrawImage(pageImage, 0, 0, (int)(renderTargetBitmap.Width * widthScalingFactor), (int)(renderTargetBitmap.Height * widthScalingFactor));
+                    }
                 }
 
                 return scaledBitmap;
