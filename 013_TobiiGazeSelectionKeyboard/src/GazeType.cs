@@ -48,6 +48,7 @@ namespace Tobii.GazeSelection.Keyboard
         private readonly IEyeTrackedScreenProvider _eyeTrackedScreenProvider;
         private readonly DockedKeyboardViewModel _keyboardWindowViewModel;
         private readonly CurrentWordViewModel _currentWordViewModel;
+        private readonly ExitEventHandler _applicationExitHandler;
 
         private string _lastInputLangaugeCode = null;
         /// <summary>
@@ -95,10 +96,11 @@ namespace Tobii.GazeSelection.Keyboard
 
             // Makes sure settings are reset, the input method is restored and the hooks are
             // released when the app closes.
-            Application.Current.Exit += (sender, args) =>
+            _applicationExitHandler = (sender, args) =>
             {
                 StopTyping();
             };
+            Application.Current.Exit += _applicationExitHandler;
         }
 
         public ManualTrigger<object> FailToStartTrigger { get; private set; }
@@ -229,6 +231,10 @@ namespace Tobii.GazeSelection.Keyboard
                 if(_eyeTrackedScreenProvider != null)
                 {
                     _eyeTrackedScreenProvider.EyeTrackedScreenChanged -= OnEyeTrackedScreenChanged;
+                }
+                if (Application.Current != null && _applicationExitHandler != null)
+                {
+                    Application.Current.Exit -= _applicationExitHandler;
                 }
                 _keyboardModel.Dispose();
                 CloseWindow();
