@@ -25,7 +25,7 @@ namespace Tobii.GazeSelection.Keyboard.Model
                 case KeyboardDockSide.Bottom:
                     blockingAreaInDiu = new DiuRect(
                         displayAreaProvider.DiuLeft,
-                        displayAreaProvider.DiuHeight - KeyboardSizeCalculator.KeyboardHeight,
+                        displayAreaProvider.DiuTop + displayAreaProvider.DiuHeight - KeyboardSizeCalculator.KeyboardHeight,
                         KeyboardSizeCalculator.KeyboardWidth,
                         KeyboardSizeCalculator.KeyboardHeight);
                     break;
@@ -50,15 +50,15 @@ namespace Tobii.GazeSelection.Keyboard.Model
             {
                 blockingAreaInDiu = new DiuRect(
                     displayAreaProvider.DiuLeft - taskbarButtonOffscreenInflation,
-                    taskbarButtonDesktopAreaMargin,
+                    displayAreaProvider.DiuTop + taskbarButtonDesktopAreaMargin,
                     taskbarButtonOffscreenInflation + taskbarWidth - taskbarButtonDesktopAreaMargin,
                     displayAreaProvider.DiuHeight - taskbarButtonDesktopAreaMargin * 2);
             }
             else
             {
                 blockingAreaInDiu = new DiuRect(
-                    displayAreaProvider.DiuWidth - taskbarWidth + taskbarButtonDesktopAreaMargin,
-                    taskbarButtonDesktopAreaMargin,
+                    displayAreaProvider.DiuLeft + displayAreaProvider.DiuWidth - taskbarWidth + taskbarButtonDesktopAreaMargin,
+                    displayAreaProvider.DiuTop + taskbarButtonDesktopAreaMargin,
                     taskbarWidth - taskbarButtonDesktopAreaMargin + taskbarButtonOffscreenInflation,
                     displayAreaProvider.DiuHeight - taskbarButtonDesktopAreaMargin * 2);
             }
