@@ -84,6 +84,8 @@ namespace Tobii.GazeSelection.Keyboard.ViewModels
             get { return _keyboardViewModel; }
             set
             {
+                if (_keyboardViewModel != null)
+                    _keyboardViewModel.FirstPageOpened -= KeyboardViewModelOnFirstPageOpened;
                 _keyboardViewModel = value;
                 // The layout is recomputed every time the first page opens.
                 _keyboardViewModel.FirstPageOpened += KeyboardViewModelOnFirstPageOpened;
@@ -130,6 +132,8 @@ namespace Tobii.GazeSelection.Keyboard.ViewModels
         {
             if (disposeManaged && _settingsStore != null)
                 _settingsStore.UnregisterSettingsChangedListener<KeyboardDockSide>(GazeSelectionSettings.KeyboardDockside, OnKeyboardDocksideChanged);
+            if (disposeManaged && _keyboardViewModel != null)
+                _keyboardViewModel.FirstPageOpened -= KeyboardViewModelOnFirstPageOpened;
         }
 
         public void Dispose()
