@@ -28,8 +28,8 @@ namespace Tobii.GazeSelection.Keyboard.ViewModels
 
         public void RegisterKeyboardViewModel(IKeyboardViewModel keyboardViewModel)
         {
-            // This guard stops a double subscription that would handle each key event twice, but
-            // it is never reset, so registering again after unregistering does nothing.
+            // This guard stops a double subscription that would handle each key event twice; it
+            // is reset on unregistering, so registering again subscribes again.
             if (!_keyboardViewModelIsRegistered)
             {
                 _keyboardViewModelIsRegistered = true;
@@ -40,6 +40,7 @@ namespace Tobii.GazeSelection.Keyboard.ViewModels
         public void UnregisterKeyboardViewModel(IKeyboardViewModel keyboardViewModel)
         {
             keyboardViewModel.KeyCodeFromKeyboardModel -= KeyboardViewModelOnKeyCodeFromKeyboardModel;
+            _keyboardViewModelIsRegistered = false;
         }
 
         private void KeyboardViewModelOnKeyCodeFromKeyboardModel(object sender, KeyCodeSentEventArgs e)
