@@ -62,7 +62,7 @@ namespace Tobii.GazeSelection.Keyboard.ViewModels
             // The screen area is static on the size calculator, so it is shared by every instance.
             // Its property changes are forwarded as this view model's own notifications.
             KeyboardSizeCalculator.ScreenArea = _displayAreaProvider.ToRect();
-            KeyboardSizeCalculator.Instance.PropertyChanged += (sender, args) => NotifyPropertyChanged(args.PropertyName);
+            KeyboardSizeCalculator.Instance.PropertyChanged += KeyboardSizeCalculatorPropertyChangedHandler;
 
             InitializeProperties();
             _animationStopwatch = new Stopwatch();
@@ -325,6 +325,7 @@ namespace Tobii.GazeSelection.Keyboard.ViewModels
             {
                 if (disposeManaged)
                 {
+                    KeyboardSizeCalculator.Instance.PropertyChanged -= KeyboardSizeCalculatorPropertyChangedHandler;
                     DetachKeyboardModel();
                     if (_animationTimer != null)
                     {
@@ -338,6 +339,11 @@ namespace Tobii.GazeSelection.Keyboard.ViewModels
         #endregion
 
         #region Private methods
+        private void KeyboardSizeCalculatorPropertyChangedHandler(object sender, System.ComponentModel.PropertyChangedEventArgs args)
+        {
+            NotifyPropertyChanged(args.PropertyName);
+        }
+
         private void RefreshImages()
         {
             RefreshScreenshotImages();
@@ -660,11 +666,12 @@ namespace Tobii.GazeSelection.Keyboard.ViewModels
                     NotifyPropertyChanged(() => CurrentPage);
                 }
 
-                // With animation off, only the page index changes. Visibility flags and preview
-                // images are left as they are.
+                RefreshScreenshotImages();
+
+                // With animation off, only the page index and preview images change. Visibility
+                // flags are left as they are.
                 if (ShowAnimation)
                 {
-                    RefreshScreenshotImages();
                     KeyboardVisible = true;
                     NotifyPropertyChanged(() => KeyboardVisible);
                     AnimationVisible = false;
