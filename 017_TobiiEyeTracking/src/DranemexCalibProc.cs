@@ -585,7 +585,7 @@ namespace Tobii.EyeTracking {
         /// </summary>
         /// <param name="disposing">If false this method is called from a finalizer thread.</param>
         protected virtual void Dispose(bool disposing) {
-            if (IsDisposed) {
+            if (_isDisposed) {
                 return;
             }
 
@@ -789,6 +789,10 @@ namespace Tobii.EyeTracking {
                     }
                 }
                 catch (Exception e) {
+                    if (_isDisposed) {
+                        // We have been disposed, break to abort
+                        break;
+                    }
                     // Handle any internal errors by forwarding a DranemexException of
                     // type InternalError to any subscribers, and stopping the calibration process
                     var description = string.Format("Internal error in calibration state \"{0}\"", State);
