@@ -73,6 +73,9 @@ namespace Tobii.EyeTracking.Extension.Dranemex2 {
                 }
 
                 this.WaitHandle.Set();
+                if (exception != null) {
+                    return;
+                }
 
                 // Instruct dispatcher processor to start consuming messages
                 Dispatcher.Run();
@@ -142,6 +145,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex2 {
             try {
                 // Release com object reference if managed
                 if (disposing && InnerObject != null) {
+                    CurrentDispatcher.Invoke((Action)(() => {
                     // Call Dispose() for IDisposable COM objects
                     var isDisposable = InnerObject is IDisposable;
                     if (isDisposable) {
@@ -153,6 +157,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex2 {
                     if (type.IsCOMObject) {
                         Marshal.FinalReleaseComObject(InnerObject);
                     }
+                    }));
                 }
             }
             catch {
