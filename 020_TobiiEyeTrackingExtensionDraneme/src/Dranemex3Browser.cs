@@ -79,9 +79,9 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
             _wrapper.EyeTrackerRemoved -= OnEyeTrackerRemoved;
             _wrapper.EyeTrackerUpdated -= OnEyeTrackerUpdated;
 
-            // The wrapper field is not cleared, so a second Dispose detaches the handlers again
-            // and disposes the wrapper again.
+            // The wrapper field is cleared, so a second Dispose returns at once.
             _wrapper.Dispose();
+            _wrapper = null;
         }
 
         #endregion IDisposable Implementation
