@@ -396,6 +396,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
             {
                 throw new ArgumentNullException("rawData");
             }
+            ThrowIfNotConnected();
 
             try
             {
@@ -489,6 +490,8 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
         /// <param name="calibPoint">Calibration point in normalized coordinates (in range [-1.0, 1.0])</param>
         public void AddCalibrationPoint(Point2D calibPoint)
         {
+            ThrowIfNotConnected();
+
             try
             {
                 _proxy.AddCalibrationPoint(new Tobii.EyeTracking.IO.Point2D(calibPoint.X, calibPoint.Y));
@@ -505,6 +508,8 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
         /// </summary>
         public void InterruptCalibration()
         {
+            ThrowIfNotConnected();
+
             try
             {
                 _proxy.StopCalibration();
@@ -525,6 +530,8 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
         /// </summary>
         public void ComputeCalibration()
         {
+            ThrowIfNotConnected();
+
             try
             {
                 _proxy.ComputeCalibration();
@@ -546,6 +553,8 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
         /// <returns>Calibration data.</returns>
         public IDranemexCalibData GetCalibrationData()
         {
+            ThrowIfNotConnected();
+
             try
             {
                 Calibration calib = _proxy.GetCalibration();
@@ -595,6 +604,7 @@ namespace Tobii.EyeTracking.Extension.Dranemex3
             {
                 throw new ArgumentNullException("calibPoints");
             }
+            ThrowIfNotConnected();
 
             try
             {
