@@ -43,12 +43,20 @@ namespace Tobii.EyeTracking.IO
 
 		public IEnumerator<DataTreeNode> GetEnumerator()
 		{
-			// Enumerates only the root's direct children, and throws if there is no root.
+			// Enumerates only the root's direct children, or nothing if there is no root.
+			if (_rootNode == null)
+			{
+				return ((IEnumerable<DataTreeNode>)new DataTreeNode[0]).GetEnumerator();
+			}
 			return _rootNode.GetEnumerator();
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()
 		{
+			if (_rootNode == null)
+			{
+				return new DataTreeNode[0].GetEnumerator();
+			}
 			return ((IEnumerable<DataTreeNode>)_rootNode).GetEnumerator();
 		}
 	}
