@@ -65,7 +65,11 @@ namespace Tobii.EyeTracking.IO
 				// Called under the lock, so a callback on another thread waits until the request
 				// is fully registered.
 				CoreExternals.tobii_sdk_message_passer_get(factoryInfo.RawFactoryInfo, mainLoopWrapper.RawMainLoop, messagePasserGetStatus.CreationCallback, intPtr, ref error);
-				// If the native call fails here the entry stays in the dictionary.
+				// If the native call fails here the entry is removed before the error is thrown.
+				if (error != IntPtr.Zero)
+				{
+					_outstandingRequests.Remove(intPtr);
+				}
 				EyeTrackerException.ThrowOnError(error);
 				return messagePasserGetStatus;
 			}

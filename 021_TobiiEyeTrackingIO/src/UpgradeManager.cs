@@ -68,9 +68,9 @@ namespace Tobii.EyeTracking.IO
             reporter.UpgradeCompleted += reporter_UpgradeCompleted;
             _outstandingUpgrades.Add(reporter);
 
-            var packageBytes = ReadBytesFromFile(filePath);
             try
             {
+                var packageBytes = ReadBytesFromFile(filePath);
                 using (var upgradePackage = new UpgradePackageWrapper(packageBytes))
                 {
                     IntPtr coreError = IntPtr.Zero;
