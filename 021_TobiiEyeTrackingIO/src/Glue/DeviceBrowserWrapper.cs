@@ -256,9 +256,11 @@ namespace Tobii.EyeTracking.IO.Glue
             var size = CoreExternals.tobii_sdk_device_info_list_get_size(handle, ref error);
             EyeTrackerException.ThrowOnError(error);
 
-            if (_current_index < size)
+            uint next = _started ? _current_index + 1 : 0;
+            if (next < size)
             {
-                ++_current_index;
+                _current_index = next;
+                _started = true;
                 return true;
             }
             return false;
@@ -267,6 +269,7 @@ namespace Tobii.EyeTracking.IO.Glue
         public void Reset()
         {
             _current_index = 0;
+            _started = false;
         }
 
         public DeviceInfoWrapper Current
@@ -294,6 +297,7 @@ namespace Tobii.EyeTracking.IO.Glue
 
         private IntPtr _device_info_list;
         private uint _current_index;
+        private bool _started;
     }
 
     /// <summary>
