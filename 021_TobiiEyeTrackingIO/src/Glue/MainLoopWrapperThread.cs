@@ -55,10 +55,15 @@ namespace Tobii.EyeTracking.IO.Glue
 		/// </summary>
 		public void Stop()
 		{
-			// Quit only ends a Run that is already active. Join therefore returns only after the
-			// thread has entered Run and has been told to quit.
+			// Quit only ends a Run that is already active, so it is repeated until the
+			// thread has entered Run, been told to quit and finished.
+			SpinWait spin = new SpinWait();
 			this._mainloop.Quit();
-			this._thread.Join();
+			while (!this._thread.Join(0))
+			{
+				this._mainloop.Quit();
+				spin.SpinOnce();
+			}
 		}
 
 
