@@ -795,6 +795,7 @@ namespace Tobii.EyeTracking.IO.Glue
 				}
 
 				CoreExternals.tobii_sdk_param_stack_push_vector(this.RawParamStack, vector, ref error);
+				EyeTrackerException.ThrowOnError(error);
 			}
 			finally
 			{
@@ -900,6 +901,7 @@ namespace Tobii.EyeTracking.IO.Glue
 				}
 
 				CoreExternals.tobii_sdk_param_stack_push_vector(this.RawParamStack, vector, ref error);
+				EyeTrackerException.ThrowOnError(error);
 			}
 			finally
 			{
