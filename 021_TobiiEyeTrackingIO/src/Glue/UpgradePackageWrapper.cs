@@ -18,10 +18,13 @@ namespace Tobii.EyeTracking.IO.Glue
                                                                      (uint)packageData.Length,
                                                                      1,
                                                                      ref error);
+            pinnedPackageData.Free();
             // GC.RemoveMemoryPressure in Dispose uses the same byte count, so _numberOfBytes must
             // not change after this point.
-            GC.AddMemoryPressure(_numberOfBytes);
-            pinnedPackageData.Free();
+            if (_package != IntPtr.Zero)
+            {
+                GC.AddMemoryPressure(_numberOfBytes);
+            }
             EyeTrackerException.ThrowOnError(error);
         }
 
