@@ -36,7 +36,7 @@ namespace Tobii.EyeTracking.Presentation.Wpf.Controls
                                                             typeof(DranemexCalibDataViewModel),
                                                             typeof(DranemexCalibDataControl));
 
-            PointTemplateSelectorProperty = DependencyProperty.Register("PointTemplate",
+            PointTemplateSelectorProperty = DependencyProperty.Register("PointTemplateSelector",
                                                                         typeof(DataTemplateSelector),
                                                                         typeof(DranemexCalibDataControl));
 
@@ -70,6 +70,28 @@ namespace Tobii.EyeTracking.Presentation.Wpf.Controls
             // observed here per instance.
             DependencyPropertyDescriptor.FromProperty(ViewModelProperty, typeof(DranemexCalibDataControl))
                                         .AddValueChanged(this, OnViewModelChanged);
+
+            // The descriptor subscription is released while unloaded and restored when loaded again.
+            Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
+        }
+
+        void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            var descriptor = DependencyPropertyDescriptor.FromProperty(ViewModelProperty, typeof(DranemexCalibDataControl));
+            descriptor.RemoveValueChanged(this, OnViewModelChanged);
+            descriptor.AddValueChanged(this, OnViewModelChanged);
+
+            if (ViewModel != _subscribedViewModel)
+            {
+                OnViewModelChanged(this, EventArgs.Empty);
+            }
+        }
+
+        void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            DependencyPropertyDescriptor.FromProperty(ViewModelProperty, typeof(DranemexCalibDataControl))
+                                        .RemoveValueChanged(this, OnViewModelChanged);
         }
 
         #region Properties
