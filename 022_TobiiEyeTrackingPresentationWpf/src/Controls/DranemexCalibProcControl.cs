@@ -280,6 +280,9 @@ namespace Tobii.EyeTracking.Presentation.Wpf.Controls
 
 			// A ManualResetEvent will be used to timeout the dispatcher if the media fails to load in a timely manner
             var waitHandle = new ManualResetEvent(false);
+            MediaElement loadHost = null;
+            RoutedEventHandler onOpened = null;
+            EventHandler<ExceptionRoutedEventArgs> onFailed = null;
             
             // Runs on the UI thread because the template parts and media element belong to the
             // dispatcher; errors are captured into a local and rethrown after the call, so they
@@ -334,14 +337,10 @@ namespace Tobii.EyeTracking.Presentation.Wpf.Controls
                                 {
                                     try
                                     {
-                                        // Handlers are attached only on the first video start, so
-                                        // repeated starts do not stack MediaOpened and MediaFailed
-                                        // handlers; those later handlers still signal the first
-                                        // start's wait handle, not the one created on this call.
+                                        // The completion handler is attached only on the first
+                                        // video start, so repeated starts do not stack it.
                                         if (!_isInitialized)
                                         {
-                                            // Safely clean up event subscription
-                                            mediaHost.MediaEnded += MediaHostOnMediaEnded;
                                             // Detaches the looping handler when calibration
                                             // completes, so the media element stops restarting
                                             // itself after the run ends.
@@ -350,16 +349,24 @@ namespace Tobii.EyeTracking.Presentation.Wpf.Controls
                                                 mediaHost.MediaEnded -= MediaHostOnMediaEnded;
                                             };
 
-                                            mediaHost.MediaOpened += (s, arg) => waitHandle.Set();
-
-                                            mediaHost.MediaFailed += (s, arg) =>
-                                            {
-                                                waitHandle.Set();
-                                                exception = arg.ErrorException;
-                                            };
-
                                             _isInitialized = true;
                                         }
+
+                                        // Safely clean up event subscription
+                                        mediaHost.MediaEnded -= MediaHostOnMediaEnded;
+                                        mediaHost.MediaEnded += MediaHostOnMediaEnded;
+
+                                        // These handlers belong to this call's wait handle and
+                                        // are detached once the wait ends.
+                                        onOpened = (s, arg) => waitHandle.Set();
+                                        onFailed = (s, arg) =>
+                                        {
+                                            exception = arg.ErrorException;
+                                            waitHandle.Set();
+                                        };
+                                        mediaHost.MediaOpened += onOpened;
+                                        mediaHost.MediaFailed += onFailed;
+                                        loadHost = mediaHost;
                                         
                                         mediaHost.Play();
 
@@ -377,16 +384,26 @@ namespace Tobii.EyeTracking.Presentation.Wpf.Controls
             }), e);
 
 			// Wait until the media is loaded or the timeout occurs
-            if (StimuliType == DranemexCalibStimuliType.Video)
+            if (StimuliType == DranemexCalibStimuliType.Video && exception == null)
             {
                 // This thread can block here without blocking the Dispatcher
                 bool loadWasSuccessful = waitHandle.WaitOne(MediaLoadTimeout);
                 
                 if (!loadWasSuccessful)
                 {
-                    throw new TimeoutException("Failed to load media in a timely manner");
+                    exception = new TimeoutException("Failed to load media in a timely manner");
                 }
             }
+
+            if (loadHost != null)
+            {
+                Dispatcher.Invoke((Action)(() => {
+                    loadHost.MediaOpened -= onOpened;
+                    loadHost.MediaFailed -= onFailed;
+                }));
+            }
+
+            waitHandle.Dispose();
 
             if (exception != null)
             {
@@ -452,6 +469,7 @@ namespace Tobii.EyeTracking.Presentation.Wpf.Controls
 				// Waits with no timeout; this returns only when the animation's Completed event
 				// fires.
 				waitHandle.WaitOne();
+				waitHandle.Dispose();
 			}
 			else
 			{
@@ -503,6 +521,7 @@ namespace Tobii.EyeTracking.Presentation.Wpf.Controls
 			// The shrink must finish before the pulse starts, because the pulse animation begins
 			// from minSize.
 			waitHandle.WaitOne();
+			waitHandle.Dispose();
 
 			//then transition to bigger size and bounce infinitely
 			Dispatcher.Invoke((Action)(() => {
