@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
 
@@ -47,7 +48,7 @@ namespace Tobii.EyeTracking.Presentation.Wpf.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (!(value is Boolean))
-                return false;
+                return DependencyProperty.UnsetValue;
             if (!(bool) value)
                 return BrushForFalse;
             return BrushForTrue;
