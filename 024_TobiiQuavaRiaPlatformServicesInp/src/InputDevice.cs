@@ -303,6 +303,12 @@ namespace Tobii.QuavaRia.PlatformServices.Input
                 return;
             }
 
+            System.Timers.Timer filterTimer = this._filterTimer;
+            if (filterTimer == null)
+            {
+                return;
+            }
+
             bool buttonDownEvenKey = !this._buttonDown && trigger == InputDeviceEvent.ButtonDown;
             bool buttonUpEvenKey = this._buttonDown && trigger == InputDeviceEvent.ButtonUp && button == this._lastButton;
             bool buttonUpOddKey = this._buttonDown && trigger == InputDeviceEvent.ButtonDown && button != this._lastButton;
@@ -323,20 +329,26 @@ namespace Tobii.QuavaRia.PlatformServices.Input
                 {
                     if (!this._buttonDown && this.ValidButtonRepeat(this._timeStampMs, timeStampMs))
                     {
-                        this.OnRawInputEvent(new InputDeviceEventArgs(this.DeviceInfo, trigger, button, modifiers, x, y));
+                        this.OnRawInputEvent(new InputDeviceEventArgs(this._deviceInfo, trigger, button, modifiers, x, y));
 
                         this._timeStampMs = GetEventTimeStamp(DateTime.UtcNow);
                         this._buttonDown = true;
                         
-                        if ((this.DeviceConfig.FilterOptions & InputDeviceFilterOptions.FilterOnDuration) != 0
-                            && this.DeviceConfig.ClickPressDurationMs > 0)
+                        if ((this._config.FilterOptions & InputDeviceFilterOptions.FilterOnDuration) != 0
+                            && this._config.ClickPressDurationMs > 0)
                         {
-                            this._filterTimer.Interval = this.DeviceConfig.ClickPressDurationMs;
-                            this._filterTimer.Enabled = true;
+                            filterTimer.Interval = this._config.ClickPressDurationMs;
+                            try
+                            {
+                                filterTimer.Enabled = true;
+                            }
+                            catch (ObjectDisposedException)
+                            {
+                            }
                         }
                         else
                         {
-                            this.OnClickEvent(new InputDeviceEventArgs(this.DeviceInfo, InputDeviceEvent.ButtonClick, button, modifiers, x, y));
+                            this.OnClickEvent(new InputDeviceEventArgs(this._deviceInfo, InputDeviceEvent.ButtonClick, button, modifiers, x, y));
                         }
                     }
                     break;
@@ -348,8 +360,8 @@ namespace Tobii.QuavaRia.PlatformServices.Input
                     {
                         lock (this._filterLock)
                         {
-                            this._filterTimer.Enabled = false;
-                            this.OnRawInputEvent(new InputDeviceEventArgs(this.DeviceInfo, trigger, button, modifiers, x, y));
+                            filterTimer.Enabled = false;
+                            this.OnRawInputEvent(new InputDeviceEventArgs(this._deviceInfo, trigger, button, modifiers, x, y));
                             this._timeStampMs = GetEventTimeStamp(DateTime.UtcNow);
                             this._buttonDown = false;
                         }
@@ -370,10 +382,13 @@ namespace Tobii.QuavaRia.PlatformServices.Input
         /// <param name="e">Refers to the event that was raised.</param>
         private void OnClickTimeout(object sender, ElapsedEventArgs e)
         {
+            InputDeviceEventArgs args;
             lock (this._filterLock)
             {
-                this.OnClickEvent(new InputDeviceEventArgs(this.DeviceInfo, InputDeviceEvent.ButtonClick, this._lastButton, this._lastModifiers, -1, -1));
+                args = new InputDeviceEventArgs(this.DeviceInfo, InputDeviceEvent.ButtonClick, this._lastButton, this._lastModifiers, -1, -1);
             }
+
+            this.OnClickEvent(args);
         }
 
         /// <summary>
@@ -394,12 +409,12 @@ namespace Tobii.QuavaRia.PlatformServices.Input
         /// <returns> A boolean value indication whether the check returned valid. True indicates valid.</returns>
         private bool ValidButtonRepeat(long upTime, long currentTime)
         {
-            if ((this.DeviceConfig.FilterOptions & InputDeviceFilterOptions.FilterRepeatClicks) == 0)
+            if ((this._config.FilterOptions & InputDeviceFilterOptions.FilterRepeatClicks) == 0)
             {
                 return true;
             }
 
-            return this.GetDuration(upTime, currentTime) >= this.DeviceConfig.ClickRepeatDurationMs;
+            return this.GetDuration(upTime, currentTime) >= this._config.ClickRepeatDurationMs;
         }
 
         /// <summary>
