@@ -62,6 +62,8 @@ namespace Tobii.QuavaRia.PlatformServices.Input
                     if (done.Wait(TimeSpan.FromMilliseconds(Timeout)) != System.Windows.Threading.DispatcherOperationStatus.Completed
                         || failure != null || this._hookId == IntPtr.Zero)
                     {
+                        this._hookContext.Dispose();
+                        this._hookContext = null;
                         throw new PlatformServicesException("Failed to enable " + this.GetType().Name + " hook.", failure);
                     }
                 }
