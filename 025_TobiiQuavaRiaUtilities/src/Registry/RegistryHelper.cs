@@ -239,6 +239,12 @@ namespace Tobii.QuavaRia.Utilities.Registry
         {
             if (writable && (_keyState == KeyState.ReadOnly))
             {
+                if (_key != null)
+                {
+                    _key.Close();
+                    _key = null;
+                }
+
                 _keyState = KeyState.NotOpened;
             }
 
