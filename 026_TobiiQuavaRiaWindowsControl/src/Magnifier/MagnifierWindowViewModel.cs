@@ -198,7 +198,9 @@ namespace Tobii.QuavaRia.WindowsControl.Magnifier
                     // Width depends on the margin, so it is recomputed from the current
                     // ContentWidth and announced along with the margin.
                     Width = ContentWidth + MarginWidth * 2;
+                    MagnifierMarginWidth = (ContentWidth - MagnifierWidth) / 2 + MarginWidth;
                     NotifyPropertyChanged("Width");
+                    NotifyPropertyChanged("MagnifierMarginWidth");
                     NotifyPropertyChanged("MarginWidth");
                 }
             }
@@ -218,7 +220,9 @@ namespace Tobii.QuavaRia.WindowsControl.Magnifier
                     // Height is recomputed from the current ContentHeight and announced along with
                     // the margin.
                     Height = ContentHeight + MarginHeight * 2;
+                    MagnifierMarginHeight = (ContentHeight - MagnifierHeight) / 2 + MarginHeight;
                     NotifyPropertyChanged("Height");
+                    NotifyPropertyChanged("MagnifierMarginHeight");
                     NotifyPropertyChanged("MarginHeight");
                 }
             }
