@@ -815,6 +815,11 @@ namespace Tobii.QuavaRia.WindowsControl
 
         private void Activate()
         {
+            if (_disposed)
+            {
+                return;
+            }
+
             // Callers on other threads (OnClick from the click signal, for example) are queued to
             // the dispatcher, so all mouse actions and state writes below run on one thread.
             if (!_dispatcher.CheckAccess())
