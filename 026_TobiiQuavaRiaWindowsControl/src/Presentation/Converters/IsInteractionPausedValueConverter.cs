@@ -65,9 +65,11 @@ namespace Tobii.QuavaRia.WindowsControl.Presentation.Converters
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			// Going back, a checked value always becomes NormalMouse, never GazeInteractionPaused,
-			// and the converter parameter is ignored, so inverted bindings convert back without
-			// the inversion.
-			return (bool)value ? InteractionMode.NormalMouse : InteractionMode.GazeInteraction;
+			// and a converter parameter of "true" inverts the value first, as in Convert.
+			var isChecked = (bool)value;
+			if(parameter != null && bool.Parse((string)parameter))
+				isChecked = !isChecked;
+			return isChecked ? InteractionMode.NormalMouse : InteractionMode.GazeInteraction;
 		}
 	}
 }
