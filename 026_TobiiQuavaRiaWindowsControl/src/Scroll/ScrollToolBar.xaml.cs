@@ -110,7 +110,7 @@ namespace Tobii.QuavaRia.WindowsControl.Scroll
             // whose right edge is 800 and a width of 120 give Left 680.
             var size = new Size(double.PositiveInfinity, double.PositiveInfinity);
             _toolBar.Measure(size);
-            Left = scrollArea.Right - _toolBarWindow.DesiredSize.Width;
+            Left = scrollArea.Right - _toolBar.DesiredSize.Width;
             Top = scrollArea.Top;
         }
 
