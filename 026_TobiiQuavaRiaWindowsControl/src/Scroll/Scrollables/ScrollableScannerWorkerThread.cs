@@ -157,7 +157,8 @@ namespace Tobii.QuavaRia.WindowsControl.Scroll.Scrollables
 							OnStart();
 							lock (_lockObject)
 							{
-								_state = State.Running;
+								if (_state == State.Starting)
+									_state = State.Running;
 							}
 							break;
 						case State.Running:
