@@ -257,7 +257,7 @@ namespace Tobii.QuavaRia.WindowsControl.Scroll
                     _toolBarViewModel.ScrollArea = _scrollAreaDiu;
                 }
 
-                _toolBarViewModel.IsVisible = value;
+                _toolBarViewModel.IsVisible = visible;
 
                 // The view model's value is read again after the assignment, so
                 // IsToolBarVisibleChanged fires only on a real change.
