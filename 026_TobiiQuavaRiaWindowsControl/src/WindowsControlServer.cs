@@ -142,6 +142,7 @@ namespace Tobii.QuavaRia.WindowsControl
             if (disposing)
             {
                 _controlMenu.SaveDockRect();
+                _controlMenu.Close();
                 _offScreenMenu.Close();
 
                 _server.IsWindowsControlInteractionBlockedChanged -= Server_IsWindowsControlInteractionBlockedChanged;
