@@ -101,14 +101,15 @@ namespace Tobii.QuavaRia.Server
                         driverName = "EyeChip";
                     }
 
-                    var objSearcher = new ManagementObjectSearcher("Select Status from Win32_PnPEntity where Name like '" + driverName + "'");
-                    var objCollection = objSearcher.Get();
-
-                    if (objCollection.Count == 1)
+                    using (var objSearcher = new ManagementObjectSearcher("Select Status from Win32_PnPEntity where Name like '" + driverName + "'"))
+                    using (var objCollection = objSearcher.Get())
                     {
-                        foreach (var o in objCollection)
+                        if (objCollection.Count == 1)
                         {
-                            return o.GetPropertyValue("Status").ToString().Equals("Error");
+                            foreach (var o in objCollection)
+                            {
+                                return o.GetPropertyValue("Status").ToString().Equals("Error");
+                            }
                         }
                     }
                 }
@@ -179,6 +180,7 @@ namespace Tobii.QuavaRia.Server
         {
             if (disposing && _registryListener != null)
             {
+                _timer.Dispose();
                 _registryListener.Dispose();
             }
         }
