@@ -45,8 +45,8 @@ namespace Tobii.QuavaRia.Server.EyeTracking
         {
             CalibrationArea = calibrationArea;
             NumberOfPoints = numberOfPoints;
-            // Until Load or a caller fills it, the raw data path points to a new empty temp file.
-            DranemexCalibrationFilePath = Path.GetTempFileName();
+            // Until Load or a caller fills it, the raw data path points to a new, not yet created temp file.
+            DranemexCalibrationFilePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             CalibrationFileVersion = calibrationFileVersion;
             CalibratedEyeTrackerSerialNumber = calibratedEyeTrackerSerialNumber;
             CalibratedEyeTrackerFirmwareVersion = calibratedEyeTrackerFirmwareVersion;

@@ -1942,6 +1942,7 @@ namespace Tobii.QuavaRia.Server.EyeTracking
                                 _connection.FirmwareVersion);
                             _connection.Channel.SaveCalibrationToFile(file.DranemexCalibrationFilePath);
                             file.Save(filePath);
+                            File.Delete(file.DranemexCalibrationFilePath);
                         }
                         finally
                         {
