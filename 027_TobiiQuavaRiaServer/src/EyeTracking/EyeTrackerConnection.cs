@@ -50,6 +50,10 @@ namespace Tobii.QuavaRia.Server.EyeTracking
 
         private IDranemexClient _activeDranemexClient;
         private bool _isDisconnecting;
+
+        // Timer whose callback is running on the current thread, if any.
+        [ThreadStatic]
+        private static Timer _tickingTimer;
         private UsbDeviceStatus _deviceStatus;
 
         /// <summary>
@@ -317,11 +321,24 @@ namespace Tobii.QuavaRia.Server.EyeTracking
                 this._connectionAttemptsMade = 0;
                 this._state = EyeTrackerConnectionState.OpeningAsync;
                 this.DisposeTimer();
-                this._timer = new Timer(
-                    state => ((EyeTrackerConnection)state).OnTimerTick(this._currentDeviceInfo),
+                Timer timer = null;
+                timer = new Timer(
+                    state =>
+                    {
+                        _tickingTimer = timer;
+                        try
+                        {
+                            ((EyeTrackerConnection)state).OnTimerTick(this._currentDeviceInfo);
+                        }
+                        finally
+                        {
+                            _tickingTimer = null;
+                        }
+                    },
                     this,
                     AsyncConnectionReconnectIntervalMillis,
                     AsyncConnectionReconnectIntervalMillis);
+                this._timer = timer;
             }
         }
 
@@ -477,13 +494,16 @@ namespace Tobii.QuavaRia.Server.EyeTracking
         /// </summary>
         private void DisposeTimer()
         {
-            if (this._timer != null)
+            lock (this._stateLock)
             {
-                this._timer.Change(Timeout.Infinite, Timeout.Infinite);
+                if (this._timer != null && (_tickingTimer == null || _tickingTimer == this._timer))
+                {
+                    this._timer.Change(Timeout.Infinite, Timeout.Infinite);
 
-                // Dispose the timer
-                this._timer.Dispose();
-                this._timer = null;
+                    // Dispose the timer
+                    this._timer.Dispose();
+                    this._timer = null;
+                }
             }
         }
 
@@ -801,6 +821,15 @@ namespace Tobii.QuavaRia.Server.EyeTracking
             catch (Exception ex)
             {
                 this._errorReportingService.LogErrorFormat(ex, "Connection attempt #{0} failed", attempt);
+                if (attempt >= AsyncConnectionAttemptCount)
+                {
+                    if (this._state != EyeTrackerConnectionState.Closed)
+                    {
+                        this.State = EyeTrackerConnectionState.Refused;
+                    }
+
+                    this.OnStateChanged();
+                }
             }
             finally
             {
