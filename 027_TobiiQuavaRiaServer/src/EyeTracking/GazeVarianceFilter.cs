@@ -31,7 +31,12 @@ namespace Tobii.QuavaRia.Server.EyeTracking
             double varianceRight = _varianceFilterRight.CalculateVariance(screenRightEye);
 
             // Each eye is weighted by the other's variance. Example: left variance 1 and right
-            // variance 3 give 0.75 left plus 0.25 right; if both are zero the result is NaN.
+            // variance 3 give 0.75 left plus 0.25 right; if both are zero the eyes are weighted equally.
+            if (varianceLeft + varianceRight == 0)
+            {
+                varianceLeft = 1;
+                varianceRight = 1;
+            }
             double xScreenNormalized = (varianceRight * screenLeftEye.X + varianceLeft * screenRightEye.X) / (varianceLeft + varianceRight);
             double yScreenNormalized = (varianceRight * screenLeftEye.Y + varianceLeft * screenRightEye.Y) / (varianceLeft + varianceRight);
 
