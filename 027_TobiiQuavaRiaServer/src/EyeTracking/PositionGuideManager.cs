@@ -13,6 +13,7 @@ namespace Tobii.QuavaRia.Server.EyeTracking
         private readonly IManageUserProfileCollection _userProfileManager;
         private PositioningGuide.PositioningGuide _positioningGuide;
         private IManageUserProfile _currentUserProfile;
+        private PositionDataProvider _dataProvider;
 
         public PositionGuideManager(IEyeTrackerManager eyeTrackerManager, IManageUserProfileCollection userProfileManager)
         {
@@ -38,6 +39,7 @@ namespace Tobii.QuavaRia.Server.EyeTracking
                 _positioningGuide.Dispose();
                 _positioningGuide = null;
             }
+            DestroyPositionGuide();
         }
 
         private OptimalPositionBoxLimits OptimalPositionBoxLimits
@@ -73,7 +75,7 @@ namespace Tobii.QuavaRia.Server.EyeTracking
 
                 // The position guide will nog get any new data if we don't do it like this.
                 _eyeTrackerManager.EyeTrackerInfoChanged += OnEyeTrackerInfoChanged;
-                var dataProvider = new PositionDataProvider(_eyeTrackerManager);
+                var dataProvider = _dataProvider = new PositionDataProvider(_eyeTrackerManager);
                 _positioningGuide = new PositioningGuide.PositioningGuide(dataProvider,
                                                                           dataProvider.ClientEvents,
                                                                           AllowPositionGuideToShowItself,
@@ -102,6 +104,12 @@ namespace Tobii.QuavaRia.Server.EyeTracking
             if (_eyeTrackerManager != null) 
             {
                 _eyeTrackerManager.EyeTrackerInfoChanged -= OnEyeTrackerInfoChanged;
+            }
+
+            if (_dataProvider != null)
+            {
+                _dataProvider.Detach();
+                _dataProvider = null;
             }
         }
 
@@ -141,6 +149,13 @@ namespace Tobii.QuavaRia.Server.EyeTracking
                 _manager.GazeDataReceived += ManagerOnGazeDataReceived;
                 _manager.EyeTrackerInfoChanged += ManagerOnEyeTrackerInfoChanged;
                 UpdateClientEventsProvider(_manager.DranemexProxy);
+            }
+
+            public void Detach()
+            {
+                _manager.GazeDataReceived -= ManagerOnGazeDataReceived;
+                _manager.EyeTrackerInfoChanged -= ManagerOnEyeTrackerInfoChanged;
+                ClientEvents.Close();
             }
 
             private void ManagerOnEyeTrackerInfoChanged(object sender, EyeTrackerInfoEventArgs e)
