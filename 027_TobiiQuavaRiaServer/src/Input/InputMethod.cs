@@ -29,11 +29,10 @@ namespace Tobii.QuavaRia.Server.Input
         bool _enabledTemp;
         InputDeviceFilterOptions _filterOptions;
         /// <summary>
-        /// These two durations are static, so setting either on one input method changes what every
-        /// other input method reports, though only this instance's devices get the new value.
+        /// These two durations belong to this input method and are applied to its own devices.
         /// </summary>
-        static long _clickRepeatDurationMs;
-        static long _clickPressDurationMs;
+        long _clickRepeatDurationMs;
+        long _clickPressDurationMs;
         event EventHandler<InputDeviceEventArgs> _Click;
         bool _tempIsSetForNextLoad;
 
@@ -112,8 +111,8 @@ namespace Tobii.QuavaRia.Server.Input
             {
                 for (int i = 0; i < _deviceInfo.Count; ++i)
                 {
-                    // Only devices loaded at this moment get the value; devices loaded later are
-                    // not given it by LoadDevices.
+                    // Devices loaded at this moment get the value here; devices reloaded later get
+                    // it in OnInputManagerLoaded.
                     _inputManager.GetDeviceConfiguration(_deviceInfo[i]).FilterOptions = value;
                 }
                 _filterOptions = value;
@@ -351,11 +350,15 @@ namespace Tobii.QuavaRia.Server.Input
                 for (int i = 0; i < _deviceInfo.Count; ++i)
                 {
                     var config = _inputManager.GetDeviceConfiguration(_deviceInfo[i]);
+                    config.FilterOptions = _filterOptions;
+                    config.ClickRepeatDurationMs = _clickRepeatDurationMs;
+                    config.ClickPressDurationMs = _clickPressDurationMs;
                     // Supported inputs are added again because reloaded devices start with a new
                     // configuration that has no keys.
-                    foreach (InputClickInfo key in _map.Keys)
+                    foreach (KeyValuePair<InputClickInfo, EventHandler<InputDeviceEventArgs>> entry in _map)
                     {
-                        config.AddSupportedInput(key);
+                        if (entry.Value != null)
+                            config.AddSupportedInput(entry.Key);
                     }
                 }
             }
