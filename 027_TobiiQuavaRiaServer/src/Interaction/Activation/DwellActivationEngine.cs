@@ -94,6 +94,11 @@ namespace Tobii.QuavaRia.Server.Interaction.Activation
                     _eyeTrackerManager.CalibrationStarted -= EyeTrackerManager_CalibrationStarted;
                     _eyeTrackerManager = null;
                 }
+
+                if (_mouseInteractionEngine != null)
+                {
+                    _mouseInteractionEngine.MouseDataReceived -= MouseInteractionEngineOnMouseDataReceived;
+                }
             }
         }
 
