@@ -71,8 +71,8 @@ namespace Tobii.QuavaRia.Server.Interaction.Activation
             {
                 _inputAggregator.Switch.FilterOptions = (settings.ClickPressDurationMs > 0 ? InputDeviceFilterOptions.FilterOnDuration : 0) |
                                                         (settings.ClickRepeatDurationMs > 0 ? InputDeviceFilterOptions.FilterRepeatClicks : 0);
-                _inputAggregator.Switch.ClickPressDurationMs = settings.ClickPressDurationMs.Value;
-                _inputAggregator.Switch.ClickRepeatDurationMs = settings.ClickRepeatDurationMs.Value;
+                _inputAggregator.Switch.ClickPressDurationMs = settings.ClickPressDurationMs.GetValueOrDefault();
+                _inputAggregator.Switch.ClickRepeatDurationMs = settings.ClickRepeatDurationMs.GetValueOrDefault();
             }
         }
 
@@ -87,6 +87,10 @@ namespace Tobii.QuavaRia.Server.Interaction.Activation
                     Key = Forms.Keys.Space
                 };
                 _settingsProvider.Update(settings);
+            }
+            if (_switchKeyActivation != null)
+            {
+                _inputAggregator.Keyboard.RemoveClickHandler(_switchKeyActivation.Key, OnKeyboardKeyPress);
             }
             _switchKeyActivation = settings.SwitchKeyActivation;
 
