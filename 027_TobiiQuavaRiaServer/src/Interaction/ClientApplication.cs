@@ -219,7 +219,12 @@ namespace Tobii.QuavaRia.Server.Interaction
             ClientSettings clientSettings = _settingsProvider.GetClientSettings(_clientName);
             if (clientSettings != null && !clientSettings.Equals(_clientSettings))
             {
+                InteractionSettings effectiveSettings = EffectiveInteractionSettings;
                 _clientSettings = clientSettings;
+                if (!EffectiveInteractionSettings.Equals(effectiveSettings))
+                {
+                    OnEffectiveInteractionSettingsChanged();
+                }
             }
         }
 
