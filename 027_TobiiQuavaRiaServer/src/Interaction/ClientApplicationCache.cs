@@ -120,21 +120,23 @@ namespace Tobii.QuavaRia.Server.Interaction
         {
             get
             {
-                // The null check and the later return happen outside the lock, so a concurrent add
-                // or remove can clear the field between them.
-                if (_readOnlyClientByChannel == null)
+                // The field is read once into a local; a concurrent add or remove may clear the
+                // field, which only makes the next read build a fresh view.
+                var view = _readOnlyClientByChannel;
+                if (view == null)
                 {
                     _clientCollectionLock.EnterReadLock();
                     try
                     {
-                        _readOnlyClientByChannel = new ReadOnlyDictionary<IEyeControlServiceCallback, IClientApplication>(_clientByChannel);
+                        view = new ReadOnlyDictionary<IEyeControlServiceCallback, IClientApplication>(_clientByChannel);
+                        _readOnlyClientByChannel = view;
                     }
                     finally
                     {
                         _clientCollectionLock.ExitReadLock();
                     }
                 }
-                return _readOnlyClientByChannel;
+                return view;
             }    
         }
 
@@ -142,19 +144,21 @@ namespace Tobii.QuavaRia.Server.Interaction
         {
             get
             {
-                if (_readOnlyClientByPid == null)
+                var view = _readOnlyClientByPid;
+                if (view == null)
                 {
                     _clientCollectionLock.EnterReadLock();
                     try
                     {
-                        _readOnlyClientByPid = new ReadOnlyDictionary<int, IClientApplication>(_clientByPid);
+                        view = new ReadOnlyDictionary<int, IClientApplication>(_clientByPid);
+                        _readOnlyClientByPid = view;
                     }
                     finally
                     {
                         _clientCollectionLock.ExitReadLock();
                     }
                 }
-                return _readOnlyClientByPid;
+                return view;
             }
         }
 
