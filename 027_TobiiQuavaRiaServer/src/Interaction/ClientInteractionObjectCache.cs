@@ -52,11 +52,10 @@ namespace Tobii.QuavaRia.Server.Interaction
                 if (clientAppContained && objectData == null)
                 {
                     // When null data is passed for a known client, the first object containing the
-                    // point is found. The whole entry for that object's owner is then removed, not
-                    // just the object, and the objects are not marked invalid.
+                    // point is found. That object is then marked invalid and removed from the client's map.
                     _objectCache[clientApp].Values
                                            .FirstOrDefault(obj => obj.BoundingRect.Contains(point))
-                                           .DoUnlessNull(obj => _objectCache.Remove(obj.Owner));
+                                           .DoUnlessNull(obj => { obj.Valid = false; _objectCache[clientApp].Remove(obj.Id); });
                 }
 
                 if (objectData == null)
