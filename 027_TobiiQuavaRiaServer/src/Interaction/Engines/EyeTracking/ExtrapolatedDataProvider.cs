@@ -189,10 +189,9 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines.EyeTracking
                 var currPoint = localCollection.Last();
                 var prevPoint = localCollection.ElementAt(localCollection.Count - 2);
 
-                // The indices are found again by matching X and Y values. If identical points
-                // repeat in the window, a different index may match, which changes the step ratio.
-                var currPointIndex = latestPoints.FindLastIndex(p => p.HasValue && p.Value.X.Equals(currPoint.X) && p.Value.Y.Equals(currPoint.Y));
-                var prevPointIndex = latestPoints.FindIndex(p => p.HasValue && p.Value.X.Equals(prevPoint.X) && p.Value.Y.Equals(prevPoint.Y));
+                // The indices are the positions of the last two valid entries in the window.
+                var currPointIndex = latestPoints.FindLastIndex(p => p.HasValue);
+                var prevPointIndex = latestPoints.FindLastIndex(currPointIndex - 1, p => p.HasValue);
 
                 var distanceOfNextPointToCurrPoint = latestPoints.Count - 1 - currPointIndex;
                 var distanceOfCurrPointToPrevPoint = currPointIndex - prevPointIndex;
