@@ -191,9 +191,14 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines.EyeTracking
                 }
                 else
                 {
-                    // This can also move an InFixation state back to Starting without raising
-                    // FixationEnded.
+                    // This can also move an InFixation state back to Starting, which raises
+                    // FixationEnded without a coordinate.
+                    bool wasInFixation = _state == State.InFixation;
                     _state = State.Starting;
+                    if (wasInFixation)
+                    {
+                        OnFixationCanceled();
+                    }
                 }
             }
         }
