@@ -123,6 +123,7 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines
                     }
                     if (_badGazeDataRemovalFilterSet != null)
                     {
+                        _eyeTrackerManager.GazeDataReceived -= _badGazeDataRemovalFilterSet.OnNewGazeData;
                         _badGazeDataRemovalFilterSet.GazeDataReceived -= BadGazeDataFilteredHandler;
                     }
                     if (_presenceDetector != null)
@@ -330,7 +331,7 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines
                 return;
             }
 
-            if (Enabled && TrackingEnabled)
+            if (Enabled && TrackingEnabled && e.Data != null)
             {
                 ReportTrackedEyeChanged(e.Data);
             }
