@@ -45,11 +45,14 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines
             _timer = new Timer(MouseIdleCheck, null, 0, 100);
 
             // A system clock change makes the stored timestamps incomparable; reset them.
-            Microsoft.Win32.SystemEvents.TimeChanged += (sender, args) => {
-                // Also moves the override start forward, so activity recorded before the clock
-                // change cannot cause a takeover.
-                _overrideEnabledAt = _lastActivity = DateTime.UtcNow;
-            };
+            Microsoft.Win32.SystemEvents.TimeChanged += OnSystemTimeChanged;
+        }
+
+        private void OnSystemTimeChanged(object sender, EventArgs args)
+        {
+            // Also moves the override start forward, so activity recorded before the clock
+            // change cannot cause a takeover.
+            _overrideEnabledAt = _lastActivity = DateTime.UtcNow;
         }
 
         public long IdleTimeoutMs
@@ -320,6 +323,7 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines
                     _disposed = true;
 
                     _inputAggregator.Mouse.RemoveMoveHandler(MouseMoved);
+                    Microsoft.Win32.SystemEvents.TimeChanged -= OnSystemTimeChanged;
                     if (_timer != null)
                     {
                         _timer.Dispose();
