@@ -216,6 +216,7 @@ namespace Tobii.QuavaRia.Server.Interaction
             catch (Exception ex)
             {
                 LogMethodException(ex, _errorReportingService);
+                throw;
             }
             _errorReportingService.LogInfoFormat("Client registration finished for PID {0}, client name '{1}'.", processId, clientName);
 
