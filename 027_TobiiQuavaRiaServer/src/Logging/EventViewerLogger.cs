@@ -67,7 +67,7 @@ namespace Tobii.QuavaRia.Server.Logging
         /// </summary>
         public void Debug(object message, Exception e)
         {
-            var messageString = GetFormatLogEntry((string)message, e);
+            var messageString = GetFormatLogEntry(message?.ToString(), e);
             WriteEntry(messageString, EventLogEntryType.Information);
         }
 
@@ -76,7 +76,7 @@ namespace Tobii.QuavaRia.Server.Logging
         /// </summary>
         public void Info(object message, Exception e)
         {
-            var messageString = GetFormatLogEntry((string)message, e);
+            var messageString = GetFormatLogEntry(message?.ToString(), e);
             WriteEntry(messageString, EventLogEntryType.Information);
         }
 
@@ -85,7 +85,7 @@ namespace Tobii.QuavaRia.Server.Logging
         /// </summary>
         public void Warn(object message, Exception e)
         {
-            var messageString = GetFormatLogEntry((string)message, e);
+            var messageString = GetFormatLogEntry(message?.ToString(), e);
             WriteEntry(messageString, EventLogEntryType.Warning);
         }
 
@@ -94,7 +94,7 @@ namespace Tobii.QuavaRia.Server.Logging
         /// </summary>
         public void Error(object message, Exception e)
         {
-            var messageString = GetFormatLogEntry((string)message, e);
+            var messageString = GetFormatLogEntry(message?.ToString(), e);
             WriteEntry(messageString, EventLogEntryType.Error);
         }
 
@@ -103,7 +103,7 @@ namespace Tobii.QuavaRia.Server.Logging
         /// </summary>
         public void Fatal(object message, Exception e)
         {
-            var messageString = GetFormatLogEntry((string)message, e);
+            var messageString = GetFormatLogEntry(message?.ToString(), e);
             WriteEntry(messageString, EventLogEntryType.Error);
 
         }
