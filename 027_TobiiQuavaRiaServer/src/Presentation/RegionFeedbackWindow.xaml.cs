@@ -22,7 +22,7 @@ namespace Tobii.QuavaRia.Server.Presentation
         private readonly ServerInteractionManager _interactionManager;
         private readonly IProvideSettings _settingsProvider;
         private readonly IErrorReportingService _errorReportingService;
-        private readonly Boolean _disposed;
+        private Boolean _disposed;
         private Rect _currentBoundingRect;
         private IntPtr _handle;
         private double _dpiFactor = 1;
@@ -326,6 +326,7 @@ namespace Tobii.QuavaRia.Server.Presentation
         {
             if (!this._disposed && disposing)
             {
+                this._disposed = true;
                 Close();
             }
         }
