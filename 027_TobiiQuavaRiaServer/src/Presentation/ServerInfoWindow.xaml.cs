@@ -39,6 +39,7 @@ namespace Tobii.QuavaRia.Server.Presentation
             if (_instance == null)
             {
                 _instance = new ServerInfoWindow();
+                _instance.Closed += (sender, args) => _instance = null;
             }
 
             // Rebinding here matters because OnClosing sets DataContext to null; reopening needs
