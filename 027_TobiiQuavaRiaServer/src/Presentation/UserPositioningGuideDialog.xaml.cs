@@ -143,7 +143,6 @@ namespace Tobii.QuavaRia.Server.Presentation
             // the dispatcher.
             Dispatcher.Invoke(new Action(() =>
                 {
-                    this.DialogResult = true;
                     // Unsubscribing here stops a repeated completion from starting the fade again.
                     _viewModel.GuideCompleted -= OnGuideCompleted;
 
@@ -153,7 +152,8 @@ namespace Tobii.QuavaRia.Server.Presentation
                             To = 0,
                             Duration = new Duration(TimeSpan.FromSeconds(0.5))
                         };
-                    animation.Completed += (s, arg) => this.Close();
+                    // Setting the dialog result closes the modal window once the fade has finished.
+                    animation.Completed += (s, arg) => this.DialogResult = true;
                     this.BeginAnimation(OpacityProperty, animation);
                 }));
         }
