@@ -62,6 +62,7 @@ namespace Tobii.QuavaRia.Server.Presentation
             _guidTimeout = guideTimeout;
             _converter = new DranemexTrackStatusDataConverter();
             _buffer = new Queue<DranemexTrackStatusDataItem>(BufferSize);
+            _lastGazeDataTime = DateTime.Now;
 
             PreferredBoxWidth = preferredBoxWidth;
             PreferredBoxHeight = preferredBoxHeight;
@@ -82,6 +83,7 @@ namespace Tobii.QuavaRia.Server.Presentation
         public void AttachEvents()
         {
             _dataProvider.GazeData += OnGazeData;
+            _gazeTimeoutTimer.Start();
         }
 
         /// <summary>
@@ -90,6 +92,7 @@ namespace Tobii.QuavaRia.Server.Presentation
         public void DetachEvents()
         {
             _dataProvider.GazeData -= OnGazeData;
+            _gazeTimeoutTimer.Stop();
         }
 
         /// <summary>
@@ -218,6 +221,7 @@ namespace Tobii.QuavaRia.Server.Presentation
                 if (isUserPositioned != _isUserPositioned) // user positioned changed
                 {
                     _isUserPositioned = isUserPositioned;
+                    _startTime = UndefinedTime; // Start over
                 }
                 else if (_isUserPositioned) // and she is positioned
                 {
