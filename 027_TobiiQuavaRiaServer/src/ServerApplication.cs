@@ -201,9 +201,12 @@ namespace Tobii.QuavaRia.Server
             // Relaunch is requested before the forced shutdown, because ForceShutdown may end this
             // process and nothing after it is guaranteed to run.
             ReLaunchHelper.ReLaunch("Tobii Gaze Interaction Server ran into a problem, restarting it!\nException: " + ex.Message);
-            // _tecServer is null if the failure happens before Initialize creates it, so this call
-            // would throw inside the handler.
-            _tecServer.ForceShutdown();
+            // _tecServer is null if the failure happens before Initialize creates it, so the call
+            // is made only when it exists.
+            if (_tecServer != null)
+            {
+                _tecServer.ForceShutdown();
+            }
         }
 
         protected override void CleanUp()
