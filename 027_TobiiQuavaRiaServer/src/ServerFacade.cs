@@ -179,6 +179,11 @@ namespace Tobii.QuavaRia.Server
                     _inputAggregator.Switch.RemoveClickHandler(SwitchButton.Button1, InputAggregator_LeftSwitch);
                     _inputAggregator.Switch.RemoveClickHandler(SwitchButton.Button2, InputAggregator_RightSwitch);
                     _inputAggregator.Keyboard.RemoveClickHandler(System.Windows.Forms.Keys.F2, MouseEmulationMenuHandler);
+                    _inputAggregator.Keyboard.RemoveClickHandler(System.Windows.Forms.Keys.F9, (int)(System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.Control), KeyboardCommandCalibrateHandler);
+                    _inputAggregator.Keyboard.RemoveClickHandler(System.Windows.Forms.Keys.F10, (int)(System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.Control), KeyboardCommandToggleTrackStatusHandler);
+                    _inputAggregator.Keyboard.RemoveClickHandler(System.Windows.Forms.Keys.F11, (int)(System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.Control), KeyboardCommandTogglePauseHandler);
+
+                    _serverContext.IsWindowsControlEnabledChanged -= ServerContext_IsWindowsControlEnabledChanged;
 
                     // The references are dropped only after every subscription that used them has
                     // been removed.
@@ -632,6 +637,8 @@ namespace Tobii.QuavaRia.Server
 
         private void KeyboardCommandCalibrateHandler(object sender, InputDeviceEventArgs inputDeviceEventArgs)
         {
+            if (_disposed) return;
+
             // Calibration is started on a pool thread so the key handler returns without waiting
             // for it. The IsCalibrating check prevents a second calibration while one is already
             // running.
@@ -650,6 +657,8 @@ namespace Tobii.QuavaRia.Server
         /// </summary>
         private void KeyboardCommandToggleTrackStatusHandler(object sender, InputDeviceEventArgs inputDeviceEventArgs)
         {
+            if (_disposed) return;
+
             if (_eyeTrackerManager.IsTrackStatusVisible)
             {
                 _eyeTrackerManager.HideTrackStatus();
@@ -666,6 +675,8 @@ namespace Tobii.QuavaRia.Server
         /// </summary>
         private void KeyboardCommandTogglePauseHandler(object sender, InputDeviceEventArgs inputDeviceEventArgs)
         {
+            if (_disposed) return;
+
             if (CurrentInteractionMode == InteractionMode.Paused)
             {
                 CurrentInteractionMode = InteractionMode.Gaze;
