@@ -503,6 +503,11 @@ namespace Tobii.QuavaRia.Server
 					_checkIsDriverStatusTimer = null;
 				}
 
+				if (_firmwareUpgradeTimeoutTimer != null)
+				{
+					_firmwareUpgradeTimeoutTimer.Dispose();
+				}
+
 				if (this._licensingStrategy != null)
 				{
 					this._licensingStrategy.LicenseRequested -= this.LicensingStrategyOnLicenseRequested;
@@ -551,14 +556,14 @@ namespace Tobii.QuavaRia.Server
 
 			var calibrationFileNameForUserProfile = Path.Combine(PathsAndConstants.ServerCalibrationFolder, e.UserProfile.UserProfile.CalibrationFileName);
 			var sourcePath = Path.Combine(PathsAndConstants.ServerCalibrationFolder, sourceCalibrationFileName);
-			if (string.IsNullOrEmpty(sourcePath))
+			if (string.IsNullOrEmpty(sourceCalibrationFileName))
 			{
 				sourcePath = PathsAndConstants.ServerCalibrationFilePath;
 			}
 
 			SafeCopyCalibrationFile(sourcePath, calibrationFileNameForUserProfile);
 
-			_calibrationBackup.BackupFile(sourcePath, BackupFolder.Backup);
+			_calibrationBackup.BackupFile(calibrationFileNameForUserProfile, BackupFolder.Backup);
 			UpdateEyeTrackerManagerConfiguration();
 		}
 
