@@ -76,6 +76,22 @@ namespace Tobii.GazeSelection.Common.Tests
         }
 
         [Fact]
+        public void TextWithAnAmpersandOrAnAccentReadsBackAsWritten()
+        {
+            const string mapping = "Fran\u00e7ais & Co=fr_FR;";
+            _store.StoreValue(GazeSelectionSettings.KeyboardLanguageToWordPredictionLanguageMapping, mapping);
+            SettingsStorageHandler.WriteSettingsToFile(_store, SettingsFile);
+            _store.ClearSettingsWithoutNotifyingSettingsChanged();
+
+            Assert.True(SettingsStorageHandler.ReadSettingsFromFile(_store, SettingsFile).SettingsParsedWithNoErrors);
+            Assert.Equal(mapping, _store.GetValueOrDefault(GazeSelectionSettings.KeyboardLanguageToWordPredictionLanguageMapping));
+
+            _store.ClearSettingsWithoutNotifyingSettingsChanged();
+            SettingsStorageHandler.ReadSettingsFromXml(_store, File.ReadAllText(SettingsFile));
+            Assert.Equal(mapping, _store.GetValueOrDefault(GazeSelectionSettings.KeyboardLanguageToWordPredictionLanguageMapping));
+        }
+
+        [Fact]
         public void ListenersHearOnlyRealChanges()
         {
             var heard = 0;

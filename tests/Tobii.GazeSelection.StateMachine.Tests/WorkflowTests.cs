@@ -195,6 +195,21 @@ namespace Tobii.GazeSelection.StateMachine.Tests
         }
 
         [Fact]
+        public void AWorkflowDisposedTwiceLeavesItsSharedPartialsToTheOthers()
+        {
+            var partial = new StepPartial("p", new List<string>());
+            var builder = new WorkflowBuilder();
+            builder.EnqueuePartial(partial);
+            var first = (IDisposable)builder.BuildWorkflow("a");
+            builder.BuildWorkflow("b");
+
+            first.Dispose();
+            first.Dispose();
+
+            Assert.Equal(0, partial.Disposals);
+        }
+
+        [Fact]
         public void InvalidWorkflowsAreRefused()
         {
             Assert.Throws<InvalidOperationException>(() => new WorkflowBuilder().BuildWorkflow("empty"));
