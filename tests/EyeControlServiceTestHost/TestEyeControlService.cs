@@ -31,6 +31,7 @@ namespace Tobii.QuavaRia.Tests
             ClientSettingsByName = new Dictionary<string, ClientSettings>();
             PublicClients = new List<string>();
             Subscriptions = new HashSet<EyeControlServiceEventId>();
+            ServerSettings = new ServerSettings();
         }
 
         public IEyeControlServiceCallback Callback { get; private set; }
@@ -40,6 +41,7 @@ namespace Tobii.QuavaRia.Tests
         public Dictionary<string, ClientSettings> ClientSettingsByName { get; private set; }
         public List<string> PublicClients { get; private set; }
         public HashSet<EyeControlServiceEventId> Subscriptions { get; private set; }
+        public ServerSettings ServerSettings { get; private set; }
 
         private void Check()
         {
@@ -277,7 +279,8 @@ namespace Tobii.QuavaRia.Tests
 
         public ServerSettings GetServerSettings()
         {
-            throw new NotSupportedException();
+            Check();
+            return ServerSettings;
         }
 
         public void UpdateServerSettings(ServerSettings newServerSettings)

@@ -120,6 +120,20 @@ namespace Tobii.QuavaRia.EyeControlOptions.Tests
         }
 
         [Fact]
+        public void TheStatisticsPageLoadsTheServersChoiceWithoutUnappliedChanges()
+        {
+            using (var server = new TestServer(ClientName))
+            {
+                server.Service.ServerSettings.GatherStatisticsEnabled = true;
+                var page = new HelpUsImproveViewModel(new ZalreRia.SharedComponents.Localization.LocalizedResourceManager());
+                page.Load();
+
+                Assert.True(page.GatherStatisticsEnabled);
+                Assert.False(page.HasUnappliedChanges);
+            }
+        }
+
+        [Fact]
         public void AProfileNameTheServerRefusesFailsAsAQuavaRiaException()
         {
             using (new TestServer(ClientName))
