@@ -56,6 +56,30 @@ namespace Tobii.GazeSelection.InputMethods.Tests
         }
 
         [Fact]
+        public void SwitchReleaseTriggerFiresOnceWhenTheSwitchIsLetGoAndNotWhenPressed()
+        {
+            var instance = new DeviceInstance { InstanceGuid = Guid.NewGuid(), ProductGuid = Guid.NewGuid(), ProductName = "Switch interface", DeviceClass = DeviceClass.GameControl };
+            var device = Manager.Attach(instance, 4);
+            try
+            {
+                var trigger = new SwitchReleaseTrigger(new SwitchInput(new GameController.InputManager()), new EmptyActivationFeedbackProvider());
+                var fired = new SemaphoreSlim(0);
+                trigger.Triggered += (sender, e) => fired.Release();
+
+                device.SetButton(0, true);
+                Assert.False(fired.Wait(500));
+                device.SetButton(0, false);
+                Assert.True(fired.Wait(5000));
+                Assert.False(fired.Wait(500));
+                trigger.Dispose();
+            }
+            finally
+            {
+                Manager.Detach(instance.InstanceGuid);
+            }
+        }
+
+        [Fact]
         public void KeyTriggerFiresOnItsOwnKeyPressedByTheUser()
         {
             var trigger = new LowLevelKeyboardKeyTrigger(_hooks, Key.F12, new EmptyActivationFeedbackProvider());
@@ -111,6 +135,25 @@ namespace Tobii.GazeSelection.InputMethods.Tests
             Thread.Sleep(Common.Settings.SettingsStore.Instance.GetValueOrDefault(Common.Settings.GazeSelectionSettings.MaximumMillisecondsForAutomaticSwitchActivation) + 100);
             _keyboard.Press(Key.F12, KeyMessage.KeyUp);
             Assert.Equal(2, count);
+        }
+
+        [Fact]
+        public void StatefulKeyboardSwitchDisposedWhileWaitingForTheTimerFiresNothingAtTheTick()
+        {
+            var timer = new ManualTrigger();
+            var zoomStarted = new ManualTrigger();
+            var trigger = new StandardStatefulSwitchKeyboardTrigger(new DateTimeProvider(), Common.Settings.SettingsStore.Instance,
+                new ManualTrigger(), timer, _hooks, zoomStarted, new ManualTrigger(), Key.F12);
+            var count = 0;
+            trigger.Triggered += (sender, e) => count++;
+
+            _keyboard.Press(Key.F12, KeyMessage.KeyDown);
+            zoomStarted.Trigger(null);
+            _keyboard.Press(Key.F12, KeyMessage.KeyUp);
+            trigger.Dispose();
+            timer.Trigger(null);
+
+            Assert.Equal(0, count);
         }
     }
 }

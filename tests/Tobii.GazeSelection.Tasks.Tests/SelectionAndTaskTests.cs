@@ -147,6 +147,19 @@ namespace Tobii.GazeSelection.Tasks.Tests
         }
 
         [Fact]
+        public void ZoomSelectedAtItsStartingScaleSelectsThePointLookedAt()
+        {
+            var start = DateTime.UtcNow;
+            var corrector = new OffsetCorrector(new Gaze(t => new DiuPoint(600, 400)));
+            corrector.InitializeCorrection(start, 1);
+
+            var selected = corrector.GetCorrectedCoordinate(start, 1, new DiuPoint(500, 300));
+
+            Assert.Equal(600, selected.X, 6);
+            Assert.Equal(400, selected.Y, 6);
+        }
+
+        [Fact]
         public void ZoomStartsOnlyOutsideBlockedAreasAndItsWindowStaysOnTheScreen()
         {
             var area = new TaskWorkflows(new Dictionary<string, Func<Kernel, IPartialWorkflow>>()).Kernel.DisplayAreaProvider;
