@@ -16,6 +16,7 @@ namespace Tobii.GazeSelection.WordPrediction.Tests
         private readonly TypingEmulator _emulator = new TypingEmulator();
         private readonly WordPrediction _wordPrediction;
         private List<string> _predictions = new List<string>();
+        private PredictionOptions _options;
 
         public WordPredictionTests()
         {
@@ -87,6 +88,35 @@ namespace Tobii.GazeSelection.WordPrediction.Tests
             Assert.Equal("\u304b\u306a", _emulator.Text);
         }
 
+        [Fact]
+        public void SwitchingFromSimplifiedChineseToEnglishLeavesNoPinyinWordsBehind()
+        {
+            WriteWords(Path.Combine("zh_CN", "pinyin"), "hen\t9");
+            var wordPrediction = Load("zh_CN");
+            // The user's options switch to English, as the program's shared options do.
+            _options.CurrentLanguagePack = "en_US";
+            wordPrediction.LoadLanguage("en_US");
+            Type("he", wordPrediction);
+
+            Assert.Equal(new[] { "hello", "help", "helmet" }, _predictions);
+        }
+
+        [Fact]
+        public void RecoveryOfFlaggedPredictionDataEndsForAUserWithNoLearnedModelYet()
+        {
+            SettingsStore.Instance.StoreValue(GazeSelectionSettings.RecoverCorruptedPredictionData, true);
+            try
+            {
+                Load("en_US");
+
+                Assert.False(SettingsStore.Instance.GetValueOrDefault(GazeSelectionSettings.RecoverCorruptedPredictionData));
+            }
+            finally
+            {
+                SettingsStore.Instance.StoreValue(GazeSelectionSettings.RecoverCorruptedPredictionData, false);
+            }
+        }
+
         private void WriteWords(string language, params string[] words)
         {
             Directory.CreateDirectory(Path.Combine(_folder, "LanguagePacks", language));
@@ -99,7 +129,7 @@ namespace Tobii.GazeSelection.WordPrediction.Tests
         private WordPrediction Load(string language)
         {
             var user = Path.Combine(_folder, "User");
-            var options = new PredictionOptions { CurrentLanguagePack = language, MaxPredictionCount = 6, AutoCorrect = true, SettingsFolderPath = user, IsPredictionActive = true };
+            var options = _options = new PredictionOptions { CurrentLanguagePack = language, MaxPredictionCount = 6, AutoCorrect = true, SettingsFolderPath = user, IsPredictionActive = true };
             var keyboardManager = new UnlicensedPredictionFactory().CreateKeyboardManager(null, Path.Combine(_folder, "LanguagePacks"), options, new DirectoryWrapper());
             var handler = new PredictionHandler(keyboardManager, new DirectoryWrapper());
             handler.UserLoggedIn(user);
