@@ -131,6 +131,26 @@ namespace Tobii.EyeTracking.Tests
         }
 
         [Fact]
+        public void ACalibrationClosedWhileRunningEndsQuietly()
+        {
+            _client.Connect(HostName);
+            var calibProc = new DranemexCalibProc(_client) { UseManualStep = true };
+            calibProc.SetCalibPoints(new[] { new Point2D(0.5, 0.5) });
+            var started = new ManualResetEventSlim();
+            var failed = new ManualResetEventSlim();
+            calibProc.Started += (s, e) => started.Set();
+            calibProc.Error += (s, e) => failed.Set();
+            calibProc.Start(false);
+            Assert.True(started.Wait(5000));
+
+            // The calibration window is closed before the user steps on, then closed again.
+            calibProc.Dispose();
+            calibProc.Dispose();
+
+            Assert.False(failed.Wait(500));
+        }
+
+        [Fact]
         public void ComputingWithTooFewPointsFails()
         {
             _client.Connect(HostName);
