@@ -1,9 +1,13 @@
 namespace Tobii.QuavaRia.PlatformServices.Input.Tests
 {
     using System;
+    using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Reflection;
+    using System.Runtime.InteropServices;
     using System.Threading;
+    using System.Windows.Forms;
     using Microsoft.DirectX.DirectInput;
     using Xunit;
 
@@ -111,6 +115,84 @@ namespace Tobii.QuavaRia.PlatformServices.Input.Tests
             config.RemoveSupportedInput(new InputClickInfo { KeyCode = 65, Modifiers = 4 });
 
             Assert.Null(config.SupportedInputClickInfoFrom(65));
+        }
+
+        [Fact]
+        public void KeyboardSwitchReleasedWhileItsPressDurationEndsLeavesTheUiThreadRunning()
+        {
+            var ui = new UiThread();
+            KeyboardSwitchEmulatorDevice device = null;
+            ui.Send(state => device = new KeyboardSwitchEmulatorDevice(new InputDeviceInfo("KeyboardSwitchEmulator", InputDeviceType.Switch),
+                new[] { new KeyboardSwitchEmulatorMapping(Keys.F13, SwitchState.Active) }), null);
+            device.DeviceConfig.FilterOptions = InputDeviceFilterOptions.FilterOnDuration;
+            device.DeviceConfig.ClickPressDurationMs = 50;
+            int clicks = 0;
+            device.Click += (s, e) => clicks++;
+            ui.SendWaiting.Reset();
+
+            Key(device, 0x0100);
+            ui.Post(state => ui.SendWaiting.Wait(5000), null); // the UI thread is busy as the duration ends
+            Key(device, 0x0101);
+
+            ui.SendWaiting.Wait(5000);
+            Assert.True(ui.RunsWithin(TimeSpan.FromSeconds(5)));
+            Assert.Equal(1, clicks);
+        }
+
+        private static void Key(KeyboardSwitchEmulatorDevice device, int message)
+        {
+            IntPtr hookStruct = Marshal.AllocHGlobal(32);
+            Marshal.Copy(new byte[32], 0, hookStruct, 32);
+            Marshal.WriteInt32(hookStruct, (int)Keys.F13);
+            typeof(KeyboardSwitchEmulatorDevice).GetMethod("OnHookEvent", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(device, new object[] { message, hookStruct });
+            Marshal.FreeHGlobal(hookStruct);
+        }
+
+        /// <summary>
+        /// A UI thread: one thread running posted and sent work in order.
+        /// </summary>
+        private sealed class UiThread : SynchronizationContext
+        {
+            private readonly BlockingCollection<Action> _work = new BlockingCollection<Action>();
+            private readonly Thread _thread;
+            public readonly ManualResetEventSlim SendWaiting = new ManualResetEventSlim();
+
+            public UiThread()
+            {
+                _thread = new Thread(() =>
+                {
+                    SetSynchronizationContext(this);
+                    foreach (var work in _work.GetConsumingEnumerable()) work();
+                }) { IsBackground = true };
+                _thread.Start();
+            }
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                _work.Add(() => d(state));
+            }
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                if (Thread.CurrentThread == _thread)
+                {
+                    d(state);
+                    return;
+                }
+
+                var done = new ManualResetEventSlim();
+                _work.Add(() => { d(state); done.Set(); });
+                SendWaiting.Set();
+                done.Wait();
+            }
+
+            public bool RunsWithin(TimeSpan timeout)
+            {
+                var done = new ManualResetEventSlim();
+                _work.Add(done.Set);
+                return done.Wait(timeout);
+            }
         }
 
         /// <summary>
