@@ -109,6 +109,40 @@ namespace Tobii.QuavaRia.Server.Tests
             Assert.DoesNotContain(ended, e => e.FixationCompleted);
         }
 
+        [Fact]
+        public void TrackingLostDuringAFixation_EndsItWithoutACoordinate()
+        {
+            var detector = new FixationDetector(1200);
+            int started = 0;
+            var ended = new List<FixationEndEventArgs>();
+            detector.FixationStarted += (s, e) => started++;
+            detector.FixationEnded += (s, e) => ended.Add(e);
+
+            // 600 ms of steady gaze starts a fixation; the next sample comes after a second without data.
+            for (ulong t = 0; t <= 600; t += SampleIntervalMs)
+            {
+                detector.Update(new Point(500, 500), t * 1000);
+            }
+            detector.Update(new Point(500, 500), 1600 * 1000);
+
+            Assert.Equal(1, started);
+            Assert.False(Assert.Single(ended).FixationCompleted);
+        }
+
+        [Fact]
+        public void SteadyGazeOfBothEyes_WeightedAverage_IsThePointBetweenThem()
+        {
+            IGazeDataItem item = null;
+            for (ulong t = 0; t < 12; t++)
+            {
+                item = new GazeDataItem(t * 30000, new Point(0.25, 0.5), new Point(0.75, 0.5), new Point(0.5, 0.5), new Point(0.5, 0.5),
+                    3, 3, 600, 600, EyeValidity.Valid, EyeValidity.Valid, Eye.left, Log, true);
+            }
+
+            Assert.Equal(0.5, item.ScreenGazePoint.X, 6);
+            Assert.Equal(0.5, item.ScreenGazePoint.Y, 6);
+        }
+
         /// <summary>
         /// Eyes open, closed for closedMs, open again, through the server's blink detection set.
         /// </summary>
