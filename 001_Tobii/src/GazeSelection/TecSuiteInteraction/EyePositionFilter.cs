@@ -146,35 +146,33 @@ namespace Tobii.GazeSelection.TecSuiteInteraction
 
             // Distinct latest point and the point one before.
             // 分离最后一个有效点和其前一个有效点
-            Point essentialPoint = resultPoints.Last();
+            Point lastPoint = resultPoints.Last();
             // The second-to-last valid point is the one used for the slope.
-            Point combatPoint = resultPoints.ElementAt(resultPoints.Count - 2);
+            Point beforeLastPoint = resultPoints.ElementAt(resultPoints.Count - 2);
 
             // Points are found again by value, because the index is lost after the nulls are
             // removed.
-            int essentialIndex = latestPoints.FindLastIndex(p => p != null && p.Value.X.Equals(essentialPoint.X) && p.Value.Y.Equals(essentialPoint.Y));
+            int lastIndexOfLastPoint = latestPoints.FindLastIndex(p => p != null && p.Value.X.Equals(lastPoint.X) && p.Value.Y.Equals(lastPoint.Y));
 
-            // The search runs backward from just before essentialIndex, so combatIndex is the
-            // nearest earlier match. If both points are equal, the difference is 0, so the result
-            // is just that point.
-            int combatIndex = latestPoints.FindLastIndex(essentialIndex - 1, p => p != null && p.Value.X.Equals(combatPoint.X) && p.Value.Y.Equals(combatPoint.Y));
+            // The search runs backward from just before lastIndexOfLastPoint, so
+            // indexOfBeforeLastPoint is the nearest earlier match. If both points are equal, the
+            // difference is 0, so the result is just that point.
+            int indexOfBeforeLastPoint = latestPoints.FindLastIndex(lastIndexOfLastPoint - 1, p => p != null && p.Value.X.Equals(beforeLastPoint.X) && p.Value.Y.Equals(beforeLastPoint.Y));
 
             // Lag estimate.
             // 过滤器处理误差。
-            int filterLag = latestPoints.Count - 1 - essentialIndex;
+            int filterLag = latestPoints.Count - 1 - lastIndexOfLastPoint;
 
             // Interval between the two points.
             // 两点之间的间隔
-            int distance = essentialIndex - combatIndex;
+            int distance = lastIndexOfLastPoint - indexOfBeforeLastPoint;
 
             // Linear extrapolation. Example: valid points (10,0) at index 5 and (14,0) at index 7,
             // and 10 entries in all. filterLag is 2 and distance is 2, so X = 14 + 4*2/2 = 18.
-            double finalXpos = essentialPoint.X + (essentialPoint.X - combatPoint.X) * filterLag / distance;
-            double finalYpos = essentialPoint.Y + (essentialPoint.Y - combatPoint.Y) * filterLag / distance;
+            double finalXpos = lastPoint.X + (lastPoint.X - beforeLastPoint.X) * filterLag / distance;
+            double finalYpos = lastPoint.Y + (lastPoint.Y - beforeLastPoint.Y) * filterLag / distance;
 
-            Point finalPoint = new Point(finalXpos, finalYpos);
-
-            return finalPoint;
+            return new Point(finalXpos, finalYpos);
         }
     }
 }
