@@ -11,7 +11,7 @@ namespace Tobii.QuavaRia.EyeControlOptions.PresentationLogic
     {
         private bool _autoStart;
         private bool _autoSwitchToLeftClickAfterRightClick;
-        private bool _turnOffActionBar;
+        private bool _disableScrolling;
         private bool _useCustomCursors;
 
         private bool _hasUnappliedChanges;
@@ -250,17 +250,14 @@ namespace Tobii.QuavaRia.EyeControlOptions.PresentationLogic
             }
         }
 
-        /// <summary>
-        /// DisableScrolling is stored in the _turnOffActionBar field.
-        /// </summary>
         public bool DisableScrolling
         {
-            get { return _turnOffActionBar; }
+            get { return _disableScrolling; }
             set
             {
-                if (value != _turnOffActionBar)
+                if (value != _disableScrolling)
                 {
-                    _turnOffActionBar = value;
+                    _disableScrolling = value;
                     HasUnappliedChanges = true;
                     OnPropertyChanged("DisableScrolling");
                 }
