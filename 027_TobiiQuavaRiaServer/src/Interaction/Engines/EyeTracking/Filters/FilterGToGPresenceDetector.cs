@@ -133,10 +133,9 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines.EyeTracking.Filters
         {
             const Eye noEyeTracking = Eye.Unknown;
             bool validEyeTracking = e.Data.TrackedEye != noEyeTracking;
-            bool notOnScreen = GazePointIsOnScreen(e.Data);
-            // Despite its name, notOnScreen is true when the point is on screen; gaze counts as
-            // valid only with a tracked eye and an on-screen point.
-            bool validGaze = validEyeTracking && notOnScreen;
+            bool onScreen = GazePointIsOnScreen(e.Data);
+            // Gaze counts as valid only with a tracked eye and an on-screen point.
+            bool validGaze = validEyeTracking && onScreen;
 
             if (_hasGazeOnScreen)
             {
