@@ -226,7 +226,7 @@ namespace Tobii.GazeSelection.Keyboard
                 if (_displayAreaProvider != null)
                 {
                     // Handlers are removed first so no events reach a half-disposed object.
-                    _displayAreaProvider.ScreenOrientationChanged -= DisplayAreaProviderOnScreenOrientationChanged; //Remove event-handler to avoid memory leak. (ref#50193)
+                    _displayAreaProvider.ScreenOrientationChanged -= DisplayAreaProviderOnScreenOrientationChanged; //Remove event-handler to avoid memory leak.
                 }
                 if(_eyeTrackedScreenProvider != null)
                 {

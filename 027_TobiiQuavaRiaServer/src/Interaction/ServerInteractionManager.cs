@@ -408,7 +408,6 @@ namespace Tobii.QuavaRia.Server.Interaction
 
         public void SetFocusedObject(ClientInteractionObject focusedObject, IInteractionEngine caller)
         {
-            // TETCS-1725 & TETCS-1729:
             // SetFocusedObject now makes sure we are invoked on the WCF dispatcher thread
             // if we weren't the thread that this method will recalls itself on.
             // This is to prevent crashes experienced when a client process that
@@ -544,7 +543,7 @@ namespace Tobii.QuavaRia.Server.Interaction
                         }
                     }
 
-                    // TETCS-2348: Update active application when focus is changed
+                    // Update active application when focus is changed
                     if (_focusedObject != null && !ReferenceEquals(_focusedObject.Owner, ActiveApplication))
                     {
                         ActiveApplication = _focusedObject.Owner;
@@ -590,7 +589,6 @@ namespace Tobii.QuavaRia.Server.Interaction
             }
         }
 
-        // TETCS-1725 & TETCS-1729:
         // Activate makes sure the activation runs on the WCF dispatcher thread
         // by passing it there as a lambda.
         // This same issue is present in SetFocusedObject above, but that is not

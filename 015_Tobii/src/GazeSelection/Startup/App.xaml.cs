@@ -99,7 +99,7 @@ namespace Tobii.GazeSelection.Startup
                 _dockWindowHandler.Close();
             }
             RestoreDefaultCursor();
-            // Show overlay to prevent user accidently clicking on something in the app while we shut down (issue 13123415).
+            // Show overlay to prevent user accidently clicking on something in the app while we shut down.
             ShowTaskbarOverlay(true);
             
             // Always return to default settings to avoid user getting stuck with wrong settings
