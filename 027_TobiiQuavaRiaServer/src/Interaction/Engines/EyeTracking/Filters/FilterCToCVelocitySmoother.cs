@@ -106,7 +106,7 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines.EyeTracking.Filters
             double totalMovementOfSampledPoints = _inputFifo.First().Point.DistanceTo(_inputFifo.Last().Point);
             double pointsPerSecond = _parent.FilterContext.PixelsToDegrees(totalMovementOfSampledPoints) / totalTimeInSeconds;
 
-            double filterSlowness = 60 * samplingFrequency / _nominalSamplingFrequency;
+            double filterSlowness = _maxAlpha * samplingFrequency / _nominalSamplingFrequency;
 
             // At zero speed alpha is 60 (at 60 Hz); at 400 the exponent is -1, so alpha is 1/60;
             // faster still drives alpha toward zero.
@@ -121,7 +121,7 @@ namespace Tobii.QuavaRia.Server.Interaction.Engines.EyeTracking.Filters
             // at 5 (scaled to the sampling rate) so the pointer catches up.
             if (_pixelOutput.DistanceTo(windowMedian) > 3 * stdDev)
             {
-                alpha = Math.Min(alpha, 5 * samplingFrequency / 60);
+                alpha = Math.Min(alpha, _pushAlpha * samplingFrequency / _nominalSamplingFrequency);
             }
             
             _alpha = alpha;
