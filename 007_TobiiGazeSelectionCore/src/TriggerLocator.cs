@@ -94,8 +94,7 @@ namespace Tobii.GazeSelection.Core
                 throw new ArgumentException(String.Format(CultureInfo.InvariantCulture, "No trigger named {0} is avaliable.", triggerType));
             }
 
-            var retVal = _triggerFactories[triggerType].CreateTrigger(_container, _settingsStore.GetValueOrDefault<bool>(GazeSelectionSettings.KeyboardSwitchTriggerEnabled));
-            return retVal;
+            return _triggerFactories[triggerType].CreateTrigger(_container, _settingsStore.GetValueOrDefault<bool>(GazeSelectionSettings.KeyboardSwitchTriggerEnabled));
         }
 
 

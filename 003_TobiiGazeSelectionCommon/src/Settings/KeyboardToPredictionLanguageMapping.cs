@@ -134,9 +134,7 @@ namespace Tobii.GazeSelection.Common.Settings
 
             // Only hyphens are replaced, e.g. "zh-CN" becomes "zh_CN", which is the form the
             // language pack folders use.
-            string lc = predictionLanguageCode.Replace('-', '_');
-
-            return lc;
+            return predictionLanguageCode.Replace('-', '_');
         }
 
         private static string GetDefaultInputLanguage(string keyboardFilePath)
