@@ -135,25 +135,14 @@ namespace Tobii.GazeSelection.InputMethods.Tests
             Thread.Sleep(Common.Settings.SettingsStore.Instance.GetValueOrDefault(Common.Settings.GazeSelectionSettings.MaximumMillisecondsForAutomaticSwitchActivation) + 100);
             _keyboard.Press(Key.F12, KeyMessage.KeyUp);
             Assert.Equal(2, count);
-        }
 
-        [Fact]
-        public void StatefulKeyboardSwitchDisposedWhileWaitingForTheTimerFiresNothingAtTheTick()
-        {
-            var timer = new ManualTrigger();
-            var zoomStarted = new ManualTrigger();
-            var trigger = new StandardStatefulSwitchKeyboardTrigger(new DateTimeProvider(), Common.Settings.SettingsStore.Instance,
-                new ManualTrigger(), timer, _hooks, zoomStarted, new ManualTrigger(), Key.F12);
-            var count = 0;
-            trigger.Triggered += (sender, e) => count++;
-
+            // Disposed while it waits for the timer: the tick fires nothing.
             _keyboard.Press(Key.F12, KeyMessage.KeyDown);
             zoomStarted.Trigger(null);
             _keyboard.Press(Key.F12, KeyMessage.KeyUp);
             trigger.Dispose();
             timer.Trigger(null);
-
-            Assert.Equal(0, count);
+            Assert.Equal(2, count);
         }
     }
 }
