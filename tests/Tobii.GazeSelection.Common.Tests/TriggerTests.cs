@@ -1,4 +1,7 @@
 using System;
+using System.Windows.Threading;
+using Tobii.GazeSelection.Common.DisplayAreaHandling;
+using Tobii.GazeSelection.Common.DisplayAreaHandling.EyeTrackedScreen;
 using Tobii.GazeSelection.Common.LowLevelHooks;
 using Tobii.GazeSelection.Common.Triggers;
 using Tobii.GazeSelection.StateMachine;
@@ -87,6 +90,23 @@ namespace Tobii.GazeSelection.Common.Tests
             second.Trigger("switch two");
 
             Assert.Equal("switch two", received);
+        }
+
+        [Fact]
+        public void AreaTriggerFiresOnlyWhenTheGazeStaysOutsideTheScreenForTheTimeout()
+        {
+            var area = new DisplayAreaProvider(Dispatcher.CurrentDispatcher, new PrimaryScreenProvider());
+            new AreaCoordinateTrigger(_coordinates, area).Triggered += (sender, e) => _triggered++;
+            double outsideX = area.DiuLeft + area.DiuWidth * 2;
+            var start = _clock.CurrentTime;
+
+            // Gaze on the screen, then one stray sample outside after the timeout.
+            _coordinates.Send(area.DiuLeft + 10, area.DiuTop + 10, start);
+            _coordinates.Send(outsideX, area.DiuTop, start.AddMilliseconds(200));
+            Assert.Equal(0, _triggered);
+
+            _coordinates.Send(outsideX, area.DiuTop, start.AddMilliseconds(400));
+            Assert.Equal(1, _triggered);
         }
     }
 }

@@ -88,28 +88,28 @@ namespace Tobii.GazeSelection.Common.Triggers
 
         private bool ShouldTrigger(CoordinateChangedEventArgs e)
         {
-            // The first event after a reset only starts the timer, without checking where the
-            // coordinate is, so a single sample can never fire.
+            if (!CoordinateInTriggerRegion(e.Coordinate.X, e.Coordinate.Y))
+            {
+                // A coordinate inside the margined area cancels the pending trigger; the next
+                // coordinate outside it starts a new timing period.
+                ResetTriggerState();
+                return false;
+            }
+
+            // The first coordinate outside only starts the timer, so a single sample can never
+            // fire.
             if (!_lastCoordinateWasInTriggerRegion)
             {
                 SetTriggerActive(e.Timestamp);
                 return false;
             }
             
-            // Coordinates received before the timeout are not checked at all; only the first one
-            // after the timeout decides whether it fires.
+            // Coordinates outside before the timeout keep the timer running.
             if (_lastCoordinateWasInTriggerRegion && !TimeOutReached(e.Timestamp))
             {
                 return false;
             }
 
-            if (!CoordinateInTriggerRegion(e.Coordinate.X, e.Coordinate.Y))
-            {
-                // A coordinate inside the margined area cancels the pending trigger; the next
-                // event starts a new timing period.
-                ResetTriggerState();
-                return false;
-            }
             if (_lastCoordinateWasInTriggerRegion && TimeOutReached(e.Timestamp))
             {
                 ResetTriggerState();
