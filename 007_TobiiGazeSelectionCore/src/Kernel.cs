@@ -342,20 +342,17 @@ namespace Tobii.GazeSelection.Core
             {
                 string defaultWorkflowName = SettingsStore.GetValueOrDefault<string>(GazeSelectionSettings.DefaultWorkflowForSwitch);
 
-                // If the configured default workflow is not loaded, nothing changes and the
-                // current workflow stays active; idle is not set in that case.
+                // If the configured default workflow is not loaded, idle is set as below.
                 if ( _workflowLocator.LoadedWorkflows.Contains( defaultWorkflowName ) )
                 {
                     TrySetWorkflow( defaultWorkflowName );
-                    // Unlike the idle branch, the default workflow is also started at once.
+                    // Unlike idle, the default workflow is also started at once.
                     ExecuteWorkflow();
                     return;
                 }
             }
-            else
-            {
-                TrySetWorkflow( IdleWorkflowName );
-            }
+
+            TrySetWorkflow( IdleWorkflowName );
         }
 
         public void ExecuteWorkflow()

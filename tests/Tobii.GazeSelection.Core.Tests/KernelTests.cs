@@ -105,17 +105,23 @@ namespace Tobii.GazeSelection.Core.Tests
         }
 
         [Fact]
-        public void UnderSwitchActivationAFinishedWorkflowRevertsToTheDefaultOneAndStartsIt()
+        public void UnderSwitchActivationAFinishedWorkflowRevertsToTheDefaultOneAndStartsItOrToIdleWithoutOne()
         {
             var kernel = CreateKernel();
             _settings.StoreValue(GazeSelectionSettings.ActivationMethod, ActivationMethod.Switch);
-            _settings.StoreValue(GazeSelectionSettings.DefaultWorkflowForSwitch, WorkflowNameDefinitions.ShortcutsWorkflowName);
 
+            // With no default workflow set, as on a fresh install, it reverts to idle.
+            kernel.TrySetWorkflow(WorkflowNameDefinitions.ShortcutsEmptyWorkflowName);
+            kernel.ExecuteWorkflow();
+            _steps.Steps["EmptyPartial"].Succeed();
+            Assert.Equal(kernel.IdleWorkflowName, kernel.WorkflowChangeNotifier.CurrentWorkflowName);
+
+            _settings.StoreValue(GazeSelectionSettings.DefaultWorkflowForSwitch, WorkflowNameDefinitions.ShortcutsWorkflowName);
             kernel.TrySetWorkflow(WorkflowNameDefinitions.ShortcutsEmptyWorkflowName);
             kernel.ExecuteWorkflow();
             _steps.Steps["EmptyPartial"].Succeed();
 
-            Assert.Equal(new[] { "EmptyPartial", "ShortcutsPartial" }, _steps.Entered);
+            Assert.Equal(new[] { "EmptyPartial", "EmptyPartial", "ShortcutsPartial" }, _steps.Entered);
         }
 
         [Fact]
