@@ -85,6 +85,11 @@ namespace GazeSelection.Tests
                 _kernel.DisplayAreaProvider, _kernel.LocalizedResources, _settings);
 
             Assert.Contains(taskbar.TaskPages.SelectMany(page => page.TaskButtons), button => button.Id == "LeftClick" && button.IsTaskEnabled);
+
+            // Paging on a bar with no pages keeps it without a page.
+            var empty = new Tobii.GazeSelection.Taskbar.ViewModels.TaskbarViewModel();
+            empty.NextCommand.Execute(null);
+            Assert.Null(empty.CurrentPage);
         }
 
         [Fact]

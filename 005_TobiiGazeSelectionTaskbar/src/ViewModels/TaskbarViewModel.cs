@@ -260,10 +260,9 @@ namespace Tobii.GazeSelection.Taskbar.ViewModels
 
         protected virtual void NextCommandAction()
         {
-            // Clamps against TaskPages, not _currentPages, so while the keyboard set is shown the
-            // upper bound comes from the other set; with TaskPages empty this yields -1, which
+            // Clamps against the page set shown; with that set empty the index stays 0, which
             // UpdateCurrentPage then ignores because Count is not greater than it.
-            _pageIndex = Math.Min(_pageIndex + 1, TaskPages.Count - 1);
+            _pageIndex = Math.Max(Math.Min(_pageIndex + 1, _currentPages.Count - 1), 0);
             UpdateCurrentPage();
         }
 
