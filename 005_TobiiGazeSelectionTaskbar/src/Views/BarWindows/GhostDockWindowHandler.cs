@@ -194,11 +194,11 @@ namespace Tobii.GazeSelection.Taskbar.Views.BarWindows
 
         private void WindowLoaded(object sender, RoutedEventArgs e)
         {
-            RegisterBar();
-
-            // Taken after registering so the first visibility change event compares against the
-            // real state.
+            // Taken before registering so the first reservation uses the bar's real width, and the
+            // first visibility change event compares against the real state.
             _isVisible = Window.IsVisible;
+
+            RegisterBar();
 
             Window.SizeChanged += WindowSizeChanged;
             Window.IsVisibleChanged += WindowIsVisibleChanged;
