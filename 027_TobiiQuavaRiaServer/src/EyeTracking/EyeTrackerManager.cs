@@ -1184,7 +1184,20 @@ namespace Tobii.QuavaRia.Server.EyeTracking
                         _errorReportingService.LogError("Connection to eye tracker terminated by error condition.");
                         try
                         {
-                            ThreadPool.QueueUserWorkItem(o => _connection.Close(false));
+                            // The reconnect follows the close in the same work item, so the close
+                            // cannot end the new connection.
+                            ThreadPool.QueueUserWorkItem(o =>
+                            {
+                                _connection.Close(false);
+                                if (IsTrackerPresent)
+                                {
+                                    _connection.OpenAsync(null);
+                                }
+                                else
+                                {
+                                    _errorReportingService.LogInfo("No tracker present, ignoring automatic reconnect");
+                                }
+                            });
                             if (IsCalibrating)
                             {
                                 CalibProc.Stop();
@@ -1198,14 +1211,6 @@ namespace Tobii.QuavaRia.Server.EyeTracking
                         catch (Exception exception)
                         {                            
                             _errorReportingService.LogError("Error happens when stopping calibration.", exception);
-                        }
-                        if (IsTrackerPresent)
-                        {
-                            _connection.OpenAsync(null);
-                        }
-                        else
-                        {
-                            _errorReportingService.LogInfo("No tracker present, ignoring automatic reconnect");
                         }
                         break;
 
@@ -1614,6 +1619,10 @@ namespace Tobii.QuavaRia.Server.EyeTracking
             lock (_eyeTrackerConnectionChannelLock)
             {
                 ShowCalibrationWindow();
+                if (_calibProcWindow == null)
+                {
+                    return;
+                }
 
                 _errorReportingService.LogInfo("Calibration process starting...");
 
@@ -1654,7 +1663,8 @@ namespace Tobii.QuavaRia.Server.EyeTracking
             catch (InvalidOperationException exc)
             {
                 _errorReportingService.LogError("CreateCalibProcWindow failed.", exc);
-                OnCalibrationFinished(new CalibrationFinishedEventArgs(CalibrationOperationOutcome.SuccessInProgress, _calibrationSettings.ShowErrorDialog));
+                _calibProcWindow = null;
+                OnCalibrationFinished(new CalibrationFinishedEventArgs(CalibrationOperationOutcome.NoStimuliSelected, _calibrationSettings.ShowErrorDialog));
                 return;
             }
 
